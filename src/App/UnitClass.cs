@@ -1,0 +1,51 @@
+using System;
+
+public class UnitClass
+{
+	public int id;
+	public UnitCategory category;
+	public string name;
+	public string group;
+	public bool noPurchase;
+	public bool targetAir;
+	public bool staticFire;
+	public bool fixedFacing;
+	public bool defensiveFire;
+	public bool supportAA;
+	public bool supportAT;
+	public bool supportART;
+	public bool transport;
+	public bool transportable;
+	public bool strategicAttack;
+	public bool defensive;
+	public bool noCapture;
+	public bool missile;
+	public UnityEngine.Texture2D icon;
+	public Byte[] stats;
+	public bool noEntrench;
+	public bool navalEvacuation;
+	public bool coastalSupply;
+	public bool airCarrier;
+	public bool airLauncher;
+	public bool escort;
+	public bool spotter;
+	public bool bombingRun;
+	public bool bombard;
+	public bool AAFire;
+	public bool noSupply;
+	public bool quickRetreat;
+	public bool noRepair;
+	public bool noUpgrade;
+	public bool armourPiercing;
+	public bool armoured;
+	public bool sonar;
+	public bool mines;
+	public bool broadside;
+	public bool undetectable;
+	public bool hardToHit;
+	public bool lightFreight;
+	public bool riverImmune;
+	public bool radar;
+	public bool navalFoundation;
+	public bool slowRepair;
+}

@@ -1,0 +1,576 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class GameUISmall : GameUITemplate
+{
+	public Texture2D mainPanel;
+	public Texture2D sidePanelLeft;
+	public Texture2D sidePanelRight;
+
+	public GUIStyle buttonTurn;
+	public GUIStyle buttonUndo;
+	public GUIStyle buttonNext;
+	public GUIStyle buttonPrevious;
+	public GUIStyle buttonPurchase;
+	public GUIStyle buttonQueue;
+	public GUIStyle buttonOptions;
+	public GUIStyle buttonChat;
+	public GUIStyle textResources;
+	public GUIStyle textTurn;
+	public GUIStyle blank;
+
+	public float posYfloat;
+	Faction resourceFaction;
+	bool resourcesExtension;
+
+	public Texture2D resourcesBar;
+
+	List<Faction> factionResources;
+
+	public ProductionPanelSmall productionPanel;
+	public UnitControlPanelSmall unitControlPanel;
+	public BriefingPanelSmall briefingPanel;
+	public AITabSmall aiTab;
+	public ChatOverviewSmall chatOverview;
+	public ChatTabSmall chatTab;
+	public ReplayControlsSmall replayControls;
+	public SelectionPanelSmall selectionPanel;
+	public UnitQueueSmall unitQueue;
+
+	void Awake () 
+	{	
+		mainWidth = 1024;
+		mainHeight = 160;
+		centerWidth = 584;
+		centerHeight = 146;
+
+		GeneralUI.gameUI.mainWidth = mainWidth;
+		GeneralUI.gameUI.mainHeight = mainHeight;
+		GeneralUI.gameUI.centerWidth = centerWidth;
+		GeneralUI.gameUI.centerHeight = centerHeight;
+	}
+	
+	void Start ()
+	{
+		posX = (Screen.width - mainWidth) / 2;
+		posY = Screen.height - mainHeight;
+
+		GeneralUI.gameUI.posX = posX;
+		GeneralUI.gameUI.posY = posY;
+		enterScreen = true;
+
+		SoundPlayer.Play(SoundPlayer.enums.elevator);
+
+		mainPanel = LoadAsset.LoadContentTexture("Graphics/UI/Small/ui_"+App.game.scenario.playerAlliance.theme.ui+".png", false, false);
+
+		GeneralUI.gameUI.minimap.Init(posX+814, posY+32, 109, 121);
+
+		factionResources = new List<Faction>();
+		//Determine Resource Faction
+		foreach(Faction faction in App.game.scenario.factions)
+		{
+			if(resourceFaction == null && faction.alliance.id == App.game.scenario.playerAlliance.id)
+			{
+				resourceFaction = faction;
+			}
+
+			if(!faction.alliance.neutral && faction.factionType != App.noMansLand)
+			{
+				if(App.developer || App.game.fileType == Game.types.recording || faction.alliance == App.game.scenario.playerAlliance)
+				{
+					factionResources.Add(faction);
+				}
+			}
+		}
+
+		if(App.game.scenario.playerAlliance.factions.Count > 1)
+		{
+			resourcesExtension = true;
+		}
+
+		productionPanel.Init();
+		replayControls.Hide();
+		briefingPanel.Init(posX + (mainWidth - centerWidth) / 2, posY);
+		selectionPanel.Init(posX + (mainWidth - centerWidth) / 2, posY);
+
+		productionPanel.GetValidFactions();
+
+		posY = Screen.height;
+		posYfloat = posY;
+	}
+
+	public override void Show()
+	{
+		visible = true;
+
+	
+		if(GeneralUI.gameUI.mode == GameUI.modes.addchat || GeneralUI.gameUI.mode == GameUI.modes.viewchat)
+		{
+			chatTab.Show();
+		}
+		else if(GeneralUI.gameUI.mode == GameUI.modes.briefing)
+		{
+			briefingPanel.Show();
+		}
+		else if(GeneralUI.gameUI.mode == GameUI.modes.replay)
+		{
+			replayControls.Show();
+		}
+		else if(GeneralUI.gameUI.mode == GameUI.modes.selection)
+		{
+			selectionPanel.Show();
+		}
+		else if(GeneralUI.gameUI.mode == GameUI.modes.ai)
+		{
+			aiTab.Show();
+		}
+	}
+
+	public override void Hide()
+	{
+		visible = false;
+
+		if(GeneralUI.gameUI.mode == GameUI.modes.addchat || GeneralUI.gameUI.mode == GameUI.modes.viewchat)
+		{
+			chatTab.Hide();
+		}
+		else if(GeneralUI.gameUI.mode == GameUI.modes.briefing)
+		{
+			briefingPanel.Hide();
+		}
+		else if(GeneralUI.gameUI.mode == GameUI.modes.replay)
+		{
+			replayControls.Hide();
+		}
+		else if(GeneralUI.gameUI.mode == GameUI.modes.selection)
+		{
+			selectionPanel.Hide();
+		}
+		else if(GeneralUI.gameUI.mode == GameUI.modes.ai)
+		{
+			aiTab.Hide();
+		}
+	}
+
+	void OnGUI()
+	{	
+		if (visible) 
+		{
+			GUI.depth = 100;
+
+			if(enterScreen)
+			{
+				posYfloat -= Time.deltaTime * 80;
+				posY = (int)posYfloat;
+				if(posY <= Screen.height - mainHeight)
+				{
+					enterScreen = false;
+					posY = Screen.height - mainHeight;
+					SoundPlayer.Play(SoundPlayer.enums.elevatorEnd);
+				}
+				GeneralUI.gameUI.minimap.SetPosition(posX+814, posY+32);
+			}
+
+			GUI.DrawTexture(new Rect(posX, posY, mainWidth, mainHeight), mainPanel, ScaleMode.ScaleAndCrop);
+
+			if(Screen.width > mainWidth) 
+			{
+				GUI.DrawTexture(new Rect(posX-sidePanelLeft.width, posY, sidePanelLeft.width, mainHeight), sidePanelLeft, ScaleMode.ScaleAndCrop);
+				GUI.DrawTexture(new Rect(posX+mainWidth, posY, sidePanelRight.width, mainHeight), sidePanelRight, ScaleMode.ScaleAndCrop);
+			}
+
+			if(App.game.scenario.State(App.game.actualGameState).currentAlliance.id == App.game.scenario.playerAlliance.id && !briefingPanel.visible && !GeneralUI.gameUI.eventPanel.visible)
+			{
+				if(GUI.Button(new Rect(posX + 8, posY + 15, 88, 18), new GUIContent(Localisation.GetLocalText("queue"), "tooltip_queue"), buttonQueue))
+				{
+					unitQueue.Toggle(0, App.game.scenario.playerAlliance);
+					SoundPlayer.Play(SoundPlayer.enums.click);
+				}
+				
+				if(GUI.Button(new Rect(posX + 104, posY + 15, 88, 18), new GUIContent(Localisation.GetLocalText("purchase"), "tooltip_production"), buttonPurchase))
+				{
+					productionPanel.Toggle();
+					SoundPlayer.Play(SoundPlayer.enums.click);
+				}
+
+				if(!GeneralUI.gameUI.noMoreMoves)
+				{
+					if(GUI.Button(new Rect(posX + 199, posY + 39, 18, 53), new GUIContent(GeneralUI.emptyString, "tooltip_select_next"), buttonNext))
+					{
+						GeneralUI.gameUI.SelectActiveUnit("next");
+						SoundPlayer.Play(SoundPlayer.enums.click);
+					}
+					
+					if(GUI.Button(new Rect(posX + 199, posY + 100, 18, 53), new GUIContent(GeneralUI.emptyString, "tooltip_select_previous"), buttonPrevious))
+					{
+						GeneralUI.gameUI.SelectActiveUnit("previous");
+						SoundPlayer.Play(SoundPlayer.enums.click);
+					}
+				}
+
+				if(GeneralUI.gameUI.hasAirUnits)
+				{
+					if(App.map.fieldView == 0)
+					{
+						if(GUI.Button(new Rect(10 + (unitQueue.visible ? 230 : 0), 10, 64, 64), new GUIContent(GeneralUI.emptyString, "tooltip_switch_air_field"), GeneralUI.gameUI.fieldButton0))
+						{
+							SoundPlayer.Play(SoundPlayer.enums.click);
+							Map.ChangeFieldView();
+						}
+					}
+					else
+					{
+						if(GUI.Button(new Rect(10 + (unitQueue.visible ? 230 : 0), 10, 64, 64), new GUIContent(GeneralUI.emptyString, "tooltip_switch_ground_field"), GeneralUI.gameUI.fieldButton1))
+						{
+							SoundPlayer.Play(SoundPlayer.enums.click);
+							Map.ChangeFieldView();
+						}
+					}
+				}
+			}
+
+			GUI.Label(new Rect(posX + 936, posY + 34, 80, 12), App.game.scenario.State(App.game.actualGameState).turn.ToString() + " / " + App.game.scenario.turnLimit, textTurn);
+			GUI.Label(new Rect(posX + 936, posY + 49, 80, 12), App.game.scenario.State(App.game.actualGameState).date.day + " " + Localisation.GetLocalText("month"+App.game.scenario.State(App.game.actualGameState).date.month) + " " + App.game.scenario.State(App.game.actualGameState).date.year, textTurn);
+
+			if(briefingPanel.ready)
+			{
+				if(GUI.Button(new Rect(posX + 933, posY + 30, 87, 32), new GUIContent(GeneralUI.emptyString, "tooltip_objectives"), blank))
+				{
+					GeneralUI.gameUI.turnReport.Toggle();
+				}
+			}
+			
+			if(GeneralUI.gameUI.myTurn && !App.game.scenario.IsGameOver())
+			{
+				if(GeneralUI.gameUI.mode == GameUI.modes.selection || GeneralUI.gameUI.mode == GameUI.modes.addchat)
+				{			
+					if(GUI.Button(new Rect(posX + 967, posY + 101, 51, 51), new GUIContent(GeneralUI.emptyString, GeneralUI.gameUI.turnTooltip), buttonTurn))
+					{
+						if(App.game.gameType == Game.types.singlePlayer)
+						{
+							OnPreEndTurn();
+						}
+						else
+						{
+							GeneralUI.popupDialog.Show ("turn_confirm_title", "turn_confirm_text", "icon_info", delegate ()
+							{
+								OnPreEndTurn();
+							});
+						}
+					}	
+				}
+			}
+
+			if(GeneralUI.gameUI.CanOpenChat())
+			{
+				if(GUI.Button(new Rect(posX + 934, posY + 101, 22, 51), new GUIContent(GeneralUI.emptyString, "tooltip_addchat"), buttonChat) || (Event.current.type == EventType.KeyDown && Event.current.keyCode == KeyCode.C))
+				{
+					chatTab.Toggle();
+					SoundPlayer.Play(SoundPlayer.enums.click);
+				}	
+			}
+
+			//Multiple resource faction
+			if(App.game.scenario.playerAlliance.factions.Count > 1 || Application.isEditor)
+			{
+				if(GUI.Button(new Rect(posX + 814, posY + 13, 19, 13), new GUIContent(GeneralUI.emptyString, "tooltip_resource_faction"), GeneralUI.gameUI.styleFlag24[resourceFaction.factionType.id]))
+				{
+					SoundPlayer.Play(SoundPlayer.enums.click);
+					if(resourcesExtension)
+					{
+						resourcesExtension = false;
+					}
+					else
+					{
+						resourcesExtension = true;
+					}
+				}
+			}
+			else
+			{
+				GUI.DrawTexture(new Rect(posX + 814, posY + 13, 19, 13), resourceFaction.factionType.flag24, ScaleMode.ScaleAndCrop, false);
+			}
+
+			GUI.Button(new Rect(posX + 836, posY + 12, 65, 16), new GUIContent(GeneralUI.emptyString, "tooltip_funds"), blank);
+			if(GUI.Button(new Rect(posX + 909, posY + 12, 113, 16), new GUIContent(GeneralUI.emptyString, "tooltip_supply_points"), blank))
+			{
+				SoundPlayer.Play(SoundPlayer.enums.click);
+				App.map.displayMode.ToggleSupplyMode();
+			}
+			GUI.Label(new Rect(posX + 845, posY + 13, 42, 14), resourceFaction.State(App.game.actualGameState).resources.ToString(), textResources);
+			GUI.Label(new Rect(posX + 912, posY + 13, 16, 14), resourceFaction.State(App.game.actualGameState).command[0].ToString(), textResources);
+			GUI.Label(new Rect(posX + 950, posY + 13, 16, 14), resourceFaction.State(App.game.actualGameState).command[1].ToString(), textResources);
+			GUI.Label(new Rect(posX + 989, posY + 13, 16, 14), resourceFaction.State(App.game.actualGameState).command[2].ToString(), textResources);
+
+			if(resourcesExtension)
+			{
+				if(App.game.fileType == Game.types.recording || (GeneralUI.gameUI.myTurn && briefingPanel.mode != BriefingPanel.modes.allPowers))
+				{
+					int i = 1;
+					foreach(Faction faction in factionResources)
+					{
+						if(faction.id != resourceFaction.id)
+						{
+							GUI.DrawTexture(new Rect(posX + 837, posY + -1 + (-20 * i), 186, 18), resourcesBar, ScaleMode.ScaleAndCrop);
+							
+							if(GUI.Button(new Rect(posX + 814, posY + 2 + (-20 * i), 19, 13),new GUIContent(GeneralUI.emptyString, "tooltip_change_resource_faction"), GeneralUI.gameUI.styleFlag24[faction.factionType.id]))
+							{
+								SoundPlayer.Play(SoundPlayer.enums.click);
+								resourceFaction = faction;
+								resourcesExtension = false;
+								if(App.game.fileType == Game.types.recording)
+								{
+									App.scenarioController.ChangePlayerAlliance(faction.alliance, false);
+								}
+							}
+							GUI.Label(new Rect(posX + 845, posY + 1 + (-20 * i), 42, 14), faction.state.resources.ToString(), textResources);
+							GUI.Label(new Rect(posX + 912, posY + 1 + (-20 * i), 16, 14), faction.state.command[0].ToString(), textResources);
+							GUI.Label(new Rect(posX + 950, posY + 1 + (-20 * i), 16, 14), faction.state.command[1].ToString(), textResources);
+							GUI.Label(new Rect(posX + 989, posY + 1 + (-20 * i), 16, 14), faction.state.command[2].ToString(), textResources);
+
+							i++;
+						}
+					}
+				}
+			}
+
+
+			if(GeneralUI.optionsPanel.AllowAccess())
+			{
+				if(GUI.Button(new Rect(posX + 934, posY + 69, 86, 22), new GUIContent(Localisation.GetLocalText("options"), "tooltip_options"), buttonOptions))
+				{
+					SoundPlayer.Play(SoundPlayer.enums.click);
+					GeneralUI.optionsPanel.Toggle(OptionsPanel.tabs.files);
+				}
+			}
+
+			if(GeneralUI.gameUI.selectedUnit != null)
+			{
+				unitControlPanel.CallGUI();
+			}
+
+			//Tooltip
+			if(GUI.tooltip != GeneralUI.emptyString)
+			{
+				bool isInt;
+				int abilityIndex;
+				isInt = int.TryParse(GUI.tooltip, out abilityIndex);
+
+				if(isInt)
+				{
+					Tooltip.Set(GeneralUI.gameUI.abilities.tooltip[abilityIndex], GeneralUI.gameUI.abilities.resources[abilityIndex], (int)GeneralUI.gameUI.abilities.strength[abilityIndex], (int)GeneralUI.gameUI.abilities.experience[abilityIndex]);
+				}
+				else
+				{
+					Tooltip.Set(GUI.tooltip);
+				}
+			}
+		}
+	}
+
+	public override void ShowAITab()
+	{
+		aiTab.Show();
+	}
+
+	public override void ShowChatTab(int page)
+	{
+		chatTab.Show(page);
+	}
+
+	public override void HideMainPanels()
+	{
+		productionPanel.Hide();
+	}
+
+	public override void ShowProductionPanel(Unit unit)
+	{
+		productionPanel.Show(unit);
+	}
+
+	public override void HideProductionPanel()
+	{
+		productionPanel.Hide();
+	}
+
+	public override void ToggleProductionPanel()
+	{
+		productionPanel.Toggle();
+	}
+
+	public override void OnSelectionChange(Unit unit)
+	{
+		selectionPanel.UpdateSelected(unit, null); 
+	}
+
+	public override void OnSelectionChange(UnitType unitType)
+	{
+		selectionPanel.UpdateSelected(null, unitType);
+	}
+
+	public override void OnSelectionChange(Commander commander)
+	{
+		selectionPanel.UpdateSelected(commander);
+	}
+
+	public override void OnSelectionChange(Hex hex)
+	{
+		selectionPanel.UpdateSelected(null, null, null, hex);
+	}
+
+	public override void OnSelectionChange()
+	{
+		selectionPanel.UpdateSelected();
+	}
+
+	public override void OnHoveringChange(Unit unit)
+	{	
+		selectionPanel.UpdateHovered(unit, null);
+	}
+
+	public override void OnHoveringChange(UnitType unitType)
+	{
+		selectionPanel.UpdateHovered(null, unitType);
+	}
+
+	public override void OnUnitAbilitiesUpdate()
+	{
+		GeneralUI.gameUI.abilities.subMode = false;
+	}
+
+	public override bool IsQueueVisible()
+	{
+		return unitQueue.visible;
+	}
+
+	public override void UnitQueueRefresh(int filter, Alliance alliance, bool callFromDeployUI)
+	{
+		if(unitQueue.visible)
+		{
+			if(filter != -1)
+			{
+				unitQueue.Show(filter, alliance, callFromDeployUI);
+			}
+			else
+			{
+				unitQueue.Show(alliance, callFromDeployUI);
+			}
+		}
+	}
+
+	public override void ToggleUnitInfo(Unit unit)
+	{
+		if(!GeneralUI.gameUI.infoPanel.visible)
+		{
+			GeneralUI.gameUI.HideMainPanels();
+		}
+		GeneralUI.gameUI.infoPanel.Toggle(unit);
+	}
+
+	public override void OnSupplyDisplay(bool enabled)
+	{
+		GeneralUI.gameUI.topUI.SetModeDeployment(enabled);
+	}
+
+	public override void OnObjectiveDisplay(Objective objective)
+	{
+		briefingPanel.Show(objective);
+	}
+
+	public override void CloseBriefing()
+	{
+		if(briefingPanel.visible)
+		{
+			briefingPanel.Hide ();
+		}
+	}
+
+	public override void OnPhaseStart(Alliance alliance)
+	{
+		if(!App.game.scenario.state.deployPhase)
+		{
+			GeneralUI.gameUI.topUI.SetModeDeployment(false);
+		}
+
+		productionPanel.GetAvailableUnits();
+		
+		if(alliance.control == AllianceControl.type.ai && !alliance.neutral && alliance.id != 0 && Replay.mode == Replay.modes.none)
+		{
+			aiTab.Show();
+		}
+		else
+		{
+			aiTab.Hide();
+			if(GeneralUI.gameUI.mode == GameUI.modes.ai)
+			{
+				selectionPanel.Show();
+			}
+		}
+	}
+
+	public override void OnReplayFinished()
+	{
+		replayControls.Hide();
+		selectionPanel.Show();
+	}
+
+	public override void OnUploading()
+	{
+		aiTab.Show(true);
+	}
+
+	public override void ShowQueue()
+	{
+		unitQueue.Show(2, App.game.scenario.playerAlliance);
+	}
+
+	public override void ToggleQueue()
+	{
+		unitQueue.Toggle(unitQueue.filter, App.game.scenario.playerAlliance);
+	}
+
+	public override void OnDeploymentPhase()
+	{
+		GeneralUI.gameUI.topUI.SetModeDeployment(true);
+	}
+
+	public override void OnPreEndTurn()
+	{
+		if(!GeneralUI.gameUI.preTurnPopup.visible)
+		{
+			CursorActions.DeselectUnit();
+			CursorActions.DeselectHex();
+			
+			GeneralUI.gameUI.announcement.Clear();
+			GeneralUI.gameUI.eventPanel.Clear();
+			
+			GeneralUI.popupDialog.Hide();
+			
+			unitQueue.Hide();	
+			
+			GeneralUI.gameUI.turnReport.Hide();
+			GeneralUI.optionsPanel.Hide();
+			
+			App.map.displayMode.SetNormalMode();
+			
+			PreEndTurn.Run(GeneralUI.emptyString);
+
+			SoundPlayer.Play(SoundPlayer.enums.endTurn);
+		}
+		else
+		{
+			GeneralUI.gameUI.preTurnPopup.RunNext();
+		}
+	}
+
+	public override void OnExit()
+	{
+		unitQueue.Clear();
+	}
+
+	public override void OnChatMessageAdded(ChatMessage message)
+	{
+		chatOverview.updateChat = true;
+		chatOverview.messages.Add(message);
+	}
+}

@@ -1,0 +1,26 @@
+using ActionsNamespace;
+using AITasks;
+
+namespace EnemyTasks
+{
+    public class CaptureCapturePoints : AITasks.CaptureCapturePoints
+    {
+        public CaptureCapturePoints(double weight) : base(weight) { }
+
+        protected override double GetHeuristic(Hex hex, GameState gameState)
+        {
+            return 0 - base.GetHeuristic(hex, gameState);
+        }
+
+        public override bool KeyHexQualifyingCondition(Hex hex, GameState gameState)
+        {
+            return hex.State(gameState).faction.alliance.IsAlliedToAlliance(AI.AIAlliance) &&
+                hex.IsKeyHex(gameState, AI.AIAlliance);
+        }
+
+        public override bool KeyHexAchievedCondition(Hex hex, GameState gameState)
+        {
+            return hex.State(gameState).faction.alliance.IsHostileToAlliance(AI.AIAlliance);
+        }
+    }
+}

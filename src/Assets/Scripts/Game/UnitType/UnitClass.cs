@@ -1,0 +1,6 @@
+public class CombatType {
+	public int id;
+	public string name;
+
+	public bool artillery = false;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class CameraKeyboardControl : CameraController {
+
+
+	// Use this for initialization
+	void Start () {
+	
+	}
+}

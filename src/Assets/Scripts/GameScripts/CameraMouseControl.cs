@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CameraMouseControl : CameraController {
+
+	int scrollEdge = 10;
+
+	// Use this for initialization
+	void Start () {
+	
+	}
+}

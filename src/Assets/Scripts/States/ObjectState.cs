@@ -1,0 +1,6 @@
+using System;
+
+public abstract class ObjectState : ICloneable
+{
+	public abstract object Clone();
+}

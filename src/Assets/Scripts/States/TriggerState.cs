@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class TriggerState : MonoBehaviour
+{
+	void Start()
+	{
+	}
+
+	void Update()
+	{
+	}
+
+}

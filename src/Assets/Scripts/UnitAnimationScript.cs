@@ -1,0 +1,6 @@
+public class UnitAnimationScript : UnityEngine.MonoBehaviour
+{
+    public virtual void Stop()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace ActionsNamespace
+{
+	public interface ISingleUnitAction
+	{
+		Unit GetUnit(GameState gameState);
+	}
+}

@@ -1,0 +1,8 @@
+namespace AllianceControl {
+
+	public enum type
+	{
+		human,
+		ai
+	}
+}

@@ -1,0 +1,7 @@
+public enum ButtonNeighbour
+{
+	left,
+	right,
+	up,
+	down
+}

@@ -1,0 +1,4 @@
+namespace C5 {
+
+	public delegate void CollectionChangedHandler<T>(object sender);
+}

@@ -1,0 +1,8 @@
+namespace C5 {
+
+	public enum EnumerationDirection
+	{
+		Forwards,
+		Backwards
+	}
+}

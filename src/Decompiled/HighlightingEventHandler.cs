@@ -1,0 +1,1 @@
+public delegate void HighlightingEventHandler(bool state, bool zWrite);

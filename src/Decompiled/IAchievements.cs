@@ -1,0 +1,6 @@
+public interface IAchievements
+{
+	bool IsActive();
+
+	void Unlock(AchievementsSystem.types type);
+}

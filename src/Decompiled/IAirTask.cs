@@ -1,0 +1,4 @@
+public interface IAirTask
+{
+	Hex GetPreferredRefuelHex();
+}

@@ -1,0 +1,4 @@
+public interface IMoveToTask
+{
+	Hex GetTarget();
+}

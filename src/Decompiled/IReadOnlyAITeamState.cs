@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+public interface IReadOnlyAITeamState
+{
+	AITask task
+	{
+		get;
+	}
+
+	IList<Unit> units
+	{
+		get;
+	}
+}

@@ -1,0 +1,17 @@
+public interface IReadOnlyCommanderState
+{
+	Unit unit
+	{
+		get;
+	}
+
+	int time
+	{
+		get;
+	}
+
+	byte status
+	{
+		get;
+	}
+}

@@ -1,0 +1,7 @@
+public interface IReadOnlyConstructionState
+{
+	int strength
+	{
+		get;
+	}
+}

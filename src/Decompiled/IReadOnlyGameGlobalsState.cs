@@ -1,0 +1,4 @@
+public interface IReadOnlyGameGlobalsState
+{
+	object Clone();
+}

@@ -1,0 +1,17 @@
+public interface IWritableCommanderState
+{
+	Unit unit
+	{
+		set;
+	}
+
+	int time
+	{
+		set;
+	}
+
+	byte status
+	{
+		set;
+	}
+}

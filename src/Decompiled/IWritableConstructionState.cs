@@ -1,0 +1,7 @@
+public interface IWritableConstructionState
+{
+	int strength
+	{
+		set;
+	}
+}

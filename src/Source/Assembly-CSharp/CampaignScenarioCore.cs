@@ -1,0 +1,8 @@
+public class CampaignScenarioCore : CampaignObject
+{
+	public CampaignScenarioCore()
+	{
+	}
+
+	public Core core;
+}

@@ -1,0 +1,8 @@
+public class CampaignScenarioFlag : CampaignObject
+{
+	public CampaignScenarioFlag()
+	{
+	}
+
+	public Faction faction;
+}
