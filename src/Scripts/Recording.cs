@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Ionic.Zip;
 using UnityEngine;
-using UnityEngine.UI;
 
 // Manages Recording process
 public class Recording

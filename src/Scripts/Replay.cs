@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading;
 using Ionic.Zip;
 using UnityEngine;
-using UnityEngine.UI;
 
 // Manages savegame replay / playback system
 public class Replay

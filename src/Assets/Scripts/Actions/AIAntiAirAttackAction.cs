@@ -31,7 +31,7 @@ namespace ActionsNamespace
             return new AttackUnitAction(unit, hex, 4).ToIntList();
         }
 
-        public override bool Perform(GameState gameState, bool checkVisibility = true, Alliance visibilityAlliance = Alliance.Index.Both)
+        public override bool Perform(GameState gameState, bool checkVisibility = true, Alliance visibilityAlliance = null)
         {
             return new AttackUnitAction(unit, hex, 4).Perform(gameState, checkVisibility, visibilityAlliance);
         }

@@ -28,7 +28,7 @@ namespace ActionsNamespace
             return list;
         }
 
-        public override bool Perform(GameState gameState, bool checkVisibility = true, Alliance visibilityAlliance = Alliance.Index.Both)
+        public override bool Perform(GameState gameState, bool checkVisibility = true, Alliance visibilityAlliance = null)
         {
             bool isVisible = false;
            

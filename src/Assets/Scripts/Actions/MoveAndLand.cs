@@ -35,7 +35,7 @@ namespace ActionsNamespace
             return actions;
         }
 
-        public override bool Perform(GameState gameState, bool checkVisibility = true, Alliance visibilityAlliance = Alliance.Index.Both)
+        public override bool Perform(GameState gameState, bool checkVisibility = true, Alliance visibilityAlliance = null)
         {
             if (gameState.IsSimulated())
             {

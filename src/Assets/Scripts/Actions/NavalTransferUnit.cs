@@ -41,7 +41,7 @@ namespace ActionsNamespace
         }
 
 
-        public override bool Perform(GameState gameState, bool checkVisibility = true, Alliance visibilityAlliance = Alliance.Index.Both)
+        public override bool Perform(GameState gameState, bool checkVisibility = true, Alliance visibilityAlliance = null)
         {
             Unit carrier = null;
             bool isVisible = false;

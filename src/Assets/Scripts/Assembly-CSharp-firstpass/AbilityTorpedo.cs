@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using ActionsNamespace;
-using LinqTools;
 
 /// @ingroup GameLogic
 /// Torpedo attacks for naval units.

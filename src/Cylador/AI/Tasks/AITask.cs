@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ActionsNamespace;
+using Action = ActionsNamespace.Action;
 using AITasks;
 using UnityEngine;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ActionsNamespace;
+using Action = ActionsNamespace.Action;
 
 namespace AITasks
 {

@@ -14,7 +14,7 @@ namespace ActionsNamespace
             delay = 1f;
         }
 
-        public override bool Perform(GameState gameState, bool checkVisibility = true, Alliance visibilityAlliance = Alliance.Index.Both)
+        public override bool Perform(GameState gameState, bool checkVisibility = true, Alliance visibilityAlliance = null)
         {
             return !gameState.IsSimulated() && PerformEvenIfSimulated(gameState);
         }

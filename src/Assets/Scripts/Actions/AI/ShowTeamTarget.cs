@@ -32,7 +32,7 @@ namespace ActionsNamespace
             return hashCode;
         }
 
-        public override bool Perform(GameState gameState, bool checkVisibility = true, Alliance visibilityAlliance = Alliance.Index.Both)
+        public override bool Perform(GameState gameState, bool checkVisibility = true, Alliance visibilityAlliance = null)
         {
             if (gameState.IsSimulated())
             {

@@ -1,4 +1,3 @@
-using DevLevel;
 using System.Collections.Generic;
 using UnityEngine;
 

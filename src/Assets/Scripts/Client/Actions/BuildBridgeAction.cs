@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using DevLevel;
 
 namespace ActionsNamespace
 {

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using UnityEngine;
 using LitJson;
 
-using GalaxyCSharp;
 
 public class CopyTerrain
 {

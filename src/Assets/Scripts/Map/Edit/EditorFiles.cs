@@ -1,5 +1,4 @@
 using UnityEngine;
-using GalaxyCSharp;
 
 public class EditorFiles : MonoBehaviour
 {

@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+// The start: does the Unity player's part. It composes the scenes by name, runs the frame loop and
+// answers an input script (one command a line: click, type, key, mouse, frames, print, quit).
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		string script = null;
+		Engine.dataPath = Directory.GetCurrentDirectory();
+		Engine.docsPath = Path.Combine(Directory.GetCurrentDirectory(), "Docs");
+		for(int i = 0; i + 1 < args.Length; i++)
+		{
+			if(args[i] == "--data")
+				Engine.dataPath = Path.GetFullPath(args[++i]);
+			else if(args[i] == "--docs")
+				Engine.docsPath = Path.GetFullPath(args[++i]);
+			else if(args[i] == "--server")
+				Scenes.server = args[++i];
+			else if(args[i] == "--script")
+				script = args[++i];
+		}
+		Engine.docsPath = Engine.docsPath.TrimEnd('/') + "/";
+		Directory.CreateDirectory(Engine.docsPath);
+		Scenes.Start();
+		if(script == null)
+		{
+			while(!Engine.quitRequested)
+				Engine.RunFrame();
+			return 0;
+		}
+		TextReader reader = script == "-" ? Console.In : new StringReader(File.ReadAllText(script));
+		string line;
+		while((line = reader.ReadLine()) != null && !Engine.quitRequested)
+		{
+			line = line.Trim();
+			if(line.Length == 0 || line.StartsWith("//"))
+				continue;
+			if(!Run(line))
+				break;
+		}
+		return 0;
+	}
+
+	public static bool Run(string line)
+	{
+		Console.WriteLine("> " + line);
+		string[] words = line.Split(new[] { ' ' }, 2);
+		string rest = words.Length > 1 ? words[1].Trim() : "";
+		switch(words[0])
+		{
+		case "click":
+			ScriptedInput.Click(Scenes.Text(rest));
+			Engine.RunFrame();
+			if(!ScriptedInput.lastClickMatched)
+				Console.WriteLine("no control '" + rest + "'");
+			break;
+		case "type":
+			ScriptedInput.Type(rest);
+			Engine.RunFrame();
+			break;
+		case "key":
+			ScriptedInput.Key((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
+			Engine.RunFrame();
+			break;
+		case "mouse":
+			string[] p = rest.Split(' ');
+			ScriptedInput.Mouse(float.Parse(p[0]), float.Parse(p[1]), p.Length > 2 ? int.Parse(p[2]) : -1);
+			Engine.RunFrame();
+			break;
+		case "frames":
+			for(int n = int.Parse(rest); n > 0 && !Engine.quitRequested; n--)
+				Engine.RunFrame();
+			break;
+		case "print":
+			foreach(GUIRecorder.Control c in GUIRecorder.last)
+				Console.WriteLine(string.Format("  {0} [{1},{2},{3},{4}] \"{5}\"{6}{7}", c.kind, c.rect.x, c.rect.y, c.rect.width, c.rect.height, c.text,
+					string.IsNullOrEmpty(c.tooltip) ? "" : " tooltip \"" + c.tooltip + "\"", string.IsNullOrEmpty(c.image) ? "" : " image " + c.image));
+			break;
+		case "quit":
+			return false;
+		default:
+			Console.WriteLine("unknown command '" + words[0] + "'");
+			break;
+		}
+		return true;
+	}
+}
