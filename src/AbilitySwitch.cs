@@ -24,6 +24,14 @@ public class AbilitySwitch
 		weapon,
 		instantRevert,
 		supply,
+		radar,
+		flight,
+		crashLand,
+		makeWayAway,
+		upgrade,
+		support,
+		grantResupply,
+		radarbuilding,
 	};
 
 	private static Dictionary<string, int> hb;

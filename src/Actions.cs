@@ -1,24 +1,25 @@
 using System;
 using System.Collections.Generic;
+using ActionsNamespace;
 using Action = ActionsNamespace.Action;
 
 public class Actions
 {
     public static void RandomSeed(int seed)
     {
-        var id = new List<int> {(int)ActionIds.RandomSeed, seed};
+        var id = new List<int> {(int)ActionIds.action_seed, seed};
         AddActionAndExecuteInstantly(id);
     }
 
     public static void EndPhase()
     {
-        var id = new List<int> {(int)ActionIds.EndPhase};
+        var id = new List<int> {(int)ActionIds.action_turn};
         AddActionAndExecuteInstantly(id);
     }
 
     public static void MoveUnit(Unit unit, Hex hex)
     {
-        var id = new List<int> {(int)ActionIds.MoveUnit, unit.id, hex.id};
+        var id = new List<int> {(int)ActionIds.action_move, unit.id, hex.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
@@ -31,161 +32,161 @@ public class Actions
 
     public static void TransportUnit(Unit unit, Hex hex)
     {
-        var id = new List<int> {(int)ActionIds.TransportUnit, unit.id, hex.id};
+        var id = new List<int> {(int)ActionIds.action_transport, unit.id, hex.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void SurfaceMoveUnit(Unit unit, Hex hex)
     {
-        var id = new List<int> {(int)ActionIds.SurfaceMoveUnit, unit.id, hex.id};
+        var id = new List<int> {(int)ActionIds.action_surfaceMove, unit.id, hex.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void RailMoveUnit(Unit unit, Hex hex)
     {
-        var id = new List<int> {(int)ActionIds.RailMoveUnit, unit.id, hex.id};
+        var id = new List<int> {(int)ActionIds.action_railmove, unit.id, hex.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void SwapUnit(Unit unit1, Unit unit2)
     {
-        var id = new List<int> {(int)ActionIds.SwapUnit, unit1.id, unit2.id};
+        var id = new List<int> {(int)ActionIds.action_swap, unit1.id, unit2.id};
         AddActionAndExecuteInstantly(id, new List<Unit>{unit1, unit2});
     }
 
     public static void AdvanceUnit(Unit unit, Hex hex)
     {
-        var id = new List<int> {(int)ActionIds.AdvanceUnit, unit.id, hex.id};
+        var id = new List<int> {(int)ActionIds.action_advance, unit.id, hex.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void AttackUnit(Unit unit, Hex hex)
     {
-        var id = new List<int> {(int)ActionIds.Attack, unit.id, hex.id, 0};
+        var id = new List<int> {(int)ActionIds.action_attack, unit.id, hex.id, 0};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void EmbarkUnit(Unit unit, Hex hex)
     {
-        var id = new List<int> {(int)ActionIds.Embark, unit.id, hex.id};
+        var id = new List<int> {(int)ActionIds.action_embark, unit.id, hex.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void DisembarkUnit(Unit unit, Hex hex)
     {
-        var id = new List<int> {(int)ActionIds.Disembark, unit.id, hex.id};
+        var id = new List<int> {(int)ActionIds.action_disembark, unit.id, hex.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void PurchaseUnit(Faction faction, UnitType unitType, UnitType transportType, int core)
     {
         int tranId = transportType == null ? -1 : transportType.id;
-        var id = new List<int> { (int) ActionIds.PurchaseUnit, faction.id, unitType.id, tranId, core };
+        var id = new List<int> { (int) ActionIds.action_purchase, faction.id, unitType.id, tranId, core };
         AddActionAndExecuteInstantly(id);
     }
 
     public static void DeployUnit(Unit unit, Hex hex)
     {
-        var id = new List<int> {(int)ActionIds.DeployUnit, unit.id, hex.id};
+        var id = new List<int> {(int)ActionIds.action_deploy, unit.id, hex.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void UndeployUnit(Unit unit)
     {
-        var id = new List<int> { (int)ActionIds.UndeployUnit, unit.id };
+        var id = new List<int> { (int)ActionIds.action_undeploy, unit.id };
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void StoreUnit(Unit unit, Unit carrier)
     {
-        var id = new List<int> { (int)ActionIds.StoreUnit, unit.id, carrier.id };
+        var id = new List<int> { (int)ActionIds.action_storeInside, unit.id, carrier.id };
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void AttachCommander(Commander commander, Unit unit)
     {
-        var id = new List<int> { (int)ActionIds.AttachCommander, commander.id, unit.id };
+        var id = new List<int> { (int)ActionIds.action_attach, commander.id, unit.id };
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void DetachCommander(Commander commander)
     {
-        var id = new List<int> { (int)ActionIds.DetachCommander, commander.id };
+        var id = new List<int> { (int)ActionIds.action_detach, commander.id };
         AddActionAndExecuteInstantly(id);
     }
 
     public static void LayMines(Unit unit, Hex hex)
     {
-        var id = new List<int> { (int)ActionIds.LayMines, unit.id, hex.id };
+        var id = new List<int> { (int)ActionIds.action_minelaying, unit.id, hex.id };
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void TunnelMove(Unit unit, Hex hex)
     {
-        var id = new List<int> { (int)ActionIds.TunnelMove, unit.id, hex.id };
+        var id = new List<int> { (int)ActionIds.action_tunnel, unit.id, hex.id };
         AddActionAndExecuteInstantly(id, unit);
     }
 
 
     public static void SwitchUnitType(Unit unit, UnitType unitType, AbilitySwitch.types switchType)
     {
-        var id = new List<int> { (int)ActionIds.SwitchUnitType, unit.id, unitType.id, (int)switchType };
+        var id = new List<int> { (int)ActionIds.action_switch, unit.id, unitType.id, (int)switchType };
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void RepairUnit(Unit unit, bool elite)
     {
-        var id = new List<int> {(int)ActionIds.Repair, unit.id, Convert.ToInt32(elite), 0};
+        var id = new List<int> {(int)ActionIds.action_repair, unit.id, Convert.ToInt32(elite), 0};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void UpgradeUnit(Unit unit, UnitType unitType, UnitType transportType)
     {
         int tranId = transportType == null ? -1 : transportType.id;
-        var id = new List<int> {(int)ActionIds.Upgrade, unit.id, unitType.id, tranId};
+        var id = new List<int> {(int)ActionIds.action_upgrade, unit.id, unitType.id, tranId};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void EnterWaterHex(Unit unit, Hex hex)
     {
-        var id = new List<int> {(int)ActionIds.EnterWater, unit.id, hex.id};
+        var id = new List<int> {(int)ActionIds.action_enterwater, unit.id, hex.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void ExitWaterHex(Unit unit, Hex hex)
     {
-        var id = new List<int> {(int)ActionIds.ExitWater, unit.id, hex.id};
+        var id = new List<int> {(int)ActionIds.action_exitwater, unit.id, hex.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void UnitAirLift(Unit unit)
     {
-        var id = new List<int> {(int)ActionIds.AirLift, unit.id};
+        var id = new List<int> {(int)ActionIds.action_airlift, unit.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
 
     public static void UnitAirDrop(Unit unit, Hex hex)
     {
-        var id = new List<int> { (int)ActionIds.AirDrop, unit.id, hex.id};
+        var id = new List<int> { (int)ActionIds.action_airdrop, unit.id, hex.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void UnitUpArmour(Unit unit)
     {
-        var id = new List<int> { (int)ActionIds.UpArmour, unit.id };
+        var id = new List<int> { (int)ActionIds.action_uparmour, unit.id };
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void UnitClearMines(Unit unit, Hex hex)
     {
-        var id = new List<int> {(int) ActionIds.MineClearing, unit.id, hex.id};
+        var id = new List<int> {(int) ActionIds.action_mineclearing, unit.id, hex.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void DisbandUnit(Unit unit)
     {
-        var id = new List<int> {(int) ActionIds.Disband, unit.id};
+        var id = new List<int> {(int) ActionIds.action_disband, unit.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
@@ -198,99 +199,99 @@ public class Actions
     public static void ReviveUnit(Unit unit, UnitType unitType, UnitType transportType)
     {
         int tranId = transportType == null ? -1 : transportType.id;
-        var id = new List<int> {(int)ActionIds.Revive, unit.id, unitType.id, tranId};
+        var id = new List<int> {(int)ActionIds.action_revive, unit.id, unitType.id, tranId};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void AttachOhka(Unit unit)
     {
-        var id = new List<int> {(int)ActionIds.AttachIndirectBuilding, unit.id};
+        var id = new List<int> {(int)ActionIds.action_attachOhka, unit.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void DetachOhka(Unit unit, Hex hex)
     {
-        var id = new List<int> {(int)ActionIds.DetachIndirectBuilding, unit.id, hex.id};
+        var id = new List<int> {(int)ActionIds.action_detachOhka, unit.id, hex.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void CarrierLanding(Unit unit, Hex landingPlace)
     {
-        var id = new List<int> {(int)ActionIds.CarrierLanding, unit.id, landingPlace.id};
+        var id = new List<int> {(int)ActionIds.action_carrierLand, unit.id, landingPlace.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void DestroyBridge(Unit unit, Hex hex)
     {
-        var id = new List<int> {(int)ActionIds.DestroyBridge, unit.id, hex.id};
+        var id = new List<int> {(int)ActionIds.action_destroybridge, unit.id, hex.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void BuildBridge(Unit unit, Hex hex)
     {
-        var id = new List<int> {(int)ActionIds.BuildBridge, unit.id, hex.id};
+        var id = new List<int> {(int)ActionIds.action_buildbridge, unit.id, hex.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void TorpedoLaunch(Unit unit, Unit target)
     {
-        var id = new List<int> {(int)ActionIds.TorpedoLaunch, unit.id, target.id};
+        var id = new List<int> {(int)ActionIds.action_torpedo, unit.id, target.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void BombardHex(Unit unit, Hex target)
     {
-        var id = new List<int> { (int)ActionIds.Attack, unit.id, target.id, 2 };
+        var id = new List<int> { (int)ActionIds.action_attack, unit.id, target.id, 2 };
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void SpecialOperations(Unit unit, Hex target)
     {
-        var id = new List<int> { (int)ActionIds.Attack, unit.id, target.id, 3 };
+        var id = new List<int> { (int)ActionIds.action_attack, unit.id, target.id, 3 };
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void HealUnit(Unit unit, Unit target)
     {
-        var id = new List<int> {(int)ActionIds.Heal, unit.id, target.id};
+        var id = new List<int> {(int)ActionIds.action_heal, unit.id, target.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void FireAA(Unit unit, Hex target)
     {
-        var id = new List<int> { (int)ActionIds.Attack, unit.id, target.id, 4 };
+        var id = new List<int> { (int)ActionIds.action_attack, unit.id, target.id, 4 };
         AddActionAndExecuteInstantly(id, unit);
     }
 
 
     public static void SonarPulse(Unit unit)
     {
-        var id = new List<int> {(int)ActionIds.SonarPulse, unit.id};
+        var id = new List<int> {(int)ActionIds.action_sonarPulse, unit.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void ASW(Unit unit, Hex target)
     {
-        var id = new List<int> {(int)ActionIds.ASW, unit.id, target.id};
+        var id = new List<int> {(int)ActionIds.action_asw, unit.id, target.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
 
     public static void ConstructUnit(Unit unit, Hex escape, UnitType constructUnit)
     {
-        var id = new List<int> { (int)ActionIds.ConstructUnit, unit.id, escape.id, constructUnit.id };
+        var id = new List<int> { (int)ActionIds.action_constructUnit, unit.id, escape.id, constructUnit.id };
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void RepairWounds(Unit unit)
     {
-        var id = new List<int> {(int) ActionIds.RepairWounds, unit.id};
+        var id = new List<int> {(int) ActionIds.action_repairWounds, unit.id};
         AddActionAndExecuteInstantly(id, unit);
     }
 
     public static void DialogTrigger(Trigger trigger)
     {
-        var id = new List<int> {(int)ActionIds.DialogTrigger, trigger.id};
+        var id = new List<int> {(int)ActionIds.action_dialog_trigger, trigger.id};
         AddActionAndExecuteInstantly(id);
     }
 
@@ -408,7 +409,7 @@ namespace ActionsNamespace
             }
             switch (actionBuffer[bufferPosition])
             {
-                case (int) ActionIds.MoveUnit:
+                case (int) ActionIds.action_move:
                 {
                     int unitId = actionBuffer[bufferPosition + 1];
                     int hexId = actionBuffer[bufferPosition + 2];
@@ -416,7 +417,7 @@ namespace ActionsNamespace
                     return new MoveUnitAction(unitId, hexId);
                 }
 
-                case (int) ActionIds.TransportUnit:
+                case (int) ActionIds.action_transport:
                 {
                     int unitId = actionBuffer[bufferPosition + 1];
                     int hexId = actionBuffer[bufferPosition + 2];
@@ -424,7 +425,7 @@ namespace ActionsNamespace
                     return new TransportUnitAction(unitId, hexId);
                 }
 
-                case (int) ActionIds.RailMoveUnit:
+                case (int) ActionIds.action_railmove:
                 {
                     int unitId = actionBuffer[bufferPosition + 1];
                     int hexId = actionBuffer[bufferPosition + 2];
@@ -432,14 +433,14 @@ namespace ActionsNamespace
                     return new RailMoveAction(unitId, hexId);
                 }
 
-                case (int) ActionIds.SurfaceMoveUnit:
+                case (int) ActionIds.action_surfaceMove:
                 {
                     int unitId = actionBuffer[bufferPosition + 1];
                     int hexId = actionBuffer[bufferPosition + 2];
                     bufferPosition += 3;
                     return new SurfaceMoveAction(unitId, hexId);
                 }
-                case (int) ActionIds.Attack:
+                case (int) ActionIds.action_attack:
                 {
                     int unitId = actionBuffer[bufferPosition + 1];
                     int hexId = actionBuffer[bufferPosition + 2];
@@ -447,15 +448,15 @@ namespace ActionsNamespace
                     bufferPosition += 4;
                     return new AttackUnitAction(unitId, hexId, bombard);
                 }
-                case (int) ActionIds.SwitchUnitType:
+                case (int) ActionIds.action_switch:
                 {
                     int unitId = actionBuffer[bufferPosition + 1];
                     int unitTypeId = actionBuffer[bufferPosition + 2];
-                    var switchType = (AbilitySwitch.types) actionBuffer[bufferPosition + 3];
+                    int switchType = actionBuffer[bufferPosition + 3];
                     bufferPosition += 4;
                     return new SwitchUnitTypeAction(unitId, unitTypeId, switchType);
                 }
-                case (int) ActionIds.Repair:
+                case (int) ActionIds.action_repair:
                 {
                     int unitId = actionBuffer[bufferPosition + 1];
                     int hexId = actionBuffer[bufferPosition + 2];
@@ -463,7 +464,7 @@ namespace ActionsNamespace
                     bufferPosition += 4;
                     return new RepairUnitAction(unitId, hexId, elite);
                 }
-                case (int) ActionIds.Upgrade:
+                case (int) ActionIds.action_upgrade:
                 {
                     int unitId = actionBuffer[bufferPosition + 1];
                     int unitTypeId = actionBuffer[bufferPosition + 2];
@@ -471,7 +472,7 @@ namespace ActionsNamespace
                     bufferPosition += 4;
                     return new UpgradeUnitAction(unitId, unitTypeId, transportId);
                 }
-                case (int) ActionIds.Embark:
+                case (int) ActionIds.action_embark:
                 {
                     int unitId = actionBuffer[bufferPosition + 1];
                     int transportId = actionBuffer[bufferPosition + 2];
@@ -479,7 +480,7 @@ namespace ActionsNamespace
                     return new EmbarkUnitAction(unitId, transportId);
                 }
 
-                case (int) ActionIds.Disembark:
+                case (int) ActionIds.action_disembark:
                 {
                     int unitId = actionBuffer[bufferPosition + 1];
                     int hexId = actionBuffer[bufferPosition + 2];
@@ -487,7 +488,7 @@ namespace ActionsNamespace
                     return new DisembarkUnitAction(unitId, hexId);
                 }
 
-                case (int) ActionIds.PurchaseUnit:
+                case (int) ActionIds.action_purchase:
                 {
                     int factionId = actionBuffer[bufferPosition + 1];
                     int unitType = actionBuffer[bufferPosition + 2];
@@ -497,158 +498,161 @@ namespace ActionsNamespace
                     return new PurchaseUnitAction(factionId, unitType, transportId, core);
                 }
 
-                case (int) ActionIds.DeployUnit:
+                case (int) ActionIds.action_deploy:
                 {
                     int unitId = actionBuffer[bufferPosition + 1];
                     int hexid = actionBuffer[bufferPosition + 2];
                     bufferPosition += 3;
                     return new DeployUnitAction(unitId, hexid);
                 }
-                case (int) ActionIds.SwapUnit:
+                case (int) ActionIds.action_swap:
                 {
                     int unitId1 = actionBuffer[bufferPosition + 1];
                     int unitId2 = actionBuffer[bufferPosition + 2];
                     bufferPosition += 3;
                     return new SwapUnitAction(unitId1, unitId2);
                 }
-                case (int) ActionIds.AdvanceUnit:
+                case (int) ActionIds.action_advance:
                 {
                     int unitId = actionBuffer[bufferPosition + 1];
                     int hexId = actionBuffer[bufferPosition + 2];
                     bufferPosition += 3;
                     return new AdvanceUnitAction(unitId, hexId);
                 }
-                case (int) ActionIds.AttachCommander:
+                case (int) ActionIds.action_attach:
                 {
                     var id = bufferPosition;
                     bufferPosition += 3;
                     return new AttachCommanderAction(actionBuffer[id + 2], actionBuffer[id + 1]);
                 }
 
-                case (int) ActionIds.DetachCommander:
+                case (int) ActionIds.action_detach:
                 {
                     var id = bufferPosition;
                     bufferPosition += 2;
                     return new DetachCommanderAction(actionBuffer[id + 1]);
                 }
 
-                case (int) ActionIds.LayMines:
+                case (int) ActionIds.action_minelaying:
                 {
                     var id = bufferPosition;
                     bufferPosition += 3;
                     return new MineLayingAction(actionBuffer[id + 1], actionBuffer[id + 2]);
                 }
 
-                case (int) ActionIds.EndPhase:
+                case (int) ActionIds.action_turn:
                 {
                     bufferPosition += 1;
                     return new EndPhaseAction();
                 }
 
-                case (int) ActionIds.RandomSeed:
+                case (int) ActionIds.action_seed:
                 {
                     var id = bufferPosition;
                     bufferPosition += 2;
                     return new RandomSeedAction(actionBuffer[id + 1]);
                 }
                 
-                case (int)ActionIds.TunnelMove:
+                case (int)ActionIds.action_tunnel:
                 {
                     int id = bufferPosition;
                     bufferPosition += 3;
                     return new TunnelMoveAction(actionBuffer[id + 1], actionBuffer[id + 2]);
                 }
-                case (int)ActionIds.EnterWater:
+                case (int)ActionIds.action_enterwater:
                 {
                     int id = bufferPosition;
                     bufferPosition += 3;
                     return new EnterWaterAction(actionBuffer[id + 1], actionBuffer[id + 2]);
                 }
-                case (int)ActionIds.ExitWater:
+                case (int)ActionIds.action_exitwater:
                 {
                     int id = bufferPosition;
                     bufferPosition += 3;
                     return new ExitWaterAction(actionBuffer[id + 1], actionBuffer[id + 2]);
                 }
-                case (int)ActionIds.AirLift:
+                case (int)ActionIds.action_airlift:
                 {
                     bufferPosition += 2;
                     return new AirLiftAction(actionBuffer[bufferPosition - 1]);
                 }
-                case (int)ActionIds.AirDrop:
+                case (int)ActionIds.action_airdrop:
                 {
                     bufferPosition += 3;
                     return new AirDropAction(actionBuffer[bufferPosition - 2], actionBuffer[bufferPosition - 1]);
                 }
-                case (int)ActionIds.UpArmour:
+                case (int)ActionIds.action_uparmour:
                 {
                     bufferPosition += 2;
                     return new UpArmourAction(actionBuffer[bufferPosition - 1]);
                 }
-                case (int)ActionIds.MineClearing:
+                case (int)ActionIds.action_mineclearing:
                 {
                     bufferPosition += 3;
                     return new MineClearingAction(actionBuffer[bufferPosition - 2], actionBuffer[bufferPosition - 1]);
                 }
-                case (int)ActionIds.Disband:
+                case (int)ActionIds.action_disband:
                 {
                     bufferPosition += 2;
                     return new DisbandAction(actionBuffer[bufferPosition - 1]);
                 }
-                case (int)ActionIds.DetachIndirectBuilding:
+                case (int)ActionIds.action_detachOhka:
                 {
                     bufferPosition += 3;
                     return new DetachOhkaAction(actionBuffer[bufferPosition - 2], actionBuffer[bufferPosition - 1]);
                 }
-                case (int)ActionIds.AttachIndirectBuilding:
+                case (int)ActionIds.action_attachOhka:
                 {
                     bufferPosition += 2;
                     return new AttachOhkaAction(actionBuffer[bufferPosition - 1]);
                 }
-                case (int)ActionIds.CarrierLanding:
+                case (int)ActionIds.action_carrierLand:
                 {
                     bufferPosition += 3;
                     return new AircraftLandingAction(actionBuffer[bufferPosition - 2], actionBuffer[bufferPosition - 1]);
                 }
-                case (int)ActionIds.DestroyBridge:
+                case (int)ActionIds.action_destroybridge:
                 {
                     bufferPosition += 3;
                     return new DestroyBridgeAction(actionBuffer[bufferPosition - 2], actionBuffer[bufferPosition - 1]);
                 }
-                case (int)ActionIds.BuildBridge:
+                case (int)ActionIds.action_buildbridge:
                 {
                     bufferPosition += 3;
                     return new BuildBridgeAction(actionBuffer[bufferPosition - 2], actionBuffer[bufferPosition - 1]);
                 }
-                case (int)ActionIds.TorpedoLaunch:
+                case (int)ActionIds.action_torpedo:
                 {
                     bufferPosition += 3;
                     return new TorpedoLaunchAction(actionBuffer[bufferPosition - 2], actionBuffer[bufferPosition - 1]);
                 }
-                case (int)ActionIds.Revive:
+                case (int)ActionIds.action_revive:
                 {
                     bufferPosition += 4;
                     return new ReviveAction(actionBuffer[bufferPosition - 3],
                         actionBuffer[bufferPosition - 2],
                         actionBuffer[bufferPosition - 1]);
                 }
-                case (int) ActionIds.UndeployUnit:
+                case (int) ActionIds.action_undeploy:
                 {
                     int id = actionBuffer[bufferPosition + 1];
                     bufferPosition += 2;
                     return new UndeployAction(id);
                 }
-                case (int)ActionIds.Heal:
+                case (int)ActionIds.action_heal:
                 {
                     bufferPosition += 3;
                     return new HealAction(actionBuffer[bufferPosition - 2], actionBuffer[bufferPosition - 1]);
                 }
-                case (int) ActionIds.StoreUnit:
+                case (int) ActionIds.action_storeInside:
                     bufferPosition += 3;
                     return new StoreUnitAction(actionBuffer[bufferPosition - 2], actionBuffer[bufferPosition - 1]);
-                case (int) ActionIds.SonarPulse:
+                case (int) ActionIds.action_sonarPulse:
                     bufferPosition += 2;
                     return new SonarPulseAction(actionBuffer[bufferPosition - 1]);
+                case (int) ActionIds.action_asw:
+                    bufferPosition += 3;
+                    return new ASWAction(actionBuffer[bufferPosition - 2], actionBuffer[bufferPosition - 1]);
                 #region Server only actions
                 case 400:
                 {
@@ -657,7 +661,7 @@ namespace ActionsNamespace
                     bufferPosition += 3;
                     return new UpdateSimulatedGameState(unitId, hexId);
                 }
-                case (int) ActionIds.ConstructUnit: {
+                case (int) ActionIds.action_constructUnit: {
                     bufferPosition += 4;
                     return new ConstructUnitAction(actionBuffer[bufferPosition - 3],
                         actionBuffer[bufferPosition - 2], actionBuffer[bufferPosition - 1]);
@@ -670,31 +674,31 @@ namespace ActionsNamespace
                     bufferPosition += 2;
                     return new MPSleepAction(actionBuffer[bufferPosition - 1]);
                 }
-                case (int) ActionIds.RepairWounds:
+                case (int) ActionIds.action_repairWounds:
                 {
                     int unitId = actionBuffer[bufferPosition + 1];
                     bufferPosition += 2;
                     return new RepairWoundsAction(unitId);
                 }
-                case (int) ActionIds.KillUnit:
+                case (int) ActionIds.action_removeUnit:
                     bufferPosition += 3;
                     return new RemoveUnitAction(actionBuffer[bufferPosition - 2], actionBuffer[bufferPosition - 1]);
                 #endregion
-                case (int)ActionIds.DialogTrigger:
+                case (int)ActionIds.action_dialog_trigger:
                 {
                     bufferPosition += 2;
                     return new DialogTriggerAction(actionBuffer[bufferPosition - 1]);
                 }
 
                 #region AI Only Action
-                case (int) ActionIds.HighlightAITeamUnits:
+                case (int) ActionIds.ai_debug_highlight_team:
                 {
                     var id = bufferPosition;
                     bufferPosition += 2;
                     var team = AI.GetAiTeamById(actionBuffer[id + 1]);
                     return new HighlightTeamUnits(team);
                 }
-                case (int) ActionIds.ShowTeamTarget:
+                case (int) ActionIds.ai_debug_show_team_target:
                 {
                     var id = bufferPosition;
                     bufferPosition += 2;

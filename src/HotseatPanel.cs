@@ -95,7 +95,7 @@ public class HotseatPanel : MonoBehaviour
 				
 			foreach (Alliance alliance in g.scenario.alliances)
             {
-                if (alliance.control == Control.Player)
+                if (alliance.control == AllianceControl.type.human)
                 {
                     countPlayers ++;
                 }
@@ -147,7 +147,7 @@ public class HotseatPanel : MonoBehaviour
 
 			foreach (Player player in selectedGame.scenario.players)
 			{
-                if ( player.alliance.control == Control.Player )
+                if ( player.alliance.control == AllianceControl.type.human )
                 {
                     GUI.DrawTexture(new Rect(posX + 43 + 240 * n, posY + 505, 170, 170), avatars[n], ScaleMode.ScaleToFit, false);
 
@@ -169,7 +169,7 @@ public class HotseatPanel : MonoBehaviour
 				SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 				GeneralUI.popupDialog.Show("delete_savegame_title", "delete_savegame_descr", string.Empty, delegate() {
 				
-					File.Delete(App.docsFolder + "Savegames/Hotseat/" + selectedGame.fileName);
+					File.Delete(App.docsFolder + "SaveGames/Hotseat/" + selectedGame.fileName);
 					
 					games.RemoveAt(selectedSlot);
 					gamesList.RemoveAt(selectedSlot);
@@ -240,7 +240,7 @@ public class HotseatPanel : MonoBehaviour
 		
 		foreach (Player player in selectedGame.scenario.players)
 		{
-			if(player.alliance.control == Control.Player)
+			if(player.alliance.control == AllianceControl.type.human)
 			{
 				avatars.Add(LoadAsset.LoadContentTexture("Graphics/Avatars/avatar_" + player.avatarId + ".png", false, false));
 			}

@@ -68,7 +68,7 @@ public class TC_UnitRemoved : TriggerCondition
         ints[1] = GUI.SelectionGrid(new Rect(0, 90, 240, 30), ints[1], panel.killTypes, 2, GeneralUI.instance.panelButton);
         panel.conditionContentHeight = 150;
         GUI.Label(new Rect(0, panel.conditionContentHeight, 240, 30), Localisation.GetLocalText("editor_killer"), GeneralUI.editorUI.settingsPanel.textStyle);
-        panel.conditionContentHeight += panel.UnitSpecificationsList(0, panel.conditionContentHeight + 30, this, 2) * 30 + 30;
+        panel.conditionContentHeight += panel.UnitSpecificationsList(0, panel.conditionContentHeight + 30, this, 2, (ints.Count - 2) / 2) * 30 + 30;
 
         GUI.EndScrollView();
     }

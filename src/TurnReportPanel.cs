@@ -304,10 +304,10 @@ public class TurnReportPanel : MonoBehaviour
 
             if (!finalReport)
             {
-                if (App.game.gameType == App.gameTypes.Solo)
+                if (App.game.gameType == App.gameTypes.SP)
                 {
                     //save button
-                    if (App.game.scenario.state.currentAlliance.IsPlayerAlliance() && App.game.gameType == App.gameTypes.Solo)
+                    if (App.game.scenario.state.currentAlliance.IsPlayerAlliance() && App.game.gameType == App.gameTypes.SP)
                     {
                         //save button
                         if (GUI.Button(new Rect(posX + 22, posY + 594, 40, 40), new GUIContent(GeneralUI.emptyString, Localisation.GetLocalText("save")), saveButton))
@@ -333,7 +333,7 @@ public class TurnReportPanel : MonoBehaviour
                     GUI.DrawTexture(new Rect(posX + 20, posY + 592, 232, 44), GeneralUI.instance.mainButtonBackground, ScaleMode.StretchToFill, true);
                     if (GUI.Button(new Rect(posX + 22, posY + 594, 228, 40), new GUIContent(Localisation.GetLocalText("resign"), Localisation.GetLocalText("tooltip_resign")), GeneralUI.instance.mainButton))
                     {
-                        SoundPlayer.Play(SoundPlayer.enums.buttonMisc);
+                        SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 
                         GeneralUI.popupDialog.Show("resign_scenario", "resign_scenario_text", "icon_resign",
                             delegate () {

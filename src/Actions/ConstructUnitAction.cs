@@ -30,7 +30,7 @@ namespace ActionsNamespace
 		public override List<int> ToIntList()
 		{
 			var list = new List<int>(3);
-			list.Add((int) ID);
+			list.Add((int) id);
 			list.Add(unitId);
 			list.Add(hexId);
 			list.Add(constructTypeId);
@@ -92,7 +92,7 @@ namespace ActionsNamespace
 				unit.SetState(gameState).mp = 0;
 				unit.SetState(gameState).steps = 0;
 				unit.SetState(gameState).ap = 0;
-				unit.SetState(gameState).strength -= scheme.strength;
+				unit.SetState(gameState).strength = unit.State(gameState).strength - scheme.strength;
 
 
 				GameLOS.FoWChange(hex, unitHex, unit, unit.State(gameState).unitType, unit.State(gameState).unitType,

@@ -27,7 +27,7 @@ namespace ActionsNamespace
 		public override List<int> ToIntList()
 		{
 			var list = new List<int>(3);
-			list.Add((int)ID);
+			list.Add((int)id);
 			list.Add(unit.id);
 			list.Add(hex.id);
 			return list;

@@ -7,7 +7,7 @@ namespace ActionsNamespace
 		private readonly int hexId;
 		private readonly int unitId;
 
-		private DestroyBridgeAction() : base(ActionIds.action_buildbridge)
+		private DestroyBridgeAction() : base(ActionIds.action_destroybridge)
 		{
 			delay = 2f;
 		}
@@ -26,7 +26,7 @@ namespace ActionsNamespace
 		public override List<int> ToIntList()
 		{
 			var list = new List<int>(3);
-			list.Add((int) ID);
+			list.Add((int) id);
 			list.Add(unitId);
 			list.Add(hexId);
 			return list;

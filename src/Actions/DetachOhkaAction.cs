@@ -26,7 +26,7 @@ namespace ActionsNamespace
 		public override List<int> ToIntList()
 		{
 			var list = new List<int>(3);
-			list.Add((int) ID);
+			list.Add((int) id);
 			list.Add(unitId);
 			list.Add(hexId);
 			return list;

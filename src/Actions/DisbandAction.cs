@@ -25,7 +25,7 @@ namespace ActionsNamespace
 		public override List<int> ToIntList()
 		{
 			var list = new List<int>(2);
-			list.Add((int) ID);
+			list.Add((int) id);
 			list.Add(unitId);
 			return list;
 		}

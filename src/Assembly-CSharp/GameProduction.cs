@@ -379,7 +379,7 @@ public class GameProduction
 		if(unitType.rmPurchase && App.game.scenario.skirmishMap == null)
 			return false;
 		
-		if(unitType.mpPurchase && App.game.gameType == Game.types.solo)
+		if(unitType.mpPurchase && App.game.gameType == App.gameTypes.SP)
 			return false;
 		
 		if(App.game.campaign != null && App.game.campaign.disabledUnitTypes != null)

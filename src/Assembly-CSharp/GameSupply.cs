@@ -86,12 +86,12 @@ public class GameSupply
 				{
 					if (units[j].State(gameState).fuel > 0)
 					{
-					    units[j].SetState(gameState).fuel--;
+					    units[j].SetState(gameState).fuel = units[j].State(gameState).fuel - 1;
 					}
 				}
 				else if (units[j].State(gameState).unitType.submergable && units[j].State(gameState).fuel < (int)units[j].State(gameState).unitType.stats.fuel)
 				{
-					units[j].SetState(gameState).fuel++;
+					units[j].SetState(gameState).fuel = units[j].State(gameState).fuel + 1;
 				}
 			}
 		}

@@ -1,5 +1,27 @@
 public static class GameTrueLOS
 {
+	[System.ThreadStatic]
+	private static Hex searchedHex;
+
+	[System.ThreadStatic]
+	private static bool searchedHexFound;
+
+	public static bool TrueLOS(Hex root, Hex target, int LOS, int categoryID, GameState gameState)
+	{
+		if (root.id == target.id)
+		{
+			return true;
+		}
+		searchedHex = target;
+		searchedHexFound = false;
+		for (int i = 0; i <= 5 && !searchedHexFound; i++)
+		{
+			TrueLOSPathUp(root, LOS, categoryID, null, gameState, false, 999, i, false, false);
+		}
+		searchedHex = null;
+		return searchedHexFound;
+	}
+
 	public static void TrueLOS(Hex root, int LOS, int categoryID, Alliance alliance, GameState gameState, bool decrease, bool inPassing)
 	{
 		if (!inPassing)
@@ -201,7 +223,11 @@ public static class GameTrueLOS
 		if (currentHex != null)
 		{
 			LOSvalue -= GetHexLOSVal(currentHex, categoryID, gameState);
-			if (decrease)
+			if (searchedHex != null)
+			{
+				searchedHexFound |= currentHex.id == searchedHex.id;
+			}
+			else if (decrease)
 			{
 				GameLOS.VisibilityDecrease(currentHex, alliance, gameState);
 			}

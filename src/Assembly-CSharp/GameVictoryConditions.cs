@@ -44,7 +44,7 @@ public class GameVictoryConditions
         }
 
         int num = 2;
-        if (App.game.gameType != App.gameTypes.Single && alliance.control == 0 && alliance.player != null && alliance.player.active)
+        if (App.game.gameType != App.gameTypes.SP && alliance.control == 0 && alliance.player != null && alliance.player.active)
         {
             bool flag = true;
             bool flag2 = true;
@@ -139,7 +139,7 @@ public class GameVictoryConditions
 
     public static void HandleVictory(bool restart)
     {
-        if (App.game.gameType == App.gameTypes.Single)
+        if (App.game.gameType == App.gameTypes.SP)
         {
             if (restart)
             {
@@ -182,7 +182,7 @@ public class GameVictoryConditions
             {
                 foreach (Player player in App.game.scenario.players)
                 {
-                    if (player.alliance.control == AIController.playerTypes.Human && player.active && !player.viewed)
+                    if (player.alliance.control == AllianceControl.type.human && player.active && !player.viewed)
 				    {
                         Debug.Log("has not yet viewed game: " + player.name);
                         Debug.Log("ENDING PHASE TO UPLOAD FINAL TURN");

@@ -496,7 +496,7 @@ GUIButton loadButton;
 				if (File.Exists (folder + dirInfo[i].Name + "/campaign" + App.extensionCampaign))
 				{
 					Game game = new Game ();
-					game.campaign = new Campaign (dirInfo[i].Name);
+					game.campaign = new Campaign (dirInfo[i].Name, false);
 					game.fileType = Game.types.campaign;
 					games.Add (game);
 					files.Add (dirInfo[i].Name);
@@ -671,7 +671,7 @@ GUIButton loadButton;
 			Dialog dialog = new Dialog ("incompatible_recording_title", descr, "icon_confirm_overwrite", delegate ()
 			{
 				Load ();
-			});
+			}, null, 2);
 			GeneralUI.popupDialog.Show (dialog);
 		}
 		else
@@ -707,7 +707,7 @@ GUIButton loadButton;
 			int links = 0;
 			foreach (Alliance a in App.game.scenario.alliances)
 			{
-				if (a.control == Alliance.Control.Player)
+				if (a.control == AllianceControl.type.human)
 				{
 					links ++;
 					if (!start && a.id >= App.game.scenario.startingAlliance.id)
@@ -750,7 +750,7 @@ GUIButton loadButton;
 					"icon_confirm_overwrite", delegate ()
 					{
 						MapOverviewGenerator.Create (GeneralUI.editorUI.thumbCam, 512, 512, false, false, true, false, path + fileName + "/preview.png");
-					}));
+					}, null, 2));
 		}
 		else if (mode == modes.saveGames)
 		{

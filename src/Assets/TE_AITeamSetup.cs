@@ -8,7 +8,7 @@ public class TE_AITeamSetup : TriggerEffect {
     public TE_AITeamSetup(int id, List<int> ints)
     {
         this.id = id;
-        type = TriggerTypes.AITaskSetup;
+        type = TriggerEffectType.AITeamSetup;
         this.ints = ints;
     }
 

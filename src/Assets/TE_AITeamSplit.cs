@@ -8,7 +8,7 @@ public class TE_AITeamSplit : TriggerEffect {
     public TE_AITeamSplit(int id, List<int> ints)
     {
         this.id = id;
-        type = TriggerTypes.AITeamSplit;
+        type = TriggerEffectType.AITeamSplit;
         this.ints = ints;
         ignoreAITurn = true;
     }

@@ -7,7 +7,7 @@ public class TE_BranchSet : TriggerEffect {
     public TE_BranchSet(int id, List<string> strings)
     {
         this.id = id;
-        type = TriggerTypes.BranchSet;
+        type = TriggerEffectType.BranchSet;
         this.strings = strings;
     }
 

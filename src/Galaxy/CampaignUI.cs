@@ -124,7 +124,7 @@ public class CampaignUI : MonoBehaviour
 
 		for (int i = 0; i < 5; i++)
 		{
-			difficultyIcons.Add(LoadAsset.ModLoadTexture("Graphics/UI/Difficulty/difficulty_" + campaign.mainFaction.factionType.theme.difficulty + "_" + i + ".png"));
+			difficultyIcons.Add(LoadAsset.ModLoadTexture("Graphics/UI/Difficulty/difficulty_" + campaign.mainFaction.factionType.theme.difficulty + "_" + i + ".png", false, false));
 		}
 		play = false;
 
@@ -170,7 +170,7 @@ public class CampaignUI : MonoBehaviour
 			GeneralUI.popupDialog.Show(new Dialog("campaign_importable_cores_title", "campaign_importable_cores_text", "icon_unmoved", new PopupDialog.YesFunc(() =>
 			{
 				coresPanel.Show();
-			})));
+			}), null, 2));
 		}
 		if (App.campaignController.variableMarkers.Count > 0)
 		{
@@ -261,7 +261,7 @@ public class CampaignUI : MonoBehaviour
 		}
 		selectedScenario = campaignScenario;
 
-		App.campaignController.BuildScenarioVisuals(campaignScenario);
+		App.campaignController.BuildScenarioVisuals(campaignScenario, false);
 		selectionMarker.SetActive(true);
 		selectionMarker.transform.position = new Vector3(campaignScenario.position.x, 0.01f, campaignScenario.position.y);
 
@@ -274,7 +274,7 @@ public class CampaignUI : MonoBehaviour
 		string s = campaignScenario.rootPath + campaignScenario.filePath + campaignScenario.fileName + "/voice_intro.ogg";
 		if (File.Exists(s))
 		{
-			GetComponent<AudioSource>().clip = LoadAsset.LoadAudio(s);
+			GetComponent<AudioSource>().clip = LoadAsset.LoadAudio(s, false);
 			playVoice = true;
 			MusicPlayer.StopMusic();
 		}
@@ -482,7 +482,7 @@ public class CampaignUI : MonoBehaviour
         unitQueue.Hide();
         eventPanel.Hide();
 		specialisationPanel.Hide();
-		SoundPlayer.Play(SoundPlayer.enums.button);
+		SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 		if (useAutoDifficulty)
 		{
 			CheckCoreValue();
@@ -498,6 +498,6 @@ public class CampaignUI : MonoBehaviour
 		specialisationPanel.Hide();
 		GeneralUI.optionsPanel.tab = OptionsPanel.tabs.files;
 		GeneralUI.optionsPanel.Toggle();
-		SoundPlayer.Play(SoundPlayer.enums.button);
+		SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 	}
 }

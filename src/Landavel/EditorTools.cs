@@ -699,14 +699,14 @@ public class EditorTools : MonoBehaviour
             if (hex.State(App.game.actualGameState).units[unitType.field] != null) {
                 return;
             }
-            unit = App.game.CreateUnit(faction, unitType, hex, 0, GeneralUI.editorUI.selectedCore, App.game.actualGameState);
+            unit = App.game.CreateUnit(faction, unitType, hex, 0, GeneralUI.editorUI.selectedCore, App.game.actualGameState, false);
             unit.visuals.UpdateViewMode(true);
         }
         else
         {
             if (carrier.state.cargo.Count < carrier.state.unitType.cargoLimit && AbilityStorage.CanUnitTypeStoreInCarrierType(unitType, carrier.state.unitType))
             {
-                unit = App.game.CreateUnit(faction, unitType, null, 1, GeneralUI.editorUI.selectedCore, App.game.actualGameState);
+                unit = App.game.CreateUnit(faction, unitType, null, 1, GeneralUI.editorUI.selectedCore, App.game.actualGameState, false);
             }
             else
             {

@@ -141,7 +141,7 @@ public class MusicPlayer : MonoBehaviour
             for (int i = 0; i < intensityLevelsCount; i++)
             {
                 instance.track[i].Stop();
-                instance.track[i].clip = Memory.LoadMusic(App.TryModPath("Music/" + fileName + "_" + (i + 1) + ".ogg"));
+                instance.track[i].clip = Memory.LoadMusic(App.TryModPath("Music/" + fileName + "_" + (i + 1) + ".ogg"), false);
                 fade[i] = 0;
                 volume[i] = 0;
             }
@@ -159,7 +159,7 @@ public class MusicPlayer : MonoBehaviour
                 fade[i] = 0;
                 volume[i] = 0;
             }
-            instance.track[0].clip = Memory.LoadMusic(App.TryModPath("Music/" + fileName + ".ogg"));
+            instance.track[0].clip = Memory.LoadMusic(App.TryModPath("Music/" + fileName + ".ogg"), false);
             instance.track[0].Play();
             instance.track[0].time = 0;
             fade[0] = 0;

@@ -604,7 +604,7 @@ public class UnitModels : UnitVisualStyle
     /// Glow effect is not given if the unit is currently fading.
     /// </summary>
     /// <param name="unitGlow"></param>
-    public void SetGlow(int unitGlow)
+    public override void SetGlow(int unitGlow)
     {
         foreach (GameObject ob in modelId) // glow is applied to all units, but we only get the smoke from the first model (the main one) - still reads as 1 unit
         {

@@ -414,7 +414,7 @@ public class RandomMap {
 					return;
 				}
 			} else if(commandType == "SetOffmapAirSupply") {
-				for(int i = 0; i < skirmishMap.game.scenario.alliances.Length; i++) {
+				for(int i = 0; i < skirmishMap.game.scenario.alliances.Count; i++) {
 					if(bool.Parse(values[0]) == true) {
 						skirmishMap.game.scenario.alliances[i].offMapAirSupply = 1;
 					}
@@ -478,8 +478,8 @@ public class RandomMap {
 	void GeneralInit() {
 		new RandomDecorationGenerator(skirmishMap.game.scenario);
 
-		for(int i = 0; i < skirmishMap.game.scenario.alliances.Length; i++) {
-			for(int j = 0; j < skirmishMap.game.scenario.alliances[i].factions.Length; j++) {
+		for(int i = 0; i < skirmishMap.game.scenario.alliances.Count; i++) {
+			for(int j = 0; j < skirmishMap.game.scenario.alliances[i].factions.Count; j++) {
 				skirmishMap.game.scenario.alliances[i].factions[j].SetState(App.game.actualGameState).resources = (int)(resourcePoints * skirmishMap.GetResourceMultiplier()) - ((int)(resourcePoints * skirmishMap.GetResourceMultiplier())) % 10;
 				skirmishMap.game.scenario.alliances[i].factions[j].SetState(App.game.actualGameState).income = (int)(income * skirmishMap.GetResourceMultiplier()) - ((int)(income * skirmishMap.GetResourceMultiplier())) % 10;
 				for(int k = 0; k < App.unitCategories.Count; k++) {

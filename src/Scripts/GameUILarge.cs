@@ -182,13 +182,13 @@ public class GameUILarge : GameUITemplate
                 if (GUI.Button(new Rect(posX + 11, posY + 19, 110, 22), new GUIContent(Localisation.GetLocalText("queue"), "tooltip_queue"), buttonQueue))
                 {
                     unitQueue.Toggle(0, App.game.scenario.playerAlliance);
-                    SoundPlayer.Play(SoundPlayer.enums.click);
+                    SoundPlayer.Play(SoundPlayer.enums.buttonMain);
                 }
 
                 if (GUI.Button(new Rect(posX + 129, posY + 19, 110, 22), new GUIContent(Localisation.GetLocalText("purchase"), "tooltip_production"), buttonPurchase))
                 {
                     productionPanel.Toggle();
-                    SoundPlayer.Play(SoundPlayer.enums.click);
+                    SoundPlayer.Play(SoundPlayer.enums.buttonMain);
                 }
 
                 // Select Prev/Next
@@ -198,13 +198,13 @@ public class GameUILarge : GameUITemplate
                     if (GUI.Button(new Rect(posX + 249, posY + 49, 22, 66), new GUIContent(GeneralUI.emptyString, "tooltip_select_next"), buttonNext))
                     {
                         GeneralUI.gameUI.SelectActiveUnit("next");
-                        SoundPlayer.Play(SoundPlayer.enums.click);
+                        SoundPlayer.Play(SoundPlayer.enums.buttonMain);
                     }
 
                     if (GUI.Button(new Rect(posX + 249, posY + 125, 22, 66), new GUIContent(GeneralUI.emptyString, "tooltip_select_previous"), buttonPrevious))
                     {
                         GeneralUI.gameUI.SelectActiveUnit("previous");
-                        SoundPlayer.Play(SoundPlayer.enums.click);
+                        SoundPlayer.Play(SoundPlayer.enums.buttonMain);
                     }
                 }
 
@@ -216,7 +216,7 @@ public class GameUILarge : GameUITemplate
                     {
                         if (GUI.Button(new Rect(30 + (unitQueue.visible ? 290 : 0), 30, 64, 64), new GUIContent(GeneralUI.emptyString, "tooltip_switch_air_field"), GeneralUI.gameUI.fieldButton0))
                         {
-                            SoundPlayer.Play(SoundPlayer.enums.click);
+                            SoundPlayer.Play(SoundPlayer.enums.buttonMain);
                             Map.ChangeFieldView();
                         }
                     }
@@ -224,7 +224,7 @@ public class GameUILarge : GameUITemplate
                     {
                         if (GUI.Button(new Rect(30 + (unitQueue.visible ? 290 : 0), 30, 64, 64), new GUIContent(GeneralUI.emptyString, "tooltip_switch_ground_field"), GeneralUI.gameUI.fieldButton1))
                         {
-                            SoundPlayer.Play(SoundPlayer.enums.click);
+                            SoundPlayer.Play(SoundPlayer.enums.buttonMain);
                             Map.ChangeFieldView();
                         }
                     }
@@ -250,7 +250,7 @@ public class GameUILarge : GameUITemplate
                 {
                     if (GUI.Button(new Rect(posX + 1209, posY + 126, 64, 64), new GUIContent(GeneralUI.emptyString, GeneralUI.gameUI.turnTooltip), buttonTurn))
                     {
-                        if (App.game.gameType == Game.types.singleplayer)
+                        if (App.game.gameType == App.gameTypes.SP)
                         {
                             OnPreEndTurn();
                         }
@@ -273,7 +273,7 @@ public class GameUILarge : GameUITemplate
                 Event.current.type == EventType.KeyDown && Event.current.keyCode == KeyCode.C)
                 {
                     chatTab.Toggle();
-                    SoundPlayer.Play(SoundPlayer.enums.click);
+                    SoundPlayer.Play(SoundPlayer.enums.buttonMain);
                 }
             }
 
@@ -282,7 +282,7 @@ public class GameUILarge : GameUITemplate
             {
                 if (GUI.Button(new Rect(posX + 1018, posY + 17, 23, 16), new GUIContent(GeneralUI.emptyString, "tooltip_resource_faction"), GeneralUI.gameUI.styleFlag24[resourceFaction.factionType.id]))
                 {
-                    SoundPlayer.Play(SoundPlayer.enums.click);
+                    SoundPlayer.Play(SoundPlayer.enums.buttonMain);
                     if (resourcesExtension)
                     {
                         resourcesExtension = false;
@@ -300,7 +300,7 @@ public class GameUILarge : GameUITemplate
             GUI.Button(new Rect(posX + 1046, posY + 15, 82, 20), new GUIContent(GeneralUI.emptyString, "tooltip_funds"), blank);
             if (GUI.Button(new Rect(posX + 1136, posY + 15, 141, 20), new GUIContent(GeneralUI.emptyString, "tooltip_supply_points"), blank))
             {
-                SoundPlayer.Play(SoundPlayer.enums.click);
+                SoundPlayer.Play(SoundPlayer.enums.buttonMain);
                 App.map.displayMode.ToggleSupplyMode();
             }
 
@@ -322,7 +322,7 @@ public class GameUILarge : GameUITemplate
                             GUI.DrawTexture(new Rect(posX + 1046, posY - 1 - (24 * i), 233, 22), resourcesBar, ScaleMode.ScaleToFit, true, 0);
                             if (GUI.Button(new Rect(posX + 1018, posY + 2 - (24 * i), 23, 16), new GUIContent(GeneralUI.emptyString, "tooltip_change_resource_faction"), GeneralUI.gameUI.styleFlag24[faction.factionType.id]))
                             {
-                                SoundPlayer.Play(SoundPlayer.enums.click);
+                                SoundPlayer.Play(SoundPlayer.enums.buttonMain);
                                 resourceFaction = faction;
                                 resourcesExtension = false;
 
@@ -450,7 +450,7 @@ public class GameUILarge : GameUITemplate
 
         productionPanel.GetAvailableUnits();
 
-        if (alliance.control == AllianceControl.type.ai && !alliance.neutral && alliance.id != 0 && Replay.mode == Replay.modes.none)
+        if (alliance.control == AllianceControl.type.ai && !alliance.neutral && alliance.id != 0 && Replay.mode == Replay.modes.inactive)
         {
             aiTab.Show();
         }
@@ -521,7 +521,7 @@ public class GameUILarge : GameUITemplate
 
     private void OnOptionsButton()
     {
-        SoundPlayer.Play(SoundPlayer.enums.click);
+        SoundPlayer.Play(SoundPlayer.enums.buttonMain);
         GeneralUI.optionsPanel.Toggle(OptionsPanel.tabs.files);
     }
 }

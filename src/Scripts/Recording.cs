@@ -16,7 +16,7 @@ public class Recording
     {
         // save gamestate before saving actionBuffer because of replay system
         Debug.Log("Recording from current gamestate");
-        App.game.recording = Files.SaveScenario(Files.scenarioSections);
+        App.game.recording = (System.IO.MemoryStream)Files.SaveScenario(Files.scenarioSections);
     }
 
     public static bool DoesRecordingExist(Game game)

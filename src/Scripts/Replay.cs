@@ -23,7 +23,7 @@ public class Replay
     public static void SaveGameState()
     {
         // save gamestate before saving actionBuffer because of replay system
-        App.game.stream = Files.SaveScenario(Files.savegameSections);
+        App.game.stream = (System.IO.MemoryStream)Files.SaveScenario(Files.savegameSections);
     }
 
     public static void ApplyCurrentGameState(string fileName)

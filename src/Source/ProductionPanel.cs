@@ -597,7 +597,7 @@ public class ProductionPanel : MonoBehaviour
                     uiTemplate.unitQueue.Hide();
                 }
                 Hide();
-                SoundPlayer.Play(SoundPlayer.enums.menuClose);
+                SoundPlayer.Play(SoundPlayer.enums.eventClose);
             }
 
             Tooltip.Set(GUI.tooltip);

@@ -357,7 +357,7 @@ public class EventPanel : MonoBehaviour
             if (eventType == "victory" && App.game.fileType != Game.types.recording)
             {
                 // Victory text.
-                if (App.game.gameType == Game.types.scenario && App.game.fileName != "_temp")
+                if (App.game.fileType == Game.types.scenario && App.game.fileName != "_temp")
                 {
                     if (App.game.scenario.playToLimit)
                     {

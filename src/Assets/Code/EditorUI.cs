@@ -527,7 +527,7 @@ public class EditorUI:MonoBehaviour{
 			//Check for more than one human player
 			int humanCounter = 0;
 			foreach (Alliance alliance in App.game.scenario.alliances) {
-				if(alliance.control==Alliance.controlTypes.human){
+				if(alliance.control==AllianceControl.type.human){
 					humanCounter++;
 				}
 			}

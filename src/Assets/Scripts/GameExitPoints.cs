@@ -76,7 +76,7 @@ public class GameExitPoints
 							unit.Undeploy(gameState);
 							if (!exitPoint.allowRedeploy)
 							{
-								unit.SetState(gameState).status = UnitStatus.EXITED;
+								unit.SetState(gameState).status = Status.Exited;
 							}
 						}
 					}

@@ -135,7 +135,7 @@ public static class GroundAttack
 
 						if (!simulate && !gameState.IsSimulated() && App.game.scenario.state.currentAlliance.IsPlayerAlliance())
 						{
-							GeneralUI.instance.tutorialPopup.Show("retreat");
+							GeneralUI.instance.tutorialPopup.Show("retreat", 0);
 						}
 					}
 				}
@@ -180,7 +180,7 @@ public static class GroundAttack
 
 	private static void GetATSupport(Unit attacker, Unit defender, Hex fromHex, Hex hex, GameState gameState, List<List<int>> results)
 	{
-		if (!defender.State(gameState).unitType.uClass.mines && attacker.State(gameState).unitType.stats.defenseType.id == CombatType.DefenseTypeId.MECHANIZED)
+		if (!defender.State(gameState).unitType.uClass.mines && attacker.State(gameState).unitType.stats.defenseType.name == "mechanized")
 		{
 			if (!defender.State(gameState).unitType.uClass.supportAT || GameSpecialisations.hasPakFront[defender.faction.index])
 			{
@@ -378,7 +378,7 @@ public static class GroundAttack
 					{
 						damage += 3 * location.GetTerrainTypeStats(gameState).cover / 100;
 					}
-					if (GameSpecialisations.hasPakFront[shooter.faction.index] && shooter.State(gameState).unitType.uClass.supportAT && target.State(gameState).unitType.stats.defenseType.id == CombatType.DefenseTypeId.MECHANIZED)
+					if (GameSpecialisations.hasPakFront[shooter.faction.index] && shooter.State(gameState).unitType.uClass.supportAT && target.State(gameState).unitType.stats.defenseType.name == "mechanized")
 					{
 						damage += 2;
 					}
@@ -477,7 +477,7 @@ public static class GroundAttack
 				damage = damage * AMBUSH_ATTACK_FACTOR;
 			}
 		}
-		if (shooter.State(gameState).unitType.uClass.id == UnitClassification.Class.INFANTRY && GameSpecialisations.hasAuftragstaktik[shooter.faction.index])
+		if (shooter.State(gameState).unitType.uClass.name == "infantry" && GameSpecialisations.hasAuftragstaktik[shooter.faction.index])
 		{
 			damage += 3;
 		}

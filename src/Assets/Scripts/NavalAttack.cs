@@ -36,7 +36,7 @@ public class NavalAttack
 
 		if (defender != null)
 		{
-			if (defender.State(gameState).unitType.category.id == UnitClassification.Category.AIR)
+			if (defender.State(gameState).unitType.category.id == (int)App.categories.air)
 			{
 				damage = CalculateAADamage(attacker, defender, hex, gameState);
 			}
@@ -111,7 +111,7 @@ public class NavalAttack
 
 		damage -= damage * (1 - shooter.GetStrengthMod(gameState)) * 0.7f;
 
-		if (shooter.State(gameState).unitType.stats.range > 0 && target.State(gameState).unitType.category.id == UnitClassification.Category.SEA)
+		if (shooter.State(gameState).unitType.stats.range > 0 && target.State(gameState).unitType.category.id == (int)App.categories.naval)
 		{
 			int distance = Map.GetHexDistance(fromHex, hex);
 			int smallRange = shooter.State(gameState).unitType.stats.range / 3 + 1;
@@ -154,7 +154,7 @@ public class NavalAttack
 		{
 			defense += target.GetStrengthCapped(gameState) / 100f * entrenchment / 10f * 4f;
 		}
-		if (target.State(gameState).unitType.category.id == UnitClassification.Category.SEA)
+		if (target.State(gameState).unitType.category.id == (int)App.categories.naval)
 		{
 			defense += 3f * target.State(gameState).experience / 10000f;
 			if (GameSpecialisations.hasWolfPack[target.faction.index] && AbilitySubmarine.IsUnitDeployedSubmarine(target, gameState))
@@ -163,7 +163,7 @@ public class NavalAttack
 			}
 			if (GameSpecialisations.hasLibertyShips[target.faction.index])
 			{
-				if (target.State(gameState).unitType == App.defaultTransportNaval || target.State(gameState).unitType.id == UnitTypeID.CONTAINER_SHIP || target.State(gameState).unitType.id == UnitTypeID.CONTAINER_SHIP_BLGN)
+				if (target.State(gameState).unitType == App.defaultTransportNaval || target.State(gameState).unitType.name == "container_ship" || target.State(gameState).unitType.name == "container_ship_blgn")
 				{
 					defense += 4;
 				}
@@ -173,7 +173,7 @@ public class NavalAttack
 
 		int d = Combat.DamageFormula(damage, defense);
 		d -= d * moveDamageReduction * (target.State(gameState).unitType.stats.mp - target.State(gameState).mp) / 100;
-		if (GameSpecialisations.hasDamageControl[target.faction.index] && target.State(gameState).unitType.category.id == UnitClassification.Category.SEA && target.State(gameState).strength < 50)
+		if (GameSpecialisations.hasDamageControl[target.faction.index] && target.State(gameState).unitType.category.id == (int)App.categories.naval && target.State(gameState).strength < 50)
 		{
 			d -= d * distanceChangeMaxDamageReduction / 100 * (50 - target.State(gameState).strength) / 50;
 		}
@@ -250,7 +250,7 @@ public class NavalAttack
 	private static int CalculateEfficiencyDamage(Unit shooter, Unit target, bool attacker, GameState gameState)
 	{
 		float efficiencyDamage = 0;
-		if (attacker && target.State(gameState).unitType.category.id == UnitClassification.Category.LAND)
+		if (attacker && target.State(gameState).unitType.category.id == (int)App.categories.land)
 		{
 			efficiencyDamage -= (shooter.State(gameState).unitType.stats.shock + GameCommanders.GetCommanderShockBonus(shooter, gameState)) * shooter.GetStrengthEfficiencyMod(gameState);
 		}

@@ -14,7 +14,9 @@ public class Online
     public const string PBEM_SERVER_NAME = "PBEM2";
     public const string PBEM_SERVER_TEST_NAME = "PBEM2_test";
 
-    private const string dlc_path = "http://usercontent.publisher.example/order_of_battle/";
+    private const string dlc_path = "order_of_battle/";
+
+    public static string server = string.Empty;
 
     public string login = string.Empty;
     public string password = string.Empty;
@@ -23,9 +25,9 @@ public class Online
     public int kickTimeRequirement;
 
     public string IP = string.Empty;
-    public string pbem_path = "http://www.publisher.example/" + GetServerName() + "/order_of_battle_pacific/";
-    public string server_path = "http://www.publisher.example/games_exchange/order_of_battle_pacific/";
-    public string data_path = "http://www.studio.example/data/" + App.appCode + "/";
+    public string pbem_path = GetHost("http://www.publisher.example/") + GetServerName() + "/order_of_battle_pacific/";
+    public string server_path = GetHost("http://www.publisher.example/") + "games_exchange/order_of_battle_pacific/";
+    public string data_path = GetHost("http://www.studio.example/") + "data/" + App.appCode + "/";
 
     public CookieContainer cookieJar = new CookieContainer();    
 
@@ -45,6 +47,15 @@ public class Online
     public bool errorRetry = false;
     public PopupDialog.YesFunc retryFunc = null;
 
+    public static string GetHost(string host)
+    {
+        if (server != string.Empty)
+        {
+            return server;
+        }
+        return host;
+    }
+
     public static string GetServerName()
     {
         if(App.beta)
@@ -58,9 +69,9 @@ public class Online
     {
         if(App.beta)
         {
-            return "http://usercontent.publisher.example/order_of_battle/beta/";
+            return GetHost("http://usercontent.publisher.example/") + "order_of_battle/beta/";
         }
-        return dlc_path;
+        return GetHost("http://usercontent.publisher.example/") + dlc_path;
     }
 
     public static string GetPatchPath()

@@ -155,7 +155,7 @@ public class Pathfinding {
         try {
 
             bool isRail = unitType.chassis.rail;
-            bool isLand = (UnitCategory.id)unitType.category.id == UnitCategory.id.land;
+            bool isLand = (App.categories)unitType.category.id == App.categories.land;
 
             //straght line path
             if (!isLand) {
@@ -200,7 +200,7 @@ public class Pathfinding {
             //for evaluating naval moves
 
             Hex closestPathToTarget = null;
-            if (!gameState.IsSimulated () && unit.alliance.control == Alliance.ControlState.ai_answerable && unitType.category.IsCategory (App.categories.naval)) {
+            if (!gameState.IsSimulated () && unit.alliance.control == AllianceControl.type.ai && unitType.category.IsCategory (App.categories.naval)) {
                 List<Hex> navalTargets;
                 navalTargets = GameTargetting.GetUnitTargets (unit, gameState, destHex, false, false);
                 if (navalTargets.Count == 0) {
@@ -255,7 +255,7 @@ public class Pathfinding {
                         IReadOnlyHexState neighbourHexState = neighbours[i].State (gameState);
 
                         if (unitType.CanEnterHex (neighbours[i], current, gameState)) {
-                            if (!neighbourHexState.faction.alliance.neutral || unitType.category.id != (int)UnitCategory.id.land) {
+                            if (!neighbourHexState.faction.alliance.neutral || unitType.category.id != (int)App.categories.land) {
                                 if (arrays.closedset[neighbours[i].id]) {
                                     continue;
                                 }
@@ -296,7 +296,7 @@ public class Pathfinding {
                                         tentative_g_score += moveCost + GetStepEfficiencyLoss (unit, current, neighbours[i], gameState, unitState) / 10000.0;
 
                                         //for evaluating naval moves
-                                        if (!gameState.IsSimulated () && unit.alliance.control == Alliance.ControlState.ai_answerable && unitType.category.IsCategory (App.categories.naval) && closestPathToTarget != null) {
+                                        if (!gameState.IsSimulated () && unit.alliance.control == AllianceControl.type.ai && unitType.category.IsCategory (App.categories.naval) && closestPathToTarget != null) {
                                             int barDistance = Map.GetHexDistance (neighbours[i], destHex);
                                             int closestTargetBarDistance = Map.GetHexDistance (neighbours[i], closestPathToTarget);
                                             int originalTargetBarDistance = Map.GetHexDistance (current, closestPathToTarget);
@@ -439,7 +439,7 @@ public class Pathfinding {
             return null;
         }
 
-        if (UnitIsSlow (unitState.unitType, gameState) && unitState.transportOrganic != null && unitState.unitType.category.id == (int)UnitCategory.id.land) {
+        if (UnitIsSlow (unitState.unitType, gameState) && unitState.transportOrganic != null && unitState.unitType.category.id == (int)App.categories.land) {
             return AStarMpOnly (start, dest, unit, unitState.transportOrganic, gameState, out lastHexInMpRange);
         }
         return AStarMpOnly (start, dest, unit, unitState.unitType, gameState, out lastHexInMpRange);
@@ -468,7 +468,7 @@ public class Pathfinding {
         if (path != null && path.Count > 0) {
 
             //zoom can be used twice, so moving 1 onto an organic transport can set up the second zoom for the complete move, in certain circumstances
-            if (unitState.transportOrganic != null && unitState.unitType.category.id == (int)UnitCategory.id.land) {
+            if (unitState.transportOrganic != null && unitState.unitType.category.id == (int)App.categories.land) {
                 List<Hex> unitMovesZoom1 = GameMovement.GetUnitMoves (unit, unitState.transportOrganic, true, unitState.transportOrganic.stats.mp, getMovesForBlockingTeammates, gameState);
                 Hex furthestZoomHex = null;
                 bool needsPremoves = false;
@@ -641,7 +641,7 @@ public class Pathfinding {
                 if (!id.IsAlliedToAlliance (unit.faction.alliance)) {
                     blockingUnits.Add (id);
                     if (!id.State (gameState).unitType.submerged && !unitState.unitType.submerged) {
-                        if (unitState.unitType.category.id != (int)UnitCategory.id.naval || i != 1) //exclude ports
+                        if (unitState.unitType.category.id != (int)App.categories.naval || i != 1) //exclude ports
                         {
                             break;
                         }
@@ -652,7 +652,7 @@ public class Pathfinding {
                 finalHexIndexInPath = i;
             }
 
-            if (unitState.unitType.category.id == (int)UnitCategory.id.land && !unitState.unitType.guerrilla && !unitState.unitType.chassis.rail) {
+            if (unitState.unitType.category.id == (int)App.categories.land && !unitState.unitType.guerrilla && !unitState.unitType.chassis.rail) {
                 efficiency = efficiency - GetStepEfficiencyLoss (unit, path[i - 1], path[i], gameState, unitState);
             }
 
@@ -731,7 +731,7 @@ public class Pathfinding {
             unitState = unit.State (gameState);
         }
 
-        if (unitState.unitType.category.id != (int)UnitCategory.id.land) {
+        if (unitState.unitType.category.id != (int)App.categories.land) {
             return 0;
         }
 

@@ -53,7 +53,7 @@ public class ScenarioController:MonoBehaviour{
 			App.scenarioController.UI.SetActive(true);
 		} else if (App.mode == App.modes.scenario) {
 			ActionManager.Init ();
-			if (App.game.gameType != App.gameTypes.single) {
+			if (App.game.gameType != App.gameTypes.SP) {
 				if (App.game.gameType == App.gameTypes.TCP) {
 					GeneralUI.gameUI.chat = App.tcpip.chatGame;
 				} else {
@@ -93,7 +93,7 @@ public class ScenarioController:MonoBehaviour{
 				foreach (Alliance alliance in App.game.scenario.alliances) {
 					if (alliance.control == AllianceControl.type.ai) AI.Init(alliance);
 				}
-				if (App.game.gameType != App.gameTypes.single) {
+				if (App.game.gameType != App.gameTypes.SP) {
 					if (App.game.gameType == App.gameTypes.PBEM) {
 						// PBEM: match alliance index
 						foreach (Player scenPlayer in App.game.scenario.players) {
@@ -114,7 +114,7 @@ public class ScenarioController:MonoBehaviour{
 						}
 					}
 				}
-			} else if (App.game.gameType != App.gameTypes.single) {
+			} else if (App.game.gameType != App.gameTypes.SP) {
 				if (App.game.scenario.state.turn == 1) {
 					if (App.game.scenario.state.currentAlliance.GetPositionInPhaseOrder(App.game.scenario) < App.game.scenario.playerAlliance.GetPositionInPhaseOrder(App.game.scenario)) {
 						briefing = true;
@@ -227,7 +227,7 @@ public class ScenarioController:MonoBehaviour{
 		}
 		foreach (Unit unit in ohkaUnitsTo) {
 			unit.SwitchTo(unit.state.unitType.switchTypes[AbilitySwitch.types.ohka].unitType, App.game.actualGameState);
-			unit.state.cargo.Add(App.game.CreateUnit(unit.faction, App.GetUnitTypeByName("ohka"), null, 1, -1, App.game.actualGameState));
+			unit.state.cargo.Add(App.game.CreateUnit(unit.faction, App.GetUnitTypeByName("ohka"), null, 1, -1, App.game.actualGameState, false));
 			unit.state.cargo[0].SetState(App.game.actualGameState).carriedBy = unit;
 		}
 	}
@@ -245,9 +245,9 @@ public class ScenarioController:MonoBehaviour{
 			}
 			// create units in new scenario, with corresponding ids/states
 			foreach (Unit unit in App.game.campaign.units) {
-				Unit newUnit = App.game.CreateUnit(App.game.scenario.GetFactionByType(unit.faction.factionType), unit.state.unitType, null, unit.state.status, unit.core, App.game.actualGameState);
+				Unit newUnit = App.game.CreateUnit(App.game.scenario.GetFactionByType(unit.faction.factionType), unit.state.unitType, null, unit.state.status, unit.core, App.game.actualGameState, false);
 				newUnit.state = unit.state.CloneAll();
-				newUnit.history = unit.history.Clone(newUnit);
+				newUnit.history = unit.history.Clone(newUnit, false);
 				Commander comm = unit.state.commander;
 				if (comm != null) {
 					newUnit.state.commander = App.game.scenario.GetCommanderById(comm.id, App.game.actualGameState);
@@ -266,7 +266,7 @@ public class ScenarioController:MonoBehaviour{
 			foreach (KeyValuePair<string, int> kvp in App.game.campaign.variables) {
 				App.game.scenario.variablesCampaign.Add(kvp.Key, kvp.Value);
 			}
-		} else if (App.game.gameType == App.gameTypes.single) {
+		} else if (App.game.gameType == App.gameTypes.SP) {
 			// apply core allowance (the AI will handle it when starting its turn)
 			foreach (Faction faction in App.game.scenario.factions) {
 				if (faction.alliance.control == AllianceControl.type.human) {
@@ -328,7 +328,7 @@ public class ScenarioController:MonoBehaviour{
 		
 		GameLOS.Init();
 		GameRadarLOS.Init();
-		if (App.game.gameType != App.gameTypes.single && App.game.gameType != App.gameTypes.TCP) {
+		if (App.game.gameType != App.gameTypes.SP && App.game.gameType != App.gameTypes.TCP) {
 			Replay.SaveGameState();
 		}
 		if (App.game.fileType != Game.types.recording) {
@@ -393,7 +393,7 @@ public class ScenarioController:MonoBehaviour{
 					Unit unit = units[i];
 					if (!unit.predeployed && unit.IsDeployed(gameState)) {
 						GameLOS.VisibilityIncreaseArea(unit.State(gameState).hex, unit, unit.faction.alliance, gameState:gameState);
-						GameRadarLOS.VisibilityIncreaseArea(unit.State(gameState).hex, unit, unit.faction.alliance, gameState:gameState);
+						GameRadarLOS.VisibilityIncreaseArea(unit.State(gameState).hex, unit, unit.faction.alliance, gameState:gameState, temporarily:false);
 						if (unit.core != -1 && unit.State(gameState).newPurchase) {
 							unit.history.AddHistory(new List<string>(){"commissioned", "", Localisation.GetLocalScenarioText("scenario_name"), App.game.scenario.State(gameState).date.ToString()});
 						}
@@ -433,7 +433,7 @@ public class ScenarioController:MonoBehaviour{
 		if (App.game.scenario.State(gameState).currentAlliance.GetNextAlliance().id == App.game.scenario.startingAlliance.id) {
 			EndTurn(gameState);
 		}
-		if (gameState.IsSimulated() || (App.game.gameType == App.gameTypes.single) || App.game.gameType == App.gameTypes.TCP || App.game.fileType == Game.types.recording || victoryCheck) {
+		if (gameState.IsSimulated() || (App.game.gameType == App.gameTypes.SP) || App.game.gameType == App.gameTypes.TCP || App.game.fileType == Game.types.recording || victoryCheck) {
 			StartPhase(gameState);
 		} else if (App.game.scenario.state.currentAlliance.IsPlayerAlliance()) {
 			// the next Actions (in the buffer) are player actions. the end of the phase has been reached
@@ -641,7 +641,7 @@ public class ScenarioController:MonoBehaviour{
 	public void Resign () {
 		App.game.scenario.playerAlliance.player.active = false;
 		if (GameVictoryConditions.NoMoreOpposingPlayers()) {
-			App.game.scenario.outcome = GameVictoryConditions.outcome.defeat;
+			App.game.scenario.outcome = GameVictoryConditions.defeatMajor;
 		}
 		App.scenarioController.backupTurn = App.game.scenario.state.turn;
 		if (App.game.gameType == App.gameTypes.TCP) {
@@ -657,7 +657,7 @@ public class ScenarioController:MonoBehaviour{
 		if (!gameState.IsSimulated()) {
 			Alliance alliance = App.game.scenario.state.currentAlliance;
 			if (alliance.id >= 2) {
-				if (controlAllAlliances || ((App.game.gameType != App.gameTypes.single) && alliance.control == AllianceControl.type.human && !alliance.player.active && alliance.IsAlliedToAlliance(App.game.scenario.playerAlliance))) {
+				if (controlAllAlliances || ((App.game.gameType != App.gameTypes.SP) && alliance.control == AllianceControl.type.human && !alliance.player.active && alliance.IsAlliedToAlliance(App.game.scenario.playerAlliance))) {
 					ChangePlayerAlliance (alliance, true);
 				}
 			}

@@ -100,11 +100,11 @@ public class SpecialisationPanel:MonoBehaviour
 			years[i]=(startDate.year+i).ToString();
 		}
 		monthsOnTimeLine=(years.Length-1)*12;
-		lines= LoadAsset.LoadContentTexture("Graphics/UI/spec_lines.png");
+		lines= LoadAsset.LoadContentTexture("Graphics/UI/spec_lines.png", false, false);
 		lines.wrapMode=TextureWrapMode.Repeat;
-		linesDark= LoadAsset.LoadContentTexture("Graphics/UI/spec_lines_dark.png");
+		linesDark= LoadAsset.LoadContentTexture("Graphics/UI/spec_lines_dark.png", false, false);
 		linesDark.wrapMode=TextureWrapMode.Repeat;
-		time_marker= LoadAsset.LoadContentTexture("Graphics/UI/spec_time_marker.png");
+		time_marker= LoadAsset.LoadContentTexture("Graphics/UI/spec_time_marker.png", false, false);
 		time_marker.wrapMode=TextureWrapMode.Repeat;
 		shade=LoadAsset.LoadContentTexture("Graphics/UI/shade.png",false,true);
 		tooltipBG.normal.background = Memory.LoadUITexture("Graphics/UI/tooltip.png");
@@ -453,8 +453,8 @@ public class SpecialisationPanel:MonoBehaviour
 	public void Show ()
 	{
 		Show (selectedFaction);
-		GeneralUI.instance.tutorialPopup.Show ("specialisations");
-		GeneralUI.instance.tutorialPopup.Show ("specialisations_2");
+		GeneralUI.instance.tutorialPopup.Show ("specialisations", 0);
+		GeneralUI.instance.tutorialPopup.Show ("specialisations_2", 0);
 	}
 
 	public void Show(Faction faction)

@@ -243,7 +243,7 @@ public class TE_RemoveUnits : TriggerEffect
 
         if (playerUnitRemoved && GeneralUI.gameUI.UItemplate.IsQueueVisible())
         {
-            GeneralUI.gameUI.UItemplate.UnitQueueRefresh(App.game.scenario.playerAlliance, false);
+            GeneralUI.gameUI.UItemplate.UnitQueueRefresh(-1, App.game.scenario.playerAlliance, false);
         }
     }
 

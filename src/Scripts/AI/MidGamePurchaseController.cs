@@ -125,7 +125,7 @@ public class MidGamePurchaseController
         var success = false;
         if (GameProduction.CanAffordUnit(faction, type, transport, gameState) && GameDeployment.CanDeployUnitCP(faction, type, transport, gameState))
         {
-            var purchaseUnitAction = new ActionsNamespace.PurchaseUnitAction(faction.id, type.id, transport == null ? -1 : transport.id);
+            var purchaseUnitAction = new ActionsNamespace.PurchaseUnitAction(faction.id, type.id, transport == null ? -1 : transport.id, -1);
 
             if (gameState.IsSimulated())
             {

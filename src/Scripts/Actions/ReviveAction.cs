@@ -69,7 +69,7 @@ namespace ActionsNamespace
             unit.SetState(gameState).status = 1;
             unit.predeployed = false;
 
-            Resources cost = GameProduction.GetUnitCost(unit, gameState);
+            int cost = GameProduction.GetUnitCost(unit, gameState);
             unit.faction.ConsumeResources(cost, gameState);
             if (unit.State(gameState).unitType.torpedos != -1) unit.SetState(gameState).torpedos = 0;
             unit.SetState(gameState).fuel = GameSupply.GetMaxFuel(unit, gameState);

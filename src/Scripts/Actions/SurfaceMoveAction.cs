@@ -55,7 +55,7 @@ namespace ActionsNamespace
 
             if (unit.CanCaptureHexes(gameState)) GameTerritory.CaptureHexes(unit.faction, path, gameState);
             GameLOS.LoSAlongPath(path, unit, toUnitType, fromUnitType, gameState);
-            unit.SetState(gameState).steps--;
+            unit.SetState(gameState).steps = unit.State(gameState).steps - 1;
 
             if (toUnitType.uClass.staticFire || toUnitType.staticFire)
             {

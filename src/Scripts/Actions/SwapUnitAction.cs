@@ -104,12 +104,12 @@ namespace ActionsNamespace
             GameRadarLOS.UpdateUnitVisibility(unit2, gameState);
 
 
-            unit1.SetState(gameState).steps--;
+            unit1.SetState(gameState).steps = unit1.State(gameState).steps - 1;
             if (unit1.State(gameState).unitType.staticFire)
             {
                 unit1.SetState(gameState).ap = 0;
             }
-            unit2.SetState(gameState).steps--;
+            unit2.SetState(gameState).steps = unit2.State(gameState).steps - 1;
             if (unit2.State(gameState).unitType.staticFire)
             {
                 unit2.SetState(gameState).ap = 0;

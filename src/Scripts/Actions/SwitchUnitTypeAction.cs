@@ -64,7 +64,7 @@ namespace ActionsNamespace
                         unit.SetState(gameState).originalType = newType;
                         unit.SetState(gameState).ap = 0;
                         break;
-                    case (int)AbilitySwitch.types.underwater:
+                    case (int)AbilitySwitch.types.submerge:
                         unit.SetState(gameState).originalType = newType;
                         unit.SetState(gameState).ap = 0;
                         break;
@@ -127,7 +127,7 @@ namespace ActionsNamespace
                     case (int)AbilitySwitch.types.supply:
                         unit.SetState(gameState).originalType = newType;
                         break;
-                    case (int)AbilitySwitch.types.underwater:
+                    case (int)AbilitySwitch.types.submerge:
                         unit.SetState(gameState).originalType = newType;
                         break;
                     case (int)AbilitySwitch.types.surface:

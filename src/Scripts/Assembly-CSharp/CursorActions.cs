@@ -46,7 +46,7 @@ public class CursorActions : MonoBehaviour
 		CursorActions.hoveredHex = null;
 		CursorActions.prevHoveredUnit = CursorActions.hoveredUnit;
 		CursorActions.hoveredUnit = null;
-		if (CursorActions.controlsActive && GeneralUI.gameUI.mode != GeneralUI.modes.none && GeneralUI.gameUI.myTurn && Replay.mode == Replay.modes.none && !App.map.modes.IsOverviewMode())
+		if (CursorActions.controlsActive && GeneralUI.gameUI.mode != GameUI.modes.none && GeneralUI.gameUI.myTurn && Replay.mode == Replay.modes.inactive && !App.map.modes.IsOverviewMode())
 		{
 			Ray ray = App.map.currentCamera.ScreenPointToRay(Input.mousePosition);
 			RaycastHit raycastHit;

@@ -22,7 +22,7 @@ public class CounterAnimDie : CounterAnimRunner {
 
 	private void Prepare() {
 		unit.visuals.transform.position = unit.state.prevHex.position;
-		if(unit.state.prevHex.state.units[1-unit.unitTypeOnDeath.type] != null)//To block air units
+		if(unit.state.prevHex.state.units[1-unit.unitTypeOnDeath.field] != null)//To block air units
 			unit.visuals.transform.Translate(Vector3.up * 0.1f);
 		unit.visuals.Fade(-1, 1.0f);
 		actionStep = 1;

@@ -40,7 +40,7 @@ public class CounterAnimMove : CounterAnimRunner {
 		moveEnd = transform.position - (transform.position - nextHexPos) / 2;
 		moveTime = 0.5f;
 
-		App.map.effectManager.PlayEffect("CounterSlide", unit.visuals.transform);
+		App.map.effectManager.PlayEffect("CounterSlide", unit.visuals.transform, new List<int> { unit.id });
 
 		actionStep = 1;
 	}

@@ -113,10 +113,10 @@ public class Game {
 			// Set the stream, from external file if necessary
 			if ((fileName != null) && (stream == null)) {
 				if (App.mode != App.modes.editor && (scenario == null || fileType != types.scenario)) {
-					stream = Files.LoadWithPasswordCheck(fileName, GetPath());
+					stream = (MemoryStream)Files.LoadWithPasswordCheck(fileName, GetPath());
 				}
 				else {
-					stream = Files.LoadWithPasswordCheck("scenario" + App.extensionScenario, GetPath() + fileName + "/");
+					stream = (MemoryStream)Files.LoadWithPasswordCheck("scenario" + App.extensionScenario, GetPath() + fileName + "/");
 				}
 			}
 			// Set game type

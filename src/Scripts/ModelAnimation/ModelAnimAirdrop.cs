@@ -38,7 +38,7 @@ public class ModelAnimAirdrop : ModelAnimRunner {
 			parachutes[i].unit = unit;
 
 			groundLevels[i] = Map.GetTerrainHeight(model.transform.position);
-			App.map.effectManager.PlayModelAnimation(model.transform, "Paratrooper");
+			App.map.effectManager.PlayModelAnimation(model.transform, "Paratrooper", 0.3f);
 		}
 
 		unit.visuals.SetAlpha(0);

@@ -6,7 +6,7 @@ using System.Net.Sockets;
 
 public class TCPDirect : TCPIP
 {
-	struct ConnectionInfo
+	class ConnectionInfo
 	{
 		public Socket socket;
 		public int playerId;
@@ -88,7 +88,7 @@ public class TCPDirect : TCPIP
 			connectionList.Add(connectionInfo);
 			IPEndPoint endPoint = new IPEndPoint(lobbyIP, lobbyPort);
 			connectionInfo.socket.Connect(endPoint);
-			OnConnectLobbyCompleted(null);
+			OnConnectHostCompleted(null);
 		}
 		catch (System.Exception exception)
 		{

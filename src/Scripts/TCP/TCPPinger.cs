@@ -16,7 +16,7 @@ public class TCPPinger
 		{
 			App.tcpip.PingLobby();
 			App.tcpip.PingHost();
-			Thread.Sleep(pingIntervals);
+			Thread.Sleep(pingIntervals * 1000);
 		}
 	}
 	

@@ -267,7 +267,7 @@ public class SkirmishMap
             Alliance alliance = game.scenario.alliances[a];
             Objective newObjective;
 
-            newObjective = new Objective(o, alliance, 0);
+            newObjective = new Objective(o, alliance, 0, true);
             o++;
             newObjective.color = alliance.color;
             alliance.objectives.Add(newObjective);
@@ -292,7 +292,7 @@ public class SkirmishMap
 
                 if (team != alliance.team)
                 {
-                    newObjective = new Objective(o, alliance, 1);
+                    newObjective = new Objective(o, alliance, 1, true);
                     o++;
                     alliance.objectives.Add(newObjective);
                     if (team.alliances.Count == 1)
@@ -302,7 +302,7 @@ public class SkirmishMap
                 }
             }
 
-            newObjective = new Objective(o, alliance, 2);
+            newObjective = new Objective(o, alliance, 2, true);
             o++;
             alliance.objectives.Add(newObjective);
 

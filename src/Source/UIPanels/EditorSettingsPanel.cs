@@ -561,13 +561,13 @@ public class EditorSettingsPanel : MonoBehaviour
 				GUI.Label(new Rect(posX + 250 + i * columnWidth, posY + 192, columnWidth, 30f), Localisation.GetLocalText("editor_neutral"), textCenterStyle);
 			}
 			string facingKey = "right";
-			if (alliance.facing == Alliance.AllianceFacing.left)
+			if (alliance.facing == 1)
 			{
 				facingKey = "left";
 			}
 			if (GUI.Button(new Rect(posX + 250 + i * columnWidth, posY + 220, columnWidth, 30f), Localisation.GetLocalText(facingKey), GeneralUI.instance.panelButton))
 			{
-				alliance.facing = (Alliance.AllianceFacing)(((int)alliance.facing + 1) % 2);
+				alliance.facing = (alliance.facing + 1) % 2;
 			}
 			bool airSupply = true;
 			if (alliance.offMapAirSupply == 0)
@@ -1383,7 +1383,7 @@ public class EditorSettingsPanel : MonoBehaviour
 							}
 							else if (selectedEffect.type == 30)
 							{
-								triggersPanel.unitSkin = SkinSelection.GetSkinByName(selectedEffect.strings[0], recolour: true);
+								triggersPanel.unitSkin = SkinSelection.GetSkinByName(selectedEffect.strings[0], true);
 							}
 							mode = modes.normal;
 						}

@@ -203,7 +203,7 @@ public class ConsolePanel:MonoBehaviour
                 return true;
             }
             //Dev requested debug commands
-            if (App.game.gameType == Game.GameType.HotSeat || Application.isEditor)
+            if (App.game.gameType == App.gameTypes.hotseat || Application.isEditor)
             {
                 CursorActions.SetSelectedUnit(null);
 
@@ -717,7 +717,7 @@ public class ConsolePanel:MonoBehaviour
         }        
         if (parameters[0] == "#host")//hostTCPIP
         {
-            App.tcpip = new TCPIP();
+            App.tcpip = new TCPRouter();
             App.tcpip.chatGame = new Chat(true);
             App.online.player = Player.NewTCPPlayer();
             return true;
@@ -726,7 +726,7 @@ public class ConsolePanel:MonoBehaviour
         {
             if (parameters.Length==2)
             {                
-                App.tcpip = new TCPIP();
+                App.tcpip = new TCPRouter();
                 App.tcpip.chatGame = new Chat(true);
                 App.online.player = Player.NewTCPPlayer();                                
             }

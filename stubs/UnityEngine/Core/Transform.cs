@@ -233,6 +233,11 @@ namespace UnityEngine
 			rotation = q * rotation;
 		}
 
+		public void RotateAroundLocal(Vector3 axis, float angle)
+		{
+			Rotate(axis, angle * Mathf.Rad2Deg, Space.Self);
+		}
+
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)
 		{
 			Quaternion q = Quaternion.AngleAxis(angle, axis);

@@ -118,6 +118,7 @@ namespace UnityEngine
 
 		public static float HorizontalScrollbar(Rect position, float value, float size, float leftValue, float rightValue) { return Scrollbar("HorizontalScrollbar", position, value); }
 		public static float VerticalScrollbar(Rect position, float value, float size, float topValue, float bottomValue) { return Scrollbar("VerticalScrollbar", position, value); }
+		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return Scrollbar("HorizontalSlider", position, value); }
 
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode = ScaleMode.StretchToFill, bool alphaBlend = true, float imageAspect = 0f)
 		{

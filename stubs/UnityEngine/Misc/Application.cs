@@ -18,6 +18,11 @@ namespace UnityEngine
 			get { return Engine.dataPath; }
 		}
 
+		public static string persistentDataPath
+		{
+			get { return Engine.docsPath; }
+		}
+
 		public static string streamingAssetsPath
 		{
 			get { return Engine.dataPath + "/StreamingAssets"; }

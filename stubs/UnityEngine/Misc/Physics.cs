@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics (UnityEngine): no simulation; Physics.Raycast tests the ray against the enabled BoxColliders of active objects and returns the nearest hit.
+// Stand-in for Unity's physics (UnityEngine): no simulation; Physics.Raycast tests the ray against the enabled BoxColliders and MeshColliders of active objects and returns the nearest hit.
 using System;
 
 namespace UnityEngine
@@ -58,6 +58,47 @@ namespace UnityEngine
 				return false;
 			hit.point = ray.GetPoint(enter);
 			hit.distance = enter;
+			hit.collider = this;
+			return true;
+		}
+	}
+
+	public class MeshCollider : Collider
+	{
+		public Mesh sharedMesh;
+
+		internal override bool Raycast(Ray ray, out RaycastHit hit)
+		{
+			hit = new RaycastHit();
+			if(sharedMesh == null)
+				return false;
+			Vector3[] v = sharedMesh.vertices;
+			int[] t = sharedMesh.triangles;
+			float best = float.PositiveInfinity;
+			for(int i = 0; i + 2 < t.Length; i += 3)
+			{
+				Vector3 a = transform.TransformPoint(v[t[i]]), b = transform.TransformPoint(v[t[i + 1]]), c = transform.TransformPoint(v[t[i + 2]]);
+				Vector3 e1 = b - a, e2 = c - a;
+				Vector3 p = Vector3.Cross(ray.direction, e2);
+				float det = Vector3.Dot(e1, p);
+				if(Math.Abs(det) < 1e-9f)
+					continue;
+				Vector3 s = ray.origin - a;
+				float u = Vector3.Dot(s, p) / det;
+				if(u < 0f || u > 1f)
+					continue;
+				Vector3 q = Vector3.Cross(s, e1);
+				float w = Vector3.Dot(ray.direction, q) / det;
+				if(w < 0f || u + w > 1f)
+					continue;
+				float d = Vector3.Dot(e2, q) / det;
+				if(d >= 0f && d < best)
+					best = d;
+			}
+			if(float.IsPositiveInfinity(best))
+				return false;
+			hit.point = ray.origin + ray.direction * best;
+			hit.distance = best;
 			hit.collider = this;
 			return true;
 		}

@@ -75,6 +75,13 @@ public class Settings
 
 	public static bool[] skirmishTeams = new bool[3];
 
+	public enum unitsScales
+	{
+		normal,
+		large,
+		max
+	}
+
 	public enum recordModes
 	{
 		off,

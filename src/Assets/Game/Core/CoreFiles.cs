@@ -172,7 +172,7 @@ public class CoreFiles
 					unit.skin = skin;
                 }
 
-				unit.state.status = UnitState.Status.Normal;
+				unit.state.status = Status.Reserve;
 
 				if (newFaction)
                 {

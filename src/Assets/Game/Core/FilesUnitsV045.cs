@@ -158,7 +158,7 @@ public class FilesUnitsV045
 				writer.Write("_none");
             }
 
-			if (App.game.campaign != null)
+			if (App.game.campaign != null && App.game.scenario.state.turn > 0)
             {
 				int campaignId = App.game.scenario.GetCampaignUnitId(unit);
 
@@ -195,7 +195,7 @@ public class FilesUnitsV045
 
 				if (Settings.enableCounters)
 				{
-					writer.Write(unit.facing * 180);
+					writer.Write(unit.facing * 180f);
 				}
 				else
 				{
@@ -321,7 +321,7 @@ public class FilesUnitsV045
 
 			Hex hex = null;
 
-			if (status == UnitState.Normal)
+			if (status == Status.Deployed)
 			{
 				int x = reader.ReadInt32();
 				int y = reader.ReadInt32();
@@ -350,7 +350,7 @@ public class FilesUnitsV045
 
 			//Instantiate the unit
 			unit = null;
-			if (status == UnitState.Normal)
+			if (status == Status.Deployed)
 			{
 				unit = game.CreateUnit(id, faction, unitType, updatedType, hex, status, core, size, game.actualGameState, false);
 			}
@@ -377,7 +377,7 @@ public class FilesUnitsV045
 				}
                 else if (unit.IsDead())
                 {
-                    unit.state.status = UnitState.Destroyed;
+                    unit.state.status = Status.History;
                     Debug.Log("WARNING: Dead unit (" + unit.state.unitType.name + ") had no prevHex. Now set to history");
                 }
 			}
@@ -532,7 +532,7 @@ public class FilesUnitsV045
 
 				if (sleep == true)
 				{
-					unit.sleep = Unit.SleepTypes.WhenAttacked;
+					unit.sleep = 1;
 				}
 			}
 
@@ -730,11 +730,11 @@ public class FilesUnitsV045
 
 						if (isSick)
 						{
-							commander.state.status = CommanderState.Sick;
+							commander.state.status = (byte)CommanderStatus.wounded;
 						}
 						else if (commander.state.time > 0)
 						{
-							commander.state.status = CommanderState.Ready;
+							commander.state.status = (byte)CommanderStatus.ready;
 						}
 					}
 				}

@@ -184,13 +184,13 @@ public class GameUISmall : GameUITemplate
 				if(GUI.Button(new Rect(posX + 8, posY + 15, 88, 18), new GUIContent(Localisation.GetLocalText("queue"), "tooltip_queue"), buttonQueue))
 				{
 					unitQueue.Toggle(0, App.game.scenario.playerAlliance);
-					SoundPlayer.Play(SoundPlayer.enums.click);
+					SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 				}
 				
 				if(GUI.Button(new Rect(posX + 104, posY + 15, 88, 18), new GUIContent(Localisation.GetLocalText("purchase"), "tooltip_production"), buttonPurchase))
 				{
 					productionPanel.Toggle();
-					SoundPlayer.Play(SoundPlayer.enums.click);
+					SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 				}
 
 				if(!GeneralUI.gameUI.noMoreMoves)
@@ -198,13 +198,13 @@ public class GameUISmall : GameUITemplate
 					if(GUI.Button(new Rect(posX + 199, posY + 39, 18, 53), new GUIContent(GeneralUI.emptyString, "tooltip_select_next"), buttonNext))
 					{
 						GeneralUI.gameUI.SelectActiveUnit("next");
-						SoundPlayer.Play(SoundPlayer.enums.click);
+						SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 					}
 					
 					if(GUI.Button(new Rect(posX + 199, posY + 100, 18, 53), new GUIContent(GeneralUI.emptyString, "tooltip_select_previous"), buttonPrevious))
 					{
 						GeneralUI.gameUI.SelectActiveUnit("previous");
-						SoundPlayer.Play(SoundPlayer.enums.click);
+						SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 					}
 				}
 
@@ -214,7 +214,7 @@ public class GameUISmall : GameUITemplate
 					{
 						if(GUI.Button(new Rect(10 + (unitQueue.visible ? 230 : 0), 10, 64, 64), new GUIContent(GeneralUI.emptyString, "tooltip_switch_air_field"), GeneralUI.gameUI.fieldButton0))
 						{
-							SoundPlayer.Play(SoundPlayer.enums.click);
+							SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 							Map.ChangeFieldView();
 						}
 					}
@@ -222,7 +222,7 @@ public class GameUISmall : GameUITemplate
 					{
 						if(GUI.Button(new Rect(10 + (unitQueue.visible ? 230 : 0), 10, 64, 64), new GUIContent(GeneralUI.emptyString, "tooltip_switch_ground_field"), GeneralUI.gameUI.fieldButton1))
 						{
-							SoundPlayer.Play(SoundPlayer.enums.click);
+							SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 							Map.ChangeFieldView();
 						}
 					}
@@ -246,7 +246,7 @@ public class GameUISmall : GameUITemplate
 				{			
 					if(GUI.Button(new Rect(posX + 967, posY + 101, 51, 51), new GUIContent(GeneralUI.emptyString, GeneralUI.gameUI.turnTooltip), buttonTurn))
 					{
-						if(App.game.gameType == Game.types.singlePlayer)
+						if(App.game.gameType == App.gameTypes.SP)
 						{
 							OnPreEndTurn();
 						}
@@ -266,7 +266,7 @@ public class GameUISmall : GameUITemplate
 				if(GUI.Button(new Rect(posX + 934, posY + 101, 22, 51), new GUIContent(GeneralUI.emptyString, "tooltip_addchat"), buttonChat) || (Event.current.type == EventType.KeyDown && Event.current.keyCode == KeyCode.C))
 				{
 					chatTab.Toggle();
-					SoundPlayer.Play(SoundPlayer.enums.click);
+					SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 				}	
 			}
 
@@ -275,7 +275,7 @@ public class GameUISmall : GameUITemplate
 			{
 				if(GUI.Button(new Rect(posX + 814, posY + 13, 19, 13), new GUIContent(GeneralUI.emptyString, "tooltip_resource_faction"), GeneralUI.gameUI.styleFlag24[resourceFaction.factionType.id]))
 				{
-					SoundPlayer.Play(SoundPlayer.enums.click);
+					SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 					if(resourcesExtension)
 					{
 						resourcesExtension = false;
@@ -294,7 +294,7 @@ public class GameUISmall : GameUITemplate
 			GUI.Button(new Rect(posX + 836, posY + 12, 65, 16), new GUIContent(GeneralUI.emptyString, "tooltip_funds"), blank);
 			if(GUI.Button(new Rect(posX + 909, posY + 12, 113, 16), new GUIContent(GeneralUI.emptyString, "tooltip_supply_points"), blank))
 			{
-				SoundPlayer.Play(SoundPlayer.enums.click);
+				SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 				App.map.displayMode.ToggleSupplyMode();
 			}
 			GUI.Label(new Rect(posX + 845, posY + 13, 42, 14), resourceFaction.State(App.game.actualGameState).resources.ToString(), textResources);
@@ -315,7 +315,7 @@ public class GameUISmall : GameUITemplate
 							
 							if(GUI.Button(new Rect(posX + 814, posY + 2 + (-20 * i), 19, 13),new GUIContent(GeneralUI.emptyString, "tooltip_change_resource_faction"), GeneralUI.gameUI.styleFlag24[faction.factionType.id]))
 							{
-								SoundPlayer.Play(SoundPlayer.enums.click);
+								SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 								resourceFaction = faction;
 								resourcesExtension = false;
 								if(App.game.fileType == Game.types.recording)
@@ -339,7 +339,7 @@ public class GameUISmall : GameUITemplate
 			{
 				if(GUI.Button(new Rect(posX + 934, posY + 69, 86, 22), new GUIContent(Localisation.GetLocalText("options"), "tooltip_options"), buttonOptions))
 				{
-					SoundPlayer.Play(SoundPlayer.enums.click);
+					SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 					GeneralUI.optionsPanel.Toggle(OptionsPanel.tabs.files);
 				}
 			}
@@ -494,7 +494,7 @@ public class GameUISmall : GameUITemplate
 
 		productionPanel.GetAvailableUnits();
 		
-		if(alliance.control == AllianceControl.type.ai && !alliance.neutral && alliance.id != 0 && Replay.mode == Replay.modes.none)
+		if(alliance.control == AllianceControl.type.ai && !alliance.neutral && alliance.id != 0 && Replay.mode == Replay.modes.inactive)
 		{
 			aiTab.Show();
 		}

@@ -124,6 +124,12 @@ public static class AI
 
     public static void Init(Alliance alliance)
     {
+        if (!IsSkirmish()) return;
+        for (int i = 0; i < alliance.factions.Count; i++)
+        {
+            Faction faction = alliance.factions[i];
+            new SkirmishAIBuilder(faction).BuildSkirmishAI(faction.State(App.game.actualGameState).resources, faction, App.game.actualGameState);
+        }
     }
 
     public static void Clear()
@@ -284,7 +290,7 @@ public static class AI
         {
             return false;
         }
-        if (App.game.gameType == App.gameTypes.Single)
+        if (App.game.gameType == App.gameTypes.SP)
         {
             return true;
         }
@@ -293,7 +299,7 @@ public static class AI
             if (App.tcpip.hosting) return true;
             return false;
         }
-        if (Replay.mode == Replay.modes.none
+        if (Replay.mode == Replay.modes.inactive
             && alliance.GetNextHumanAlliance(App.game.scenario).id == App.game.scenario.playerAlliance.id)
         {
             return true;

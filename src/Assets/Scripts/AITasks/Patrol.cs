@@ -90,7 +90,7 @@ namespace AITasks {
 
 		public override double EvaluateStateValue(GameState state, GameState startingState) {
 			double val = 0.0;
-			Team team = this.team;
+			AITeam team = this.team;
 			IList<Unit> units = team.State(startingState).units;
 
 			for (int i = 0; i < units.Count; i++) {

@@ -45,7 +45,7 @@ namespace ActionsNamespace
             unit.SetState(gameState).hex = hex;
             if (!unit.State(gameState).unitType.category.IsCategory(App.categories.air) && !unit.State(gameState).unitType.guerrilla && !unit.State(gameState).unitType.chassis.rail)
             {
-                float i = Pathfinding.GetStepEfficiencyLoss(
+                int i = Pathfinding.GetStepEfficiencyLoss(
                     unit,
                     unit.State(gameState).prevHex,
                     hex, gameState, null);

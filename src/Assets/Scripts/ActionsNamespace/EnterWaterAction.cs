@@ -88,7 +88,7 @@ namespace ActionsNamespace {
                 Map.GetAnimationControl().SetAnimationSequence(AnimationControl.Types.warp, !visible, pathForAnim);
 
                 if (visible && fromType.category.IsCategory(App.categories.land)) {
-                    App.map.effectManager.PlayEffect("EnterWater", hex.position);
+                    App.map.effectManager.PlayEffect("EnterWater", hex.position, new List<int>());
                 }
             }
             return visible;

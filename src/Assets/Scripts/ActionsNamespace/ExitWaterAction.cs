@@ -85,7 +85,7 @@ namespace ActionsNamespace {
                 Map.GetAnimationControl().SetAnimationSequence(AnimationControl.Types.warp, !visible, pathForAnim);
 
                 if (visible) {
-                    App.map.effectManager.PlayEffect("ExitWater", hex.position);
+                    App.map.effectManager.PlayEffect("ExitWater", hex.position, new List<int>());
                 }
             }
             return visible;

@@ -28,7 +28,6 @@ namespace ActionsNamespace {
             list.Add(36);
             list.Add(unitId);
             list.Add(targetId);
-            list.Add(eliteInt);
             return list;
         }
 

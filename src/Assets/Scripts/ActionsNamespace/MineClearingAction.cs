@@ -97,9 +97,9 @@ namespace ActionsNamespace {
             if (!gameState.IsSimulated()) {
                 if (visible) {
                     if (hex.GetTerrainType().IsUnfrozenWater(gameState)) {
-                        App.map.effectManager.PlayEffect("MineClearingNaval", hex.position);
+                        App.map.effectManager.PlayEffect("MineClearingNaval", hex.position, new List<int>());
                     } else {
-                        App.map.effectManager.PlayEffect("MineClearing", hex.position);
+                        App.map.effectManager.PlayEffect("MineClearing", hex.position, new List<int>());
                     }
                 }
 

@@ -116,9 +116,9 @@ namespace ActionsNamespace {
             if (!gameState.IsSimulated()) {
                 if (visible) {
                     if (targetHex.GetTerrainType().IsUnfrozenWater(gameState)) {
-                        App.map.effectManager.PlayEffect("NavalMineLaying", originalHex.position);
+                        App.map.effectManager.PlayEffect("NavalMineLaying", originalHex.position, new List<int>());
                     } else {
-                        App.map.effectManager.PlayEffect("MineLaying", originalHex.position);
+                        App.map.effectManager.PlayEffect("MineLaying", originalHex.position, new List<int>());
                     }
 
                 }

@@ -45,7 +45,7 @@ public class RandomTerrainPatch
 		int n = 0;
 
 		//create random sized patch
-		if(generator.shape == RandomMap.shapes.random)
+		if(generator.shape == RandomMap.shapes.line)
 		{
 			int dir1 = Random.Range(0, 3);
 			int dir2 = 3 + dir1;

@@ -81,7 +81,7 @@ public class RandomTerrainPatchGenerator
 		rm = skirmishMap.randomMap;
 		scenario = skirmishMap.game.scenario;
 
-		if(spreading == RandomMap.spreadTypes.undefined)
+		if(spreading == RandomMap.spreadTypes.notSet)
 			spreading = rm.defeatSpreadType;
 
 		numberOfPatches = GetNumberOfPatches ();

@@ -113,7 +113,7 @@ public class RandomUnits
 				t.AddCondition (new TC_LastKill(new List<int> { -1, -1, f.id, -1, 0, -1, -1, f.id}));
 
 				int effectId = skirmishMap.effectId;
-				t.AddEffect (new TE_DeployUnit(effectId,  new List<int>{f.id, unitType.id, -1, unit.state.prevHex.id, -1, -1, f.alliance.facing, 10, 0, -1, 100, experience}));
+				t.AddEffect (new TE_SpawnUnit(effectId,  new List<int>{f.id, unitType.id, -1, unit.state.prevHex.id, -1, -1, f.alliance.facing, 10, 0, -1, 100, experience}));
 				skirmishMap.effectId++;
 				t.AddEffect (new TE_TriggerState(skirmishMap.effectId, new List<int>{t.id, 0}));
 				skirmishMap.effectId++;

@@ -91,7 +91,7 @@ public class CampaignEditorCoresPanel : MonoBehaviour
         if (parent.campaign.cores.Count == 0 && GUI.Button(new Rect(posX + 50, posY + 500, 42, 46), tooltipAddCore, parent.addButton))
         {
             Core core = App.campaignController.actions.AddCore();
-            core.icon = LoadAsset.LoadContentTexture("Graphics/Campaign/Flags/CampaignFlag_unclaimed.png");
+            core.icon = LoadAsset.LoadContentTexture("Graphics/Campaign/Flags/CampaignFlag_unclaimed.png", false, false);
         }
     }
 

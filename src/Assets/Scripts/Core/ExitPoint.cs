@@ -63,15 +63,15 @@ public class ExitPoint {
 	}
 	
 	public bool IsValidForLandUnits() {
-		return IsValidForCategory(App.categories.Land);
+		return IsValidForCategory(App.categories.land);
 	}
 	
 	public bool IsValidForNavalNonTransportShips() {
-		return IsValidForCategory(App.categories.Naval);
+		return IsValidForCategory(App.categories.naval);
 	}
 	
 	public bool IsValidForAircraft() {
-		return IsValidForCategory(App.categories.Air);
+		return IsValidForCategory(App.categories.air);
 	}
 	
 	public bool IsValidForUnitType(UnitType unitType) {
@@ -79,7 +79,7 @@ public class ExitPoint {
 		//land units on transports have their own category
 		var categoryId = unitType.category.id;
 		if (unitType.transportNaval) {
-			categoryId = (int)App.categories.Land;
+			categoryId = (int)App.categories.land;
 		}
 		return IsValidForCategory(categoryId);
 	}

@@ -18,7 +18,7 @@ public class GameRepair {
 		int repairPoints = repairPointsMax;
 		if (!App.game.scenario.State(gameState).deployPhase && (unit.IsDeployed(gameState) || (unit.State(gameState).carriedBy != null && unit.State(gameState).carriedBy.IsDeployed(gameState)))) {
 			// non-naval units repair slowly if damaged or adjacent to enemy land units
-			if (unit.State(gameState).unitType.category.id != (byte)UnitCategoryType.naval) {
+			if (unit.State(gameState).unitType.category.id != (byte)App.categories.naval) {
 				if (unit.State(gameState).unitType.slowRepair) {
 					repairPoints = GameRepair.repairPointsSlow;
 				}
@@ -34,7 +34,7 @@ public class GameRepair {
 					Hex[] neighbours = hex.GetNeighboursArray();
 					for (int i = 0, length = neighbours.Length; i < length; i++) {
 						Unit enemyUnit = neighbours[i].State(gameState).units[0];
-						if (enemyUnit != null && enemyUnit.faction.alliance.IsHostileToAlliance(unit.faction.alliance) && enemyUnit.State(gameState).unitType.category.id == (byte)UnitCategoryType.land && enemyUnit.State(gameState).unitType.stats.steps > 0) {
+						if (enemyUnit != null && enemyUnit.faction.alliance.IsHostileToAlliance(unit.faction.alliance) && enemyUnit.State(gameState).unitType.category.id == (byte)App.categories.land && enemyUnit.State(gameState).unitType.stats.steps > 0) {
 							repairPoints = repairPointsMin;
 							break;
 						}
@@ -156,7 +156,7 @@ public class GameRepair {
 						int i = 0;
 						int length = neighboursArray.Length;
 						while (i < length) {
-							HexState state = neighboursArray[i].State(gameState);
+							IReadOnlyHexState state = neighboursArray[i].State(gameState);
 							// repair when adjacent to deployment point owned by allied faction
 							if (neighboursArray[i].GetTerrainTypeStats(gameState).deployPoint && state.faction.alliance.IsAlliedToAlliance(unit.faction.alliance)) {
 								return true;
@@ -224,7 +224,7 @@ public class GameRepair {
 					int i = 0;
 					int length = neighboursArray.Length;
 					while (i < length) {
-						HexState state = neighboursArray[i].State(gameState);
+						IReadOnlyHexState state = neighboursArray[i].State(gameState);
 						// repair when adjacent to deployment point owned by allied faction
 						if (neighboursArray[i].GetTerrainTypeStats(gameState).deployPoint && state.faction.alliance.IsAlliedToAlliance(unit.faction.alliance)) {
 							repairOK = true;

@@ -31,7 +31,7 @@ public class Parachute : MonoBehaviour {
 	
 	public void Open(){
 		opening = true;
-		App.map.effectManager.PlayEffect("Parachute", transform);
+		App.map.effectManager.PlayEffect("Parachute", transform, new System.Collections.Generic.List<int>());
 	}
 	
 	public void OpenChute(){

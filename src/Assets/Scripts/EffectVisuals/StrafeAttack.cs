@@ -29,7 +29,7 @@ public class StrafeAttack : EffectVisuals {
         Unit unit = App.game.scenario.GetUnitById(data[0], App.game.actualGameState);
         Hex hex = Map.GetHexById(data[3]);
         transform.rotation = unit.visuals.models.modelId[0].transform.rotation;
-        if (unit.state.unitType.category.id == (int)Category.Id.AIR)
+        if (unit.state.unitType.category.id == (int)App.categories.air)
         {
             transform.Rotate(new Vector3(-15, 0, 0), Space.World);
         }

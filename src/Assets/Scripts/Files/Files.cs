@@ -102,7 +102,7 @@ public class FilesCampaign
         faction.state.resources = reader.ReadInt32();
         faction.state.income = reader.ReadInt32();
         
-        for (int j = 0; j < faction.state.command.Length; j++) faction.state.command[j] = reader.ReadInt32();
+        for (int j = 0; j < faction.state.command.Count; j++) faction.state.command[j] = reader.ReadInt32();
 
         if (Files.CompareVersions(game.version, "2.4.0") == "newer")
           faction.specialisationPoints = reader.ReadInt32();
@@ -213,15 +213,15 @@ public class FilesCampaign
       {
         if (Files.CompareVersions(game.version, "1.2.6") == "newer")
         {
-          commander.state.status = (CommanderStatus) reader.ReadByte();
+          commander.state.status = reader.ReadByte();
         }
         else
         {
           bool killed = reader.ReadBoolean();
           if (killed)
-            commander.state.status = CommanderStatus.killed;
+            commander.state.status = (byte)CommanderStatus.killed;
           else
-            if (commander.state.time > 0) commander.state.status = CommanderStatus.wounded;
+            if (commander.state.time > 0) commander.state.status = (byte)CommanderStatus.wounded;
         }
       }
 
@@ -385,7 +385,7 @@ public class FilesCampaign
         writer.Write(faction.state.resources);
         writer.Write(faction.state.income);
 
-        for (int j = 0; j < faction.state.command.Length; j++) 
+        for (int j = 0; j < faction.state.command.Count; j++) 
           writer.Write(faction.state.command[j]);
 
         writer.Write(faction.specialisationPoints);

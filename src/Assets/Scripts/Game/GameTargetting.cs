@@ -7,7 +7,7 @@ public class GameTargetting {
 	public static bool CanUnitAttack(Unit unit, bool ignoreAP, GameState gameState) {
 		if (unit.State(gameState).unitType.stats.ap == 0) return false;
 		if (unit.State(gameState).ap == 0 && !ignoreAP) return false;
-		if (unit.State(gameState).unitType.category.id == (int)Category.Id.Land) {
+		if (unit.State(gameState).unitType.category.id == (int)App.categories.land) {
 			if (unit.State(gameState).efficiency < MIN_EFFICIENCY_REQUIREMENT) {
 				return false;
 			}
@@ -22,13 +22,13 @@ public class GameTargetting {
 
 	public static bool CanUnitAttackTargetOnHex(Unit attacker, Unit target, Hex hex, GameState gameState, bool ignoreAp) {
 		if (attacker.State(gameState).unitType.stats.ap == 0 && !ignoreAp) return false;
-		if (attacker.State(gameState).unitType.category.id == (int)Category.Id.Land) {
+		if (attacker.State(gameState).unitType.category.id == (int)App.categories.land) {
 			if (attacker.State(gameState).efficiency < MIN_EFFICIENCY_REQUIREMENT) {
 				return false;
 			}
 		}
 
-		if (target.State(gameState).unitType.category.id == (int)Category.Id.Air) {
+		if (target.State(gameState).unitType.category.id == (int)App.categories.air) {
 			if (!attacker.State(gameState).unitType.uClass.targetAir) return false;
 		}
 
@@ -82,7 +82,7 @@ public class GameTargetting {
 
 		if (unitType.stats.weapons.Count == 0 || unitType.stats.ap == 0) return null;
 
-		if (unitState.unitType.category.id == (int)Category.Id.Land) {
+		if (unitState.unitType.category.id == (int)App.categories.land) {
 			if (unitState.efficiency < GameTargetting.MIN_EFFICIENCY_REQUIREMENT) {
 				return null;
 			}
@@ -183,7 +183,7 @@ public class GameTargetting {
 
 		if (unitType.stats.weapons.Count == 0 || unitType.stats.ap == 0) return null;
 
-		if (unitState.unitType.category.id == (int)Category.Id.Land) {
+		if (unitState.unitType.category.id == (int)App.categories.land) {
 			if (unitState.efficiency < GameTargetting.MIN_EFFICIENCY_REQUIREMENT) {
 				return null;
 			}

@@ -132,7 +132,7 @@ public class GameTerritory {
 			FragmentedArray<Hex> scenarioHexes = App.game.scenario.hexes;
 			for (int i = 0; i < scenarioHexes.Length; i++) {
 				if (scenarioHexes[i].GetTerrainTypeStats(gameState).inhospitable) {
-					if (!GameZoC.IsInZoc(scenarioHexes[i], Category.Id.Land, gameState)) {
+					if (!GameZoC.IsInZoc(scenarioHexes[i], (int)App.categories.land, gameState)) {
 						scenarioHexes[i].SetState(gameState).faction = App.game.scenario.alliances[0].factions[0];
 						hexes.Add(scenarioHexes[i]);
 					}
@@ -143,7 +143,7 @@ public class GameTerritory {
 			FragmentedArray<Hex> scenarioHexes = App.game.scenario.hexes;
 			for (int i = 0; i < scenarioHexes.Length; i++) {
 				if (scenarioHexes[i].GetTerrainTypeStats(gameState).inhospitable) {
-					if (!GameZoC.IsInZoc(scenarioHexes[i], Category.Id.Land, gameState)) {
+					if (!GameZoC.IsInZoc(scenarioHexes[i], (int)App.categories.land, gameState)) {
 						scenarioHexes[i].SetState(gameState).faction = App.game.scenario.alliances[0].factions[0];
 					}
 				}
@@ -266,7 +266,7 @@ public class GameTerritory {
 				Unit unit = faction.State(gameState).units[j];
 				if (unit.State(gameState).unitType.noZOC) continue;
 				if (unit.State(gameState).steps>0 || (unit.State(gameState).unitType.stats.mp==0 && unit.State(gameState).unitType.stats.weapons.Count>0)) {
-					if (unit.State(gameState).unitType.category.id == (int)Category.Id.Land) {
+					if (unit.State(gameState).unitType.category.id == (int)App.categories.land) {
 						if (unit.IsDeployed(gameState) && !unit.State(gameState).unitType.noCapture) {
 							Hex[] hexNeighbours = unit.State(gameState).hex.GetNeighboursArray();
 							for (int k = 0; k < hexNeighbours.Length; k++) {

@@ -1,5 +1,7 @@
 using UnityEngine;
 
-public class CameraController : MonoBehaviour { 
+public abstract class CameraController : MonoBehaviour { 
 	public int priority;
+
+	public abstract bool GetCameraTranslation(out Vector3 translation, out float zoomChange);
 }

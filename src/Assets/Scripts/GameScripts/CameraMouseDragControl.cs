@@ -61,6 +61,18 @@ public class CameraMouseDragControl : CameraController {
 		return translation;
 	}
 
+	public override bool GetCameraTranslation(out Vector3 translation, out float zoomChange) {
+		zoomChange = 0f;
+		translation = Vector3.zero;
+		if (App.map.cameraControl.controlsActive && Input.GetMouseButton((int)mouseButton.left)) {
+			translation = MouseDownForDrag();
+		}
+		else {
+			EndDrag();
+		}
+		return translation != Vector3.zero;
+	}
+
 	public static void StaticUpdateStartPoint() {
 		if (instance != null) {
 			instance.UpdateStartPoint();

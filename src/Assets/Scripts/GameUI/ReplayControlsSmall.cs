@@ -126,7 +126,7 @@ public class ReplayControlsSmall : MonoBehaviour {
             //Control buttons
             if (GUI.Button(new Rect(posX+GeneralUI.gameUI.centerWidth / 2 - 109 - 12, posY + 18, 70, 70), new GUIContent(GeneralUI.emptyString, "tooltip_replay_rewind"), buttonRewind))
             {
-                SoundPlayer.Play((int)SoundPlayer.Items.optionClick);
+                SoundPlayer.Play((int)SoundPlayer.enums.buttonMain);
                 Replay.Restart();
             }
 
@@ -134,7 +134,7 @@ public class ReplayControlsSmall : MonoBehaviour {
             {
                 if (GUI.Button(new Rect(posX + GeneralUI.gameUI.centerWidth / 2 + 31 - 76, posY + 18, 70, 70), new GUIContent(GeneralUI.emptyString, "tooltip_replay_pause"), buttonPause))
                 {
-                    SoundPlayer.Play((int)SoundPlayer.Items.optionClick);
+                    SoundPlayer.Play((int)SoundPlayer.enums.buttonMain);
                     Replay.Pause();
                 }
             }
@@ -148,7 +148,7 @@ public class ReplayControlsSmall : MonoBehaviour {
             {
                 if (GUI.Button(new Rect(posX + GeneralUI.gameUI.centerWidth / 2 + 31, posY + 18, 70, 70), new GUIContent(GeneralUI.emptyString, "tooltip_replay_play"), buttonPlay))
                 {
-                    SoundPlayer.Play((int)SoundPlayer.Items.optionClick);
+                    SoundPlayer.Play((int)SoundPlayer.enums.buttonMain);
                     Replay.Play();
                 }
             }
@@ -160,7 +160,7 @@ public class ReplayControlsSmall : MonoBehaviour {
 
             if (GUI.Button(new Rect(posX + GeneralUI.gameUI.centerWidth / 2 + 31 + 76, posY + 18, 70, 70), new GUIContent(GeneralUI.emptyString, "tooltip_replay_next"), buttonNext))
             {
-                SoundPlayer.Play((int)SoundPlayer.Items.optionClick);
+                SoundPlayer.Play((int)SoundPlayer.enums.buttonMain);
                 Replay.PlaybackNext();
             }
 
@@ -168,7 +168,7 @@ public class ReplayControlsSmall : MonoBehaviour {
             {
                 if (GUI.Button(new Rect(posX + GeneralUI.gameUI.centerWidth / 2 + 31 + 2 * 76, posY + 18, 70, 70), new GUIContent(GeneralUI.emptyString, "tooltip_replay_take_control"), buttonSkip))
                 {
-                    SoundPlayer.Play((int)SoundPlayer.Items.optionClick);
+                    SoundPlayer.Play((int)SoundPlayer.enums.buttonMain);
                     Replay.Pause();
 
                     GeneralUI.popupDialog.Show("replay_take_control_title", "replay_take_control_text", GeneralUI.emptyString, delegate ()
@@ -239,19 +239,19 @@ public class ReplayControlsSmall : MonoBehaviour {
     {
         if (GUI.Button(new Rect(posX - 64 - 145 + 63, posY + 27, 51, 51), new GUIContent(GeneralUI.emptyString, "tooltip_replay_toggle_camera"), buttonFocus[Recording.focusActions?0:1]))
         {
-            SoundPlayer.Play((int)SoundPlayer.Items.optionClick);
+            SoundPlayer.Play((int)SoundPlayer.enums.buttonMain);
             Recording.ToggleCameraFocus();
         }
 
         if (GUI.Button(new Rect(posX - 64 - 145, posY + 27+60, 51, 51), new GUIContent(GeneralUI.emptyString, "tooltip_replay_toggle_events"), buttonEvents[Recording.showEvents ? 0 : 1]))
         {
-            SoundPlayer.Play((int)SoundPlayer.Items.optionClick);
+            SoundPlayer.Play((int)SoundPlayer.enums.buttonMain);
             Recording.ToggleShowEvents();
         }
 
         if (GUI.Button(new Rect(posX - 64 - 145 + 63, posY + 27 + 60, 51, 51), new GUIContent(GeneralUI.emptyString, "tooltip_replay_toggle_turns"), buttonTurns[Recording.showTurns ? 0 : 1]))
         {
-            SoundPlayer.Play((int)SoundPlayer.Items.optionClick);
+            SoundPlayer.Play((int)SoundPlayer.enums.buttonMain);
             Recording.ToggleShowTurns();
         }
     }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 public class FragmentedArray<T> {
 	private readonly T[][] internalArrays;
@@ -31,6 +32,12 @@ public class FragmentedArray<T> {
 				internalArrays[i] = new T[leftover];
 				isDefault[i] = new int[leftover];
 			}
+		}
+	}
+
+	public IEnumerator<T> GetEnumerator() {
+		for (int i = 0; i < Length; i++) {
+			yield return this[i];
 		}
 	}
 

@@ -97,10 +97,10 @@ public class SkirmishAIBuilder
         int pointsCost;
         var newTeam = teamFactory.CreateTeam(
             offensive: offensive,
-            category: App.categories.naval,
+            type: App.categories.naval,
             faction: faction,
             gameState: gameState,
-            pointsCost: out pointsCost,
+            cost: out pointsCost,
             factionSupply: factionSupply,
             pointsAvailable: pointsAvailable
             );
@@ -236,7 +236,7 @@ public class SkirmishAIBuilder
             {
                 hex = deployPoints[rand.Next(0, deployPoints.Count - 1)].hex;
 
-                carrierTeams[i].SetTask(new DefendHexNavalTask(carrierTeams[i], hex, range: DefensiveRange), App.game.actualGameState);
+                carrierTeams[i].SetTask(new DefendHexNavalTask(carrierTeams[i], hex, null, DefensiveRange, null), App.game.actualGameState);
                 this.DeployUnitsDefensively(carrierTeams[i], gameState, hex, true);
             }
         }
@@ -398,9 +398,9 @@ public class SkirmishAIBuilder
             defensiveNavalTeams[i].SetTask(new DefendHexNavalTask(
                 defensiveNavalTeams[i],
                 defendedHex,
-                originalTarget: null,
-                range: NavalDefensiveRange,
-                protectedHexes: null, unitToEscort),
+                null,
+                NavalDefensiveRange,
+                null, unitToEscort),
                 gameState);
 
             DeployUnitsDefensively(defensiveNavalTeams[i], gameState, defendedHex, true);
@@ -586,7 +586,7 @@ public class SkirmishAIBuilder
 
                 offensiveNormalTeams[i].SetTask(new CaptureHexTask(
                     offensiveNormalTeams[i], hex,
-                    false), gameState);
+                    false, null), gameState);
 
                 DeployUnitsOffensively(offensiveNormalTeams[i], gameState, hex);
                 j++;
@@ -613,7 +613,7 @@ public class SkirmishAIBuilder
             Hex hex = hexes[i];
 
             offensiveSingleUnitTeams[i].SetTask(new CaptureHexTask(
-                offensiveSingleUnitTeams[i], hex, oneUnitOnly: true), gameState);
+                offensiveSingleUnitTeams[i], hex, false, null), gameState);
 
             DeployUnitsOffensively(offensiveSingleUnitTeams[i], gameState, hex);
         }

@@ -6,7 +6,7 @@ public class TE_EventPopup : TriggerEffect
     public TE_EventPopup(int id, List<int> ints, List<string> strings)
     {
         this.id = id;
-        this.type = (int)Type.POPUP;
+        this.type = (int)TriggerEffectType.EventPopup;
 
         this.ints = ints;
         this.strings = strings;
@@ -33,7 +33,7 @@ public class TE_EventPopup : TriggerEffect
 
         if (ints.Count > 0)
         {
-            if (((ints.Count == 1 && App.game.scenario.playerAlliance.control == PLAYER_FACTION_CONTROL.HUMAN_PLAYER) || (ints[1] == -1 && ints[2] == -1 && App.game.scenario.playerAlliance.control == PLAYER_FACTION_CONTROL.HUMAN_PLAYER)) ||
+            if (((ints.Count == 1 && App.game.scenario.playerAlliance.control == AllianceControl.type.human) || (ints[1] == -1 && ints[2] == -1 && App.game.scenario.playerAlliance.control == AllianceControl.type.human)) ||
                 ((ints[1] != -1 && App.game.scenario.playerAlliance.team != null && App.game.scenario.playerAlliance.team.id == ints[1]) || (ints[2] != -1 && App.game.scenario.playerAlliance.id == ints[2])))
             {
                 Hex hex = null;
@@ -70,7 +70,7 @@ public class TE_EventPopup : TriggerEffect
         }
         else
         {
-            if (App.game.scenario.playerAlliance.control == PLAYER_FACTION_CONTROL.HUMAN_PLAYER)
+            if (App.game.scenario.playerAlliance.control == AllianceControl.type.human)
                 GeneralUI.gameUI.eventPanel.Add(strings[0], name, text, strings[2]);
         }
     }

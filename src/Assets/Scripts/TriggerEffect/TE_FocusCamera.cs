@@ -6,7 +6,7 @@ public class TE_FocusCamera : TriggerEffect
     public TE_FocusCamera(int id, List<int> ints)
     {
         this.id = id;
-        this.type = (int)Type.FOCUS;
+        this.type = (int)TriggerEffectType.FocusCamera;
 
         this.ints = ints;
     }

@@ -6,7 +6,7 @@ public class TE_FolderStatus : TriggerEffect
     public TE_FolderStatus(int id, List<int> ints)
     {
         this.id = id;
-        this.type = (int)Type.FOLDER_STATUS;
+        this.type = (int)TriggerEffectType.FolderStatus;
 
         this.ints = ints;
     }
@@ -34,11 +34,6 @@ public class TE_FolderStatus : TriggerEffect
                 folder.active = false;
             }
         }
-    }
-
-    public override void OnMapCropped(int newWidth, int newHeight, int offsetX, int offsetY)
-    {
-        ints[0] = CropMap.GetHexIdAfterCrops(ints[0], newWidth, newHeight, offsetX, offsetY);
     }
 
     public override void EditorUI(int posX, int posY, TriggersPanel panel)

@@ -6,7 +6,7 @@ public class TE_HexOwnership : TriggerEffect
     public TE_HexOwnership(int id, List<int> ints)
     {
         this.id = id;
-        this.type = (int)Type.HEX_OWNERSHIP;
+        this.type = (int)TriggerEffectType.HexOwnership;
 
         this.ignoreAITurn = true;
 

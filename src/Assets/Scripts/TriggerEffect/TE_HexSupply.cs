@@ -6,7 +6,7 @@ public class TE_HexSupply : TriggerEffect
     public TE_HexSupply(int id, List<int> ints)
     {
         this.id = id;
-        this.type = (int)Type.SUPPLY;
+        this.type = (int)TriggerEffectType.HexSupply;
 
         this.ints = ints;
     }

@@ -6,7 +6,7 @@ public class TE_Income : TriggerEffect
     public TE_Income(int id, List<int> ints)
     {
         this.id = id;
-        this.type = (int)Type.INCOME;
+        this.type = (int)TriggerEffectType.Income;
 
         this.ints = ints;
     }

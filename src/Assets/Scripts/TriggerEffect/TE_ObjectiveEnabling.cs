@@ -6,7 +6,7 @@ public class TE_ObjectiveEnabling : TriggerEffect
     public TE_ObjectiveEnabling(int id, List<int> ints)
     {
         this.id = id;
-        this.type = (int)Type.SET_OBJECTIVE_ENABLING;
+        this.type = (int)TriggerEffectType.ObjectiveEnabling;
 
         this.ints = ints;
     }

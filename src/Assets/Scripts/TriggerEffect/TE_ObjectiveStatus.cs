@@ -6,7 +6,7 @@ public class TE_ObjectiveStatus : TriggerEffect
 	public TE_ObjectiveStatus(int id, List<int> ints)
     {
         this.id = id;
-        this.type = (int)Type.SET_OBJECTIVE;
+        this.type = (int)TriggerEffectType.ObjectiveStatus;
 
         this.ints = ints;
     }

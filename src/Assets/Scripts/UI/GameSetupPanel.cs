@@ -1247,7 +1247,7 @@ public class GameSetupPanel : MonoBehaviour
 			tcpGame.combatRandomising = Settings.combatRandomising;
 			if (selectedGame.scenario.allowFreeDeployment)
 			{
-				tcpGame.useFreeDeployment = tcpGame.useFreeDeployment;
+				tcpGame.useFreeDeployment = Settings.useFreeDeployment;
 			}
 		}
 		else

@@ -148,8 +148,8 @@ public class PbemPanel : MonoBehaviour
             if (onOpen && !refreshing)
             {
                 onOpen = false;
-                GeneralUI.instance.tutorialPopup.Show("pbem_lobby");
-                GeneralUI.instance.tutorialPopup.Show("pbem_lobby_2");
+                GeneralUI.instance.tutorialPopup.Show("pbem_lobby", 0);
+                GeneralUI.instance.tutorialPopup.Show("pbem_lobby_2", 0);
             }
         }
 
@@ -162,7 +162,7 @@ public class PbemPanel : MonoBehaviour
             }
             else
             {
-                launchGame.LoadAndPlay(App.gameTypes.PBEM);
+                launchGame.LoadAndPlay(App.gameTypes.PBEM, false);
             }
 
             launchGame = null;
@@ -188,11 +188,11 @@ public class PbemPanel : MonoBehaviour
                     {
                         if(selectedPbemGame.players.Count == selectedPbemGame.playerMax)
                         {
-                            GeneralUI.instance.tutorialPopup.Show("mp_matches");
+                            GeneralUI.instance.tutorialPopup.Show("mp_matches", 0);
                         }
                         else
                         {
-                            GeneralUI.instance.tutorialPopup.Show("mp_waiting_for_more_players");
+                            GeneralUI.instance.tutorialPopup.Show("mp_waiting_for_more_players", 0);
                         }
                     }
                 }
@@ -209,7 +209,7 @@ public class PbemPanel : MonoBehaviour
 
             foreach (var player in selectedPbemGame.players)
             {
-                player.avatar = LoadAsset.LoadContentTexture("Graphics/Avatars/avatar_" + player.avatarId + ".png");
+                player.avatar = LoadAsset.LoadContentTexture("Graphics/Avatars/avatar_" + player.avatarId + ".png", false, false);
             }
         }
         else
@@ -566,7 +566,7 @@ public class PbemPanel : MonoBehaviour
 
             if (Settings.avatar != -1)
             {
-                App.online.avatar = LoadAsset.LoadContentTexture("Graphics/Avatars/avatar_" + Settings.avatar + ".png");
+                App.online.avatar = LoadAsset.LoadContentTexture("Graphics/Avatars/avatar_" + Settings.avatar + ".png", false, false);
             }
             else
             {
@@ -667,7 +667,7 @@ public class PbemPanel : MonoBehaviour
         {
             if (readyToPlay)
             {
-                SoundPlayer.Play(SoundPlayer.enums.connected);
+                SoundPlayer.Play(SoundPlayer.enums.morse);
                 readyToPlay = false;  
             }
 

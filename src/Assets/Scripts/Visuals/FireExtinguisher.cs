@@ -101,11 +101,11 @@ public class FireExtinguisher : MonoBehaviour
         {
             if (transform.parent != null)
             {
-                App.map.effectManager.PlayEffect(NextEffect, transform.parent);
+                App.map.effectManager.PlayEffect(NextEffect, transform.parent, new List<int>());
             }
             else
             {
-                App.map.effectManager.PlayEffect(NextEffect, transform.position);
+                App.map.effectManager.PlayEffect(NextEffect, transform.position, new List<int>());
             }
 
         }

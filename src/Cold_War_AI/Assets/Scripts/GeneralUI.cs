@@ -15,6 +15,8 @@ public class GeneralUI : MonoBehaviour
 
     public const int mainButtonHeight = 30;
 
+    public enum texResolution { emblem = 1, capFlag = 1 }
+
     public Texture2D[] tabs;
     public Texture2D[] tabsOff;
     public GUIStyle tabStyle;

@@ -7,7 +7,7 @@ public class TE_UnitAITeam : TriggerEffect
     public TE_UnitAITeam(int id, List<int> ints)
     {
         this.id = id;
-        this.type = TriggerTools.TriggerType.UNIT_AI_TEAM;
+        this.type = TriggerEffectType.UnitAITeam;
         this.ints = ints;
     }
 

@@ -248,7 +248,7 @@ public class AITeamFactory
                 }
             }
 
-            var purchaseUnitAction = new PurchaseUnitAction(faction.id, type.id, transport == null ? -1 : transport.id);
+            var purchaseUnitAction = new PurchaseUnitAction(faction.id, type.id, transport == null ? -1 : transport.id, -1);
             Unit unit = null;
 
             if (gameState.IsSimulated())

@@ -7,7 +7,7 @@ namespace AITasks
     public class KillEnemyOfClassFromLimitedPositions : KillEnemyFromLimitedPositions
     {
         protected List<int> types;
-        public KillEnemyOfClassFromLimitedPositions(double weight, int memoryLength, List<int> types) : base(weight)
+        public KillEnemyOfClassFromLimitedPositions(double weight, int memoryLength, List<int> types) : base(weight, memoryLength)
         {
             this.types = types;
         }

@@ -70,7 +70,7 @@ namespace AITasks
             if (action.Type() == ActionIds.action_ai_antiairattack)
             {
                 AIAntiAirAttackAction attack = (AIAntiAirAttackAction)action;
-                Unit unit =attack.GetUnit(gameState);
+                Unit unit =attack.GetTargetUnit(gameState);
                 if (IsValidTarget(unit, gameState))
                 {
                     heuristic = GetAttackScoreHeuristicImprovement(attack.GetUnit(gameState), attack.GetTargetUnit(gameState), gameState);

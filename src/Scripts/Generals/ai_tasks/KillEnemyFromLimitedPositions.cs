@@ -10,6 +10,8 @@ namespace AITasks {
 
 		public KillEnemyFromLimitedPositions(double weight) : base(weight) { }
 
+		public KillEnemyFromLimitedPositions(double weight, int memoryLength) : base(weight, memoryLength) { }
+
 		public override SubTask GetLocalCopy() {
 			KillEnemyFromLimitedPositions copy = new KillEnemyFromLimitedPositions(weight);
 			copy.SetTeam(team);

@@ -13,12 +13,12 @@ public class PreEndTurn
 				if (unit.faction.alliance.IsPlayerAlliance() && unit.destination == null && AbilitySonar.CanUnitSonar(unit, App.game.actualGameState)) {
 					if (AbilitySonar.WillUnitRevealSubs(unit, App.game.actualGameState)) {
 						Actions.SonarPulse (unit);
-						App.map.effectManager.PlayEffect ("SonarPulseSilent", unit.visuals.transform.position);
+						App.map.effectManager.PlayEffect ("SonarPulseSilent", unit.visuals.transform.position, null);
 						GeneralUI.gameUI.preTurnPopup.Show ("sonar", unit);
 						return;
 					} else {
 						Actions.SonarPulse (unit);
-						App.map.effectManager.PlayEffect ("SonarPulseSilent", unit.visuals.transform.position);
+						App.map.effectManager.PlayEffect ("SonarPulseSilent", unit.visuals.transform.position, null);
 					}
 				}
 			}
@@ -196,7 +196,7 @@ public class PreEndTurn
 				GameVictoryConditions.CheckConditions (false);
 			}
 			if (!App.game.scenario.IsGameOver ()) {
-				if (App.game.gameType == App.gameTypes.singlePlayer) {
+				if (App.game.gameType == App.gameTypes.SP) {
 					string folder = App.docsFolder;
 					if (App.mod != null) {
 						folder = App.mod.folder;
@@ -247,7 +247,7 @@ public class PreEndTurn
 				if (App.game.scenario.playerAlliance.offMapAirSupply == 0 && App.game.scenario.state.airfieldSupplyRegion [App.game.scenario.playerAlliance.id].SpareCapacity () + App.game.scenario.state.carrierSupplyRegion [App.game.scenario.playerAlliance.id].SpareCapacity () < 0) {
 					GeneralUI.popupDialog.Show ("negative_air_supply_title", "negative_air_supply_text", "icon_deployment_phase");
 				} else {
-					if (App.game.gameType == App.gameTypes.singlePlayer) {
+					if (App.game.gameType == App.gameTypes.SP) {
 						PreEndTurn.Run ("done");
 					} else {
 						PreEndTurn.Run ("chat");

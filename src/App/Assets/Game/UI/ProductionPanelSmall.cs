@@ -500,7 +500,7 @@ public class ProductionPanelSmall : MonoBehaviour
 				if (!GeneralUI.gameUI.UItemplate.wasQueueOpen)
 					uiTemplate.unitQueue.Hide ();
 				Hide ();
-				SoundPlayer.Play (SoundPlayer.enums.uiDefault);
+				SoundPlayer.Play (SoundPlayer.enums.buttonMain);
 			}
 
 			Tooltip.Set (GUI.tooltip);

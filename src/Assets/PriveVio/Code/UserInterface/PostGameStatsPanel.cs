@@ -278,7 +278,7 @@ public class PostGameStatsPanel : MonoBehaviour
 			{
 				Hide();
 
-				SoundPlayer.Play(SoundPlayer.enums.bleep0);
+				SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 
 				if (App.game.scenario.outcome != -1)
 				{
@@ -344,14 +344,14 @@ public class PostGameStatsPanel : MonoBehaviour
 	{
 		string name;
 
-		if (App.game.gameType != Game.Type.SinglePlayer)
+		if (App.game.gameType != App.gameTypes.SP)
 		{
-			if (alliance.control == Alliance.Control.Human) name = alliance.player.name;
+			if (alliance.control == AllianceControl.type.human) name = alliance.player.name;
 			else name = Localisation.GetLocalText("pbem_ai_slot");
 		}
 		else
 		{
-			if (alliance.control == Alliance.Control.Human) name = Localisation.GetLocalText("player");
+			if (alliance.control == AllianceControl.type.human) name = Localisation.GetLocalText("player");
 			else if (alliance.IsAlliedToAlliance(App.game.scenario.playerAlliance)) name = Localisation.GetLocalText("ally");
 			else if (alliance.IsHostileToAlliance(App.game.scenario.playerAlliance)) name = Localisation.GetLocalText("enemy");
 			else name = Localisation.GetLocalText("neutral");

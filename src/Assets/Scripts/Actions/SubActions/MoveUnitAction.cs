@@ -39,7 +39,7 @@ namespace ActionsNamespace
 
         public override bool Perform(GameState gameState, bool checkVisibility, global::Alliance visibilityAlliance)
         {
-            UnitState unitState = unit.SetState(gameState);
+            UnitState unitState = (UnitState)unit.SetState(gameState);
 
             if(gameState.IsSimulated())
                 ((SimulatedGameState)gameState).InitialiseHexStateDictionary(20);
@@ -135,7 +135,7 @@ namespace ActionsNamespace
                     GameReactions.AddReactionHex(type.asw, unit, cutUnits[0].State(gameState).hex, gameState);
                 else if (GameTargetting.CanUnitAttackTargetOnHex(cutUnits[0], unit, cutUnits[0].State(gameState).hex, gameState))
                 {
-                    attackResult = ActionsNamespace.Combat.ResolveCombat(cutUnits[0], unit, cutUnits[0].State(gameState).hex, abandonedHex, true, 0, gameState);
+                    attackResult = Combat.ResolveCombat(cutUnits[0], unit, cutUnits[0].State(gameState).hex, abandonedHex, true, 0, gameState);
                     cutUnits[0].SetState(gameState).ap = 0;
                     unitState.ap = 0;
 

@@ -74,7 +74,7 @@ namespace ActionsNamespace
                 if (GameTargetting.CanUnitAttackTargetOnHex(cutUnits[0], unit, cutUnits[0].State(gameState).hex,
                     gameState))
                 {
-                    attackResult = ActionsNamespace.Combat.ResolveCombat(cutUnits[0], unit,
+                    attackResult = Combat.ResolveCombat(cutUnits[0], unit,
                         cutUnits[0].State(gameState).hex, true, gameState);
                     cutUnits[0].SetState(gameState).ap = 0;
                     unit.SetState(gameState).ap = 0;

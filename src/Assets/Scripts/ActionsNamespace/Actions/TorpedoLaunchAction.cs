@@ -58,7 +58,7 @@ namespace ActionsNamespace
                     else hidden = false;
                 }
                 List<List<int>> resultsList = Combat.ResolveCombat(unit, target, targetFirstHex, false, 1, gameState);
-                    unit.SetState(gameState).ap--;
+                    unit.SetState(gameState).ap = unit.State(gameState).ap - 1;
                     unit.SetState(gameState).steps = 0;
 
                     Map.GetAnimationControl().SetAnimationSequence(
@@ -75,7 +75,7 @@ namespace ActionsNamespace
             else
             {
                 Combat.ResolveCombat(unit, target, targetFirstHex, false, 1, gameState);
-                unit.SetState(gameState).ap--;
+                unit.SetState(gameState).ap = unit.State(gameState).ap - 1;
                 unit.SetState(gameState).steps = 0;
             }
 

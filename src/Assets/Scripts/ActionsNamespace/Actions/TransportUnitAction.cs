@@ -64,7 +64,7 @@ namespace ActionsNamespace
             GameLOS.UpdateUnitVisibility(unit, gameState);
             GameRadarLOS.UpdateUnitVisibility(unit, gameState);
 
-            unit.SetState(gameState).steps--;
+            unit.SetState(gameState).steps = unit.State(gameState).steps - 1;
 
             if (transportType.staticFire)
                 unit.SetState(gameState).ap = 0;

@@ -27,7 +27,7 @@ namespace ActionsNamespace
 
         public override List<int> ToIntList()
         {
-            var list = new List<int> {2, unitId, unitTypeId, transportTypeId};
+            var list = new List<int> {(int) id, unitId, unitTypeId, transportTypeId};
             return list;
         }
 

@@ -23,7 +23,7 @@ namespace AITasks
             pathsCutPerDest = new Dictionary<int, int>(actions.Count * 3);
             for (int ii = actions.Count - 1; ii >= 0; --ii)
             {
-                if (actions[ii].Type() == ActionIds.move_unit)
+                if (actions[ii].Type() == ActionIds.action_move)
                 {
                     var action = (MoveUnitAction)actions[ii];
                     if (action.GetUnit(gameState).CanCaptureHexes(gameState) &&
@@ -51,7 +51,7 @@ namespace AITasks
         {
             heuristic = 0;
             var improvesState = false;
-            if (action.Type() == ActionIds.move_unit)
+            if (action.Type() == ActionIds.action_move)
             {
                 var moveAction = (MoveUnitAction)action;
                 if (pathsCutPerDest.TryGetValue(moveAction.GetHex(gameState).id, out int pathsCut) &&

@@ -237,7 +237,7 @@ public class CoresPanel:MonoBehaviour
 			
 			if(GUI.Button(new Rect(posX+20,posY+694,228,40),Localisation.GetLocalText("close"), GeneralUI.instance.mainButton))
 			{
-				SoundPlayer.Play(SoundPlayer.enums.buttonCancel);
+				SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 				Hide();
 			}
 			Tooltip.Set(GUI.tooltip);

@@ -74,7 +74,7 @@ namespace ActionsNamespace
 
 		public override bool Perform(GameState gameState, bool checkVisibility, Alliance visibilityAlliance)
 		{
-			UnitState unitState = unit.SetState(gameState);
+			UnitState unitState = (UnitState)unit.SetState(gameState);
 			bool      visible   = false;
 
 			if (specialAttack == 2)

@@ -262,6 +262,36 @@ public partial class GameConstructions
 		GetBridgePositioning(hex, out shift, out angle, out variant, false);
 	}
 
+	public static void GetBridgePositioning(Hex hex, out Vector3 shift, out float angle, out int variant, bool rail)
+	{
+		int[][] sums = { new[] { 1, 8, 9 }, new[] { 2, 16, 18 }, new[] { 4, 32, 36 }, new[] { 5 }, new[] { 10 }, new[] { 20 }, new[] { 40 }, new[] { 17 }, new[] { 34 } };
+		float[] angles = { 0, 60, 120, 120, 60, 120, 180, 240, 300 };
+		int[] variants = rail ? new[] { 0, 0, 0, 1, 1, 1, 1, 1, 1 } : new[] { 0, 0, 0, 2, 3, 3, 1, 3, 3 };
+		Vector3[] shifts = rail
+			? new[] { new Vector3(0.065f, 0f, 0f), new Vector3(0.04f, 0f, -0.045f), new Vector3(-0.04f, 0f, -0.045f), new Vector3(0.055f, 0f, -0.11f), new Vector3(0.06f, 0f, -0.02f), new Vector3(0f, 0f, -0.07f), new Vector3(0.06f, 0f, -0.11f), new Vector3(0.055f, 0f, -0.03f), new Vector3(0f, 0f, -0.07f) }
+			: new[] { new Vector3(-0.065f, 0f, 0f), new Vector3(-0.04f, 0f, 0.045f), new Vector3(0.04f, 0f, 0.045f), new Vector3(-0.055f, 0f, 0.07f), new Vector3(-0.06f, 0f, 0.02f), new Vector3(0f, 0f, 0.07f), new Vector3(-0.06f, 0f, 0.08f), new Vector3(-0.055f, 0f, 0.03f), new Vector3(0f, 0f, 0.07f) };
+		int sum = 0;
+		for (int i = 0; i < 6; i++)
+		{
+			if (rail ? hex.rails[i] : hex.roads[i])
+			{
+				sum += (int)Mathf.Pow(2, i);
+			}
+		}
+		shift = Vector3.zero;
+		angle = 0;
+		variant = 0;
+		for (int k = 0; k < sums.Length; k++)
+		{
+			if (System.Array.IndexOf(sums[k], sum) >= 0)
+			{
+				shift = shifts[k];
+				angle = angles[k];
+				variant = variants[k];
+			}
+		}
+	}
+
 	public static GameObject CreateConstructionObject(Construction construction)
 	{
 		string type = construction.type.name + "_" + construction.variation;

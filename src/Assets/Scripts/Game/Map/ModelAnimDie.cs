@@ -72,9 +72,9 @@ public class ModelAnimDie : ModelAnimRunner
 		else if (unit.unitTypeOnDeath.uClass.mines)
 		{
 			if (unit.unitTypeOnDeath.category.id == 0)
-				App.map.effectManager.PlayEffect("LandMines", unit.visuals.transform.position);
+				App.map.effectManager.PlayEffect("LandMines", unit.visuals.transform.position, null);
 			else
-				App.map.effectManager.PlayEffect("NavalMines", unit.visuals.transform.position);
+				App.map.effectManager.PlayEffect("NavalMines", unit.visuals.transform.position, null);
 			actionStep = 3;
 		}
 		else if (unit.unitTypeOnDeath.category.IsCategory(App.categories.naval))

@@ -4,6 +4,8 @@ using UnityEngine;
 
 public class Unit
 {
+	public enum type { ground, air }
+
 	public int id;
 
 	public Faction faction;
@@ -163,7 +165,7 @@ public class Unit
 		{
 			if (!App.game.scenario.State(gameState).deployPhase)
 			{
-				unit2.SetState(gameState).ap--;
+				unit2.SetState(gameState).ap = unit2.State(gameState).ap - 1;
 				if (State(gameState).fuel > 0)
 				{
 					SetState(gameState).fuel = GameSupply.GetMaxFuel(this, gameState) + 1;
@@ -204,7 +206,7 @@ public class Unit
 		{
 			if (!App.game.scenario.State(gameState).deployPhase)
 			{
-				unit.SetState(gameState).ap--;
+				unit.SetState(gameState).ap = unit.State(gameState).ap - 1;
 				if (State(gameState).fuel > 0)
 				{
 					SetState(gameState).fuel = GameSupply.GetMaxFuel(this, gameState) + 1;
@@ -387,8 +389,8 @@ public class Unit
 		{
 			return;
 		}
-		SetState(gameState).wounds += lightDamage;
-		SetState(gameState).strength -= damage;
+		SetState(gameState).wounds = State(gameState).wounds + lightDamage;
+		SetState(gameState).strength = State(gameState).strength - damage;
 		if (State(gameState).strength <= 0)
 		{
 			SetState(gameState).strength = 0;

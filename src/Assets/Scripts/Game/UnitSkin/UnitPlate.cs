@@ -294,7 +294,7 @@ public class UnitPlate : MonoBehaviour {
     }
 
 	bool DisplayFuel() {
-		if(unit.state.unitType.category.id == (int)GameData.unitCategoryType.sea) {
+		if(unit.state.unitType.category.id == (int)App.categories.naval) {
 			return true;
 		}
 		if(GameSupply.GetMaxFuel(unit, App.game.actualGameState) != 0) {
@@ -475,7 +475,7 @@ public class UnitPlate : MonoBehaviour {
     }
 
     void SetSupplyIconMaterial() {
-        if(unit.state.unitType.category.id == (int)GameData.unitCategoryType.sea || GameSupply.GetMaxFuel(unit, App.game.actualGameState) != 0) {
+        if(unit.state.unitType.category.id == (int)App.categories.naval || GameSupply.GetMaxFuel(unit, App.game.actualGameState) != 0) {
 
             if(unit.faction.alliance.IsAlliedToAlliance(App.game.scenario.playerAlliance) || App.developer) {
                 icons[SUPPLY].GetComponent<Renderer>().sharedMaterial = App.map.plateStrengthMaterial;
@@ -502,8 +502,8 @@ public class UnitPlate : MonoBehaviour {
         UnitType displayType = unit.state.unitType;
         if (displayType.transportNaval) displayType = unit.state.originalType;
 
-        if (displayType.category.id == (int)GameData.unitCategoryType.air) { x = 0.5f; }
-        if (displayType.category.id == (int)GameData.unitCategoryType.sea) { y = 0.5f; }
+        if (displayType.category.id == (int)App.categories.air) { x = 0.5f; }
+        if (displayType.category.id == (int)App.categories.naval) { y = 0.5f; }
 
         icons[NATION].GetComponent<Renderer>().material.mainTexture = GeneralUI.supplyCategoryIcons;
 		icons[NATION].GetComponent<MeshFilter>().mesh.uv = new Vector2[]{new Vector2(x, y), new Vector2(x + 0.5f, y), new Vector2(x, y - 0.5f), new Vector2(x + 0.5f, y - 0.5f)};

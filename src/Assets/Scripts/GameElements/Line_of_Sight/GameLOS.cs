@@ -179,10 +179,10 @@ public class GameLOS
         if (!gameState.IsSimulated() || alliance.id != App.game.scenario.State(gameState).currentAlliance.id)
         {
             GameTrueLOS.TrueLOS(decreaseHex, decreaseUnitType.GetLOS(gameState),
-                decreaseUnitType.category.id, alliance, gameState, true);
+                decreaseUnitType.category.id, alliance, gameState, true, false);
         }
         GameTrueLOS.TrueLOS(increaseHex, increaseUnitType.GetLOS(gameState),
-            increaseUnitType.category.id, alliance, gameState);
+            increaseUnitType.category.id, alliance, gameState, false, false);
 
         GameRadarLOS.FoWChange(increaseHex, decreaseHex, unit, increaseUnitType, decreaseUnitType,
             alliance, gameState);
@@ -195,7 +195,7 @@ public class GameLOS
         if (!gameState.IsSimulated() || unit.alliance.id != App.game.scenario.State(gameState).currentAlliance.id)
         {
             GameTrueLOS.TrueLOS(path[0], decreaseUnitType.GetLOS(gameState),
-                decreaseUnitType.category.id, unit.alliance, gameState, true);
+                decreaseUnitType.category.id, unit.alliance, gameState, true, false);
         }
 
         // intermediate nodes LoS - halved for air units
@@ -212,7 +212,7 @@ public class GameLOS
 
         // last node's LoS
         GameTrueLOS.TrueLOS(path[path.Count - 1], increaseUnitType.GetLOS(gameState),
-            increaseUnitType.category.id, unit.alliance, gameState);
+            increaseUnitType.category.id, unit.alliance, gameState, false, false);
 
         GameRadarLOS.LoSAlongPath(path, unit, increaseUnitType, decreaseUnitType, gameState);
     }
@@ -249,7 +249,7 @@ public class GameLOS
     public static void TrueLoSVisibilityDecreaseArea(Hex hex, Unit unit, Alliance alliance, GameState gameState)
     {
         GameTrueLOS.TrueLOS(hex, unit.State(gameState).unitType.GetLOS(gameState),
-            unit.State(gameState).unitType.category.id, alliance, gameState, true);
+            unit.State(gameState).unitType.category.id, alliance, gameState, true, false);
     }
 
     public static void VisibilityIncrease(Hex hex, Alliance alliance, GameState gameState)
@@ -270,7 +270,7 @@ public class GameLOS
         if (!gameState.IsSimulated() || alliance.id != App.game.scenario.State(gameState).currentAlliance.id)
         {
             GameTrueLOS.TrueLOS(hex, unit.State(gameState).unitType.GetLOS(gameState),
-                unit.State(gameState).unitType.category.id, alliance, gameState);
+                unit.State(gameState).unitType.category.id, alliance, gameState, false, false);
         }
     }
 
@@ -483,7 +483,7 @@ public class GameLOS
             {
                 return false;
             }
-            return GameCrapCode.TrueLOS(unit.State(gameState).hex, target.State(gameState).hex,
+            return GameTrueLOS.TrueLOS(unit.State(gameState).hex, target.State(gameState).hex,
                 unitUnitType.GetLOS(gameState), unitUnitType.category.id, gameState);
         }
         return false;

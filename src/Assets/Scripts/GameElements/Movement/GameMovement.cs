@@ -4,6 +4,11 @@ using UnityEngine;
 
 public class GameMovement
 {
+    public enum MovementTypes
+    {
+        land
+    }
+
     private const int damagedShipMovementPercentage = 70;
     public static void Init()
     {

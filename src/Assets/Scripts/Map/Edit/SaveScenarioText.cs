@@ -84,7 +84,7 @@ public class SaveScenarioText
 		{
 			foreach (TriggerEffect effect in trigger.effects)
 			{
-				if (effect.type==TriggerEffect.types.spawnUnit)
+				if (effect.type==TriggerEffectType.SpawnUnit)
 				{
 					string id = "spawn_name_"+effect.id;
 					if (Localisation.scenarioDict.ContainsKey(id))
@@ -102,7 +102,7 @@ public class SaveScenarioText
 		{
 			foreach (TriggerEffect effect in trigger.effects)
 			{
-				if (effect.type==TriggerEffect.types.event1)
+				if (effect.type==TriggerEffectType.EventPopup)
 				{
 					string id = "event_trigger_"+trigger.id+"_"+effect.id+"_title";
 					id = id+" = "+LineBreakReplace(Localisation.GetLocalScenarioText(id));
@@ -111,7 +111,7 @@ public class SaveScenarioText
 					id = id+" = "+LineBreakReplace(Localisation.GetLocalScenarioText(id));
 					writer.WriteLine(id);
 				}
-				else if (effect.type==TriggerEffect.types.dialog)
+				else if (effect.type==TriggerEffectType.DialogPopup)
 				{
 					string id = "dialog_trigger_"+trigger.id+"_"+effect.id+"_title";
 					id = id+" = "+LineBreakReplace(Localisation.GetLocalScenarioText(id));

@@ -239,7 +239,7 @@ public class TE_UnitStatus : TriggerEffect
 		panel.effectContentHeight += 60;
 		if (ints[0] == -1)
 		{
-			Alliance allianceById = App.game.scenario.GetAllianceById(ints[8]);
+			Alliance allianceById = App.game.scenario.GetAllianceById(ints[9]);
 			if (allianceById == null || allianceById.control == AllianceControl.type.ai)
 			{
 				panel.AITeamSelect(0, 30, this, 5);
@@ -254,7 +254,7 @@ public class TE_UnitStatus : TriggerEffect
 			});
 			panel.effectContentHeight += 60;
 			GUI.Label(new Rect(0f, panel.effectContentHeight, 240f, 30f), Localisation.GetLocalText("editor_owner"), GeneralUI.editorUI.settingsPanel.textStyle);
-			panel.effectContentHeight += panel.OwnerSelect(0, panel.effectContentHeight + 30, this, 3, alwaysVisible: true, 8) + 60;
+			panel.effectContentHeight += panel.OwnerSelect(0, panel.effectContentHeight + 30, this, 3, hasInvert: true, 8) + 60;
 			panel.CheckBox(0, panel.effectContentHeight, this, 11, Localisation.GetLocalText("editor_core_units"));
 			panel.effectContentHeight += 60;
 			GUI.Label(new Rect(0f, panel.effectContentHeight, 240f, 30f), Localisation.GetLocalText("editor_unit_definition"), GeneralUI.editorUI.settingsPanel.textStyle);

@@ -13,8 +13,8 @@ public class MultiplayerPanel : MonoBehaviour
 	int                         hovered = -1;
 	int                         prevHovered = -1;
 
-	string[]					titles = new string[] {"option_hotseat", "option_online"};
-	string[]					descrs = new string[] {"option_hotseat_descr", "option_online_descr"};
+	string[]					titles = new string[] {"option_hotseat", "option_online", "option_tcp"};
+	string[]					descrs = new string[] {"option_hotseat_descr", "option_online_descr", "option_tcp_descr"};
 
 	public void Show()
 	{
@@ -47,7 +47,7 @@ public class MultiplayerPanel : MonoBehaviour
 		prevHovered = hovered;
 		hovered = -1;
 
-		for (int a = 0; a < 2; a++)
+		for (int a = 0; a < titles.Length; a++)
 		{
 			if (GeneralUI.mouseX > posX + 42 + 320*a && GeneralUI.mouseX < posX + 342 + 320*a &&
 				 GeneralUI.mouseY > posY + 82 && GeneralUI.mouseY < posY + 452)

@@ -4,11 +4,13 @@ using System;
 
 public class PbemGame
 {
+	public enum types { MATCH, CHALLENGE }
+
 	public string		mod = string.Empty;
 	public int			invited = -1;
 	public DateTime		date = new DateTime();
 	public DateTime		changed = new DateTime();
-	public int			type;
+	public types		type;
 	public int			challengeId;
 	public int			instanceId;
 	public string		name;

@@ -208,7 +208,7 @@ public class ScenarioPanel : MonoBehaviour
 				if (selectedGame.scenario.allowFreeDeployment){ Settings.useFreeDeployment = GUI.Toggle(new Rect(posX+50, posY+625, 200, 25), Settings.useFreeDeployment, new GUIContent(Localisation.GetLocalText("free_deployment"), "tooltip_free_deployment"), GeneralUI.instance.paperCheckBox); }
 				
 				if (GUI.Button(new Rect(posX+762, posY+694, 228, 40), Localisation.GetLocalText("launch"), GeneralUI.instance.mainButton)){
-					SoundPlayer.Play(SoundPlayer.enums.uiConfirm);
+					SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 					Load();
 				}
 			}
@@ -225,7 +225,7 @@ public class ScenarioPanel : MonoBehaviour
             string path = stream.ReadLine();
 			Game game = new Game(path, rootFolder);
 			Files.LoadHeader(game);
-			if (game.gameType == Game.types.scenarioGame){
+			if (game.gameType == App.gameTypes.SP){
 				game.official = true;
 				
 				int slot = -1;
@@ -265,7 +265,7 @@ public class ScenarioPanel : MonoBehaviour
 					Game game = new Game(scenarioPath, filepath, rootFolder);
 					Files.LoadHeader(game);
 					
-					if (game.gameType == Game.types.scenarioGame){
+					if (game.gameType == App.gameTypes.SP){
 						
 						game.official = true;
 						games[slot].Add(game);
@@ -288,7 +288,7 @@ public class ScenarioPanel : MonoBehaviour
 					if (File.Exists(docsFolder + "Scenarios/" + dir.Name + "/scenario" + App.extensionScenario)){
 						Game game = new Game(dir.Name, "Scenarios/", docsFolder);
 						Files.LoadHeader(game);
-						if (game.gameType == Game.types.scenarioGame){
+						if (game.gameType == App.gameTypes.SP){
 							games[0].Add(game);
 							localNames[0].Add(Files.scenarioName);
 						}

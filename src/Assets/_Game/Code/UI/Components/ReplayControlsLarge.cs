@@ -122,14 +122,14 @@ public class ReplayControlsLarge:MonoBehaviour
 
       if(GUI.Button(new Rect(posX+GeneralUI.gameUI.centerWidth/2-105,posY+30,70,70),new GUIContent(GeneralUI.emptyString,"tooltip_replay_rewind"),buttonRewind) )
       {
-        SoundPlayer.Play(SoundPlayer.Clicks.invalid );
+        SoundPlayer.Play(SoundPlayer.enums.buttonMain );
         Replay.Restart();
       }
       if( Replay.mode==Replay.modes.playback )
       {
         if(GUI.Button(new Rect(posX+GeneralUI.gameUI.centerWidth/2-29,posY+30,70,70),new GUIContent(GeneralUI.emptyString,"tooltip_replay_pause"),buttonPause) )
         {
-          SoundPlayer.Play(SoundPlayer.Clicks.invalid );
+          SoundPlayer.Play(SoundPlayer.enums.buttonMain );
           Replay.Pause();
         }
       }
@@ -140,7 +140,7 @@ public class ReplayControlsLarge:MonoBehaviour
       {
         if(GUI.Button(new Rect(posX+GeneralUI.gameUI.centerWidth/2+47,posY+30,70,70),new GUIContent(GeneralUI.emptyString,"tooltip_replay_play"),buttonPlay) )
         {
-          SoundPlayer.Play(SoundPlayer.Clicks.invalid );
+          SoundPlayer.Play(SoundPlayer.enums.buttonMain );
           Replay.Play();
         }
       }
@@ -149,14 +149,14 @@ public class ReplayControlsLarge:MonoBehaviour
 
       if(GUI.Button(new Rect(posX+GeneralUI.gameUI.centerWidth/2+123,posY+30,70,70),new GUIContent(GeneralUI.emptyString,"tooltip_replay_next"),buttonNext) )
       {
-        SoundPlayer.Play(SoundPlayer.Clicks.invalid );
+        SoundPlayer.Play(SoundPlayer.enums.buttonMain );
         Replay.PlaybackNext();
       }
       if(mode==modes.recording)
       {
         if(GUI.Button(new Rect(posX+GeneralUI.gameUI.centerWidth/2+199,posY+30,70,70),new GUIContent(GeneralUI.emptyString,"tooltip_replay_take_control"),buttonSkip) )
         {
-          SoundPlayer.Play(SoundPlayer.Clicks.invalid );
+          SoundPlayer.Play(SoundPlayer.enums.buttonMain );
           Replay.Pause();
 
           GeneralUI.popupDialog.Show("replay_take_control_title","replay_take_control_text",GeneralUI.emptyString,
@@ -218,19 +218,19 @@ public class ReplayControlsLarge:MonoBehaviour
   {
     if(GUI.Button(new Rect(posX-261+79,posY+34,64,64),new GUIContent(GeneralUI.emptyString,"tooltip_replay_toggle_camera"),buttonFocus[Recording.focusActions?0:1]) )
     {
-      SoundPlayer.Play(SoundPlayer.Clicks.invalid );
+      SoundPlayer.Play(SoundPlayer.enums.buttonMain );
       Recording.ToggleCameraFocus();
     }
     
     if(GUI.Button(new Rect(posX-261,posY+34+76,64,64),new GUIContent(GeneralUI.emptyString,"tooltip_replay_toggle_events"),buttonEvents[Recording.showEvents?0:1]) )
     {
-      SoundPlayer.Play(SoundPlayer.Clicks.invalid );
+      SoundPlayer.Play(SoundPlayer.enums.buttonMain );
       Recording.ToggleShowEvents();
     }
     
     if(GUI.Button(new Rect(posX-261+79,posY+34+76,64,64),new GUIContent(GeneralUI.emptyString,"tooltip_replay_toggle_turns"),buttonTurns[Recording.showTurns?0:1]) )
     {
-      SoundPlayer.Play(SoundPlayer.Clicks.invalid );
+      SoundPlayer.Play(SoundPlayer.enums.buttonMain );
       Recording.ToggleShowTurns();
     }
   }

@@ -140,8 +140,8 @@ public class Map3DGenerator : MonoBehaviour
 			overlayRails.mainTexture = Memory.LoadOverlayTexture("Graphics/Terrain/Default" + "/Overlays/" + "rail.tga",true,false,true, 5);
 		}
 
-		overlayRoadsAlpha = Memory.LoadOverlayTexture("Graphics/Terrain/Masks/" + "road_mask.tga");
-		overlayRailsAlpha = Memory.LoadOverlayTexture("Graphics/Terrain/Masks/" + "rail_mask.tga");
+		overlayRoadsAlpha = Memory.LoadOverlayTexture("Graphics/Terrain/Masks/" + "road_mask.tga", false, true, false, 1);
+		overlayRailsAlpha = Memory.LoadOverlayTexture("Graphics/Terrain/Masks/" + "rail_mask.tga", false, true, false, 1);
 		TerrainTypeData.Init();
 
 		//Terrainmap heights
@@ -560,7 +560,7 @@ public class Map3DGenerator : MonoBehaviour
 				if (unit.IsDeployed())
 				{
 					unit.visuals.visualStyle.AdjustHeightToTerrain();
-					if (!Settings.enableCounters && unit.state.unitType.category.id == (int)Category.Aircraft)
+					if (!Settings.enableCounters && unit.state.unitType.category.id == (int)App.categories.air)
 					{
 						Transform shadow = unit.visuals.models.modelId[0].transform.Find("shadow");
 						if (shadow != null)

@@ -19,7 +19,7 @@ public class TE_DialogPopup : TriggerEffect
 
 	public override void Execute(Trigger parent)
 	{
-		if (!App.game.scenario.state.currentAlliance.IsPlayerAlliance() && Replay.mode == ReplayMode.None)
+		if (!App.game.scenario.state.currentAlliance.IsPlayerAlliance() && Replay.mode == Replay.modes.inactive)
 		{
 			Debug.Log("Ignoring Dialog Popup because it is another player's turn");
 			return;

@@ -49,7 +49,7 @@ public class ModelAnimIdle : ModelAnimRunner
 
         if (unitType.idleEffect != null)
         {
-            this.App.map.effectManager.StartEffectSequencePlayer(unitType.idleEffect, models.controlPoints, new System.Collections.Generic.List<int> { this.unit.id });
+            App.map.effectManager.StartEffectSequencePlayer(unitType.idleEffect, models.controlPoints, new System.Collections.Generic.List<int> { this.unit.id });
         }
 
         actionStep = 1;

@@ -48,23 +48,23 @@ public class ModelAnimKamikaze : ModelAnimRunner
     void Setup()
     {
         currentHex = unit.state.prevHex;
-        targetHex = this.Map.GetHexById(unit.visuals.animations.data[0]);
-        targetUnit = this.App.game.scenario.GetUnitById(unit.visuals.animations.data[1], this.App.game.actualGameState);
+        targetHex = Map.GetHexById(unit.visuals.animations.data[0]);
+        targetUnit = App.game.scenario.GetUnitById(unit.visuals.animations.data[1], App.game.actualGameState);
 
         if (targetUnit != null)
             damageDone = Combat.GetVisualDamage(targetUnit, unit.visuals.animations.data[2]);
         else
             damageDone = unit.visuals.animations.data[2];
 
-        this.App.map.effectManager.StartEffectSequencePlayer(unit.unitTypeOnDeath.weaponEffect, models.controlPoints, new System.Collections.Generic.List<int> { this.unit.id, unit.State(this.App.game.actualGameState).hex.id, targetUnit.id, targetHex.id, damageDone });
+        App.map.effectManager.StartEffectSequencePlayer(unit.unitTypeOnDeath.weaponEffect, models.controlPoints, new System.Collections.Generic.List<int> { this.unit.id, unit.State(App.game.actualGameState).hex.id, targetUnit.id, targetHex.id, damageDone });
 
         unit.visuals.HidePlates();
         targetUnit.visuals.ShowPlates();
 
         //make city plate, if any, empty
-        if (this.App.map.cityPlateManager.HasCityPlateAndEmpty(currentHex))
+        if (App.map.cityPlateManager.HasCityPlateAndEmpty(currentHex))
         {
-            this.App.map.cityPlateManager.GetCityPlate(currentHex).PrepareFade(1);
+            App.map.cityPlateManager.GetCityPlate(currentHex).PrepareFade(1);
         }
 
         Transform shadow = models.modelId[0].transform.Find("shadow");
@@ -130,15 +130,15 @@ public class ModelAnimKamikaze : ModelAnimRunner
         {
             if (unit.state.unitType.category.id == 0)
             {
-                this.App.map.effectManager.PlayEffect("VehicleExplosion", gameObj.transform, new System.Collections.Generic.List<int> { });
+                App.map.effectManager.PlayEffect("VehicleExplosion", gameObj.transform, new System.Collections.Generic.List<int> { });
             }
             else if (unit.state.unitType.category.id == 1)
             {
-                this.App.map.effectManager.PlayEffect("NavalMineExplosion", gameObj.transform, new System.Collections.Generic.List<int> { });
+                App.map.effectManager.PlayEffect("NavalMineExplosion", gameObj.transform, new System.Collections.Generic.List<int> { });
             }
             else
             { // Visuals for the destroyed object and direct hit
-                this.App.map.effectManager.PlayEffect("KamikazeExplosion", models.modelId[0].transform, new System.Collections.Generic.List<int> { });
+                App.map.effectManager.PlayEffect("KamikazeExplosion", models.modelId[0].transform, new System.Collections.Generic.List<int> { });
             }
         }
         actionStep = 3;

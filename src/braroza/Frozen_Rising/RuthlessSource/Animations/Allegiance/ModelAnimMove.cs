@@ -50,16 +50,16 @@ public class ModelAnimMove : ModelAnimRunner
     {
         foreach (int i in unit.visuals.animations.data)
         {
-            path.Add(this.Map.GetHexById(i));
+            path.Add(Map.GetHexById(i));
         }
 
         unit.visuals.transform.position = path[0].position;
 
-        if (GameLOS.CanUnitBeSeenOnHex(unit, path[0], this.App.game.scenario.playerAlliance, this.App.game.actualGameState))
+        if (GameLOS.CanUnitBeSeenOnHex(unit, path[0], App.game.scenario.playerAlliance, App.game.actualGameState))
         {
             unit.visuals.SetAlpha(1);
         }
-        else if (GameRadarLOS.CanUnitBeSeenOnHex(unit, path[0], this.App.game.scenario.playerAlliance, this.App.game.actualGameState))
+        else if (GameRadarLOS.CanUnitBeSeenOnHex(unit, path[0], App.game.scenario.playerAlliance, App.game.actualGameState))
         {
             if (unit.visuals.blip != null)
             {
@@ -68,7 +68,7 @@ public class ModelAnimMove : ModelAnimRunner
         }
 
         originUnit = path[0].state.units[(1 - unit.state.unitType.field)];
-        if ((originUnit != null) && GameLOS.IsUnitVisible(originUnit, this.App.game.scenario.playerAlliance, this.App.game.actualGameState))
+        if ((originUnit != null) && GameLOS.IsUnitVisible(originUnit, App.game.scenario.playerAlliance, App.game.actualGameState))
         {
             originUnit.visuals.FadePlate(1, 1f);
         }
@@ -77,9 +77,9 @@ public class ModelAnimMove : ModelAnimRunner
             originUnit = null;
         }
 
-        if (this.App.map.cityPlateManager.HasCityPlateAndEmpty(path[0]))
+        if (App.map.cityPlateManager.HasCityPlateAndEmpty(path[0]))
         {
-            this.App.map.cityPlateManager.GetCityPlate(path[0]).PrepareFade(1);
+            App.map.cityPlateManager.GetCityPlate(path[0]).PrepareFade(1);
         }
 
         path.RemoveAt(0);
@@ -90,9 +90,9 @@ public class ModelAnimMove : ModelAnimRunner
         moveEnd = transform.position - (transform.position - nextHexPos) / 2;
         moveTime = 0.5f;
 
-        if (unit.State(this.App.game.actualGameState).unitType.category.IsCategory(App.categories.air))
+        if (unit.State(App.game.actualGameState).unitType.category.IsCategory(App.categories.air))
         {
-            prevDirection = unit.State(this.App.game.actualGameState).prevHex.GetHexDirection(path[0]);
+            prevDirection = unit.State(App.game.actualGameState).prevHex.GetHexDirection(path[0]);
         }
 
         if (unit.state.prevHex.x < unit.state.hex.x)
@@ -106,7 +106,7 @@ public class ModelAnimMove : ModelAnimRunner
 
         destinationUnit = path[path.Count - 1].state.units[(1 - unit.state.unitType.field)];
 
-        if ((destinationUnit != null) && !GameLOS.IsUnitVisible(destinationUnit, this.App.game.scenario.playerAlliance, this.App.game.actualGameState))
+        if ((destinationUnit != null) && !GameLOS.IsUnitVisible(destinationUnit, App.game.scenario.playerAlliance, App.game.actualGameState))
         {
             destinationUnit = null;
         }
@@ -117,11 +117,11 @@ public class ModelAnimMove : ModelAnimRunner
 
         for (int i = 0; i < path.Count; i++)
         { // see if any part of the move is seen by player, and, if so, start moveEffect
-            if (GameLOS.CanUnitBeSeenOnHex(unit, path[i], this.App.game.scenario.playerAlliance, this.App.game.actualGameState))
+            if (GameLOS.CanUnitBeSeenOnHex(unit, path[i], App.game.scenario.playerAlliance, App.game.actualGameState))
             {
-                if (unit.State(this.App.game.actualGameState).unitType.moveEffect != null)
+                if (unit.State(App.game.actualGameState).unitType.moveEffect != null)
                 {
-                    effectPlayers.Add(this.App.map.effectManager.StartEffectSequencePlayer(unit.State(this.App.game.actualGameState).unitType.moveEffect, models.controlPoints, new System.Collections.Generic.List<int> { this.unit.id }));
+                    effectPlayers.Add(App.map.effectManager.StartEffectSequencePlayer(unit.State(App.game.actualGameState).unitType.moveEffect, models.controlPoints, new System.Collections.Generic.List<int> { this.unit.id }));
                 }
                 break;
             }
@@ -179,7 +179,7 @@ public class ModelAnimMove : ModelAnimRunner
                     moveStart = moveEnd;
                     moveEnd = currentHexPos - (currentHexPos - nextHexPos) / 2;
 
-                    if (unit.State(this.App.game.actualGameState).unitType.category.IsCategory(App.categories.air))
+                    if (unit.State(App.game.actualGameState).unitType.category.IsCategory(App.categories.air))
                     {
                         int direction = currentHex.GetHexDirection(path[1]);
                         if (direction == prevDirection)
@@ -209,28 +209,28 @@ public class ModelAnimMove : ModelAnimRunner
 
                 if (path.Count <= 2)
                 {
-                    if ((GameLOS.IsUnitVisible(unit, this.App.game.scenario.playerAlliance, this.App.game.actualGameState)) && (destinationUnit != null) && (destinationUnit.visuals.animations.sequenceId == destinationUnitSequenceId))
+                    if ((GameLOS.IsUnitVisible(unit, App.game.scenario.playerAlliance, App.game.actualGameState)) && (destinationUnit != null) && (destinationUnit.visuals.animations.sequenceId == destinationUnitSequenceId))
                     {
                         destinationUnit.visuals.FadePlate(-1, 3 * (3 - path.Count));
                     }
 
-                    if (this.App.map.cityPlateManager.HasCityPlate(path[path.Count - 1]))
+                    if (App.map.cityPlateManager.HasCityPlate(path[path.Count - 1]))
                     {
-                        if (path[path.Count - 1].state.IsVisible(this.App.game.scenario.playerAlliance))
+                        if (path[path.Count - 1].state.IsVisible(App.game.scenario.playerAlliance))
                         {
-                            this.App.map.cityPlateManager.GetCityPlate(path[path.Count - 1]).PrepareFade(-1);
+                            App.map.cityPlateManager.GetCityPlate(path[path.Count - 1]).PrepareFade(-1);
                         }
                     }
                 }
 
                 path.RemoveAt(0);
 
-                if (GameLOS.CanUnitBeSeenOnHex(unit, currentHex, this.App.game.scenario.playerAlliance, this.App.game.actualGameState, true))
+                if (GameLOS.CanUnitBeSeenOnHex(unit, currentHex, App.game.scenario.playerAlliance, App.game.actualGameState, true))
                 {
                     unit.visuals.Fade(1, (3f + 3f * (Settings.GetUnitAnimSpeed() - 0.5f)));
                     if (Settings.unitGlow == 1)
                     {
-                        if (currentHex.GetTerrainTypeStats(this.App.game.actualGameState).glow || ((currentHex.decorations.Count > 0) && currentHex.decorations[0].type.glow))
+                        if (currentHex.GetTerrainTypeStats(App.game.actualGameState).glow || ((currentHex.decorations.Count > 0) && currentHex.decorations[0].type.glow))
                         {
                             for (int i = 0; i < models.modelId.Count; i++)
                             {
@@ -254,7 +254,7 @@ public class ModelAnimMove : ModelAnimRunner
                 {
                     if (unit.visuals.blip)
                     {
-                        if (GameRadarLOS.IsHexVisible(currentHex, this.App.game.scenario.playerAlliance, this.App.game.actualGameState))
+                        if (GameRadarLOS.IsHexVisible(currentHex, App.game.scenario.playerAlliance, App.game.actualGameState))
                         {
                             unit.visuals.blip.FadeIn();
                         }
@@ -297,7 +297,7 @@ public class ModelAnimMove : ModelAnimRunner
             else
             {
                 float turn = 0;
-                if (unit.State(this.App.game.actualGameState).unitType.category.IsCategory(App.categories.air) && (turnDir != 0))
+                if (unit.State(App.game.actualGameState).unitType.category.IsCategory(App.categories.air) && (turnDir != 0))
                 {
                     turn = turnDir * 20 * (1 - Mathf.Abs(moveTime * 2 - 1));
                 }
@@ -305,14 +305,14 @@ public class ModelAnimMove : ModelAnimRunner
                 Quaternion rotation = Quaternion.Euler(0, 90 - angle, turn);
                 for (int i = 0; i < models.modelId.Count; i++)
                 {
-                    if (unit.State(this.App.game.actualGameState).unitType.category.IsCategory(App.categories.air))
+                    if (unit.State(App.game.actualGameState).unitType.category.IsCategory(App.categories.air))
                     {
                         models.modelId[i].transform.Rotate(new Vector3(-15, 0, 0), Space.Self);
                     }
 
                     models.modelId[i].transform.rotation = rotation;
 
-                    if (unit.State(this.App.game.actualGameState).unitType.category.IsCategory(App.categories.air))
+                    if (unit.State(App.game.actualGameState).unitType.category.IsCategory(App.categories.air))
                     {
                         models.modelId[i].transform.Rotate(new Vector3(15, 0, 0), Space.Self);
                     }
@@ -340,7 +340,7 @@ public class ModelAnimMove : ModelAnimRunner
 
         if (unit.visuals.models.modelId.Count > 1)
         {
-            if (this.App.map.modes.IsWorldMode())
+            if (App.map.modes.IsWorldMode())
             {
                 for (int i = 0; i < models.modelId.Count; i++)
                 {

@@ -60,7 +60,7 @@ public class ModelAnimOutOfFuel : ModelAnimRunner
 
         if (hasPulseJet == false)
         {
-            this.App.map.effectManager.PlayEffect("OutOfFuel", models.modelId[0].transform, new System.Collections.Generic.List<int> { });
+            App.map.effectManager.PlayEffect("OutOfFuel", models.modelId[0].transform, new System.Collections.Generic.List<int> { });
         }
 
         Transform shadow = models.modelId[0].transform.Find("shadow");
@@ -75,9 +75,9 @@ public class ModelAnimOutOfFuel : ModelAnimRunner
             }
         }
 
-        if (this.App.map.cityPlateManager.HasCityPlateAndEmpty(hex))
+        if (App.map.cityPlateManager.HasCityPlateAndEmpty(hex))
         {
-            this.App.map.cityPlateManager.GetCityPlate(hex).PrepareFade(1);
+            App.map.cityPlateManager.GetCityPlate(hex).PrepareFade(1);
         }
 
         spin = UnityEngine.Random.Range(-3, 3);
@@ -96,17 +96,17 @@ public class ModelAnimOutOfFuel : ModelAnimRunner
             gameObj.transform.localScale = gameObj.transform.localScale - Vector3.one * 0.05f * Time.deltaTime;
         }
 
-        if (this.App.map.modes.IsWorldMode())
+        if (App.map.modes.IsWorldMode())
         {
             if (Map.GetTerrainHeight(models.modelId[0].transform.position) < -0.01f)
             {
-                if (models.modelId[0].transform.position.y <= -0.01f && hex.GetTerrainType().IsUnfrozenWater(this.App.game.actualGameState))
+                if (models.modelId[0].transform.position.y <= -0.01f && hex.GetTerrainType().IsUnfrozenWater(App.game.actualGameState))
                 {
-                    this.App.map.effectManager.PlayEffect("WaterSplash", models.modelId[0].transform.position, new System.Collections.Generic.List<int> { });
+                    App.map.effectManager.PlayEffect("WaterSplash", models.modelId[0].transform.position, new System.Collections.Generic.List<int> { });
                     terrainHeight = Map.GetTerrainHeight(models.modelId[0].transform.position); //prevents a bug (if the unit was a flying boat)
                     foreach (Material mat in models.materials)
                     {
-                        mat.shader = this.App.map.shaderUnitAirWater;
+                        mat.shader = App.map.shaderUnitAirWater;
                     }
                     actionStep = 2;
                     return;
@@ -119,11 +119,11 @@ public class ModelAnimOutOfFuel : ModelAnimRunner
             //Change of material to use destroyed vehicle textures
             foreach (Material mat in models.materials)
             {
-                mat.mainTexture = LoadAsset.ModLoadTexture("Units/Textures/Destroyed/" + mat.mainTexture.name + ".tga", true);
+                mat.mainTexture = LoadAsset.ModLoadTexture("Units/Textures/Destroyed/" + mat.mainTexture.name + ".tga", true, false);
             }
 
-            this.App.map.effectManager.PlayEffect("VehicleBurning", models.modelId[0].transform, new System.Collections.Generic.List<int> { });
-            this.App.map.effectManager.PlayEffect("VehicleExplosion", models.modelId[0].transform, new System.Collections.Generic.List<int> { });
+            App.map.effectManager.PlayEffect("VehicleBurning", models.modelId[0].transform, new System.Collections.Generic.List<int> { });
+            App.map.effectManager.PlayEffect("VehicleExplosion", models.modelId[0].transform, new System.Collections.Generic.List<int> { });
 
             actionStep = 4;
         }
@@ -139,7 +139,7 @@ public class ModelAnimOutOfFuel : ModelAnimRunner
             tick = 0;
         }
 
-        if (hex.GetTerrainType().IsUnfrozenWater(this.App.game.actualGameState))
+        if (hex.GetTerrainType().IsUnfrozenWater(App.game.actualGameState))
         {
             if (models.modelId[0].transform.position.y > terrainHeight)
             {

@@ -9,7 +9,7 @@ public class AbilityMineLaying
         if (App.game.scenario.State(gameState).deployPhase) return false;
         if (unit.State(gameState).hex.GetTerrainType().IsIce(gameState)) return false;
 
-        if ((unit.State(gameState).unitType.category.id == UnitType.CATEGORY_AIRUNIT && !unit.State(gameState).hex.GetTerrainType().IsUnfrozenWater(gameState))) return false;
+        if ((unit.State(gameState).unitType.category.id == (int)App.categories.air && !unit.State(gameState).hex.GetTerrainType().IsUnfrozenWater(gameState))) return false;
         Unit onHex = unit.State(gameState).hex.State(gameState).units[0];
         if (onHex != null && onHex.id != unit.id && GameLOS.IsUnitVisible(onHex, unit.faction.alliance, gameState)) return false; // enemy unit here, no nuking them!
         if (unit.State(gameState).hex.exitPoint != null) return false; // can't put landmines on exit point (causes bugs)
@@ -38,7 +38,7 @@ public class AbilityMineLaying
         }
         if (!unit.faction.CanAfford(GetMineLayingCost(), gameState)) return 4;
         if (unit.State(gameState).hex.GetTerrainType().IsIce(gameState)) return 8;
-        if ((unit.State(gameState).unitType.category.id == UnitType.CATEGORY_AIRUNIT && !unit.State(gameState).hex.GetTerrainType().IsUnfrozenWater(gameState))) return 5;
+        if ((unit.State(gameState).unitType.category.id == (int)App.categories.air && !unit.State(gameState).hex.GetTerrainType().IsUnfrozenWater(gameState))) return 5;
         Unit onHex = unit.State(gameState).hex.State(gameState).units[0];
         if (onHex != null && onHex.id != unit.id && GameLOS.IsUnitVisible(onHex, unit.faction.alliance, gameState)) return 6;
         if (unit.State(gameState).hex.exitPoint != null) return 7; // can't put landmines on exit point (causes bugs)

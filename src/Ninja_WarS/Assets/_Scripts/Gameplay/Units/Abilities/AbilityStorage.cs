@@ -5,7 +5,7 @@ public class AbilityStorage
 {
     public static bool CanUnitStoreInCarrier(Unit unit, GameState gameState)
     {
-        if (unit.State(gameState).ap > 0 && unit.State(gameState).mp > 0 && unit.IsDeployed(gameState) && unit.State(gameState).unitType.carrierTypes != null && unit.State(gameState).unitType.category.id != UnitType.CATEGORY_AIRUNIT)
+        if (unit.State(gameState).ap > 0 && unit.State(gameState).mp > 0 && unit.IsDeployed(gameState) && unit.State(gameState).unitType.carrierTypes != null && unit.State(gameState).unitType.category.id != (int)App.categories.air)
         {
             Hex[] neighbours = unit.State(gameState).hex.GetNeighboursArray();
             int searchField = unit.State(gameState).unitType.field;
@@ -19,7 +19,7 @@ public class AbilityStorage
     }
     public static sbyte CanUnitStoreInCarrierPotential(Unit unit, GameState gameState)
     {
-        if(!unit.IsDeployed(gameState) || unit.State(gameState).unitType.category.id == UnitType.CATEGORY_AIRUNIT) return -1;
+        if(!unit.IsDeployed(gameState) || unit.State(gameState).unitType.category.id == (int)App.categories.air) return -1;
         if (unit.State(gameState).unitType.carrierClasses == null && unit.State(gameState).unitType.carrierTypes == null) return -1;
         if (unit.State(gameState).ap == 0 || unit.State(gameState).mp == 0) return 1;
         List<Hex> neighbours = unit.State(gameState).hex.GetNeighbours();
@@ -33,7 +33,7 @@ public class AbilityStorage
     }
     public static bool CanUnitTypeStoreInCarrierType(UnitType unitType, UnitType carrierType)
     {
-        if (unitType.category.id == UnitType.CATEGORY_AIRUNIT && carrierType.hangar) // air units can be stored in any hangar
+        if (unitType.category.id == (int)App.categories.air && carrierType.hangar) // air units can be stored in any hangar
         {
             return true;
         }

@@ -119,7 +119,7 @@ public partial class AirAttackNearestTask : AITask, IAirTask
 	public override AITask EditorUI(int x, int y, int availableHeight, TriggerEffect selectedEffect, ref float scrollPos)
 	{
 		int num = 120 + 30 * App.unitClasses.Count;
-		scrollPos = GeneralUI.scrollBarDefault.Vertical((float)(x + 240), (float)y, 240f, (float)availableHeight, 0f, (float)num, scrollPos, (float)availableHeight, 5f);
+		scrollPos = GeneralUI.scrollBarDefault.Vertical(x + 240, y, 240, availableHeight, 0f, (float)num, scrollPos, (float)availableHeight, 5f);
 		GUI.BeginScrollView(new Rect((float)x, (float)y, 240f, (float)availableHeight), new Vector2(0f, scrollPos), new Rect(0f, 0f, 240f, (float)num), GUIStyle.none, GUIStyle.none);
 		if (GUI.Button(new Rect(0f, 0f, 120f, 30f), Localisation.GetLocalText("editor_set_base"), GeneralUI.instance.panelButton))
 		{
@@ -530,7 +530,7 @@ public partial class AirPatrolTask : AITask, IAirTask
 	public override AITask EditorUI(int x, int y, int availableHeight, TriggerEffect selectedEffect, ref float scrollPos)
 	{
 		int num = 150 + 30 * App.unitClasses.Count;
-		scrollPos = GeneralUI.scrollBarDefault.Vertical((float)(x + 240), (float)y, 240f, (float)availableHeight, 0f, (float)num, scrollPos, (float)availableHeight, 5f);
+		scrollPos = GeneralUI.scrollBarDefault.Vertical(x + 240, y, 240, availableHeight, 0f, (float)num, scrollPos, (float)availableHeight, 5f);
 		GUI.BeginScrollView(new Rect((float)x, (float)y, 240f, (float)availableHeight), new Vector2(0f, scrollPos), new Rect(0f, 0f, 240f, (float)num), GUIStyle.none, GUIStyle.none);
 		if (GUI.Button(new Rect(0f, 0f, 120f, 30f), Localisation.GetLocalText("editor_set_base"), GeneralUI.instance.panelButton))
 		{

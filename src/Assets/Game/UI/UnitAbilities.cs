@@ -1,0 +1,80 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class UnitAbilities
+{
+	public delegate void AbilityFunc(Unit unit);
+
+	public List<string> names = new List<string>();
+	public List<Texture2D> icons = new List<Texture2D>();
+	public List<AbilityFunc> functions = new List<AbilityFunc>();
+	public string[] tooltip = new string[0];
+	public int[] resources = new int[0];
+	public float[] strength = new float[0];
+	public float[] experience = new float[0];
+
+	public bool subMode;
+	public UnitType selectedConstructType;
+
+	private Unit unit;
+
+	public void Update(Unit setUnit)
+	{
+		unit = setUnit;
+		subMode = false;
+		names.Clear();
+		icons.Clear();
+		functions.Clear();
+		List<int> costs = new List<int>();
+
+		if (unit != null && GeneralUI.gameUI.myTurn && unit.faction.alliance.id == App.game.scenario.playerAlliance.id)
+		{
+			GameState gameState = App.game.actualGameState;
+			if (AbilityAAFire.CanUnitFireAA(unit, gameState)) Add("aa_fire", AbilityAAFire.DisplayTargets, 0, costs);
+			if (AbilityTorpedo.CanUnitFireTorpedo(unit, gameState)) Add("torpedo", AbilityTorpedo.DisplayTargets, 0, costs);
+			if (AbilityBombard.CanUnitBombard(unit, gameState)) Add("bombard", AbilityBombard.DisplayTargets, 0, costs);
+			if (AbilityLanding.CanUnitLand(unit, gameState)) Add("landing", AbilityLanding.DisplayLandingHexes, 0, costs);
+			if (AbilityMineClearing.CanUnitClearMines(unit, gameState)) Add("demine", AbilityMineClearing.DisplayMineClearingHexes, 0, costs);
+			if (AbilityMineLaying.CanUnitLayMines(unit, gameState)) Add("mines", AbilityMineLaying.DisplayEscapeHexes, 0, costs);
+			if (AbilityHeal.CanUnitHeal(unit, gameState)) Add("heal", AbilityHeal.DisplayRepairTargets, 0, costs);
+			if (AbilityExplosives.CanUnitUseExplosives(unit, gameState)) Add("explosives", AbilityExplosives.DisplayEscapeHexes, 0, costs);
+			if (AbilityAmphibious.CanUnitEnterWater(unit, gameState)) Add("enter_water", AbilityAmphibious.DisplayWaterHexes, 0, costs);
+			if (AbilityAmphibious.CanUnitExitWater(unit, gameState)) Add("exit_water", AbilityAmphibious.DisplayExitWaterHexes, 0, costs);
+			if (AbilityStorage.CanUnitStoreInCarrier(unit, gameState)) Add("store", AbilityStorage.DisplayStorageTargets, 0, costs);
+			if (AbilityParatrooper.CanUnitAirdrop(unit, gameState)) Add("airdrop", AbilityParatrooper.DisplayDropHexes, 0, costs);
+			if (AbilitySpecOps.CanUnitUseSpecOps(unit, gameState)) Add("spec_ops", AbilitySpecOps.DisplayTargetHexes, 0, costs);
+			if (AbilitySonar.CanUnitSonar(unit, gameState)) Add("sonar", Actions.SonarPulse, 0, costs);
+			if (GameRepairWounds.CanUnitRepair(unit, gameState)) Add("repair_wounds", Actions.RepairWounds, 0, costs);
+			if (GameProduction.CanUnitUpgrade(unit, gameState)) Add("upgrade", GeneralUI.gameUI.UItemplate.ShowProductionPanel, 0, costs);
+			if (GameProduction.CanUnitDisband(unit, gameState)) Add("disband", Actions.DisbandUnit, GameProduction.GetDisbandRefund(unit, gameState), costs);
+		}
+
+		tooltip = new string[names.Count];
+		resources = costs.ToArray();
+		strength = new float[names.Count];
+		experience = new float[names.Count];
+		for (int i = 0; i < names.Count; i++)
+		{
+			tooltip[i] = "tooltip_ability_" + names[i];
+			if (unit != null)
+			{
+				strength[i] = unit.state.strength;
+				experience[i] = unit.state.experience;
+			}
+		}
+	}
+
+	private void Add(string name, AbilityFunc function, int cost, List<int> costs)
+	{
+		names.Add(name);
+		icons.Add(LoadAsset.ModLoadTexture("Graphics/UI/Abilities/" + name + ".png", false, false));
+		functions.Add(function);
+		costs.Add(cost);
+	}
+
+	public void Use(int index)
+	{
+		subMode = true;
+		functions[index](unit);
+	}
+}

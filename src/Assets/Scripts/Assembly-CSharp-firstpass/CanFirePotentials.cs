@@ -1,0 +1,10 @@
+public enum CanFirePotentials : sbyte
+{
+    CanFire,
+    NoTorps,
+    DeployPhase,
+    NotDeployed,
+    NoActionsLeft,
+    NoTorps2,
+    NotInWater
+}

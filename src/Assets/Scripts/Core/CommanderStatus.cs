@@ -1,0 +1,7 @@
+public enum CommanderStatus : byte
+{
+	ready,
+	wounded,
+	imprisoned,
+	killed
+}

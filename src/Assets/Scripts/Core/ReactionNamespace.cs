@@ -1,0 +1,10 @@
+namespace ReactionNamespace
+{
+	public enum type
+	{
+		current,
+		advance,
+		flyBy,
+		asw
+	}
+}

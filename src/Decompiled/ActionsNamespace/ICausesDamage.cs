@@ -1,0 +1,6 @@
+namespace ActionsNamespace
+{
+	public interface ICausesDamage
+	{
+	}
+}

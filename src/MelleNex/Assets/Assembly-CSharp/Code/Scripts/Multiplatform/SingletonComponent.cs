@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class SingletonComponent<T> : MonoBehaviour where T : MonoBehaviour
+{
+}

@@ -1,0 +1,4 @@
+public class GroundSupplyEngine
+{
+	public enum supplyType { land, naval, air }
+}

@@ -1,0 +1,4 @@
+public class Buttons
+{
+	public const SoundPlayer.enums sndShort = SoundPlayer.enums.buttonMain;
+}

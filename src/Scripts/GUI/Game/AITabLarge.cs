@@ -1,0 +1,162 @@
+using UnityEngine;
+
+public class AITabLarge : MonoBehaviour {
+
+	private int posX;
+	private int posY;
+	
+	public Texture2D background;
+	public Texture2D atlas;
+	public Texture2D replayBarBg;
+	public Texture2D replayBarFill;
+	
+	public Texture2D videoReplacement;
+	
+	public MovieTexture loadingVideo;
+
+	public GUIStyle textStyle;
+	
+	public bool visible;
+	private bool pbemMode;
+	
+	private float timeout = 30f;
+	private float timer;
+
+	private bool halt;
+
+    private GameUILarge uiTemplate;
+    
+	void Awake()
+	{
+        uiTemplate = (GameUILarge)GeneralUI.gameUI.UItemplate;
+	}
+
+	void Start()
+	{
+		posX = (Screen.width - GeneralUI.gameUI.centerWidth) / 2;
+		posY = Screen.height - GeneralUI.gameUI.centerHeight;
+
+		Hide();
+	}
+
+	public void Show() {
+		Show(false);
+	}
+	
+	public void Show(bool setPbemMode) {
+		uiTemplate.selectionPanel.Hide();
+		visible = true;
+		gameObject.SetActive(visible);
+		
+		pbemMode = setPbemMode;
+		timer = timeout;
+		halt = false;
+		
+		Alliance currentAlliance = App.game.scenario.playerAlliance;
+		if (setPbemMode)
+			GeneralUI.gameUI.mode = GameUI.modes.upload;
+		else {
+			GeneralUI.gameUI.mode = GameUI.modes.ai;
+			currentAlliance = App.game.scenario.state.currentAlliance;
+		}
+		
+		loadingVideo = Memory.LoadVideo ("Video/AI/" + currentAlliance.theme.video);
+		if (loadingVideo != null) {
+			loadingVideo.loop = true;
+			loadingVideo.Play();
+		}
+
+		videoReplacement = Memory.LoadUITexture("Video/AI/" + currentAlliance.theme.video + ".png");
+
+		if (videoReplacement == null)
+			videoReplacement = Memory.LoadUITexture("Video/AI/default.png");
+	}
+	
+	public void Hide() {		
+		visible = false;
+		gameObject.SetActive(visible);
+
+		if (loadingVideo != null)
+			loadingVideo.Stop();
+	}
+
+	void Update () {
+		
+		if (visible && timer > 0f && !halt) {
+			timer -= Time.deltaTime;
+			
+			if (timer < 0f)
+				timer = 0f;
+		}
+	}
+	
+	#region events
+	
+	void OnGUI() {
+		if (visible) {
+			
+			GUI.DrawTexture(new Rect(posX + 175, posY + 25, background.width, background.height), background);
+			
+			GUI.DrawTextureWithTexCoords(new Rect(posX + 9, posY + 20, 160, 164), atlas, 
+		                              new Rect(0, 0.19726562f, 0.19238281f, 0.19726562f));
+		
+			if (loadingVideo != null) {
+				
+				// Draw video and grid overlay
+				GUI.DrawTexture(new Rect(posX + 19, posY + 32, 139, 139), loadingVideo, ScaleMode.ScaleAndCrop, false, 0f);
+
+				if (Settings.disableLoadingVideos)
+					GUI.DrawTexture(new Rect(posX + 19, posY + 32, 139, 139), videoReplacement, ScaleMode.ScaleAndCrop, false, 0f);
+
+			}
+			GUI.DrawTextureWithTexCoords(new Rect(posX + 9, posY + 20, 160, 164), atlas, 
+		                              new Rect(0, 0, 0.19238281f, 0.19726562f));
+
+			// Title
+			if (!pbemMode) {
+
+				GUI.Label (new Rect (posX + 184, posY + 31, 522, 30), Localisation.GetLocalText ("ai_progress_title"), textStyle);
+				
+				if (AI.aiProgressString != GeneralUI.emptyString)
+					GUI.Label (new Rect (posX + 184, posY + 54, 522, 70), Localisation.GetLocalText ("ai_progress_" + AI.aiProgressString), textStyle);
+				else
+					GUI.Label (new Rect (posX + 184, posY + 54, 522, 70), Localisation.GetLocalText ("ai_progress_default"), textStyle);
+				
+				GUI.DrawTexture(new Rect(posX + 261, posY + 140, 370, 36), replayBarBg);
+				GUI.DrawTexture(new Rect(posX + 270, posY + 150, 352 * AI.GetAIProgressPercent() / 100, 13), replayBarFill);
+			
+			} else {
+				GUI.Label (new Rect (posX + 184, posY + 31, 522, 30), Localisation.GetLocalText ("pbem_uploading"), textStyle);
+				GUI.Label (new Rect (posX + 184, posY + 54, 522, 70), Localisation.GetLocalText ("pbem_wait"), textStyle);
+
+				if (Replay.mode == Replay.modes.completed) {
+					Replay.ClosePBEM();
+					visible = false;
+				}
+				
+				GUI.DrawTexture(new Rect(posX + 261, posY + 140, 370, 36), replayBarBg);
+				GUI.DrawTexture(new Rect(posX + 270, posY + 150, 352 * timer / timeout, 16), replayBarFill);
+
+				// Check there were not any errors freeing player from this useless exercise :)
+				if (App.online.errorMessage != GeneralUI.emptyString) {
+					
+					halt = true;
+					if (App.online.errorRetry)
+						App.online.errorMessage = Localisation.GetLocalText (App.online.errorMessage) + "\n\n" + Localisation.GetLocalText ("pbem_error_retry");
+					
+					if (App.online.retryFunc != null && App.online.errorRetry)
+						GeneralUI.popupDialog.Show ("pbem_error_title", App.online.errorMessage, "icon_error", App.online.retryFunc);
+					else
+						GeneralUI.popupDialog.Show ("pbem_error_title", App.online.errorMessage, "icon_error");
+					
+					App.online.errorMessage = GeneralUI.emptyString;
+				}
+			}
+		
+			Tooltip.Set(GUI.tooltip);
+			
+		}
+	}
+	
+	#endregion
+}

@@ -1,0 +1,8 @@
+public class ChatTabLarge : ChatTabSmall
+{
+	void Awake()
+	{
+		lineHeight = 16;
+		scale = 125;
+	}
+}

@@ -1,0 +1,9 @@
+public class UnitControlPanelLarge : UnitControlPanelSmall
+{
+	void Awake()
+	{
+		offsetX = 11;
+		offsetY = 49;
+		buttonSize = 55;
+	}
+}

@@ -1,0 +1,4 @@
+public class GameAction
+{
+	public enum chargeTypes { normal, torpedo, explosives, specOps, bombard }
+}
