@@ -53,8 +53,13 @@ public static class Program
 		switch(words[0])
 		{
 		case "click":
-			ScriptedInput.Click(Scenes.Text(rest));
+			ScriptedInput.Click(rest);
 			Engine.RunFrame();
+			if(!ScriptedInput.lastClickMatched && Scenes.Text(rest) != rest)
+			{
+				ScriptedInput.Click(Scenes.Text(rest));
+				Engine.RunFrame();
+			}
 			if(!ScriptedInput.lastClickMatched)
 				Console.WriteLine("no control '" + rest + "'");
 			break;

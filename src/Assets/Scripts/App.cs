@@ -114,7 +114,9 @@ public class App : MonoBehaviour
 		docsFolder = Functions.GetMyDocsFolder();
 		resourcesFolder = Application.dataPath + "/Resources/";
 		contentFolder = Directory.GetParent(Application.streamingAssetsPath).FullName + "/Content/";
-		Directory.CreateDirectory(docsFolder + "Settings");
+		foreach (string folder in new string[] { "Settings", "Scenarios", "Campaigns", "Cores", "SaveGames/Hotseat", "Replays", "RandomMaps" }) {
+			Directory.CreateDirectory(docsFolder + folder);
+		}
 		ContentManager.Load();
 		SerialHandler.LoadSerials();
 		Definitions.Load();

@@ -80,6 +80,11 @@ namespace UnityEngine
 				Engine.ActivityChanged(this, !before);
 		}
 
+		internal void SetActiveSilently(bool value)
+		{
+			activeSelfValue = value;
+		}
+
 		public void SetActiveRecursively(bool value)
 		{
 			SetActive(value);

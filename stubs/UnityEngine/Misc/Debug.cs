@@ -7,7 +7,7 @@ namespace UnityEngine
 	{
 		static void Write(string tag, string message, string stackTrace, LogType type)
 		{
-			Console.WriteLine("[" + tag + "] " + message);
+			Console.WriteLine("[" + tag + "] " + message + (type == LogType.Exception ? "\n" + stackTrace : ""));
 			Application.LogCallback callback = Application.logCallback;
 			if(callback != null)
 				callback(message, stackTrace, type);
@@ -20,12 +20,12 @@ namespace UnityEngine
 
 		public static void Log(object message)
 		{
-			Write("Log", Text(message), Environment.StackTrace, LogType.Log);
+			Write("Log", Text(message), "", LogType.Log);
 		}
 
 		public static void LogWarning(object message)
 		{
-			Write("Warning", Text(message), Environment.StackTrace, LogType.Warning);
+			Write("Warning", Text(message), "", LogType.Warning);
 		}
 
 		public static void LogError(object message)

@@ -70,6 +70,15 @@ namespace UnityEngine.StandIn
 			pendingScene = name;
 		}
 
+		public static void ActivateScene(List<GameObject> scene)
+		{
+			foreach(GameObject g in scene)
+				g.SetActiveSilently(true);
+			foreach(GameObject g in scene)
+				if(g.activeInHierarchy)
+					ActivityChanged(g, true);
+		}
+
 		public static void Quit()
 		{
 			quitRequested = true;
