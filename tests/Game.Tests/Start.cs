@@ -11,6 +11,7 @@ using Xunit;
 public static class Start
 {
 	public static readonly string docs = Path.Combine(Path.GetTempPath(), "wargame-tests-" + Guid.NewGuid().ToString("N")) + "/";
+	public static string root;
 	static bool started;
 
 	public static void ToMenu()
@@ -18,9 +19,10 @@ public static class Start
 		if(!started)
 		{
 			started = true;
-			string root = AppDomain.CurrentDomain.BaseDirectory;
+			root = AppDomain.CurrentDomain.BaseDirectory;
 			while(!Directory.Exists(Path.Combine(root, "Content")))
 				root = Path.GetDirectoryName(root.TrimEnd('/'));
+			root = root.TrimEnd('/') + "/";
 			Engine.dataPath = root;
 			Engine.docsPath = docs;
 			Directory.CreateDirectory(docs);
