@@ -52,6 +52,11 @@ public static class Scenes
 			scene.AddRange(UI());
 			scene.Add(Make("MainMenu", typeof(MainMenu)));
 			break;
+		case "Campaign":
+		case "CampaignEditor":
+			scene.AddRange(UI());
+			CampaignMap(scene, name == "Campaign" ? typeof(CampaignUI) : typeof(CampaignEditorUI));
+			break;
 		default:
 			Debug.LogWarning("The start has no scene " + name);
 			return;
@@ -63,11 +68,57 @@ public static class Scenes
 	// The objects every scene with an interface holds
 	static List<GameObject> UI()
 	{
-		GameObject ui = Make("GeneralUI", typeof(GeneralUI), typeof(Tooltip), typeof(Hotkeys), typeof(TutorialPopup));
+		GameObject ui = Make("GeneralUI", typeof(GeneralUI), typeof(Tooltip), typeof(Hotkeys));
 		GeneralUI general = ui.GetComponent<GeneralUI>();
 		general.scrollBarDefaultObj = Make("ScrollBarDefault", typeof(ScrollBars));
 		general.scrollBarPaperObj = Make("ScrollBarPaper", typeof(ScrollBars));
-		return new List<GameObject> { ui, general.scrollBarDefaultObj, general.scrollBarPaperObj, Make("OptionsPanel", typeof(OptionsPanel)), Make("PopupDialog", typeof(PopupDialog)) };
+		return new List<GameObject> { ui, general.scrollBarDefaultObj, general.scrollBarPaperObj, Make("OptionsPanel", typeof(OptionsPanel)), Make("PopupDialog", typeof(PopupDialog)), Make("TutorialPopup", typeof(TutorialPopup)) };
+	}
+
+	// The campaign map: its camera, map and overlay, the controller with the marker prefabs and folders it holds, and the interface it shows
+	static void CampaignMap(List<GameObject> scene, Type ui)
+	{
+		GameObject camera = Make("Main Camera", typeof(Camera));
+		camera.tag = "MainCamera";
+		camera.transform.position = new Vector3(0f, 10f, 0f);
+		camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+		CampaignController controller = Make("CampaignController", typeof(CampaignController)).GetComponent<CampaignController>();
+		GameObject held = new GameObject("Prefabs");
+		held.SetActive(false);
+		controller.scenarioMarker = Prefab(held, "ScenarioMarker", null);
+		controller.coreMarker = Prefab(held, "CoreMarker", "icon");
+		controller.flagMarker = Prefab(held, "FlagMarker", "icon");
+		controller.variableMarker = Prefab(held, "VariableMarker", "Ball", typeof(CampaignPinAnim));
+		controller.arrowMarker = Prefab(held, "ArrowMarker", null, typeof(MeshFilter), typeof(ArrowMarker));
+		controller.campaignMapObject = Make("CampaignMap", typeof(MeshRenderer));
+		controller.territoryOverlay = Make("TerritoryOverlay", typeof(MeshRenderer));
+		GameObject[] folders = { Make("MapText"), Make("Decorations"), Make("ScenarioObjects"), Make("BranchObjects") };
+		controller.mapTextFolder = folders[0].transform;
+		controller.decorationsFolder = folders[1].transform;
+		controller.scenarioObjectsFolder = folders[2].transform;
+		controller.branchObjectsFolder = folders[3].transform;
+		controller.UI = Make("UI", ui, typeof(AudioSource));
+		scene.AddRange(new[] { camera, controller.gameObject, controller.campaignMapObject, controller.territoryOverlay, controller.UI });
+		scene.AddRange(folders);
+		if(ui == typeof(CampaignUI))
+			scene.Add(controller.UI.GetComponent<CampaignUI>().selectionMarker = Make("SelectionMarker", typeof(MeshRenderer)));
+		Wire(scene);
+		if(ui == typeof(CampaignEditorUI))
+			controller.UI.GetComponent<CampaignEditorUI>().filesPanel.mode = FilesPanel.modes.campaigns;
+	}
+
+	static GameObject Prefab(GameObject held, string name, string child, params Type[] types)
+	{
+		GameObject prefab = Make(name, types.Concat(new[] { typeof(MeshRenderer) }).ToArray());
+		prefab.transform.parent = held.transform;
+		prefab.SetActive(true);
+		if(child != null)
+		{
+			GameObject part = Make(child, typeof(MeshRenderer));
+			part.transform.parent = prefab.transform;
+			part.SetActive(true);
+		}
+		return prefab;
 	}
 
 	static GameObject Make(string name, params Type[] types)

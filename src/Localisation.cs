@@ -82,8 +82,8 @@ public class Localisation
     public static void NewCampaign()
     {
         campaignDict = new TextObject();
-        campaignDict.Add("campaign_name", GetLocalText("new_campaign"));
-        campaignDict.Add("campaign_descr", GetLocalText("no_description"));
+        campaignDict.Add("name", GetLocalText("new_campaign"));
+        campaignDict.Add("description", GetLocalText("no_description"));
     }
 
     public static void CreateSkirmishDictionary(Game game)

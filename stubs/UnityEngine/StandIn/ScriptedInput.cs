@@ -65,9 +65,16 @@ namespace UnityEngine.StandIn
 			return Matches(text, mode) || Matches(tooltip, mode) || Matches(image, mode);
 		}
 
+		static bool At(Rect rect)
+		{
+			string[] p = clickTarget != null && clickTarget.StartsWith("@") ? clickTarget.Substring(1).Split(',') : null;
+			float x, y;
+			return p != null && p.Length == 2 && float.TryParse(p[0], out x) && float.TryParse(p[1], out y) && rect.Contains(new Vector2(x, y));
+		}
+
 		static GUIRecorder.Control Find(int mode)
 		{
-			return GUIRecorder.last.Find(c => Clickable(c.kind) && Matches(c.text, c.tooltip, c.image, mode));
+			return GUIRecorder.last.Find(c => Clickable(c.kind) && (Matches(c.text, c.tooltip, c.image, mode) || At(c.rect)));
 		}
 
 		public static void BeginFrame()
@@ -186,7 +193,7 @@ namespace UnityEngine.StandIn
 
 		internal static bool Answer(string kind, Rect onScreen, string text, string tooltip, string image)
 		{
-			if(clickTarget == null || s_Answered || !Matches(text, tooltip, image, s_ClickMode))
+			if(clickTarget == null || s_Answered || !Matches(text, tooltip, image, s_ClickMode) && !At(onScreen))
 				return false;
 			s_Answered = true;
 			if(!onScreen.Contains(guiMouse))

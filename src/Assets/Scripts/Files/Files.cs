@@ -278,7 +278,7 @@ public class FilesCampaign
         Debug.Log("Legacy fix: Adding faction to core: " + faction.factionType.name);
         game.campaign.GetPlayerCore().factions.Add(faction);
       }
-      unit = game.CreateUnit(id, faction, unitType, null, x, y, 0, game.actualGameState, true);
+      unit = game.CreateUnit(id, faction, unitType, null, x, y, game.actualGameState, true);
 
       unit.state.strength = reader.ReadInt32();
 

@@ -144,7 +144,7 @@ public class CampaignFiles
         CampaignFilesHeader.Read(campaign, input, position);
         input.Close();
 
-        return campaign.content;
+        return campaign.definition.content;
     }
 
 
