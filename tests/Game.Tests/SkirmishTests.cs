@@ -1,3 +1,4 @@
+using UnityEngine.StandIn;
 using System.Linq;
 using Xunit;
 
@@ -7,6 +8,8 @@ public class SkirmishTests
 	public void TheShippedRandomMapIsListedAndGeneratesAMapForBothSides()
 	{
 		Start.ToMenu();
+		Engine.LoadScene("Menu");
+		Start.Frames(5);
 		// no tab of this version's singleplayer menu leads to the skirmish panel
 		GeneralUI.menuUI.singleplayerPanel.Show(SingleplayerPanel.modes.skirmish);
 		Start.Frames(1);

@@ -306,7 +306,7 @@ public class CoresPanel:MonoBehaviour
 								
 				if(importable)
 				{
-					string localFile = f.Name.Substring(0,f.Name.Length-4);
+					string localFile = f.Name.Substring(0,f.Name.Length-App.extensionCore.Length);
 					newCore.core = c;
 					newCore.file = localFile;
 					newCore.path = rootPath+filePath;

@@ -1,0 +1,117 @@
+using System.IO;
+using System.Linq;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class CampaignTests
+{
+	[Fact]
+	public void ACampaignIsMadeEditedSavedLoadedPlayedAndItsCoreExported()
+	{
+		Start.ToMenu();
+		Engine.LoadScene("Menu");
+		Start.Frames(5);
+		Start.Click("Editor");
+		Program.Run("mouse 600 400");
+		Program.Run("mouse 600 400 0");
+		Start.Frames(3);
+		Assert.Equal("CampaignEditor", Engine.sceneName);
+		Start.Click("@700,794");
+		Program.Run("type Bastogne");
+		Start.Click("layout");
+		Start.Click("settings");
+		Start.Click("tooltip_add");
+		Start.Click("@600,753");
+		Start.Click("@1000,753");
+		Start.Click("editor_variables");
+		Start.Click("tooltip_add_variable");
+		Program.Run("type points");
+		Start.Click("0");
+		Start.Click("0");
+		Program.Run("type 3");
+		Program.Run("key Return");
+		Start.Click("editor_branches");
+		Start.Click("tooltip_add_campaign_branch");
+		Start.Click("campaign_branch 4");
+		Program.Run("type breakthrough");
+		Start.Click("editor_cores_and_units");
+		Start.Click("tooltip_add_core");
+		Program.Run("type Panzergruppe");
+		Start.Click("add_core_faction");
+		Start.Click("@900,530");
+		Start.Click("Close");
+		Start.Click("files");
+		Program.Run("type Ardennes");
+		Start.Click("Save");
+		Assert.True(File.Exists(Start.docs + "Campaigns/Ardennes/campaign" + App.extensionCampaign));
+
+		Start.Click("files");
+		Start.Click("Load");
+		Start.Frames(3);
+		Campaign campaign = App.game.campaign;
+		Assert.Equal("Ardennes", campaign.fileName);
+		Assert.Equal(3, campaign.definition.variables.Single(v => v.name == "points").value);
+		Assert.Contains(campaign.definition.branches, b => b.name == "breakthrough");
+		Assert.Equal("Bastogne", campaign.definition.startingBranch.scenarios[0].fileName);
+		Assert.Equal("germany", campaign.GetCoreByName("Panzergruppe").factions.Single().factionType.name);
+		Assert.Equal(campaign.playerAlliance, campaign.GetCoreByName("Panzergruppe").factions[0].alliance);
+
+		Directory.CreateDirectory(Start.docs + "Campaigns/Ardennes/Scenarios/Bastogne");
+		File.WriteAllText(Start.docs + "Campaigns/Ardennes/Scenarios/Bastogne/text_english.txt", "scenario_name = Bastogne\nscenario_descr = Hold the crossroads.\n");
+		Engine.LoadScene("Menu");
+		Start.Frames(3);
+		Start.Click("Singleplayer");
+		Start.Frames(1);
+		Start.Click("Custom");
+		Start.Click("Launch");
+		Start.Frames(3);
+		Assert.Equal("Campaign", Engine.sceneName);
+		Assert.Contains("Hold the crossroads.", Start.Texts());
+
+		// nothing in this version opens the cores panel for an export
+		GeneralUI.campaignUI.coresPanel.Show();
+		Start.Frames(1);
+		Program.Run("type Panzergruppe 1944");
+		Start.Click("Save");
+		Assert.True(File.Exists(Start.docs + "Cores/Panzergruppe 1944" + App.extensionCore));
+		Assert.Contains("Panzergruppe 1944", Start.Texts());
+		Core exported = CoreFiles.Load(Start.docs + "Cores/Panzergruppe 1944" + App.extensionCore, App.game, true);
+		Assert.Equal("Panzergruppe", exported.name);
+		Assert.Equal("Ardennes", exported.campaign);
+		Assert.Equal("germany", exported.factions.Single().factionType.name);
+	}
+}
+
+public class CampaignContentTests
+{
+	[Fact]
+	public void ALockedCampaignOffersOnlyTheTrialTheSerialWhichTheServerRefusesAndTheShop()
+	{
+		Start.ToMenu();
+		Engine.LoadScene("Menu");
+		Start.Frames(5);
+		Content locked = new Content { name = "Blitzkrieg", type = Content.types.campaign, link = "7Blitzkrieg", coordinates = new[] { 100, 100 } };
+		ContentManager.content[locked.name] = locked;
+		SerialHandler.macTest = true;
+		try
+		{
+			Start.Click("Singleplayer");
+			Start.Frames(1);
+			Assert.Contains(Localisation.GetLocalText("try_campaign"), Start.Texts());
+			Assert.DoesNotContain(Localisation.GetLocalText("launch"), Start.Texts());
+			Start.Click("activate_content");
+			Start.Click("dialog_yes");
+			Program.Run("type 1234-5678");
+			Start.Click("confirm");
+			Assert.False(locked.available);
+			Assert.False(ContentManager.IsContentAvailable("Blitzkrieg"));
+			Start.Frames(1);
+			Assert.Contains(Localisation.GetLocalText("serial_invalid_title"), Start.Texts());
+		}
+		finally
+		{
+			ContentManager.content.Remove(locked.name);
+			SerialHandler.macTest = false;
+		}
+	}
+}
