@@ -63,11 +63,11 @@ public static class Scenes
 	// The objects every scene with an interface holds
 	static List<GameObject> UI()
 	{
-		GameObject ui = Make("GeneralUI", typeof(GeneralUI), typeof(Tooltip), typeof(Hotkeys), typeof(TutorialPopup));
+		GameObject ui = Make("GeneralUI", typeof(GeneralUI), typeof(Tooltip), typeof(Hotkeys));
 		GeneralUI general = ui.GetComponent<GeneralUI>();
 		general.scrollBarDefaultObj = Make("ScrollBarDefault", typeof(ScrollBars));
 		general.scrollBarPaperObj = Make("ScrollBarPaper", typeof(ScrollBars));
-		return new List<GameObject> { ui, general.scrollBarDefaultObj, general.scrollBarPaperObj, Make("OptionsPanel", typeof(OptionsPanel)), Make("PopupDialog", typeof(PopupDialog)) };
+		return new List<GameObject> { ui, general.scrollBarDefaultObj, general.scrollBarPaperObj, Make("OptionsPanel", typeof(OptionsPanel)), Make("PopupDialog", typeof(PopupDialog)), Make("TutorialPopup", typeof(TutorialPopup)) };
 	}
 
 	static GameObject Make(string name, params Type[] types)
