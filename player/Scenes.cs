@@ -57,6 +57,8 @@ public static class Scenes
 			return;
 		}
 		Wire(scene);
+		foreach(PbemPanel pbem in scene.SelectMany(g => g.GetComponents<PbemPanel>()))
+			pbem.gameIcons.AddRange(Enumerable.Range(0, 9).Select(i => new Texture2D(4, 4) { name = "gameIcon" + i }));
 		Engine.ActivateScene(scene);
 	}
 

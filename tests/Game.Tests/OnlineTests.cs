@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using Xunit;
@@ -20,6 +21,9 @@ public class OnlineTests
 	public static void ToMenu(bool server)
 	{
 		Start.ToMenu();
+		App.PBEMContent.serial = null;
+		UnityEngine.StandIn.Engine.LoadScene("Menu");
+		Start.Frames(5);
 		if (server && httpPort == 0)
 		{
 			httpPort = FreePort();
@@ -75,5 +79,93 @@ public class OnlineTests
 		Start.Click("Delete");
 		Assert.False(Directory.Exists(Start.docs + "Mods/desert_skies"));
 		Start.Click("Close");
+	}
+
+	// Multiplayer → Online: the serial check, then (once behind it) the login with the password typed
+	static void OnlineOption()
+	{
+		Start.Click("Multiplayer");
+		Program.Run("mouse 650 468");
+		Program.Run("mouse 650 468 0");
+	}
+
+	// Behind the serial check (the test's own call): what a serial the server accepts would give, and the account registered
+	public static void BehindSerialCheck(string login, string password)
+	{
+		App.PBEMContent.serial = "TEST-SERIAL";
+		GeneralUI.menuUI.pbemPanel.initHandler.serialChecked = true;
+		App.online.login = login;
+		App.online.password = password;
+		GeneralUI.menuUI.pbemPanel.initHandler.Register();
+	}
+
+	static void LogIn(string login, string password)
+	{
+		App.online.login = login;
+		OnlineOption();
+		Program.Run("type " + password);
+		Start.Click("pbem_login");
+		WaitFor(() => GeneralUI.menuUI.pbemPanel.visible);
+		System.Threading.Thread.Sleep(100);
+		WaitFor(() => !GeneralUI.menuUI.pbemPanel.refreshing);
+	}
+
+	[Fact]
+	public void TheCreditsNamesFromTheServerListsShowAsBadgesOfTheirPlayers()
+	{
+		ToMenu(true);
+		BehindSerialCheck("Tom Berg", "pw");
+		LogIn("Tom Berg", "pw");
+		Assert.Contains(GUIRecorderTips(), t => t == "tooltip_batch_0");
+		Assert.Contains("Mia Roth", App.online.contributors);
+		Start.Click("pbem_log_out");
+	}
+
+	static System.Collections.Generic.List<string> GUIRecorderTips()
+	{
+		return UnityEngine.StandIn.GUIRecorder.last.Select(c => c.tooltip).ToList();
+	}
+
+	[Fact]
+	public void PbemEndsAtTheSerialCheckAndBehindItAGameIsCreatedJoinedAndATurnUploaded()
+	{
+		ToMenu(true);
+		OnlineOption();
+		WaitFor(() => Start.Texts().Contains("This copy has no serial number."));
+		Start.Click("OK");
+		Assert.False(GeneralUI.menuUI.pbemPanel.visible);
+
+		BehindSerialCheck("bob", "pw2");
+		BehindSerialCheck("Anna Weber", "pw1");
+		LogIn("Anna Weber", "pw1");
+		PbemPanel panel = GeneralUI.menuUI.pbemPanel;
+		PBEMFunctions.IssueChallenge("Coral Sea", "", new Game(), 2, 4, 2, new System.Collections.Generic.List<Player>(), new Player[2], false, null);
+		Start.Frames(1);
+		Assert.Contains("Coral Sea", Start.Texts());
+		Start.Click("pbem_log_out");
+
+		LogIn("bob", "pw2");
+		PbemGame challenge = panel.games.Single(g => g.name == "Coral Sea");
+		PBEMFunctions.AcceptChallenge(challenge.challengeId, "", challenge.miscDataCRC, 3, new Player[2], new Game(), challenge);
+		panel.Refresh(PbemPanel.tabs.matches);
+		PbemGame match = panel.games.Single(g => g.name == "Coral Sea");
+		Assert.Equal(PbemGame.types.MATCH, match.type);
+		Assert.Equal("Anna Weber", match.currentPlayer);
+		Start.Click("pbem_log_out");
+
+		LogIn("Anna Weber", "pw1");
+		panel.Refresh(PbemPanel.tabs.matches);
+		App.game = new Game { pbemGame = panel.games.Single(g => g.name == "Coral Sea"), stream = new MemoryStream(new byte[] { 1, 2, 3 }) };
+		PBEMFunctions.UploadMatch("Coral Sea", "bob", 1, 0, 0);
+		Assert.Equal(Replay.modes.completed, Replay.mode);
+		App.game = null;
+		Start.Click("pbem_log_out");
+
+		LogIn("bob", "pw2");
+		panel.Refresh(PbemPanel.tabs.matches);
+		match = panel.games.Single(g => g.name == "Coral Sea");
+		Assert.Equal(1, match.turn);
+		Assert.Equal("bob", match.currentPlayer);
+		Start.Click("pbem_log_out");
 	}
 }
