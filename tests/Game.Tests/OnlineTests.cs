@@ -18,6 +18,11 @@ public class OnlineTests
 	}
 
 	// The menu with Online's paths pointed at the server stand-ins (started once), or at a port nothing answers
+	public static string Server()
+	{
+		return "http://127.0.0.1:" + httpPort + "/";
+	}
+
 	public static void ToMenu(bool server)
 	{
 		Start.ToMenu();
@@ -167,5 +172,54 @@ public class OnlineTests
 		Assert.Equal(1, match.turn);
 		Assert.Equal("bob", match.currentPlayer);
 		Start.Click("pbem_log_out");
+	}
+
+	// Multiplayer → Direct behind the serial check (the test's own call), the account registered at the games exchange, then the login
+	public static void TcpLogIn(string login, string password)
+	{
+		TCPInit init = GeneralUI.menuUI.tcpPanel.initHandler;
+		App.PBEMContent.serial = "TEST-SERIAL";
+		init.serialChecked = true;
+		App.online.login = login;
+		App.online.password = password;
+		init.Register();
+		Start.Click("Multiplayer");
+		Program.Run("mouse 900 468");
+		Program.Run("mouse 900 468 0");
+		Program.Run("type " + password);
+		Start.Click("pbem_login");
+		WaitFor(() => GeneralUI.menuUI.tcpPanel.visible);
+	}
+
+	[Fact]
+	public void TcpBehindTheSerialCheckTwoPlayersMeetInTheLobbyChatAndOneHosts()
+	{
+		ToMenu(true);
+		Start.Click("Multiplayer");
+		Program.Run("mouse 900 468");
+		Program.Run("mouse 900 468 0");
+		WaitFor(() => Start.Texts().Contains("This copy has no serial number."));
+		Start.Click("OK");
+		Assert.False(GeneralUI.menuUI.tcpPanel.visible);
+
+		System.AppDomain domain;
+		SecondPlayer second = SecondPlayer.Create(out domain);
+		second.ToMenu(Server());
+		TcpLogIn("Lena Fuchs", "pw");
+		second.TcpLogIn("Paul Kranz", "pw");
+		WaitFor(() => App.tcpip.players.Count == 2);
+		Start.Frames(1);
+		Assert.Contains("Paul Kranz", Start.Texts());
+
+		second.Run("type hello from Paul");
+		second.Run("key Return");
+		WaitFor(() => App.tcpip.chatLobby.messages.Exists(m => m.text == "hello from Paul"));
+
+		Start.Click("tcp_host_game");
+		Assert.True(App.tcpip.hosting && App.tcpip.socketHost.Connected);
+		second.Leave();
+		System.AppDomain.Unload(domain);
+		WaitFor(() => App.tcpip.players.Count == 1);
+		App.tcpip.DisconnectLobby();
 	}
 }

@@ -116,8 +116,14 @@ namespace UnityEngine
 			return value;
 		}
 
-		public static float HorizontalScrollbar(Rect position, float value, float size, float leftValue, float rightValue) { return Scrollbar("HorizontalScrollbar", position, value); }
-		public static float VerticalScrollbar(Rect position, float value, float size, float topValue, float bottomValue) { return Scrollbar("VerticalScrollbar", position, value); }
+		// As Unity's scrollbars, the value stays within [start, end - size]
+		static float Clamp(float value, float size, float start, float end)
+		{
+			return Mathf.Clamp(value, Mathf.Min(start, end - size), Mathf.Max(start, end - size));
+		}
+
+		public static float HorizontalScrollbar(Rect position, float value, float size, float leftValue, float rightValue) { return Scrollbar("HorizontalScrollbar", position, Clamp(value, size, leftValue, rightValue)); }
+		public static float VerticalScrollbar(Rect position, float value, float size, float topValue, float bottomValue) { return Scrollbar("VerticalScrollbar", position, Clamp(value, size, topValue, bottomValue)); }
 		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return Scrollbar("HorizontalSlider", position, value); }
 
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode = ScaleMode.StretchToFill, bool alphaBlend = true, float imageAspect = 0f)
