@@ -17,13 +17,14 @@ public static class Scenes
 	static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>
 	{
 		{ "Prefabs/UI/LoadingScreen", new[] { typeof(LoadingScreen) } },
+		{ "Prefabs/Effects/Models/Parachute", new Type[0] },
 	};
 
 	public static void Start()
 	{
 		Online.server = server;
 		Engine.composeScene = Compose;
-		Engine.prefabTable = path => prefabs.ContainsKey(path) ? prefabs[path] : null;
+		Engine.prefabTable = prefabs;
 		Engine.LoadScene("Launcher");
 	}
 
@@ -52,18 +53,53 @@ public static class Scenes
 			scene.AddRange(UI());
 			scene.Add(Make("MainMenu", typeof(MainMenu)));
 			break;
+		case "Game":
+		case "Editor":
+			scene.AddRange(UI());
+			scene.AddRange(Board(name == "Game"));
+			break;
 		default:
 			Debug.LogWarning("The start has no scene " + name);
 			return;
 		}
 		Wire(scene);
-		Engine.ActivateScene(scene);
+		Engine.ActivateScene(scene.Where(g => g.name != "GameUI" && g.name != "EditorUI").ToList());
+	}
+
+	// The scenario with its map, the cameras and the interface (shown once loaded) of the Game and Editor scenes
+	static List<GameObject> Board(bool game)
+	{
+		GameObject scenario = Make("Scenario", typeof(ScenarioController));
+		GameObject map = Child(scenario, "Map", typeof(AnimationControl), typeof(BoxCollider));
+		Child(map, "Borders");
+		Child(map, "Units");
+		Child(scenario, "Units");
+		GameObject control = Make("CameraControl", typeof(CameraControl), typeof(CameraMouseDragControl), typeof(CameraKeyboardControl), typeof(CameraMouseControl));
+		GameObject camera = Child(control, "MainCamera", typeof(Camera), typeof(HighlightingEffect), typeof(Bloom));
+		camera.tag = "MainCamera";
+		camera.GetComponent<Camera>().fieldOfView = 15f;
+		camera.transform.localRotation = Quaternion.Euler(50f, 0f, 0f);
+		camera.transform.localPosition = camera.transform.localRotation * new Vector3(0f, 0f, -30f);
+		GameObject strategic = Make("StrategicCamera", typeof(Camera));
+		strategic.GetComponent<Camera>().orthographic = true;
+		strategic.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+		GameObject ui = game ? Make("GameUI", typeof(GameUI)) : Make("EditorUI", typeof(EditorUI));
+		scenario.GetComponent<ScenarioController>().UI = ui;
+		if(game)
+		{
+			scenario.AddComponent<CursorActions>();
+			ui.GetComponent<GameUI>().smallTemplate = Child(ui, "GameUISmall", typeof(GameUISmall));
+			ui.GetComponent<GameUI>().largeTemplate = Child(ui, "GameUILarge", typeof(GameUILarge));
+			ui.GetComponent<GameUI>().smallTemplate.SetActive(false);
+			ui.GetComponent<GameUI>().largeTemplate.SetActive(false);
+		}
+		return new List<GameObject> { scenario, control, strategic, Make("Water4", typeof(PlanarReflection)), ui };
 	}
 
 	// The objects every scene with an interface holds
 	static List<GameObject> UI()
 	{
-		GameObject ui = Make("GeneralUI", typeof(GeneralUI), typeof(Tooltip), typeof(Hotkeys), typeof(TutorialPopup));
+		GameObject ui = Make("GeneralUI", typeof(GeneralUI), typeof(Tooltip), typeof(Hotkeys));
 		GeneralUI general = ui.GetComponent<GeneralUI>();
 		general.scrollBarDefaultObj = Make("ScrollBarDefault", typeof(ScrollBars));
 		general.scrollBarPaperObj = Make("ScrollBarPaper", typeof(ScrollBars));
@@ -79,29 +115,36 @@ public static class Scenes
 		return g;
 	}
 
+	static GameObject Child(GameObject parent, string name, params Type[] types)
+	{
+		GameObject g = new GameObject(name);
+		g.transform.SetParent(parent.transform, false);
+		foreach(Type t in types)
+			g.AddComponent(t);
+		return g;
+	}
+
+	// A panel that no object of the scene holds is made as a child of the object that refers to it
 	static void Wire(List<GameObject> scene)
 	{
-		for(int i = 0; i < scene.Count; i++)
-			foreach(Component c in scene[i].GetComponents<Component>())
-				foreach(FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+		List<Component> all = scene.SelectMany(g => g.GetComponentsInChildren<Component>(true)).ToList();
+		for(int i = 0; i < all.Count; i++)
+			foreach(FieldInfo f in all[i].GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+			{
+				Component c = all[i];
+				if(f.IsInitOnly || f.GetValue(c) != null && f.FieldType != typeof(GUIStyle))
+					continue;
+				object value = Placeholder(f.FieldType, f.Name, f.GetValue(c));
+				if(value == null && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(Transform))
 				{
-					if(f.IsInitOnly || f.GetValue(c) != null && f.FieldType != typeof(GUIStyle))
-						continue;
-					object value = Placeholder(f.FieldType, f.Name, f.GetValue(c));
-					if(value == null && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(Transform))
-					{
-						Component found = scene.SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(x => f.FieldType.IsInstanceOfType(x));
-						if(found == null)
-						{
-							GameObject made = Make(f.FieldType.Name, f.FieldType);
-							scene.Add(made);
-							found = made.GetComponent(f.FieldType);
-						}
-						value = found;
-					}
-					if(value != null)
-						f.SetValue(c, value);
+					Component found = all.FirstOrDefault(x => f.FieldType.IsInstanceOfType(x));
+					if(found == null)
+						all.Add(found = Child(c.gameObject, f.FieldType.Name, f.FieldType).GetComponent(f.FieldType));
+					value = found;
 				}
+				if(value != null)
+					f.SetValue(c, value);
+			}
 	}
 
 	static object Placeholder(Type type, string name, object value)
@@ -115,6 +158,8 @@ public static class Scenes
 				style.normal.background = new Texture2D(4, 4) { name = name };
 			return null;
 		}
+		if(type == typeof(GameObject))
+			return Make(name);
 		if(type == typeof(Material))
 			return new Material(Shader.Find("Standard")) { name = name };
 		if(type == typeof(AudioClip) || type == typeof(Font))

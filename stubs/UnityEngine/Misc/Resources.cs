@@ -1,4 +1,4 @@
-// Stand-in for Unity's Resources and TextAsset (UnityEngine): prefabs come from the start's prefab table, text assets from files under the data folder's Resources/, every other asset is a blank placeholder named after its path.
+// Stand-in for Unity's Resources and TextAsset (UnityEngine): prefabs come from the start's prefab table (LoadAll lists its entries under the folder too), text assets from files under the data folder's Resources/, every other asset is a blank placeholder named after its path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -122,12 +122,14 @@ namespace UnityEngine
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
 		{
 			string dir = Path.Combine(Folder, path);
+			IEnumerable<string> prefabs = Engine.prefabTable == null ? new string[0] : Engine.prefabTable.Keys.Where(k => k.StartsWith(path.TrimEnd('/') + "/"));
 			if(!Directory.Exists(dir))
-				return new Object[0];
+				return prefabs.Select(p => Load(p, systemTypeInstance)).Where(o => o != null && systemTypeInstance.IsInstanceOfType(o)).ToArray();
 			return Directory.GetFiles(dir, "*", SearchOption.AllDirectories)
 				.Where(f => !f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase))
 				.Select(f => f.Substring(Folder.Length + 1).Replace('\\', '/'))
 				.Select(f => f.Substring(0, f.Length - Path.GetExtension(f).Length))
+				.Concat(prefabs)
 				.Distinct()
 				.Select(p => Load(p, systemTypeInstance))
 				.Where(o => o != null && systemTypeInstance.IsInstanceOfType(o))

@@ -17,7 +17,7 @@ namespace UnityEngine.StandIn
 		public static string docsPath = "";
 		public static string sceneName = "";
 		public static Action<string> composeScene;
-		public static Func<string, Type[]> prefabTable;
+		public static IDictionary<string, Type[]> prefabTable;
 		public static bool quitRequested;
 
 		static readonly Stopwatch clock = Stopwatch.StartNew();
@@ -89,13 +89,20 @@ namespace UnityEngine.StandIn
 			GameObject prefab;
 			if(prefabs.TryGetValue(path, out prefab))
 				return prefab;
-			Type[] types = prefabTable == null ? null : prefabTable(path);
-			if(types == null)
+			if(prefabTable == null || !prefabTable.ContainsKey(path))
 				return null;
-			prefab = new GameObject(path.Substring(path.LastIndexOf('/') + 1), true);
-			foreach(Type t in types)
+			prefabs[path] = prefab = BuildPrefab(path);
+			return prefab;
+		}
+
+		// A prefab's children are the table's entries under its path ("Prefabs/X/Child")
+		static GameObject BuildPrefab(string path)
+		{
+			GameObject prefab = new GameObject(path.Substring(path.LastIndexOf('/') + 1), true);
+			foreach(Type t in prefabTable[path])
 				prefab.AddComponent(t);
-			prefabs[path] = prefab;
+			foreach(string child in prefabTable.Keys.Where(k => k.StartsWith(path + "/") && k.IndexOf('/', path.Length + 1) < 0).ToList())
+				BuildPrefab(child).transform.SetParent(prefab.transform, false);
 			return prefab;
 		}
 
@@ -276,7 +283,7 @@ namespace UnityEngine.StandIn
 
 		static void RunGUI()
 		{
-			List<MonoBehaviour> gui = ActiveBehaviours().Where(b => FindMethod(b.GetType(), "OnGUI") != null).ToList();
+			List<MonoBehaviour> gui = ActiveBehaviours().Where(b => b.started && FindMethod(b.GetType(), "OnGUI") != null).ToList();
 			Event input = ScriptedInput.CurrentEvent();
 			if(input.type != EventType.Repaint)
 			{
@@ -338,7 +345,15 @@ namespace UnityEngine.StandIn
 				return Activator.CreateInstance(type);
 			if(depth < 5 && type.IsClass && !type.IsAbstract && type.IsSerializable && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null && (type.Namespace == null || !type.Namespace.StartsWith("System")))
 			{
-				object value = Activator.CreateInstance(type);
+				object value;
+				try
+				{
+					value = Activator.CreateInstance(type);
+				}
+				catch(TargetInvocationException)
+				{
+					return null;
+				}
 				Fill(value, depth + 1);
 				return value;
 			}
