@@ -14,11 +14,35 @@ public static class Scenes
 {
 	public static string server = "http://127.0.0.1:8080/";
 
-	static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>
+	// A prefab's children are the entries under its path
+	static readonly Dictionary<string, Type[]> prefabs = Prefabs();
+
+	static Dictionary<string, Type[]> Prefabs()
 	{
-		{ "Prefabs/UI/LoadingScreen", new[] { typeof(LoadingScreen) } },
-		{ "Prefabs/Effects/Models/Parachute", new Type[0] },
-	};
+		Dictionary<string, Type[]> table = new Dictionary<string, Type[]>();
+		Type[] mesh = { typeof(MeshFilter), typeof(MeshRenderer) }, text = { typeof(TextMesh), typeof(MeshRenderer) };
+		Prefab(table, "Prefabs/UI/LoadingScreen", new[] { typeof(LoadingScreen) });
+		Prefab(table, "Prefabs/Effects/Models/Parachute", mesh);
+		Prefab(table, "Prefabs/Markers/SupplyPoint", mesh, text, "output", "balance");
+		Prefab(table, "Prefabs/Scenario/UnitGameObject", new Type[0], new[] { typeof(UnitVisuals) }, "Visuals");
+		Prefab(table, "Prefabs/UI/ModelsPlate", new[] { typeof(UnitPlate), typeof(MeshFilter), typeof(MeshRenderer) }, mesh, "nation", "strength", "supply", "experience");
+		foreach(string path in new[] { "FoWTile", "Scenario/FoWPlane", "Scenario/FoWPlaneOpenGL", "Scenario/HexGrid", "Scenario/Table", "Scenario/WaterShadowCollector", "terrainOverlay", "ExitMarker", "UndeployMarker", "RadarBlipLand", "RadarBlipNaval", "RadarBlipAir" })
+			Prefab(table, "Prefabs/" + path, mesh);
+		for(int i = 1; i <= 10; i++)
+			Prefab(table, "Prefabs/Entrenchment_" + i, mesh);
+		foreach(string model in new[] { "soldier", "vehicle", "ship", "plane" })
+			Prefab(table, "Units/" + model, mesh);
+		foreach(string vp in new[] { "Prefabs/VP_None", "Prefabs/VP_Primary", "Prefabs/VP_Secondary" })
+			Prefab(table, vp, new[] { typeof(CapturePointMonoObject), typeof(Animation) }, mesh, "flag", "flagPole", "joint1", "joint10");
+		return table;
+	}
+
+	static void Prefab(Dictionary<string, Type[]> table, string path, Type[] types, Type[] partTypes = null, params string[] parts)
+	{
+		table[path] = types;
+		foreach(string part in parts)
+			table[path + "/" + part] = partTypes;
+	}
 
 	public static void Start()
 	{
@@ -62,8 +86,9 @@ public static class Scenes
 			Debug.LogWarning("The start has no scene " + name);
 			return;
 		}
-		Wire(scene);
-		Engine.ActivateScene(scene.Where(g => g.name != "GameUI" && g.name != "EditorUI").ToList());
+		GameObject ui = scene.Find(g => g.name == "GameUI" || g.name == "EditorUI");
+		Wire(scene, ui);
+		Engine.ActivateScene(scene.Where(g => g != ui).ToList());
 	}
 
 	// The scenario with its map, the cameras and the interface (shown once loaded) of the Game and Editor scenes
@@ -85,7 +110,9 @@ public static class Scenes
 		strategic.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
 		GameObject ui = game ? Make("GameUI", typeof(GameUI)) : Make("EditorUI", typeof(EditorUI));
 		scenario.GetComponent<ScenarioController>().UI = ui;
-		if(game)
+		if(!game)
+			ui.GetComponent<EditorUI>().buttonIcons = Enumerable.Range(0, 11).Select(i => new Texture2D(4, 4) { name = "special" + i }).ToArray();
+		else
 		{
 			scenario.AddComponent<CursorActions>();
 			ui.GetComponent<GameUI>().smallTemplate = Child(ui, "GameUISmall", typeof(GameUISmall));
@@ -93,7 +120,9 @@ public static class Scenes
 			ui.GetComponent<GameUI>().smallTemplate.SetActive(false);
 			ui.GetComponent<GameUI>().largeTemplate.SetActive(false);
 		}
-		return new List<GameObject> { scenario, control, strategic, Make("Water4", typeof(PlanarReflection)), ui };
+		GameObject water = Make("Water4", typeof(PlanarReflection));
+		Child(water, "Tile", typeof(MeshFilter), typeof(MeshRenderer));
+		return new List<GameObject> { scenario, control, strategic, water, Make("Lights", typeof(Lights)), ui };
 	}
 
 	// The objects every scene with an interface holds
@@ -124,8 +153,8 @@ public static class Scenes
 		return g;
 	}
 
-	// A panel that no object of the scene holds is made as a child of the object that refers to it
-	static void Wire(List<GameObject> scene)
+	// A panel that no object holds is made as a root object, or under its holder inside the interface that wakes once loaded
+	static void Wire(List<GameObject> scene, GameObject ui)
 	{
 		List<Component> all = scene.SelectMany(g => g.GetComponentsInChildren<Component>(true)).ToList();
 		for(int i = 0; i < all.Count; i++)
@@ -138,8 +167,13 @@ public static class Scenes
 				if(value == null && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(Transform))
 				{
 					Component found = all.FirstOrDefault(x => f.FieldType.IsInstanceOfType(x));
-					if(found == null)
+					if(found == null && ui != null && c.transform.root == ui.transform)
 						all.Add(found = Child(c.gameObject, f.FieldType.Name, f.FieldType).GetComponent(f.FieldType));
+					else if(found == null)
+					{
+						scene.Add(Make(f.FieldType.Name, f.FieldType));
+						all.Add(found = scene[scene.Count - 1].GetComponent(f.FieldType));
+					}
 					value = found;
 				}
 				if(value != null)

@@ -236,12 +236,7 @@ namespace UnityEngine.StandIn
 			frameCount++;
 			time += deltaTime;
 			List<MonoBehaviour> list = ActiveBehaviours();
-			foreach(MonoBehaviour b in list)
-				if(!b.started && Live(b))
-				{
-					b.started = true;
-					Call(b, "Start");
-				}
+			StartNew(list);
 			foreach(MonoBehaviour b in list)
 				if(Live(b))
 					Call(b, "Update");
@@ -264,7 +259,21 @@ namespace UnityEngine.StandIn
 				}
 			ScriptedInput.EndFrame();
 			if(pendingScene != null)
+			{
+				StartNew(ActiveBehaviours());
 				DoLoadScene();
+			}
+		}
+
+		// Objects made in a frame that loads a scene start before the load completes (a loading screen keeps itself there)
+		static void StartNew(List<MonoBehaviour> list)
+		{
+			foreach(MonoBehaviour b in list)
+				if(!b.started && Live(b))
+				{
+					b.started = true;
+					Call(b, "Start");
+				}
 		}
 
 		static void RunInvokes(MonoBehaviour b)
