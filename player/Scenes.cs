@@ -23,6 +23,11 @@ public static class Scenes
 		Type[] mesh = { typeof(MeshFilter), typeof(MeshRenderer) }, text = { typeof(TextMesh), typeof(MeshRenderer) };
 		Prefab(table, "Prefabs/UI/LoadingScreen", new[] { typeof(LoadingScreen) });
 		Prefab(table, "Prefabs/Effects/Models/Parachute", mesh);
+		Prefab(table, "Prefabs/Effects/Default/DamageText", text);
+		Prefab(table, "Prefabs/Effects/Default/ValueText", text);
+		Prefab(table, "Prefabs/Effects/Default/AudioEffect", new[] { typeof(AudioSource) });
+		foreach(string effect in new[] { "ActionArrow", "Crater", "RotationEffectAir", "RotationEffectLand", "RotationEffectNaval" })
+			Prefab(table, "Prefabs/Effects/Default/" + effect, mesh);
 		Prefab(table, "Prefabs/Markers/SupplyPoint", mesh, text, "output", "balance");
 		Prefab(table, "Prefabs/Scenario/UnitGameObject", new Type[0], new[] { typeof(UnitVisuals) }, "Visuals");
 		Prefab(table, "Prefabs/UI/ModelsPlate", new[] { typeof(UnitPlate), typeof(MeshFilter), typeof(MeshRenderer) }, mesh, "nation", "strength", "supply", "experience");

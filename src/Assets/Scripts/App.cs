@@ -120,6 +120,7 @@ public class App : MonoBehaviour
 		ContentManager.Load();
 		SerialHandler.LoadSerials();
 		Definitions.Load();
+		TraitsUI.LoadTraits();
 		Settings.Load();
 		Localisation.LoadLanguage(language);
 		online = new Online();

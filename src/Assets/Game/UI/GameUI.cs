@@ -108,6 +108,18 @@ public class GameUI : MonoBehaviour
 		Settings.SetRightClickActions(Settings.rightClickActions);
 	}
 
+	System.Collections.IEnumerator Start()
+	{
+		yield return null;
+		App.map.cameraControl.Init();
+		App.map.cameraControl.enabled = true;
+		if (App.scenarioController.briefing)
+		{
+			mode = modes.briefing;
+		}
+		App.scenarioController.StartPlay();
+	}
+
 	public void CallGUI()
 	{
 		topUI.callGUI();
@@ -207,7 +219,7 @@ public class GameUI : MonoBehaviour
 		{
 			AddMarker(enterWaterMarker, HexActionMarker.Types.embark, hex);
 		}
-		foreach (Hex hex in GameEmbark.GetUnitDisembarks(unit, gameState))
+		foreach (Hex hex in GameEmbark.GetUnitDisembarks(unit, gameState) ?? new List<Hex>())
 		{
 			AddMarker(deployMarker, HexActionMarker.Types.disembark, hex);
 		}
