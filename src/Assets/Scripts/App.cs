@@ -15,12 +15,12 @@ public class App : MonoBehaviour
 	}
 
 	public enum gameTypes {
-		empty,
 		SP,
 		MP,
 		hotseat,
 		PBEM,
-		TCP
+		TCP,
+		empty
 	}
 
 	public enum categories {
@@ -44,7 +44,7 @@ public class App : MonoBehaviour
 	public static string appCode = "oob";
 	public static string version = "6.2.0";
 	public static string subVersion = "0";
-	public static string skipVersion = "6.2.0";
+	public static string skipVersion = "3.9.9";
 	public static string comment = "Default";
 	public static bits bitBuild = IntPtr.Size == 8 ? bits.bit64 : bits.bit32;
 	public static bool beta = false;

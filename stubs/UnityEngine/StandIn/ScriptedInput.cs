@@ -1,4 +1,4 @@
-// Stand-in input source: the start scripts clicks, typing, keys, mouse and axes; each applies to the next frame.
+// Stand-in input source: the start scripts clicks, typing, keys, mouse and axes; each applies to the next frame. A mouse press clicks the first button drawn under the mouse.
 using System;
 using System.Collections.Generic;
 
@@ -11,7 +11,7 @@ namespace UnityEngine.StandIn
 		static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 		static Vector3? s_Mouse;
 		static int s_Button = -1, s_Release = -1, s_ClickMode;
-		static bool s_Answered;
+		static bool s_Answered, s_Pressed;
 		static Event s_Event = new Event { type = EventType.Repaint };
 
 		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
@@ -102,6 +102,7 @@ namespace UnityEngine.StandIn
 			}
 			if(focus.HasValue && !GUIRecorder.last.Exists(c => IsField(c.kind) && c.rect == focus.Value))
 				focus = null;
+			s_Pressed = pressed == 0 && s_Click == null;
 			clickTarget = s_Click == null ? null : s_Click.Trim();
 			s_Click = null;
 			s_Answered = false;
@@ -186,6 +187,8 @@ namespace UnityEngine.StandIn
 
 		internal static bool Answer(string kind, Rect onScreen, string text, string tooltip, string image)
 		{
+			if(clickTarget == null && s_Pressed && !s_Answered && !IsField(kind) && onScreen.Contains(guiMouse))
+				return s_Answered = true;
 			if(clickTarget == null || s_Answered || !Matches(text, tooltip, image, s_ClickMode))
 				return false;
 			s_Answered = true;

@@ -187,7 +187,7 @@ public class FilesHeader
     if (App.mode != App.modes.editor) moreDetails = true; else moreDetails = false;
     writer.Write(moreDetails);
 
-    writer.Write((int) App.game.gameType - 1);
+    writer.Write((int) App.game.gameType);
 
     if (App.mode != App.modes.editor)
     {
