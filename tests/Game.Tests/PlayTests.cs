@@ -1,0 +1,115 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class PlayTests
+{
+	// From the main menu through the singleplayer menu into the shipped scenario, past the loading screen and the briefing
+	static void ToScenario()
+	{
+		Start.ToMenu();
+		Start.Click("Singleplayer");
+		for(int i = 0; i < 4 && Start.Texts().Contains("Continue"); i++)
+		{
+			if(Start.Texts().Contains("tutorial_setting"))
+				Start.Click("tutorial_setting");
+			Start.Click("Continue");
+		}
+		Start.Click("Scenarios");
+		Start.Click("Standalone Scenarios");
+		Start.Click("Coastal Clash");
+		Start.Click("Launch");
+		for(int i = 0; i < 300 && !Start.Texts().Contains("Continue"); i++)
+			Start.Frames(1);
+		Start.Click("Continue");
+		Start.Frames(5);
+		if(Start.Texts().Contains("Continue"))
+			Start.Click("Continue");
+		Start.Frames(2);
+		Assert.Equal("Game", Engine.sceneName);
+	}
+
+	// The mouse over a hex, through the main camera's projection, and a press
+	static void ClickHex(int x, int y)
+	{
+		Vector3 s = Camera.main.WorldToScreenPoint(Map.GetHex(x, y).coordinates);
+		Program.Run("mouse " + s.x + " " + s.y);
+		Program.Run("mouse " + s.x + " " + s.y + " 0");
+		Start.Frames(2);
+	}
+
+	static void PressLabel(string prefix)
+	{
+		Start.Frames(2);
+		Rect row = GUIRecorder.last.First(c => c.kind == "Label" && c.text.StartsWith(prefix)).rect;
+		Program.Run("mouse " + row.center.x + " " + (Screen.height - row.center.y) + " 0");
+		Start.Frames(2);
+	}
+
+	static Unit UnitAt(int x, int y)
+	{
+		return Map.GetHex(x, y).state.units[0];
+	}
+
+	[Fact]
+	public void TheShippedScenarioPlaysAMoveAnAttackAndATurn()
+	{
+		ToScenario();
+		Unit infantry = UnitAt(5, 5), enemy = UnitAt(7, 5);
+		Assert.Equal(1, App.game.scenario.state.turn);
+		ClickHex(5, 5);
+		Assert.Same(infantry, CursorActions.selectedUnit);
+		ClickHex(6, 5);
+		Start.Frames(40);
+		Assert.Same(Map.GetHex(6, 5), infantry.state.hex);
+		Assert.Equal(infantry.faction, Map.GetHex(6, 5).state.faction);
+		int before = enemy.state.strength;
+		ClickHex(7, 5);
+		Start.Frames(60);
+		Assert.True(enemy.state.strength < before, "no damage dealt");
+		Assert.Equal(0, infantry.state.ap);
+		Start.Click("tooltip_end_turn");
+		for(int i = 0; i < 400 && App.game.scenario.state.turn == 1; i++)
+		{
+			if(Start.Texts().Contains("Continue"))
+				Start.Click("Continue");
+			Start.Frames(1);
+		}
+		Start.Frames(5);
+		Assert.Equal(2, App.game.scenario.state.turn);
+		Assert.Same(App.game.scenario.playerAlliance, App.game.scenario.state.currentAlliance);
+		Assert.True(GeneralUI.gameUI.myTurn);
+		Assert.Equal(1, infantry.state.ap);
+	}
+
+	[Fact]
+	public void AnInGameSaveLoadsBackWithTheSameUnitsHexesAndTurn()
+	{
+		ToScenario();
+		ClickHex(5, 5);
+		ClickHex(6, 5);
+		Start.Frames(40);
+		List<string> units = App.game.scenario.state.units.Select(u => u.id + " " + u.state.unitType.name + " " + u.state.hex.id + " " + u.state.strength + " " + u.state.mp).ToList();
+		List<int> owners = Enumerable.Range(0, App.game.scenario.hexes.Length).Select(i => App.game.scenario.hexes[i].state.faction.id).ToList();
+		int turn = App.game.scenario.state.turn;
+		Game saved = App.game;
+		Start.Click("tooltip_options");
+		Program.Run("type test_save");
+		Start.Click("save");
+		Start.Click("Close");
+		Start.Click("tooltip_options");
+		PressLabel("test_save");
+		Start.Click("load");
+		for(int i = 0; i < 300 && !Start.Texts().Contains("Continue"); i++)
+			Start.Frames(1);
+		Start.Click("Continue");
+		Start.Frames(5);
+		Assert.NotSame(saved, App.game);
+		Assert.Equal(units, App.game.scenario.state.units.Select(u => u.id + " " + u.state.unitType.name + " " + u.state.hex.id + " " + u.state.strength + " " + u.state.mp).ToList());
+		Assert.Equal(owners, Enumerable.Range(0, App.game.scenario.hexes.Length).Select(i => App.game.scenario.hexes[i].state.faction.id).ToList());
+		Assert.Equal(turn, App.game.scenario.state.turn);
+		Assert.Equal("usa", UnitAt(6, 5).faction.factionType.name);
+	}
+}
