@@ -14,16 +14,46 @@ public static class Scenes
 {
 	public static string server = "http://127.0.0.1:8080/";
 
-	static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>
+	// A prefab's children are the entries under its path
+	static readonly Dictionary<string, Type[]> prefabs = Prefabs();
+
+	static Dictionary<string, Type[]> Prefabs()
 	{
-		{ "Prefabs/UI/LoadingScreen", new[] { typeof(LoadingScreen) } },
-	};
+		Dictionary<string, Type[]> table = new Dictionary<string, Type[]>();
+		Type[] mesh = { typeof(MeshFilter), typeof(MeshRenderer) }, text = { typeof(TextMesh), typeof(MeshRenderer) };
+		Prefab(table, "Prefabs/UI/LoadingScreen", new[] { typeof(LoadingScreen) });
+		Prefab(table, "Prefabs/Effects/Models/Parachute", mesh);
+		Prefab(table, "Prefabs/Effects/Default/DamageText", text);
+		Prefab(table, "Prefabs/Effects/Default/ValueText", text);
+		Prefab(table, "Prefabs/Effects/Default/AudioEffect", new[] { typeof(AudioSource) });
+		foreach(string effect in new[] { "ActionArrow", "Crater", "RotationEffectAir", "RotationEffectLand", "RotationEffectNaval" })
+			Prefab(table, "Prefabs/Effects/Default/" + effect, mesh);
+		Prefab(table, "Prefabs/Markers/SupplyPoint", mesh, text, "output", "balance");
+		Prefab(table, "Prefabs/Scenario/UnitGameObject", new Type[0], new[] { typeof(UnitVisuals) }, "Visuals");
+		Prefab(table, "Prefabs/UI/ModelsPlate", new[] { typeof(UnitPlate), typeof(MeshFilter), typeof(MeshRenderer) }, mesh, "nation", "strength", "supply", "experience");
+		foreach(string path in new[] { "FoWTile", "Scenario/FoWPlane", "Scenario/FoWPlaneOpenGL", "Scenario/HexGrid", "Scenario/Table", "Scenario/WaterShadowCollector", "terrainOverlay", "ExitMarker", "UndeployMarker", "RadarBlipLand", "RadarBlipNaval", "RadarBlipAir" })
+			Prefab(table, "Prefabs/" + path, mesh);
+		for(int i = 1; i <= 10; i++)
+			Prefab(table, "Prefabs/Entrenchment_" + i, mesh);
+		foreach(string model in new[] { "soldier", "vehicle", "ship", "plane" })
+			Prefab(table, "Units/" + model, mesh);
+		foreach(string vp in new[] { "Prefabs/VP_None", "Prefabs/VP_Primary", "Prefabs/VP_Secondary" })
+			Prefab(table, vp, new[] { typeof(CapturePointMonoObject), typeof(Animation) }, mesh, "flag", "flagPole", "joint1", "joint10");
+		return table;
+	}
+
+	static void Prefab(Dictionary<string, Type[]> table, string path, Type[] types, Type[] partTypes = null, params string[] parts)
+	{
+		table[path] = types;
+		foreach(string part in parts)
+			table[path + "/" + part] = partTypes;
+	}
 
 	public static void Start()
 	{
 		Online.server = server;
 		Engine.composeScene = Compose;
-		Engine.prefabTable = path => prefabs.ContainsKey(path) ? prefabs[path] : null;
+		Engine.prefabTable = prefabs;
 		Engine.LoadScene("Launcher");
 	}
 
@@ -57,14 +87,54 @@ public static class Scenes
 			scene.AddRange(UI());
 			CampaignMap(scene, name == "Campaign" ? typeof(CampaignUI) : typeof(CampaignEditorUI));
 			break;
+		case "Game":
+		case "Editor":
+			scene.AddRange(UI());
+			scene.AddRange(Board(name == "Game"));
+			break;
 		default:
 			Debug.LogWarning("The start has no scene " + name);
 			return;
 		}
-		Wire(scene);
+		GameObject ui = scene.Find(g => g.name == "GameUI" || g.name == "EditorUI");
+		Wire(scene, ui);
 		foreach(PbemPanel pbem in scene.SelectMany(g => g.GetComponents<PbemPanel>()))
 			pbem.gameIcons.AddRange(Enumerable.Range(0, 9).Select(i => new Texture2D(4, 4) { name = "gameIcon" + i }));
-		Engine.ActivateScene(scene);
+		Engine.ActivateScene(scene.Where(g => g != ui).ToList());
+	}
+
+	// The scenario with its map, the cameras and the interface (shown once loaded) of the Game and Editor scenes
+	static List<GameObject> Board(bool game)
+	{
+		GameObject scenario = Make("Scenario", typeof(ScenarioController));
+		GameObject map = Child(scenario, "Map", typeof(AnimationControl), typeof(BoxCollider));
+		Child(map, "Borders");
+		Child(map, "Units");
+		Child(scenario, "Units");
+		GameObject control = Make("CameraControl", typeof(CameraControl), typeof(CameraMouseDragControl), typeof(CameraKeyboardControl), typeof(CameraMouseControl));
+		GameObject camera = Child(control, "MainCamera", typeof(Camera), typeof(HighlightingEffect), typeof(Bloom));
+		camera.tag = "MainCamera";
+		camera.GetComponent<Camera>().fieldOfView = 15f;
+		camera.transform.localRotation = Quaternion.Euler(50f, 0f, 0f);
+		camera.transform.localPosition = camera.transform.localRotation * new Vector3(0f, 0f, -30f);
+		GameObject strategic = Make("StrategicCamera", typeof(Camera));
+		strategic.GetComponent<Camera>().orthographic = true;
+		strategic.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+		GameObject ui = game ? Make("GameUI", typeof(GameUI)) : Make("EditorUI", typeof(EditorUI));
+		scenario.GetComponent<ScenarioController>().UI = ui;
+		if(!game)
+			ui.GetComponent<EditorUI>().buttonIcons = Enumerable.Range(0, 11).Select(i => new Texture2D(4, 4) { name = "special" + i }).ToArray();
+		else
+		{
+			scenario.AddComponent<CursorActions>();
+			ui.GetComponent<GameUI>().smallTemplate = Child(ui, "GameUISmall", typeof(GameUISmall));
+			ui.GetComponent<GameUI>().largeTemplate = Child(ui, "GameUILarge", typeof(GameUILarge));
+			ui.GetComponent<GameUI>().smallTemplate.SetActive(false);
+			ui.GetComponent<GameUI>().largeTemplate.SetActive(false);
+		}
+		GameObject water = Make("Water4", typeof(PlanarReflection));
+		Child(water, "Tile", typeof(MeshFilter), typeof(MeshRenderer));
+		return new List<GameObject> { scenario, control, strategic, water, Make("Lights", typeof(Lights)), ui };
 	}
 
 	// The objects every scene with an interface holds
@@ -104,7 +174,7 @@ public static class Scenes
 		scene.AddRange(folders);
 		if(ui == typeof(CampaignUI))
 			scene.Add(controller.UI.GetComponent<CampaignUI>().selectionMarker = Make("SelectionMarker", typeof(MeshRenderer)));
-		Wire(scene);
+		Wire(scene, null);
 		if(ui == typeof(CampaignEditorUI))
 			controller.UI.GetComponent<CampaignEditorUI>().filesPanel.mode = FilesPanel.modes.campaigns;
 	}
@@ -132,29 +202,41 @@ public static class Scenes
 		return g;
 	}
 
-	static void Wire(List<GameObject> scene)
+	static GameObject Child(GameObject parent, string name, params Type[] types)
 	{
-		for(int i = 0; i < scene.Count; i++)
-			foreach(Component c in scene[i].GetComponents<Component>())
-				foreach(FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+		GameObject g = new GameObject(name);
+		g.transform.SetParent(parent.transform, false);
+		foreach(Type t in types)
+			g.AddComponent(t);
+		return g;
+	}
+
+	// A panel that no object holds is made as a root object, or under its holder inside the interface that wakes once loaded
+	static void Wire(List<GameObject> scene, GameObject ui)
+	{
+		List<Component> all = scene.SelectMany(g => g.GetComponentsInChildren<Component>(true)).ToList();
+		for(int i = 0; i < all.Count; i++)
+			foreach(FieldInfo f in all[i].GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+			{
+				Component c = all[i];
+				if(f.IsInitOnly || f.GetValue(c) != null && f.FieldType != typeof(GUIStyle))
+					continue;
+				object value = Placeholder(f.FieldType, f.Name, f.GetValue(c));
+				if(value == null && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(Transform))
 				{
-					if(f.IsInitOnly || f.GetValue(c) != null && f.FieldType != typeof(GUIStyle))
-						continue;
-					object value = Placeholder(f.FieldType, f.Name, f.GetValue(c));
-					if(value == null && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(Transform))
+					Component found = all.FirstOrDefault(x => f.FieldType.IsInstanceOfType(x));
+					if(found == null && ui != null && c.transform.root == ui.transform)
+						all.Add(found = Child(c.gameObject, f.FieldType.Name, f.FieldType).GetComponent(f.FieldType));
+					else if(found == null)
 					{
-						Component found = scene.SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(x => f.FieldType.IsInstanceOfType(x));
-						if(found == null)
-						{
-							GameObject made = Make(f.FieldType.Name, f.FieldType);
-							scene.Add(made);
-							found = made.GetComponent(f.FieldType);
-						}
-						value = found;
+						scene.Add(Make(f.FieldType.Name, f.FieldType));
+						all.Add(found = scene[scene.Count - 1].GetComponent(f.FieldType));
 					}
-					if(value != null)
-						f.SetValue(c, value);
+					value = found;
 				}
+				if(value != null)
+					f.SetValue(c, value);
+			}
 	}
 
 	static object Placeholder(Type type, string name, object value)
@@ -168,6 +250,8 @@ public static class Scenes
 				style.normal.background = new Texture2D(4, 4) { name = name };
 			return null;
 		}
+		if(type == typeof(GameObject))
+			return Make(name);
 		if(type == typeof(Material))
 			return new Material(Shader.Find("Standard")) { name = name };
 		if(type == typeof(AudioClip) || type == typeof(Font))
