@@ -28,13 +28,22 @@ public static class Scenes
 		Prefab(table, "Prefabs/Effects/Default/AudioEffect", new[] { typeof(AudioSource) });
 		foreach(string effect in new[] { "ActionArrow", "Crater", "RotationEffectAir", "RotationEffectLand", "RotationEffectNaval" })
 			Prefab(table, "Prefabs/Effects/Default/" + effect, mesh);
+		foreach(string arrow in new[] { "AttackArrow", "OutflankArrow", "SupportArrow" })
+			Prefab(table, "Prefabs/Effects/Counter/" + arrow, new[] { typeof(MeshFilter), typeof(MeshRenderer), typeof(ArrowPointer) });
 		Prefab(table, "Prefabs/Markers/SupplyPoint", mesh, text, "output", "balance");
 		Prefab(table, "Prefabs/Scenario/UnitGameObject", new Type[0], new[] { typeof(UnitVisuals) }, "Visuals");
-		Prefab(table, "Prefabs/UI/ModelsPlate", new[] { typeof(UnitPlate), typeof(MeshFilter), typeof(MeshRenderer) }, mesh, "nation", "strength", "supply", "experience");
+		foreach(string plate in new[] { "Prefabs/UI/ModelsPlate", "Prefabs/UI/CounterPlate" })
+			Prefab(table, plate, new[] { typeof(UnitPlate), typeof(MeshFilter), typeof(MeshRenderer) }, mesh, "nation", "strength", "supply", "experience");
+		foreach(string counter in new[] { "UnitCounter", "UnitCounterIcon" })
+			Prefab(table, "Prefabs/Scenario/" + counter, mesh);
+		Prefab(table, "Prefabs/Scenario/UnitCounterText", text);
 		foreach(string path in new[] { "FoWTile", "Scenario/FoWPlane", "Scenario/FoWPlaneOpenGL", "Scenario/HexGrid", "Scenario/Table", "Scenario/WaterShadowCollector", "terrainOverlay", "ExitMarker", "UndeployMarker", "RadarBlipLand", "RadarBlipNaval", "RadarBlipAir" })
 			Prefab(table, "Prefabs/" + path, mesh);
 		for(int i = 1; i <= 10; i++)
 			Prefab(table, "Prefabs/Entrenchment_" + i, mesh);
+		Prefab(table, "Objects/trees_0", mesh);
+		foreach(string weather in new[] { "rain", "snow" })
+			Prefab(table, "Prefabs/Weather/" + weather, new[] { typeof(AudioSource) });
 		foreach(string model in new[] { "soldier", "vehicle", "ship", "plane" })
 			Prefab(table, "Units/" + model, mesh);
 		foreach(string vp in new[] { "Prefabs/VP_None", "Prefabs/VP_Primary", "Prefabs/VP_Secondary" })
@@ -54,6 +63,9 @@ public static class Scenes
 		Online.server = server;
 		Engine.composeScene = Compose;
 		Engine.prefabTable = prefabs;
+		Engine.LoadPrefab("Prefabs/UI/CounterPlate").GetComponent<UnitPlate>().type = (int)UnitPlate.types.counter;
+		Renderer counter = Engine.LoadPrefab("Prefabs/Scenario/UnitCounter").GetComponent<Renderer>();
+		counter.sharedMaterials = new[] { counter.sharedMaterial, new Material(Shader.Find("Standard")) { name = "CounterBase" } };
 		Engine.LoadScene("Launcher");
 	}
 

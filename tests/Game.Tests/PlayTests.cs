@@ -7,7 +7,7 @@ using Xunit;
 public class PlayTests
 {
 	// From the main menu through the singleplayer menu into the shipped scenario, past the loading screen and the briefing
-	static void ToScenario()
+	public static void ToScenario()
 	{
 		Start.ToMenu();
 		Start.Click("Singleplayer");
@@ -32,7 +32,7 @@ public class PlayTests
 	}
 
 	// The mouse over a hex, through the main camera's projection, and a press
-	static void ClickHex(int x, int y)
+	public static void ClickHex(int x, int y)
 	{
 		Vector3 s = Camera.main.WorldToScreenPoint(Map.GetHex(x, y).coordinates);
 		Program.Run("mouse " + s.x + " " + s.y);
@@ -48,7 +48,7 @@ public class PlayTests
 		Start.Frames(2);
 	}
 
-	static Unit UnitAt(int x, int y)
+	public static Unit UnitAt(int x, int y)
 	{
 		return Map.GetHex(x, y).state.units[0];
 	}

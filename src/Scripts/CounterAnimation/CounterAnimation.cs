@@ -20,6 +20,10 @@ public class CounterAnimation : UnitAnimation {
 			case "idle":
 				animator = gameObject.AddComponent<CounterAnimIdle>();
 				break;
+			case "aim":
+				action = "idle";
+				animator = gameObject.AddComponent<CounterAnimIdle>();
+				break;
 			case "move":
 				animator = gameObject.AddComponent<CounterAnimMove>();
 				break;

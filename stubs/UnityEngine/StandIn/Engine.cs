@@ -95,12 +95,16 @@ namespace UnityEngine.StandIn
 			return prefab;
 		}
 
-		// A prefab's children are the table's entries under its path ("Prefabs/X/Child")
+		// A prefab's children are the table's entries under its path ("Prefabs/X/Child"); a mesh filter holds a quad, a renderer a material
 		static GameObject BuildPrefab(string path)
 		{
 			GameObject prefab = new GameObject(path.Substring(path.LastIndexOf('/') + 1), true);
 			foreach(Type t in prefabTable[path])
 				prefab.AddComponent(t);
+			if(prefab.GetComponent<MeshFilter>() != null)
+				prefab.GetComponent<MeshFilter>().sharedMesh = new Mesh { name = "Quad", vertices = new[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, -0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f), new Vector3(0.5f, 0.5f, 0f) }, uv = new[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f) }, triangles = new[] { 0, 3, 1, 3, 0, 2 } };
+			if(prefab.GetComponent<Renderer>() != null)
+				prefab.GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = prefab.name };
 			foreach(string child in prefabTable.Keys.Where(k => k.StartsWith(path + "/") && k.IndexOf('/', path.Length + 1) < 0).ToList())
 				BuildPrefab(child).transform.SetParent(prefab.transform, false);
 			return prefab;
