@@ -282,7 +282,7 @@ public static class ActionManager
             }
         }
 
-        hexes = GameMovement.GetTransportMoves(unit, true, gameState);
+        hexes = GameTransports.CanUseTransport(unit, gameState) ? GameMovement.GetTransportMoves(unit, true, gameState) : new List<Hex>();
         for (int i = 0; i < hexes.Count; i++)
         {
             actions.Add(new TransportUnitAction(unit, hexes[i]));
@@ -309,7 +309,7 @@ public static class ActionManager
             actions.Add(new EmbarkUnitAction(unit, hexes[i]));
         }
 
-        hexes = GameEmbark.GetUnitDisembarks(unit, gameState);
+        hexes = GameEmbark.GetUnitDisembarks(unit, gameState) ?? new List<Hex>();
         for (int i = 0; i < hexes.Count; i++)
         {
             actions.Add(new DisembarkUnitAction(unit, hexes[i]));

@@ -169,7 +169,7 @@ public class AllianceAI
 
     private Action ChooseAction(AITeam team, AITask task, GameState gameState, ref int statesLeft)
     {
-        double currentValue = task.EvaluateStateValue(gameState, gameState);
+        double currentValue = task.EvaluateStateValue(new SimulatedGameState(gameState), gameState);
         List<Action> candidates = new List<Action>(FinalStatesToEvaluate);
         List<SimulatedGameState> candidateStates = new List<SimulatedGameState>(FinalStatesToEvaluate);
         List<double> candidateValues = new List<double>(FinalStatesToEvaluate);

@@ -261,7 +261,7 @@ public class FilesAI
 			return new DefendStartingPositions(team, ReadPositions(reader), range);
 		}
 		default:
-			return null;
+			return new IdleTask(team);
 		}
 	}
 

@@ -31,11 +31,11 @@ public class GameGlobalsState : ObjectState, IReadOnlyGameGlobalsState, IWritabl
 		Random clone = new Random();
 		Type type = typeof(Random);
 
-		FieldInfo fieldInfo = type.GetField("inext", BindingFlags.NonPublic | BindingFlags.Instance);
+		FieldInfo fieldInfo = type.GetField("inext", BindingFlags.NonPublic | BindingFlags.Instance) ?? type.GetField("_inext", BindingFlags.NonPublic | BindingFlags.Instance);
 		fieldInfo.SetValue(clone, fieldInfo.GetValue(gameRandom));
-		fieldInfo = type.GetField("inextp", BindingFlags.NonPublic | BindingFlags.Instance);
+		fieldInfo = type.GetField("inextp", BindingFlags.NonPublic | BindingFlags.Instance) ?? type.GetField("_inextp", BindingFlags.NonPublic | BindingFlags.Instance);
 		fieldInfo.SetValue(clone, fieldInfo.GetValue(gameRandom));
-		fieldInfo = type.GetField("SeedArray", BindingFlags.NonPublic | BindingFlags.Instance);
+		fieldInfo = type.GetField("SeedArray", BindingFlags.NonPublic | BindingFlags.Instance) ?? type.GetField("_seedArray", BindingFlags.NonPublic | BindingFlags.Instance);
 		int[] seedArray = (int[]) fieldInfo.GetValue(gameRandom);
 		fieldInfo.SetValue(clone, seedArray.Clone());
 
