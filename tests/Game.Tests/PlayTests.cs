@@ -7,7 +7,7 @@ using Xunit;
 public class PlayTests
 {
 	// From the main menu through the singleplayer menu into the shipped scenario, past the loading screen and the briefing
-	static void ToScenario()
+	public static void ToScenario()
 	{
 		Start.ToMenu();
 		Start.Click("Singleplayer");
@@ -40,7 +40,7 @@ public class PlayTests
 		Start.Frames(2);
 	}
 
-	static void PressLabel(string prefix)
+	public static void PressLabel(string prefix)
 	{
 		Start.Frames(2);
 		Rect row = GUIRecorder.last.First(c => c.kind == "Label" && c.text.StartsWith(prefix)).rect;

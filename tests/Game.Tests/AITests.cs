@@ -1,0 +1,141 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ActionsNamespace;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class AITests
+{
+	static AITeam Team()
+	{
+		return AI.GetAiTeamById(0);
+	}
+
+	static List<string> Hexes(AITeam team)
+	{
+		return team.state.units.Select(u => u.id + "@" + u.state.hex.id).ToList();
+	}
+
+	static int Distance(AITeam team, Hex target)
+	{
+		return team.state.units.Where(u => u.state.unitType.category.id == 0).Sum(u => Map.GetHexDistance(u.state.hex, target));
+	}
+
+	// Ends the player's turn and runs frames until the AI's phase (on its thread) and the others are over and it is the player's turn again
+	static void EndTurn()
+	{
+		int turn = App.game.scenario.state.turn;
+		Start.Click("tooltip_end_turn");
+		for(int i = 0; i < 1000 && (App.game.scenario.state.turn == turn || App.game.scenario.state.currentAlliance != App.game.scenario.playerAlliance); i++)
+		{
+			if(Start.Texts().Contains("Continue"))
+				Start.Click("Continue");
+			Start.Frames(1);
+		}
+		Start.Frames(5);
+		Assert.Equal(turn + 1, App.game.scenario.state.turn);
+		Assert.Same(App.game.scenario.playerAlliance, App.game.scenario.state.currentAlliance);
+		Assert.False(AI.running);
+		Assert.True(GeneralUI.gameUI.myTurn);
+	}
+
+	[Fact]
+	public void TheAIPhaseMovesAndAttacksByItsTeamsTaskAndHandsBack()
+	{
+		PlayTests.ToScenario();
+		Assert.IsType<AttackNearestTask>(Team().GetTask(App.game.actualGameState));
+		Assert.Equal(4, Team().state.units.Count);
+		List<string> before = Hexes(Team());
+		List<Unit> enemies = Team().GetEnemies(App.game.actualGameState);
+		int strength = enemies.Sum(u => u.state.strength);
+		EndTurn();
+		Assert.NotEqual(before, Hexes(Team()));
+		Assert.True(enemies.Sum(u => u.state.strength) < strength, "no attack");
+	}
+
+	[Fact]
+	public void ATaskSetByATriggerIsSavedLoadedAndFollowed()
+	{
+		PlayTests.ToScenario();
+		new TE_AITeamSetup(1, new List<int> { 0, 2, Map.GetHex(9, 10).id, -1, 0 }).Execute(null);
+		List<string> before = Hexes(Team());
+		Start.Click("tooltip_options");
+		Program.Run("type ai_save");
+		Start.Click("save");
+		Start.Click("Close");
+		Start.Click("tooltip_options");
+		PlayTests.PressLabel("ai_save");
+		Start.Click("load");
+		for(int i = 0; i < 300 && !Start.Texts().Contains("Continue"); i++)
+			Start.Frames(1);
+		Start.Click("Continue");
+		Start.Frames(5);
+		CaptureHexTask task = Assert.IsType<CaptureHexTask>(Team().GetTask(App.game.actualGameState));
+		Assert.Same(Map.GetHex(9, 10), task.GetTarget());
+		Assert.Equal(0, task.GetAggressionModifier());
+		Assert.Equal(before, Hexes(Team()));
+		Assert.Equal(3, Team().alliance.id);
+		Assert.Equal(16, AI.teams.Count);
+		int distance = Distance(Team(), Map.GetHex(9, 10));
+		EndTurn();
+		Assert.True(Distance(Team(), Map.GetHex(9, 10)) < distance, "the team did not go towards its target");
+	}
+
+	[Fact]
+	public void TheTaskSetInTheEditorsAIPanelIsTheOneTheTeamFollows()
+	{
+		Start.ToMenu();
+		string folder = Start.docs + "Scenarios/CoastalClash/";
+		Directory.CreateDirectory(folder);
+		foreach(string file in Directory.GetFiles(Start.root + "Content/Campaigns/scenarios/CoastalClash"))
+			File.Copy(file, folder + Path.GetFileName(file), true);
+		Start.Click("Editor");
+		Program.Run("mouse 300 400");
+		Program.Run("mouse 300 400 0");
+		Start.Frames(10);
+		Start.Click("tooltip_editor_files");
+		Program.Run("click @600,500");
+		Start.Click("load");
+		Start.Frames(20);
+		Start.Click("tooltip_editor_options");
+		Start.Click("editor_ai_setup");
+		Program.Run("click @800,527");
+		Start.Click(Scenes.Text("ai_task_8"));
+		Start.Frames(2);
+		Assert.IsType<StaticDefenceTask>(Team().GetTask(App.game.actualGameState));
+		Start.Click("Close");
+		Start.Click("tooltip_editor_play");
+		for(int i = 0; i < 300 && !Start.Texts().Contains("Continue"); i++)
+			Start.Frames(1);
+		Start.Click("Continue");
+		Start.Frames(5);
+		if(Start.Texts().Contains("Continue"))
+			Start.Click("Continue");
+		Start.Frames(2);
+		Assert.Equal("Game", Engine.sceneName);
+		Assert.IsType<StaticDefenceTask>(Team().GetTask(App.game.actualGameState));
+		List<string> before = Hexes(Team());
+		EndTurn();
+		Assert.Equal(before, Hexes(Team()));
+	}
+
+	[Fact]
+	public void GoingToAHexScoresTheMoveTowardsItAboveTheMoveAway()
+	{
+		PlayTests.ToScenario();
+		Unit unit = Map.GetHex(8, 7).state.units[0];
+		AI.AIAlliance = unit.alliance;
+		CaptureHexTask task = new CaptureHexTask(Team(), Map.GetHex(9, 10), false, null, 0);
+		SimulatedGameState start = new SimulatedGameState(App.game.actualGameState);
+		task.InitialisePhase(start);
+		System.Func<Hex, double> value = hex =>
+		{
+			SimulatedGameState state = new SimulatedGameState(start);
+			new MoveUnitAction(unit, hex).Perform(state);
+			return task.EvaluateStateValue(state, start);
+		};
+		Assert.True(value(Map.GetHex(8, 8)) > value(Map.GetHex(8, 6)));
+		Assert.Same(Map.GetHex(8, 7), unit.state.hex);
+	}
+}
