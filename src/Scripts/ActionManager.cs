@@ -56,7 +56,14 @@ public static class ActionManager
             {
                 if (instantPlayback || play)
                 {
-                    PlaybackNext();
+                    try
+                    {
+                        PlaybackNext();
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
                 }
                 if (!HasNextAction() && Replay.mode != Replay.modes.inactive && Replay.mode != Replay.modes.uploading && Replay.mode != Replay.modes.completed && (play || instantPlayback))
                 {
@@ -240,6 +247,10 @@ public static class ActionManager
             try
             {
                 actions[i].Key();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
             }
             finally
             {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using ActionsNamespace;
 using UnityEngine.StandIn;
 using Xunit;
@@ -137,5 +138,25 @@ public class AITests
 		};
 		Assert.True(value(Map.GetHex(8, 8)) > value(Map.GetHex(8, 6)));
 		Assert.Same(Map.GetHex(8, 7), unit.state.hex);
+	}
+
+	[Fact]
+	public void AnActionFailingInTheMainThreadReleasesTheAIThreadAndTheFrameLoopGoesOn()
+	{
+		PlayTests.ToScenario();
+		bool after = false;
+		Thread thread = new Thread(() =>
+		{
+			ActionManager.InvokeActionInMainThread(() => { throw new System.InvalidOperationException(); }, true);
+			ActionManager.InvokeActionInMainThread(() => after = true, true);
+		});
+		thread.IsBackground = true;
+		thread.Start();
+		for(int i = 0; i < 100 && thread.IsAlive; i++)
+		{
+			Start.Frames(1);
+			Thread.Sleep(5);
+		}
+		Assert.True(after);
 	}
 }
