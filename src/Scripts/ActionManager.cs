@@ -56,7 +56,14 @@ public static class ActionManager
             {
                 if (instantPlayback || play)
                 {
-                    PlaybackNext();
+                    try
+                    {
+                        PlaybackNext();
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
                 }
                 if (!HasNextAction() && Replay.mode != Replay.modes.inactive && Replay.mode != Replay.modes.uploading && Replay.mode != Replay.modes.completed && (play || instantPlayback))
                 {
@@ -241,6 +248,10 @@ public static class ActionManager
             {
                 actions[i].Key();
             }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
             finally
             {
                 if (actions[i].Value != null)
@@ -282,7 +293,7 @@ public static class ActionManager
             }
         }
 
-        hexes = GameMovement.GetTransportMoves(unit, true, gameState);
+        hexes = GameTransports.CanUseTransport(unit, gameState) ? GameMovement.GetTransportMoves(unit, true, gameState) : new List<Hex>();
         for (int i = 0; i < hexes.Count; i++)
         {
             actions.Add(new TransportUnitAction(unit, hexes[i]));
@@ -309,7 +320,7 @@ public static class ActionManager
             actions.Add(new EmbarkUnitAction(unit, hexes[i]));
         }
 
-        hexes = GameEmbark.GetUnitDisembarks(unit, gameState);
+        hexes = GameEmbark.GetUnitDisembarks(unit, gameState) ?? new List<Hex>();
         for (int i = 0; i < hexes.Count; i++)
         {
             actions.Add(new DisembarkUnitAction(unit, hexes[i]));

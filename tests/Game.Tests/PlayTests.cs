@@ -40,7 +40,7 @@ public class PlayTests
 		Start.Frames(2);
 	}
 
-	static void PressLabel(string prefix)
+	public static void PressLabel(string prefix)
 	{
 		Start.Frames(2);
 		Rect row = GUIRecorder.last.First(c => c.kind == "Label" && c.text.StartsWith(prefix)).rect;
