@@ -22,6 +22,10 @@ public static class Program
 				Scenes.server = args[++i];
 			else if(args[i] == "--script")
 				script = args[++i];
+			else if(args[i] == "-screen-width")
+				Screen.SetResolution(int.Parse(args[++i]), Screen.height, true);
+			else if(args[i] == "-screen-height")
+				Screen.SetResolution(Screen.width, int.Parse(args[++i]), true);
 		}
 		Engine.docsPath = Engine.docsPath.TrimEnd('/') + "/";
 		Directory.CreateDirectory(Engine.docsPath);
@@ -68,7 +72,8 @@ public static class Program
 			Engine.RunFrame();
 			break;
 		case "key":
-			ScriptedInput.Key((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
+			foreach(string k in rest.Split(' '))
+				ScriptedInput.Key((KeyCode)Enum.Parse(typeof(KeyCode), k, true));
 			Engine.RunFrame();
 			break;
 		case "mouse":

@@ -100,6 +100,8 @@ public static class Scenes
 		Wire(scene, ui);
 		foreach(PbemPanel pbem in scene.SelectMany(g => g.GetComponents<PbemPanel>()))
 			pbem.gameIcons.AddRange(Enumerable.Range(0, 9).Select(i => new Texture2D(4, 4) { name = "gameIcon" + i }));
+		foreach(PrognosisManager prognosis in scene.SelectMany(g => g.GetComponentsInChildren<PrognosisManager>(true)))
+			prognosis.main.main = true;
 		Engine.ActivateScene(scene.Where(g => g != ui).ToList());
 	}
 
@@ -144,7 +146,7 @@ public static class Scenes
 		GeneralUI general = ui.GetComponent<GeneralUI>();
 		general.scrollBarDefaultObj = Make("ScrollBarDefault", typeof(ScrollBars));
 		general.scrollBarPaperObj = Make("ScrollBarPaper", typeof(ScrollBars));
-		return new List<GameObject> { ui, general.scrollBarDefaultObj, general.scrollBarPaperObj, Make("OptionsPanel", typeof(OptionsPanel)), Make("PopupDialog", typeof(PopupDialog)), Make("TutorialPopup", typeof(TutorialPopup)) };
+		return new List<GameObject> { ui, general.scrollBarDefaultObj, general.scrollBarPaperObj, Make("OptionsPanel", typeof(OptionsPanel)), Make("PopupDialog", typeof(PopupDialog)), Make("TutorialPopup", typeof(TutorialPopup)), Make("ConsolePanel", typeof(ConsolePanel)) };
 	}
 
 	// The campaign map: its camera, map and overlay, the controller with the marker prefabs and folders it holds, and the interface it shows

@@ -178,6 +178,7 @@ public static class ActionManager
         skipKicked = false;
         Replay.Disable();
         play = true;
+        GeneralUI.gameUI.OnPhaseStart(App.game.scenario.state.currentAlliance);
     }
 
     public static void CommitAction(Action action, GameState gameState)

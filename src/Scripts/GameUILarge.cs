@@ -85,7 +85,7 @@ public class GameUILarge : GameUITemplate
         }
 
         productionPanel.Init();
-        replayControls.Hide();
+        replayControls.Init(posX + ((mainWidth - centerWidth) / 2), posY);
         briefingPanel.Init(
             posX + ((mainWidth - centerWidth) / 2), posY);
         selectionPanel.Init(
@@ -429,7 +429,7 @@ public class GameUILarge : GameUITemplate
 
     public override void OnSupplyDisplay(bool enabled)
     {
-        GeneralUI.gameUI.topUI.SetModeDeployment(enabled);
+        GeneralUI.gameUI.topUI.SetModeSupply(enabled);
     }
 
     public override void OnObjectiveDisplay(Objective objective) { briefingPanel.Show(objective); }

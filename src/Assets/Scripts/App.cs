@@ -62,8 +62,8 @@ public class App : MonoBehaviour
 	public static string contentFolder;
 	public static string resourcesFolder;
 	public static string extensionScenario = ".oob";
-	public static string extensionSave = ".oobsave";
-	public static string extensionRecording = ".oobrec";
+	public static string extensionSave = ".sav";
+	public static string extensionRecording = ".rec";
 	public static string extensionCampaign = ".oobcmp";
 	public static string extensionCore = ".oobcore";
 	public static string extensionRandomMap = ".oobrnd";

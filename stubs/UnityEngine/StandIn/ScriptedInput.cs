@@ -179,6 +179,8 @@ namespace UnityEngine.StandIn
 		{
 			if(k >= KeyCode.Keypad0 && k <= KeyCode.Keypad9)
 				return (char)('0' + (k - KeyCode.Keypad0));
+			if(shift && k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9)
+				return ")!@#$%^&*("[k - KeyCode.Alpha0];
 			if(k == KeyCode.Return || k == KeyCode.KeypadEnter)
 				return '\n';
 			if((int)k < 32 || (int)k > 126)

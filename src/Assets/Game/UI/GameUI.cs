@@ -115,7 +115,7 @@ public class GameUI : MonoBehaviour
 		App.map.cameraControl.enabled = true;
 		if (App.scenarioController.briefing)
 		{
-			mode = modes.briefing;
+			mode = UItemplate is GameUILarge ? modes.turnreport : modes.briefing;
 		}
 		App.scenarioController.StartPlay();
 	}

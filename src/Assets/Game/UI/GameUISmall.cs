@@ -89,7 +89,7 @@ public class GameUISmall : GameUITemplate
 		}
 
 		productionPanel.Init();
-		replayControls.Hide();
+		replayControls.Init(posX + (mainWidth - centerWidth) / 2, posY);
 		briefingPanel.Init(posX + (mainWidth - centerWidth) / 2, posY);
 		selectionPanel.Init(posX + (mainWidth - centerWidth) / 2, posY);
 
@@ -469,7 +469,7 @@ public class GameUISmall : GameUITemplate
 
 	public override void OnSupplyDisplay(bool enabled)
 	{
-		GeneralUI.gameUI.topUI.SetModeDeployment(enabled);
+		GeneralUI.gameUI.topUI.SetModeSupply(enabled);
 	}
 
 	public override void OnObjectiveDisplay(Objective objective)

@@ -113,7 +113,7 @@ public class GameUITemplate : MonoBehaviour
 
 	public virtual void OnSupplyDisplay(bool enabled)
 	{
-		GeneralUI.gameUI.topUI.SetModeDeployment(enabled);
+		GeneralUI.gameUI.topUI.SetModeSupply(enabled);
 	}
 
 	public virtual void OnObjectiveDisplay(Objective objective)

@@ -36,7 +36,7 @@ public class TopUI : MonoBehaviour
         {
             mode = modes.off;
         }
-        else
+        else if (enable)
         {
             mode = modes.deployment;
         }
@@ -48,7 +48,7 @@ public class TopUI : MonoBehaviour
         {
             mode = modes.off;
         }
-        else
+        else if (enable)
         {
             mode = modes.supply;
         }

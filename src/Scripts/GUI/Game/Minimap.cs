@@ -103,6 +103,7 @@ public class Minimap : MonoBehaviour
 		GUI.DrawTexture(area, texture, ScaleMode.StretchToFill);
 		if (rectacle != null)
 		{
+			UpdateRectacle();
 			GUI.DrawTexture(new Rect(posX + view.x * width, posY + view.y * height, view.width * width, view.height * height), rectacle, ScaleMode.StretchToFill);
 		}
 		if (Event.current.type == EventType.MouseDown && area.Contains(Event.current.mousePosition))
