@@ -214,6 +214,7 @@ public static class Scenes
 	}
 
 	// A panel that no object holds is made as a root object, or under its holder inside the interface that wakes once loaded
+	// (a panel's own part, under it, is not shared with other panels)
 	static void Wire(List<GameObject> scene, GameObject ui)
 	{
 		List<Component> all = scene.SelectMany(g => g.GetComponentsInChildren<Component>(true)).ToList();
@@ -226,7 +227,7 @@ public static class Scenes
 				object value = Placeholder(f.FieldType, f.Name, f.GetValue(c));
 				if(value == null && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(Transform))
 				{
-					Component found = all.FirstOrDefault(x => f.FieldType.IsInstanceOfType(x));
+					Component found = all.FirstOrDefault(x => f.FieldType.IsInstanceOfType(x) && (ui == null || x.transform.parent == null || x.transform.parent == ui.transform || x.transform.parent == c.transform));
 					if(found == null && ui != null && c.transform.root == ui.transform)
 						all.Add(found = Child(c.gameObject, f.FieldType.Name, f.FieldType).GetComponent(f.FieldType));
 					else if(found == null)

@@ -7,9 +7,10 @@ using Xunit;
 public class PlayTests
 {
 	// From the main menu through the singleplayer menu into the shipped scenario, past the loading screen and the briefing
-	static void ToScenario()
+	internal static void ToScenario()
 	{
 		Start.ToMenu();
+		Settings.tutorial = false;
 		Start.Click("Singleplayer");
 		for(int i = 0; i < 4 && Start.Texts().Contains("Continue"); i++)
 		{
@@ -32,7 +33,7 @@ public class PlayTests
 	}
 
 	// The mouse over a hex, through the main camera's projection, and a press
-	static void ClickHex(int x, int y)
+	internal static void ClickHex(int x, int y)
 	{
 		Vector3 s = Camera.main.WorldToScreenPoint(Map.GetHex(x, y).coordinates);
 		Program.Run("mouse " + s.x + " " + s.y);
@@ -40,7 +41,7 @@ public class PlayTests
 		Start.Frames(2);
 	}
 
-	static void PressLabel(string prefix)
+	internal static void PressLabel(string prefix)
 	{
 		Start.Frames(2);
 		Rect row = GUIRecorder.last.First(c => c.kind == "Label" && c.text.StartsWith(prefix)).rect;
@@ -48,7 +49,7 @@ public class PlayTests
 		Start.Frames(2);
 	}
 
-	static Unit UnitAt(int x, int y)
+	internal static Unit UnitAt(int x, int y)
 	{
 		return Map.GetHex(x, y).state.units[0];
 	}
