@@ -112,6 +112,8 @@ public static class Scenes
 		Wire(scene, ui);
 		foreach(PbemPanel pbem in scene.SelectMany(g => g.GetComponents<PbemPanel>()))
 			pbem.gameIcons.AddRange(Enumerable.Range(0, 9).Select(i => new Texture2D(4, 4) { name = "gameIcon" + i }));
+		foreach(PrognosisManager prognosis in scene.SelectMany(g => g.GetComponentsInChildren<PrognosisManager>(true)))
+			prognosis.main.main = true;
 		Engine.ActivateScene(scene.Where(g => g != ui).ToList());
 	}
 
@@ -156,7 +158,7 @@ public static class Scenes
 		GeneralUI general = ui.GetComponent<GeneralUI>();
 		general.scrollBarDefaultObj = Make("ScrollBarDefault", typeof(ScrollBars));
 		general.scrollBarPaperObj = Make("ScrollBarPaper", typeof(ScrollBars));
-		return new List<GameObject> { ui, general.scrollBarDefaultObj, general.scrollBarPaperObj, Make("OptionsPanel", typeof(OptionsPanel)), Make("PopupDialog", typeof(PopupDialog)), Make("TutorialPopup", typeof(TutorialPopup)) };
+		return new List<GameObject> { ui, general.scrollBarDefaultObj, general.scrollBarPaperObj, Make("OptionsPanel", typeof(OptionsPanel)), Make("PopupDialog", typeof(PopupDialog)), Make("TutorialPopup", typeof(TutorialPopup)), Make("ConsolePanel", typeof(ConsolePanel)) };
 	}
 
 	// The campaign map: its camera, map and overlay, the controller with the marker prefabs and folders it holds, and the interface it shows
@@ -224,6 +226,7 @@ public static class Scenes
 	}
 
 	// A panel that no object holds is made as a root object, or under its holder inside the interface that wakes once loaded
+	// (a panel's own part, under it, is not shared with other panels)
 	static void Wire(List<GameObject> scene, GameObject ui)
 	{
 		List<Component> all = scene.SelectMany(g => g.GetComponentsInChildren<Component>(true)).ToList();
@@ -236,7 +239,7 @@ public static class Scenes
 				object value = Placeholder(f.FieldType, f.Name, f.GetValue(c));
 				if(value == null && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(Transform))
 				{
-					Component found = all.FirstOrDefault(x => f.FieldType.IsInstanceOfType(x));
+					Component found = all.FirstOrDefault(x => f.FieldType.IsInstanceOfType(x) && (ui == null || x.transform.parent == null || x.transform.parent == ui.transform || x.transform.parent == c.transform));
 					if(found == null && ui != null && c.transform.root == ui.transform)
 						all.Add(found = Child(c.gameObject, f.FieldType.Name, f.FieldType).GetComponent(f.FieldType));
 					else if(found == null)

@@ -10,6 +10,7 @@ public class PlayTests
 	public static void ToScenario()
 	{
 		Start.ToMenu();
+		Settings.tutorial = false;
 		Start.Click("Singleplayer");
 		for(int i = 0; i < 4 && Start.Texts().Contains("Continue"); i++)
 		{
