@@ -30,6 +30,7 @@ public static class Scenes
 			Prefab(table, "Prefabs/Effects/Default/" + effect, mesh);
 		Prefab(table, "Prefabs/Markers/SupplyPoint", mesh, text, "output", "balance");
 		Prefab(table, "Prefabs/Scenario/UnitGameObject", new Type[0], new[] { typeof(UnitVisuals) }, "Visuals");
+		Prefab(table, "Prefabs/UI/CityPlateSimple", new[] { typeof(CityPlate), typeof(MeshFilter), typeof(MeshRenderer) }, text, "text");
 		Prefab(table, "Prefabs/UI/ModelsPlate", new[] { typeof(UnitPlate), typeof(MeshFilter), typeof(MeshRenderer) }, mesh, "nation", "strength", "supply", "experience");
 		foreach(string path in new[] { "FoWTile", "Scenario/FoWPlane", "Scenario/FoWPlaneOpenGL", "Scenario/HexGrid", "Scenario/Table", "Scenario/WaterShadowCollector", "terrainOverlay", "ExitMarker", "UndeployMarker", "RadarBlipLand", "RadarBlipNaval", "RadarBlipAir" })
 			Prefab(table, "Prefabs/" + path, mesh);
@@ -54,6 +55,7 @@ public static class Scenes
 		Online.server = server;
 		Engine.composeScene = Compose;
 		Engine.prefabTable = prefabs;
+		Engine.LoadPrefab("Prefabs/UI/CityPlateSimple").GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[10] };
 		Engine.LoadScene("Launcher");
 	}
 

@@ -1,3 +1,4 @@
+using UnityEngine;
 using UnityEngine.StandIn;
 using System.Linq;
 using Xunit;
@@ -5,34 +6,73 @@ using Xunit;
 public class SkirmishTests
 {
 	[Fact]
-	public void TheShippedRandomMapIsListedAndGeneratesAMapForBothSides()
+	public void ASkirmishLaunchedFromTheShippedRandomMapPlaysATurnAgainstTheAI()
 	{
 		Start.ToMenu();
-		Engine.LoadScene("Menu");
-		Start.Frames(5);
+		Start.Click("Singleplayer");
+		for(int i = 0; i < 4 && Start.Texts().Contains("Continue"); i++)
+		{
+			if(Start.Texts().Contains("tutorial_setting"))
+				Start.Click("tutorial_setting");
+			Start.Click("Continue");
+		}
 		// no tab of this version's singleplayer menu leads to the skirmish panel
 		GeneralUI.menuUI.singleplayerPanel.Show(SingleplayerPanel.modes.skirmish);
 		Start.Frames(1);
 		Assert.Contains("Plains", Start.Texts());
-
-		SkirmishMap skirmish = new SkirmishMap(new RandomMap { fileName = "Plains", official = true });
-		skirmish.game.scenario.teams.Add(new Team(0));
-		skirmish.game.scenario.teams[0].AddAlliance(skirmish.game.scenario.alliances[2]);
-		skirmish.game.scenario.teams.Add(new Team(1));
-		skirmish.game.scenario.teams[1].AddAlliance(skirmish.game.scenario.alliances[3]);
-		App.game = skirmish.game;
-		skirmish.bases = new Hex[skirmish.game.scenario.alliances.Count];
-		skirmish.game.scenario.map = new Map(skirmish.game.scenario.mapHexWidth, skirmish.game.scenario.mapHexHeight);
-		Hexes.Init(skirmish.game.scenario.mapHexWidth, skirmish.game.scenario.mapHexHeight);
-		skirmish.randomMap.Generate(skirmish);
-
-		Scenario scenario = skirmish.game.scenario;
+		Start.Click("Launch");
+		for(int i = 0; i < 300 && !Start.Texts().Contains("Continue"); i++)
+			Start.Frames(1);
+		Start.Click("Continue");
+		for(int i = 0; i < 8; i++)
+		{
+			Start.Frames(5);
+			if(Start.Texts().Contains("Continue"))
+				Start.Click("Continue");
+		}
+		Scenario scenario = App.game.scenario;
+		Alliance player = scenario.playerAlliance, ai = scenario.alliances[3];
+		Assert.Equal("Game", Engine.sceneName);
+		Assert.Equal(new Date(1, 1, 1940).ToString(), scenario.state.date.ToString());
 		Assert.Equal(scenario.mapHexWidth * scenario.mapHexHeight, scenario.hexes.Length);
-		Assert.NotNull(skirmish.bases[2]);
-		Assert.NotNull(skirmish.bases[3]);
-		Assert.Equal(scenario.alliances[2], skirmish.bases[2].state.faction.alliance);
-		Assert.Equal(scenario.alliances[3], skirmish.bases[3].state.faction.alliance);
+		Assert.Equal(player, scenario.skirmishMap.bases[2].state.faction.alliance);
+		Assert.Equal(ai, scenario.skirmishMap.bases[3].state.faction.alliance);
 		Assert.True(scenario.capturePoints.Count(c => c.victoryPoint == 1) >= 3);
-		Assert.Contains(Enumerable.Range(0, scenario.hexes.Length), i => scenario.hexes[i].GetTerrainType().name == "forest" && scenario.hexes[i].decorations.Count > 0);
+		Assert.Contains(scenario.state.units, u => u.faction.alliance == ai);
+
+		Start.Click("tooltip_production");
+		if(Start.Texts().Contains("tutorial_setting"))
+			Start.Click("Continue");
+		Start.Frames(2);
+		Rect box = GUIRecorder.last.First(c => c.image == "wehrmacht_infantry_39").rect;
+		Program.Run("mouse " + box.center.x + " " + (Screen.height - box.center.y) + " 0");
+		Start.Frames(2);
+		Start.Click("purchase_deploy");
+		Start.Click("unit_0");
+		Hex deploy = GameDeployment.GetValidDeployPoints(player, true, App.game.actualGameState).Select(d => d.hex).First(h => h.state.units[0] == null);
+		Vector3 s = Camera.main.WorldToScreenPoint(deploy.coordinates);
+		Program.Run("mouse " + s.x + " " + s.y);
+		Program.Run("mouse " + s.x + " " + s.y + " 0");
+		Start.Frames(5);
+		Assert.Equal(player, deploy.state.units[0].faction.alliance);
+
+		Start.Click("tooltip_end_deployment");
+		WaitForTurn(1);
+		Assert.False(scenario.state.deployPhase);
+		Start.Click("tooltip_end_turn");
+		WaitForTurn(2);
+		Assert.Same(player, scenario.state.currentAlliance);
+	}
+
+	static void WaitForTurn(int turn)
+	{
+		for(int i = 0; i < 400 && (App.game.scenario.state.turn != turn || !GUIRecorder.last.Any(c => c.tooltip == "tooltip_end_turn")); i++)
+		{
+			if(Start.Texts().Contains("Continue"))
+				Start.Click("Continue");
+			Start.Frames(1);
+		}
+		Assert.Equal(turn, App.game.scenario.state.turn);
+		Assert.True(GeneralUI.gameUI.myTurn);
 	}
 }

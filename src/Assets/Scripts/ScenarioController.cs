@@ -81,6 +81,7 @@ public class ScenarioController:MonoBehaviour{
 			hasReplayData = false;
 			Replay.mode = Replay.modes.inactive;
 			ActionManager.play = true;
+			GameProduction.Init();
 			if (App.game.scenario.state.turn == 0) {
 				newGame = true;
 				briefing = true;
@@ -133,7 +134,6 @@ public class ScenarioController:MonoBehaviour{
 				App.game.scenario.factions[i].index = i;
 			}
 			GameSpecialisations.Init();
-			GameProduction.Init();
 			GameMovement.Init();
 			if (newGame) OnNewScenarioStart();
 			

@@ -89,7 +89,7 @@ public class OffensiveDeploymentController
             .Select(p => p.hex)
             .Where(p => !p.GetTerrainType().IsUnfrozenWater(gameState)
                    && p.State(gameState).faction.alliance.IsHostileToAlliance(alliance)
-                   && IsCloserToMeThanTheEnemy(p, 2))
+                   && centreDeploymentHex != null && IsCloserToMeThanTheEnemy(p, 2))
             .OrderBy(h => HowMuchCloserToMeThanTheEnemy(h)).ToList();
 
         return objectives;

@@ -1626,7 +1626,7 @@ public class GameSetupPanel : MonoBehaviour
 				if (skirmishMode)
 				{
 					passSkirmishMap = skirmishMap;
-					passSkirmishMap.date = new Date (1f, season * 3, year);
+					passSkirmishMap.date = new Date (1f, season * 3 + 1, year);
 				}
 
 				new Thread (new ThreadStart (() =>
