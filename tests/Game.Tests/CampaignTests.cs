@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -82,6 +84,77 @@ public class CampaignTests
 	}
 }
 
+public class ShippedCampaignTests
+{
+	static void Through(params string[] buttons)
+	{
+		for(int i = 0; i < 400 && (buttons.Any(b => Start.Texts().Contains(b)) || Start.Texts().Contains("Loading")); i++)
+		{
+			string button = buttons.FirstOrDefault(b => Start.Texts().Contains(b));
+			if(button != null)
+				Start.Click(button);
+			Start.Frames(2);
+		}
+	}
+
+	static List<string> Core(IEnumerable<Unit> units)
+	{
+		return units.Where(u => u.core != -1 && u.faction.factionType.name == "usa").Select(u => u.state.unitType.name).ToList();
+	}
+
+	static void LaunchScenario(string fileName)
+	{
+		Start.Frames(60);
+		Through("Continue");
+		Start.Click("tooltip_launch_scenario");
+		Start.Frames(5);
+		Through("Continue");
+		Assert.Equal("Game", Engine.sceneName);
+		Assert.Equal(fileName, App.game.scenario.fileName);
+	}
+
+	[Fact]
+	public void TheShippedCampaignsFirstScenarioIsWonASpecialisationBoughtAndTheCoreLedIntoTheSecond()
+	{
+		Start.ToMenu();
+		Start.Click("Singleplayer");
+		Through("Continue");
+		Start.Click("Campaigns");
+		Through("Continue");
+		Assert.Contains("Breakout", Start.Texts());
+		Start.Click("Launch");
+		LaunchScenario("BreakoutCrossing");
+		List<string> core = Core(App.game.scenario.state.units);
+		Assert.Equal(new[] { "us_infantry_41", "m4_sherman" }, core);
+
+		// the test wins the scenario by its own call
+		App.game.scenario.giveWin = true;
+		Start.Click("tooltip_end_turn");
+		for(int i = 0; i < 400 && Engine.sceneName == "Game"; i++, Start.Frames(1))
+			Through("Continue", "Exit", "No");
+		Start.Frames(60);
+		Campaign campaign = App.game.campaign;
+		Assert.Equal("Campaign", Engine.sceneName);
+		Assert.Equal("BreakoutTown", campaign.branch.scenarios.Single().fileName);
+		Assert.Equal(core, Core(campaign.units));
+		Faction usa = campaign.GetFactionByType(App.GetFactionTypeByName("usa"));
+		Assert.Equal(2, usa.specialisationPoints);
+
+		Start.Click(Localisation.GetLocalText("continue").ToUpper());
+		Start.Click("Yes");
+		Rect box = GUIRecorder.last.First(c => c.text == Localisation.GetLocalText("spec_field_medics_title")).rect;
+		Start.Click("@" + box.center.x + "," + box.center.y);
+		Start.Click("tooltip_specialisation_acquire");
+		Assert.Equal(0, usa.specialisationPoints);
+		Assert.Equal("field_medics", usa.specialisations.Single().type.name);
+		Start.Click("Close");
+
+		LaunchScenario("BreakoutTown");
+		Assert.Equal(core, Core(App.game.scenario.state.units).Take(2));
+		Assert.Contains(App.game.scenario.GetFactionByType(usa.factionType).specialisations, s => s.type.name == "field_medics");
+	}
+}
+
 public class CampaignContentTests
 {
 	[Fact]
@@ -97,6 +170,7 @@ public class CampaignContentTests
 		{
 			Start.Click("Singleplayer");
 			Start.Frames(1);
+			Start.Click("@669,586");
 			Assert.Contains(Localisation.GetLocalText("try_campaign"), Start.Texts());
 			Assert.DoesNotContain(Localisation.GetLocalText("launch"), Start.Texts());
 			Start.Click("activate_content");

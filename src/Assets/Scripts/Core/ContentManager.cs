@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
 
-// The content packs from Data/contents.csv. Only the running base game is owned here: a DLC becomes
+// The content packs from Data/contents.csv. Only the running base game and what no shop sells are owned here: a DLC becomes
 // available when the platform or a validated serial says so.
 public class ContentManager {
 	public static Dictionary<string, Content> content = new Dictionary<string, Content>();
@@ -35,7 +35,7 @@ public class ContentManager {
 				c.icon = LoadAsset.LoadContentTexture("Graphics/UI/Frontend/campaign_" + c.name.ToLower() + ".png", false, false);
 				c.iconUnavailable = LoadAsset.LoadContentTexture("Graphics/UI/Frontend/campaign_" + c.name.ToLower() + "_locked.png", false, false);
 			}
-			c.available = c.name == "Default";
+			c.available = c.name == "Default" || c.shop == null;
 			content[c.name] = c;
 		}
 	}
