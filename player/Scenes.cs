@@ -32,6 +32,7 @@ public static class Scenes
 			Prefab(table, "Prefabs/Effects/Counter/" + arrow, new[] { typeof(MeshFilter), typeof(MeshRenderer), typeof(ArrowPointer) });
 		Prefab(table, "Prefabs/Markers/SupplyPoint", mesh, text, "output", "balance");
 		Prefab(table, "Prefabs/Scenario/UnitGameObject", new Type[0], new[] { typeof(UnitVisuals) }, "Visuals");
+		Prefab(table, "Prefabs/UI/CityPlateSimple", new[] { typeof(CityPlate), typeof(MeshFilter), typeof(MeshRenderer) }, text, "text");
 		foreach(string plate in new[] { "Prefabs/UI/ModelsPlate", "Prefabs/UI/CounterPlate" })
 			Prefab(table, plate, new[] { typeof(UnitPlate), typeof(MeshFilter), typeof(MeshRenderer) }, mesh, "nation", "strength", "supply", "experience");
 		foreach(string counter in new[] { "UnitCounter", "UnitCounterIcon" })
@@ -66,6 +67,7 @@ public static class Scenes
 		Engine.LoadPrefab("Prefabs/UI/CounterPlate").GetComponent<UnitPlate>().type = (int)UnitPlate.types.counter;
 		Renderer counter = Engine.LoadPrefab("Prefabs/Scenario/UnitCounter").GetComponent<Renderer>();
 		counter.sharedMaterials = new[] { counter.sharedMaterial, new Material(Shader.Find("Standard")) { name = "CounterBase" } };
+		Engine.LoadPrefab("Prefabs/UI/CityPlateSimple").GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[10] };
 		Engine.LoadScene("Launcher");
 	}
 
