@@ -69,6 +69,13 @@ public static class ActionManager
                     else
                     {
                         Replay.Disable();
+                        GeneralUI.gameUI.UItemplate.OnReplayFinished();
+                        Alliance alliance = App.game.scenario.state.currentAlliance;
+                        if (alliance.control == AllianceControl.type.ai && AI.CheckRunAI(alliance))
+                        {
+                            AI.MakeTurn(alliance);
+                        }
+                        GeneralUI.gameUI.OnPhaseStart(alliance);
                     }
                 }
             }

@@ -85,6 +85,7 @@ public class GameUILarge : GameUITemplate
         }
 
         productionPanel.Init();
+        replayControls.Init(posX + ((mainWidth - centerWidth) / 2), posY);
         replayControls.Hide();
         briefingPanel.Init(
             posX + ((mainWidth - centerWidth) / 2), posY);

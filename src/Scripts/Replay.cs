@@ -11,6 +11,7 @@ public class Replay
 
     public static modes mode;
     public static long replayDataPosition=0;
+    public static Alliance savedAlliance; // The current alliance of the saved game state the replay starts from.
     public static int playbackStartingPoint; // Where in the savegame data we start from.
     public static int playbackStartingAction; // Needed for percentage slider.
 
@@ -23,6 +24,7 @@ public class Replay
     public static void SaveGameState()
     {
         // save gamestate before saving actionBuffer because of replay system
+        savedAlliance = App.game.scenario.state.currentAlliance;
         App.game.stream = (System.IO.MemoryStream)Files.SaveScenario(Files.savegameSections);
     }
 
@@ -50,6 +52,7 @@ public class Replay
         {
             App.game.scenario.state.turn = App.scenarioController.backupTurn;
             App.game.scenario.playerAlliance = App.scenarioController.backupPlayer;
+            App.game.scenario.state.currentAlliance = savedAlliance;
         
             App.game.stream = Files.UpdateFile(App.game.stream,
             new List<Files.sections>() { Files.sections.header });

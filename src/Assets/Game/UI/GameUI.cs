@@ -771,7 +771,7 @@ public class GameUI : MonoBehaviour
 
 	public void OnPlayStart()
 	{
-		if (App.game.fileType == Game.types.recording)
+		if (App.game.fileType == Game.types.recording || App.scenarioController.hasReplayData)
 		{
 			mode = modes.replay;
 		}

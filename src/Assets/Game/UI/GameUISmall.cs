@@ -89,6 +89,7 @@ public class GameUISmall : GameUITemplate
 		}
 
 		productionPanel.Init();
+		replayControls.Init(posX + (mainWidth - centerWidth) / 2, posY);
 		replayControls.Hide();
 		briefingPanel.Init(posX + (mainWidth - centerWidth) / 2, posY);
 		selectionPanel.Init(posX + (mainWidth - centerWidth) / 2, posY);

@@ -1,0 +1,70 @@
+using System.IO;
+using System.Linq;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class HotseatTests
+{
+	// Past the loading screen, the briefing and the replay of the other player's turn until this player's turn starts
+	static void ToMyTurn()
+	{
+		for(int i = 0; i < 400 && !(Engine.sceneName == "Game" && GeneralUI.gameUI != null && GeneralUI.gameUI.myTurn && GUIRecorder.last.Any(c => c.tooltip == "tooltip_end_turn")); i++)
+		{
+			if(Start.Texts().Contains("Continue"))
+				Start.Click("Continue");
+			else if(GUIRecorder.last.Any(c => c.tooltip == "tooltip_replay_play"))
+				Program.Run("click tooltip_replay_play");
+			Start.Frames(1);
+		}
+		Assert.True(GeneralUI.gameUI.myTurn);
+	}
+
+	static void EndTurn()
+	{
+		Start.Click("tooltip_end_turn");
+		Start.Click("Yes");
+		for(int i = 0; i < 200 && Engine.sceneName == "Game"; i++)
+		{
+			if(Start.Texts().Contains("Continue"))
+				Start.Click("Continue");
+			Start.Frames(1);
+		}
+		Start.Frames(2);
+	}
+
+	[Fact]
+	public void AHotseatGameOfTheShippedScenarioIsPlayedByTwoPlayersSavedAndContinued()
+	{
+		Start.ToMenu();
+		Start.Click("Multiplayer");
+		Program.Run("mouse 350 468");
+		Program.Run("mouse 350 468 0");
+		Start.Click("new_hotseat");
+		Assert.Contains("Coastal Clash", Start.Texts());
+		Assert.Contains("Player 2", Start.Texts());
+		Start.Click("Launch");
+		ToMyTurn();
+		Assert.Equal(App.gameTypes.hotseat, App.game.gameType);
+		Assert.Equal("usa", App.game.scenario.playerAlliance.factions[0].factionType.name);
+		EndTurn();
+
+		Assert.True(File.Exists(Start.docs + "SaveGames/Hotseat/CoastalClash.oobsave"));
+		Assert.Contains("Player 2", Start.Texts());
+		Start.Click("play");
+		ToMyTurn();
+		Assert.Equal("germany", App.game.scenario.playerAlliance.factions[0].factionType.name);
+		Assert.Same(App.game.scenario.playerAlliance, App.game.scenario.state.currentAlliance);
+		Assert.Equal(1, App.game.scenario.state.turn);
+		EndTurn();
+
+		Start.Click("cancel");
+		Assert.Contains("CoastalClash.oobsave", Start.Texts());
+		Start.Click("continue_hotseat");
+		Assert.Contains("Player 1", Start.Texts());
+		Start.Click("play");
+		ToMyTurn();
+		Assert.Equal("usa", App.game.scenario.playerAlliance.factions[0].factionType.name);
+		Assert.Same(App.game.scenario.playerAlliance, App.game.scenario.state.currentAlliance);
+		Assert.Equal(2, App.game.scenario.state.turn);
+	}
+}
