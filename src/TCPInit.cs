@@ -287,7 +287,8 @@ public class TCPInit : MonoBehaviour
 	{
 		tcpPanel.connectingPanel.Show();
 
-		StreamReader sr = new StreamReader(HTTP.Get(App.online.server_path + "serial_information.php?serial_num=" + App.PBEMContent.serial + "&password=SERVER_PASSWORD_PLACEHOLDER", false));
+		Stream stream = HTTP.Get(App.online.server_path + "serial_information.php?serial_num=" + App.PBEMContent.serial + "&password=SERVER_PASSWORD_PLACEHOLDER", false);
+		StreamReader sr = stream == null ? null : new StreamReader(stream);
 
 		if(sr == null)
 		{
@@ -351,7 +352,8 @@ public class TCPInit : MonoBehaviour
 		if(App.PBEMContent.serial == GeneralUI.emptyString || App.PBEMContent.serial == null)
 		{
 			//REGISTER THIS COPY VIA STEAM
-			sr = new StreamReader(HTTP.Get(App.online.server_path + "auth_steam.php?client_serial=new" + "&login=" + App.online.login + "&password=" + App.online.password, false));
+			Stream steamStream = HTTP.Get(App.online.server_path + "auth_steam.php?client_serial=new" + "&login=" + App.online.login + "&password=" + App.online.password, false);
+			sr = steamStream == null ? null : new StreamReader(steamStream);
 
 			if(sr == null)
 			{
@@ -372,7 +374,8 @@ public class TCPInit : MonoBehaviour
 			sr.Close();
 		}
 
-		sr = new StreamReader(HTTP.Get(App.online.server_path + "auth.php?serial_num=" + App.PBEMContent.serial + "&login=" + App.online.login + "&password=" + App.online.password, false));
+		Stream authStream = HTTP.Get(App.online.server_path + "auth.php?serial_num=" + App.PBEMContent.serial + "&login=" + App.online.login + "&password=" + App.online.password, false);
+		sr = authStream == null ? null : new StreamReader(authStream);
 
 		if(sr == null)
 		{
@@ -487,7 +490,8 @@ public class TCPInit : MonoBehaviour
 
 	private bool GetServerInfo()
 	{
-		StreamReader sr = new StreamReader(HTTP.Get(App.online.server_path + "servers.php" + "?password=SERVER_PASSWORD_PLACEHOLDER", false));
+		Stream stream = HTTP.Get(App.online.server_path + "servers.php" + "?password=SERVER_PASSWORD_PLACEHOLDER", false);
+		StreamReader sr = stream == null ? null : new StreamReader(stream);
 
 		if(sr != null)
 		{
