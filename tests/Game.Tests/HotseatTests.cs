@@ -6,7 +6,7 @@ using Xunit;
 public class HotseatTests
 {
 	// Past the loading screen, the briefing and the replay of the other player's turn until this player's turn starts
-	static void ToMyTurn()
+	internal static void ToMyTurn()
 	{
 		for(int i = 0; i < 400 && !(Engine.sceneName == "Game" && GeneralUI.gameUI != null && GeneralUI.gameUI.myTurn && GUIRecorder.last.Any(c => c.tooltip == "tooltip_end_turn")); i++)
 		{
@@ -19,7 +19,7 @@ public class HotseatTests
 		Assert.True(GeneralUI.gameUI.myTurn);
 	}
 
-	static void EndTurn()
+	internal static void EndTurn()
 	{
 		Start.Click("tooltip_end_turn");
 		Start.Click("Yes");

@@ -132,7 +132,7 @@ public class OnlineTests
 	}
 
 	[Fact]
-	public void PbemEndsAtTheSerialCheckAndBehindItAGameIsCreatedJoinedAndATurnUploaded()
+	public void PbemEndsAtTheSerialCheckAndBehindItAGameIsLaunchedATurnUploadedAndDownloaded()
 	{
 		ToMenu(true);
 		OnlineOption();
@@ -144,34 +144,45 @@ public class OnlineTests
 		BehindSerialCheck("Anna Weber", "pw1");
 		LogIn("Anna Weber", "pw1");
 		PbemPanel panel = GeneralUI.menuUI.pbemPanel;
-		PBEMFunctions.IssueChallenge("Coral Sea", "", new Game(), 2, 4, 2, new System.Collections.Generic.List<Player>(), new Player[2], false, null);
+		PBEMFunctions.IssueChallenge("CoastalClash", "", new Game(), 2, 4, 2, new System.Collections.Generic.List<Player>(), new Player[2], true, null);
 		Start.Frames(1);
-		Assert.Contains("Coral Sea", Start.Texts());
+		Assert.Contains("Coastal Clash", Start.Texts());
 		Start.Click("pbem_log_out");
 
 		LogIn("bob", "pw2");
-		PbemGame challenge = panel.games.Single(g => g.name == "Coral Sea");
+		PbemGame challenge = panel.games.Single(g => g.name == "CoastalClash");
 		PBEMFunctions.AcceptChallenge(challenge.challengeId, "", challenge.miscDataCRC, 3, new Player[2], new Game(), challenge);
 		panel.Refresh(PbemPanel.tabs.matches);
-		PbemGame match = panel.games.Single(g => g.name == "Coral Sea");
+		PbemGame match = panel.games.Single(g => g.name == "CoastalClash");
 		Assert.Equal(PbemGame.types.MATCH, match.type);
 		Assert.Equal("Anna Weber", match.currentPlayer);
 		Start.Click("pbem_log_out");
 
 		LogIn("Anna Weber", "pw1");
 		panel.Refresh(PbemPanel.tabs.matches);
-		App.game = new Game { pbemGame = panel.games.Single(g => g.name == "Coral Sea"), stream = new MemoryStream(new byte[] { 1, 2, 3 }) };
-		PBEMFunctions.UploadMatch("Coral Sea", "bob", 1, 0, 0);
-		Assert.Equal(Replay.modes.completed, Replay.mode);
-		App.game = null;
+		PBEMFunctions.DownloadMatch(panel.games.Single(g => g.name == "CoastalClash"));
+		HotseatTests.ToMyTurn();
+		Assert.Equal(App.gameTypes.PBEM, App.game.gameType);
+		Assert.Equal("Anna Weber", App.game.scenario.playerAlliance.player.name);
+		HotseatTests.EndTurn();
+		WaitFor(() => GeneralUI.menuUI != null && GeneralUI.menuUI.pbemPanel.visible && (!GeneralUI.menuUI.onlineNews.connecting || GeneralUI.menuUI.onlineNews.visible));
+		if (GeneralUI.menuUI.onlineNews.visible)
+			Start.Click("Close");
+		System.Threading.Thread.Sleep(100);
+		WaitFor(() => !GeneralUI.menuUI.pbemPanel.refreshing);
 		Start.Click("pbem_log_out");
 
+		panel = GeneralUI.menuUI.pbemPanel;
+		panel.initHandler.serialChecked = true;
 		LogIn("bob", "pw2");
 		panel.Refresh(PbemPanel.tabs.matches);
-		match = panel.games.Single(g => g.name == "Coral Sea");
+		match = panel.games.Single(g => g.name == "CoastalClash");
 		Assert.Equal(1, match.turn);
 		Assert.Equal("bob", match.currentPlayer);
-		Start.Click("pbem_log_out");
+		PBEMFunctions.DownloadMatch(match);
+		HotseatTests.ToMyTurn();
+		Assert.Equal("bob", App.game.scenario.playerAlliance.player.name);
+		Assert.Same(App.game.scenario.playerAlliance, App.game.scenario.state.currentAlliance);
 	}
 
 	// Multiplayer → Direct behind the serial check (the test's own call), the account registered at the games exchange, then the login
