@@ -98,9 +98,24 @@ public static class Scenes
 		}
 		GameObject ui = scene.Find(g => g.name == "GameUI" || g.name == "EditorUI");
 		Wire(scene, ui);
-		foreach(PbemPanel pbem in scene.SelectMany(g => g.GetComponents<PbemPanel>()))
+		foreach(PbemPanel pbem in scene.SelectMany(g => g.GetComponents<PbemPanel>()).ToList())
+		{
 			pbem.gameIcons.AddRange(Enumerable.Range(0, 9).Select(i => new Texture2D(4, 4) { name = "gameIcon" + i }));
+			pbem.gameSetupPanel = SetupPanel(scene, App.gameTypes.PBEM);
+		}
+		foreach(TCPPanel tcp in scene.SelectMany(g => g.GetComponents<TCPPanel>()).ToList())
+			tcp.gameSetupPanel = SetupPanel(scene, App.gameTypes.TCP);
 		Engine.ActivateScene(scene.Where(g => g != ui).ToList());
+	}
+
+	// The hotseat, PBEM and TCP panels each hold a game setup panel of their own mode
+	static GameSetupPanel SetupPanel(List<GameObject> scene, App.gameTypes mode)
+	{
+		GameSetupPanel panel = Make("GameSetupPanel" + mode, typeof(GameSetupPanel)).GetComponent<GameSetupPanel>();
+		panel.mode = mode;
+		scene.Add(panel.gameObject);
+		Wire(scene, null);
+		return panel;
 	}
 
 	// The scenario with its map, the cameras and the interface (shown once loaded) of the Game and Editor scenes

@@ -220,6 +220,7 @@ public class TCPGame
 				pos += 4;
 				float b = BitConverter.ToSingle(bytes, pos);
 				pos += 4;
+				player.alliance = GeneralUI.menuUI.tcpPanel.gameSetupPanel.selectedGame.scenario.GetAllianceById(player.allianceId);
 				player.alliance.color = new UnityEngine.Color(r, g, b);
 				
 				player.alliance.factions[0].factionType = App.GetFactionTypeById(BitConverter.ToInt32(bytes, pos));

@@ -11,7 +11,7 @@ public class HotseatTests
 		for(int i = 0; i < 400 && !(Engine.sceneName == "Game" && GeneralUI.gameUI != null && GeneralUI.gameUI.myTurn && GUIRecorder.last.Any(c => c.tooltip == "tooltip_end_turn")); i++)
 		{
 			if(Start.Texts().Contains("Continue"))
-				Start.Click("Continue");
+				Program.Run("click Continue");
 			else if(GUIRecorder.last.Any(c => c.tooltip == "tooltip_replay_play"))
 				Program.Run("click tooltip_replay_play");
 			Start.Frames(1);
@@ -26,7 +26,7 @@ public class HotseatTests
 		for(int i = 0; i < 200 && Engine.sceneName == "Game"; i++)
 		{
 			if(Start.Texts().Contains("Continue"))
-				Start.Click("Continue");
+				Program.Run("click Continue");
 			Start.Frames(1);
 		}
 		Start.Frames(2);

@@ -185,6 +185,17 @@ public class OnlineTests
 		Assert.Same(App.game.scenario.playerAlliance, App.game.scenario.state.currentAlliance);
 	}
 
+	static void Both(SecondPlayer second, System.Func<bool> done)
+	{
+		for (int i = 0; i < 200 && !done(); i++)
+		{
+			System.Threading.Thread.Sleep(20);
+			second.Run("frames 1");
+			Start.Frames(1);
+		}
+		Assert.True(done());
+	}
+
 	// Multiplayer → Direct behind the serial check (the test's own call), the account registered at the games exchange, then the login
 	public static void TcpLogIn(string login, string password)
 	{
@@ -203,7 +214,7 @@ public class OnlineTests
 	}
 
 	[Fact]
-	public void TcpBehindTheSerialCheckTwoPlayersMeetInTheLobbyChatAndOneHosts()
+	public void TcpBehindTheSerialCheckTwoPlayersMeetInTheLobbyJoinOneGameChatAndAnActionOfOneReachesTheOther()
 	{
 		ToMenu(true);
 		Start.Click("Multiplayer");
@@ -228,6 +239,28 @@ public class OnlineTests
 
 		Start.Click("tcp_host_game");
 		Assert.True(App.tcpip.hosting && App.tcpip.socketHost.Connected);
+		WaitFor(() => GeneralUI.menuUI.tcpPanel.gameSetupPanel.visible && Start.Texts().Contains("Coastal Clash"));
+		Both(second, () => second.Shows("CoastalClash"));
+		second.Run("click CoastalClash");
+		second.Run("click tcp_join_game");
+		Both(second, () => App.tcpip.joinedTcpGame.players.Count == 2 && second.Shows("Lena Fuchs"));
+		second.Run("click tooltip_move_slot");
+		Both(second, () => App.tcpip.joinedTcpGame.players.Exists(p => p.name == "Paul Kranz" && p.allianceId == 3));
+		second.Run("click chat");
+		second.Run("type hello in the game");
+		second.Run("key Return");
+		second.Run("click ready");
+		Both(second, () => App.tcpip.chatGame.messages.Exists(m => m.text == "hello in the game") && App.tcpip.AreAllPlayersReady());
+
+		Start.Click("Launch");
+		HotseatTests.ToMyTurn();
+		second.ToGame();
+		int infantry = Map.GetHex(5, 5).state.units[0].id;
+		Assert.DoesNotContain(infantry, second.UnitsAt(6, 5));
+		PlayTests.ClickHex(5, 5);
+		PlayTests.ClickHex(6, 5);
+		Both(second, () => second.UnitsAt(6, 5).Contains(infantry));
+		Assert.Contains(infantry, Map.GetHex(6, 5).state.units.Where(u => u != null).Select(u => u.id));
 		second.Leave();
 		System.AppDomain.Unload(domain);
 		WaitFor(() => App.tcpip.players.Count == 1);

@@ -32,7 +32,7 @@ public class PlayTests
 	}
 
 	// The mouse over a hex, through the main camera's projection, and a press
-	static void ClickHex(int x, int y)
+	internal static void ClickHex(int x, int y)
 	{
 		Vector3 s = Camera.main.WorldToScreenPoint(Map.GetHex(x, y).coordinates);
 		Program.Run("mouse " + s.x + " " + s.y);

@@ -76,17 +76,19 @@ public class TCPRouter : TCPIP
 		joinedTcpGame = new TCPGame();
 		joinedTcpGame.hostingPlayer = App.online.player;
 		ConnectHost();
-		GeneralUI.menuUI.tcpPanel.gameSetupPanel.Show(true, joinedTcpGame);
+		GeneralUI.menuUI.tcpPanel.gameSetupPanel.PrepareShow(true, joinedTcpGame);
 	}
 
 	public override void JoinGame(TCPGame tcpGame)
 	{
 		hosting = false;
-		joinedTcpGame = tcpGame;
+		joinedTcpGame = new TCPGame();
+		joinedTcpGame.hostingPlayer = tcpGame.hostingPlayer;
 		hostIP = tcpGame.ip;
 		hostPort = tcpGame.port;
 		ConnectHost();
-		GeneralUI.menuUI.tcpPanel.gameSetupPanel.PrepareShow(false, tcpGame);
+		GeneralUI.menuUI.tcpPanel.gameSetupPanel.SetTCPGame(joinedTcpGame);
+		GeneralUI.menuUI.tcpPanel.gameSetupPanel.Show(false, joinedTcpGame);
 	}
 
 	public override void ConnectHost()
@@ -196,7 +198,7 @@ public class TCPRouter : TCPIP
 
 	void ReceiveGame(TCPData data)
 	{
-		GameSetupPanel gameSetupPanel = GeneralUI.menuUI.tcpPanel.gameSetupPanel;
+		GameSetupPanel gameSetupPanel = GeneralUI.menuUI != null ? GeneralUI.menuUI.tcpPanel.gameSetupPanel : null;
 		Player player = GetPlayerById(data.sender);
 
 		if (data.content == TCPData.contents.join)

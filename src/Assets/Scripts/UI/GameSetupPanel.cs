@@ -1874,7 +1874,7 @@ public class GameSetupPanel : MonoBehaviour
 			
 			password = GUI.TextField (new Rect (posX + 367, posY + 575, 120, 20), password, GeneralUI.instance.editStyle);
 		}
-		else
+		else if (pbemGame != null)
 		{
 			GUI.Toolbar (new Rect (posX + 267, posY + 640, 220, 60), (int)pbemGame.difficulty, GeneralUI.menuUI.singleplayerPanel.scenarioPanel.difficultyNumbers, GeneralUI.instance.paperRadioButton);
 			
