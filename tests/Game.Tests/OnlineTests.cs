@@ -132,7 +132,7 @@ public class OnlineTests
 	}
 
 	[Fact]
-	public void PbemEndsAtTheSerialCheckAndBehindItAGameIsCreatedJoinedAndATurnUploaded()
+	public void PbemEndsAtTheSerialCheckAndBehindItAGameIsLaunchedATurnUploadedAndDownloaded()
 	{
 		ToMenu(true);
 		OnlineOption();
@@ -144,34 +144,56 @@ public class OnlineTests
 		BehindSerialCheck("Anna Weber", "pw1");
 		LogIn("Anna Weber", "pw1");
 		PbemPanel panel = GeneralUI.menuUI.pbemPanel;
-		PBEMFunctions.IssueChallenge("Coral Sea", "", new Game(), 2, 4, 2, new System.Collections.Generic.List<Player>(), new Player[2], false, null);
+		PBEMFunctions.IssueChallenge("CoastalClash", "", new Game(), 2, 4, 2, new System.Collections.Generic.List<Player>(), new Player[2], true, null);
 		Start.Frames(1);
-		Assert.Contains("Coral Sea", Start.Texts());
+		Assert.Contains("Coastal Clash", Start.Texts());
 		Start.Click("pbem_log_out");
 
 		LogIn("bob", "pw2");
-		PbemGame challenge = panel.games.Single(g => g.name == "Coral Sea");
+		PbemGame challenge = panel.games.Single(g => g.name == "CoastalClash");
 		PBEMFunctions.AcceptChallenge(challenge.challengeId, "", challenge.miscDataCRC, 3, new Player[2], new Game(), challenge);
 		panel.Refresh(PbemPanel.tabs.matches);
-		PbemGame match = panel.games.Single(g => g.name == "Coral Sea");
+		PbemGame match = panel.games.Single(g => g.name == "CoastalClash");
 		Assert.Equal(PbemGame.types.MATCH, match.type);
 		Assert.Equal("Anna Weber", match.currentPlayer);
 		Start.Click("pbem_log_out");
 
 		LogIn("Anna Weber", "pw1");
 		panel.Refresh(PbemPanel.tabs.matches);
-		App.game = new Game { pbemGame = panel.games.Single(g => g.name == "Coral Sea"), stream = new MemoryStream(new byte[] { 1, 2, 3 }) };
-		PBEMFunctions.UploadMatch("Coral Sea", "bob", 1, 0, 0);
-		Assert.Equal(Replay.modes.completed, Replay.mode);
-		App.game = null;
+		PBEMFunctions.DownloadMatch(panel.games.Single(g => g.name == "CoastalClash"));
+		HotseatTests.ToMyTurn();
+		Assert.Equal(App.gameTypes.PBEM, App.game.gameType);
+		Assert.Equal("Anna Weber", App.game.scenario.playerAlliance.player.name);
+		HotseatTests.EndTurn();
+		WaitFor(() => GeneralUI.menuUI != null && GeneralUI.menuUI.pbemPanel.visible && (!GeneralUI.menuUI.onlineNews.connecting || GeneralUI.menuUI.onlineNews.visible));
+		if (GeneralUI.menuUI.onlineNews.visible)
+			Start.Click("Close");
+		System.Threading.Thread.Sleep(100);
+		WaitFor(() => !GeneralUI.menuUI.pbemPanel.refreshing);
 		Start.Click("pbem_log_out");
 
+		panel = GeneralUI.menuUI.pbemPanel;
+		panel.initHandler.serialChecked = true;
 		LogIn("bob", "pw2");
 		panel.Refresh(PbemPanel.tabs.matches);
-		match = panel.games.Single(g => g.name == "Coral Sea");
+		match = panel.games.Single(g => g.name == "CoastalClash");
 		Assert.Equal(1, match.turn);
 		Assert.Equal("bob", match.currentPlayer);
-		Start.Click("pbem_log_out");
+		PBEMFunctions.DownloadMatch(match);
+		HotseatTests.ToMyTurn();
+		Assert.Equal("bob", App.game.scenario.playerAlliance.player.name);
+		Assert.Same(App.game.scenario.playerAlliance, App.game.scenario.state.currentAlliance);
+	}
+
+	static void Both(SecondPlayer second, System.Func<bool> done)
+	{
+		for (int i = 0; i < 200 && !done(); i++)
+		{
+			System.Threading.Thread.Sleep(20);
+			second.Run("frames 1");
+			Start.Frames(1);
+		}
+		Assert.True(done());
 	}
 
 	// Multiplayer → Direct behind the serial check (the test's own call), the account registered at the games exchange, then the login
@@ -192,7 +214,7 @@ public class OnlineTests
 	}
 
 	[Fact]
-	public void TcpBehindTheSerialCheckTwoPlayersMeetInTheLobbyChatAndOneHosts()
+	public void TcpBehindTheSerialCheckTwoPlayersMeetInTheLobbyJoinOneGameChatAndAnActionOfOneReachesTheOther()
 	{
 		ToMenu(true);
 		Start.Click("Multiplayer");
@@ -217,6 +239,28 @@ public class OnlineTests
 
 		Start.Click("tcp_host_game");
 		Assert.True(App.tcpip.hosting && App.tcpip.socketHost.Connected);
+		WaitFor(() => GeneralUI.menuUI.tcpPanel.gameSetupPanel.visible && Start.Texts().Contains("Coastal Clash"));
+		Both(second, () => second.Shows("CoastalClash"));
+		second.Run("click CoastalClash");
+		second.Run("click tcp_join_game");
+		Both(second, () => App.tcpip.joinedTcpGame.players.Count == 2 && second.Shows("Lena Fuchs"));
+		second.Run("click tooltip_move_slot");
+		Both(second, () => App.tcpip.joinedTcpGame.players.Exists(p => p.name == "Paul Kranz" && p.allianceId == 3));
+		second.Run("click chat");
+		second.Run("type hello in the game");
+		second.Run("key Return");
+		second.Run("click ready");
+		Both(second, () => App.tcpip.chatGame.messages.Exists(m => m.text == "hello in the game") && App.tcpip.AreAllPlayersReady());
+
+		Start.Click("Launch");
+		HotseatTests.ToMyTurn();
+		second.ToGame();
+		int infantry = Map.GetHex(5, 5).state.units[0].id;
+		Assert.DoesNotContain(infantry, second.UnitsAt(6, 5));
+		PlayTests.ClickHex(5, 5);
+		PlayTests.ClickHex(6, 5);
+		Both(second, () => second.UnitsAt(6, 5).Contains(infantry));
+		Assert.Contains(infantry, Map.GetHex(6, 5).state.units.Where(u => u != null).Select(u => u.id));
 		second.Leave();
 		System.AppDomain.Unload(domain);
 		WaitFor(() => App.tcpip.players.Count == 1);
