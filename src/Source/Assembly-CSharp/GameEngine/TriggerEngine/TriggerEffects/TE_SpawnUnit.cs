@@ -111,7 +111,7 @@ public class TE_SpawnUnit : TriggerEffect
 		panel.effectContentHeight += 60;
 		GUI.Label(new Rect(0f, panel.effectContentHeight, 240f, 30f), Localisation.GetLocalText("editor_unit_name"), GeneralUI.editorUI.settingsPanel.textStyle);
 		string name = GUI.TextField(new Rect(0f, panel.effectContentHeight + 30, 240f, 20f), Localisation.GetLocalScenarioText("spawn_name_" + id), GeneralUI.instance.editStyle);
-		if (name != GeneralUI.emptyString)
+		if (name != GeneralUI.emptyString && name != "spawn_name_" + id)
 		{
 			Localisation.SetScenarioText("spawn_name_" + id, name);
 		}
