@@ -34,4 +34,42 @@ public class TriggerTests
 		Assert.Equal(1, App.game.scenario.GetVariableScenario("reinforced"));
 		Assert.False(GameTriggers.GetTriggerById(1).active);
 	}
+
+	// Conditions read the turn (=, <, >, ≠) and the hex owner's alliance; a trigger waits for its event and its frequency runs out; effects change the variables and place units
+	[Fact]
+	public void ConditionsAndEffectsFollowTheirRules()
+	{
+		PlayTests.ToScenario();
+		GameState state = App.game.actualGameState;
+		Trigger trigger = new Trigger(9) { triggerEvent = (int)Trigger.events.move };
+		Assert.True(new TC_CheckTurn(new List<int> { 1, 0, 0 }).IsValid(trigger, state, false));
+		Assert.False(new TC_CheckTurn(new List<int> { 2, 0, 0 }).IsValid(trigger, state, false));
+		Assert.True(new TC_CheckTurn(new List<int> { 2, 1, 0 }).IsValid(trigger, state, false));
+		Assert.False(new TC_CheckTurn(new List<int> { 1, 2, 0 }).IsValid(trigger, state, false));
+		Assert.True(new TC_CheckTurn(new List<int> { 2, 3, 0 }).IsValid(trigger, state, false));
+		int hex = Map.GetHex(5, 5).id;
+		Assert.True(new TC_HexOwnership(new List<int> { hex, 2 }).IsValid(trigger, state, false));
+		Assert.False(new TC_HexOwnership(new List<int> { hex, 3 }).IsValid(trigger, state, false));
+		Assert.True(new TC_HexOwnership(new List<int> { hex, -1, 3, -1, 0 }).IsValid(trigger, state, false));
+		trigger.AddCondition(new TC_HexOwnership(new List<int> { hex, 2 }));
+		Assert.False(trigger.ConditionsMet(Trigger.events.turn, state, false));
+		Assert.True(trigger.ConditionsMet(Trigger.events.move, state, false));
+		foreach(int[] step in new[] { new[] { 5, 0, 5 }, new[] { 3, 1, 8 }, new[] { 2, 3, 16 }, new[] { 4, 4, 4 }, new[] { 1, 2, 3 } })
+		{
+			trigger.AddEffect(new TE_ScenarioVariable(0, new List<int> { step[0], step[1] }, new List<string> { "score" }));
+			trigger.frequency = 1;
+			trigger.active = true;
+			trigger.Execute(Trigger.events.move);
+			trigger.effects.Clear();
+			Assert.Equal(step[2], App.game.scenario.GetVariableScenario("score"));
+		}
+		Assert.False(trigger.active);
+		Assert.False(trigger.ConditionsMet(Trigger.events.move, state, false));
+		Unit infantry = Map.GetHex(5, 5).state.units[0];
+		new TE_SpawnUnit(0, new List<int> { infantry.faction.id, infantry.state.unitType.id, -1, hex, -1, -1, 0, 5, 0, -1, 100, 0 }).Execute(trigger);
+		Unit spawned = App.game.scenario.state.units.Last();
+		Assert.Same(infantry, Map.GetHex(5, 5).state.units[0]);
+		Assert.Contains(spawned.state.hex, Map.GetHex(5, 5).GetNeighboursArray());
+		Assert.Equal(50, spawned.state.strength);
+	}
 }
