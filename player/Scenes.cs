@@ -134,7 +134,7 @@ public static class Scenes
 		}
 		GameObject water = Make("Water4", typeof(PlanarReflection));
 		Child(water, "Tile", typeof(MeshFilter), typeof(MeshRenderer));
-		return new List<GameObject> { scenario, control, strategic, water, Make("Lights", typeof(Lights)), ui };
+		return new List<GameObject> { scenario, control, strategic, water, Make("Lights", typeof(Lights)), Make("ConsolePanel", typeof(ConsolePanel)), ui };
 	}
 
 	// The objects every scene with an interface holds

@@ -13,6 +13,7 @@ public class AITeam
     {
         this.id = id;
         state = new AITeamState(this);
+        state.task = new IdleTask(this);
     }
 
     public IReadOnlyAITeamState State(GameState gameState)

@@ -472,6 +472,7 @@ public class EditorSettingsPanel : MonoBehaviour
 		GUI.Label(new Rect(posX + 50, posY + 250, 250f, 30f), Localisation.GetLocalText("off_map_air_supply"), textStyle);
 		int columnWidth = 390 / (App.game.scenario.alliances.Count - 1);
 		string[] allianceLabels = new string[App.game.scenario.alliances.Count - 1];
+		System.Array.Copy(allianceNames, 1, allianceLabels, 0, allianceLabels.Length);
 		App.game.scenario.startingAlliance = App.game.scenario.GetAllianceById(GUI.Toolbar(new Rect(posX + 250, posY + 100, 390f, 30f), App.game.scenario.startingAlliance.id - 1, allianceLabels, GeneralUI.instance.panelButton) + 1);
 		App.game.scenario.SetState(App.game.actualGameState).currentAlliance = App.game.scenario.startingAlliance;
 		GUI.DrawTexture(new Rect(posX + 250 + (App.game.scenario.startingAlliance.id - 1) * columnWidth + (columnWidth - 14) / 2, posY + 105, 19f, 18f), check, ScaleMode.ScaleToFit);

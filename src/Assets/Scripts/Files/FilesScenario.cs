@@ -62,7 +62,7 @@ public class FilesScenario
           Specialisation specialisation = new Specialisation(faction, GameSpecialisations.GetSpecialisationTypeById(reader.ReadInt32()));
           specialisation.id = reader.ReadInt32();
           reader.ReadInt32(); // faction
-          if (specialisation.type != null) faction.specialisations.Add(specialisation);
+          if (specialisation.type == null) faction.specialisations.Remove(specialisation);
         }
       }
       faction.stats = new FactionStats(faction);
