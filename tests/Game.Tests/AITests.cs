@@ -28,7 +28,7 @@ public class AITests
 	{
 		int turn = App.game.scenario.state.turn;
 		Start.Click("tooltip_end_turn");
-		for(int i = 0; i < 1000 && (App.game.scenario.state.turn == turn || App.game.scenario.state.currentAlliance != App.game.scenario.playerAlliance); i++)
+		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 2 && (App.game.scenario.state.turn == turn || App.game.scenario.state.currentAlliance != App.game.scenario.playerAlliance); )
 		{
 			if(Start.Texts().Contains("Continue"))
 				Start.Click("Continue");

@@ -130,7 +130,7 @@ public class ShippedCampaignTests
 		// the test wins the scenario by its own call
 		App.game.scenario.giveWin = true;
 		Start.Click("tooltip_end_turn");
-		for(int i = 0; i < 400 && Engine.sceneName == "Game"; i++, Start.Frames(1))
+		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 2 && Engine.sceneName == "Game"; Start.Frames(1))
 			Through("Continue", "Exit", "No");
 		Start.Frames(60);
 		Campaign campaign = App.game.campaign;

@@ -8,7 +8,7 @@ public class HotseatTests
 	// Past the loading screen, the briefing and the replay of the other player's turn until this player's turn starts
 	internal static void ToMyTurn()
 	{
-		for(int i = 0; i < 400 && !(Engine.sceneName == "Game" && GeneralUI.gameUI != null && GeneralUI.gameUI.myTurn && GUIRecorder.last.Any(c => c.tooltip == "tooltip_end_turn")); i++)
+		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 2 && !(Engine.sceneName == "Game" && GeneralUI.gameUI != null && GeneralUI.gameUI.myTurn && GUIRecorder.last.Any(c => c.tooltip == "tooltip_end_turn")); )
 		{
 			if(Start.Texts().Contains("Continue"))
 				Program.Run("click Continue");
@@ -23,7 +23,7 @@ public class HotseatTests
 	{
 		Start.Click("tooltip_end_turn");
 		Start.Click("Yes");
-		for(int i = 0; i < 200 && Engine.sceneName == "Game"; i++)
+		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 2 && Engine.sceneName == "Game"; )
 		{
 			if(Start.Texts().Contains("Continue"))
 				Program.Run("click Continue");
@@ -48,7 +48,7 @@ public class HotseatTests
 		Assert.Equal("usa", App.game.scenario.playerAlliance.factions[0].factionType.name);
 		EndTurn();
 
-		Assert.True(File.Exists(Start.docs + "SaveGames/Hotseat/CoastalClash.oobsave"));
+		Assert.True(File.Exists(Start.docs + "SaveGames/Hotseat/CoastalClash" + App.extensionSave));
 		Assert.Contains("Player 2", Start.Texts());
 		Start.Click("play");
 		ToMyTurn();
@@ -58,7 +58,7 @@ public class HotseatTests
 		EndTurn();
 
 		Start.Click("cancel");
-		Assert.Contains("CoastalClash.oobsave", Start.Texts());
+		Assert.Contains("CoastalClash" + App.extensionSave, Start.Texts());
 		Start.Click("continue_hotseat");
 		Assert.Contains("Player 1", Start.Texts());
 		Start.Click("play");

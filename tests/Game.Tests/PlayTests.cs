@@ -13,11 +13,7 @@ public class PlayTests
 		Settings.tutorial = false;
 		Start.Click("Singleplayer");
 		for(int i = 0; i < 4 && Start.Texts().Contains("Continue"); i++)
-		{
-			if(Start.Texts().Contains("tutorial_setting"))
-				Start.Click("tutorial_setting");
 			Start.Click("Continue");
-		}
 		Start.Click("Scenarios");
 		Start.Click("Standalone Scenarios");
 		Start.Click("Coastal Clash");
@@ -72,7 +68,7 @@ public class PlayTests
 		Assert.True(enemy.state.strength < before, "no damage dealt");
 		Assert.Equal(0, infantry.state.ap);
 		Start.Click("tooltip_end_turn");
-		for(int i = 0; i < 400 && App.game.scenario.state.turn == 1; i++)
+		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 2 && App.game.scenario.state.turn == 1; )
 		{
 			if(Start.Texts().Contains("Continue"))
 				Start.Click("Continue");

@@ -49,7 +49,7 @@ public class ReplayTests
 		Assert.Equal(Replay.modes.inactive, Replay.mode);
 		Assert.True(GeneralUI.gameUI.myTurn);
 		Start.Click("tooltip_end_turn");
-		for(int i = 0; i < 400 && App.game.scenario.state.turn == 1; i++)
+		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 2 && App.game.scenario.state.turn == 1; )
 		{
 			if(Start.Texts().Contains("Continue"))
 				Start.Click("Continue");

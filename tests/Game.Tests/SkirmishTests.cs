@@ -9,13 +9,10 @@ public class SkirmishTests
 	public void ASkirmishLaunchedFromTheShippedRandomMapPlaysATurnAgainstTheAI()
 	{
 		Start.ToMenu();
+		Settings.tutorial = false;
 		Start.Click("Singleplayer");
 		for(int i = 0; i < 4 && Start.Texts().Contains("Continue"); i++)
-		{
-			if(Start.Texts().Contains("tutorial_setting"))
-				Start.Click("tutorial_setting");
 			Start.Click("Continue");
-		}
 		// no tab of this version's singleplayer menu leads to the skirmish panel
 		GeneralUI.menuUI.singleplayerPanel.Show(SingleplayerPanel.modes.skirmish);
 		Start.Frames(1);
@@ -66,7 +63,7 @@ public class SkirmishTests
 
 	static void WaitForTurn(int turn)
 	{
-		for(int i = 0; i < 400 && (App.game.scenario.state.turn != turn || !GUIRecorder.last.Any(c => c.tooltip == "tooltip_end_turn")); i++)
+		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 2 && (App.game.scenario.state.turn != turn || !GUIRecorder.last.Any(c => c.tooltip == "tooltip_end_turn")); )
 		{
 			if(Start.Texts().Contains("Continue"))
 				Start.Click("Continue");

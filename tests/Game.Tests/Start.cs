@@ -31,7 +31,11 @@ public static class Start
 				Frames(1);
 		}
 		else if(Engine.sceneName != "Menu")
+		{
+			for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 2 && AI.running && Engine.sceneName == "Game"; )
+				Frames(1);
 			Engine.LoadScene("Menu");
+		}
 		Frames(5);
 	}
 

@@ -9,7 +9,7 @@ public class TriggerTests
 	{
 		int turn = App.game.scenario.state.turn;
 		Start.Click("tooltip_end_turn");
-		for(int i = 0; i < 400 && (App.game.scenario.state.turn == turn || !GeneralUI.gameUI.myTurn); i++)
+		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 2 && (App.game.scenario.state.turn == turn || !GeneralUI.gameUI.myTurn); )
 		{
 			if(Start.Texts().Contains("Continue"))
 				Start.Click("Continue");

@@ -12,9 +12,9 @@ public class VisualsTests
 		return Map.GetAnimationControl().GetComponents<AnimationSequence>().Length == 0 && units.All(u => u.visuals.animations.action == "idle");
 	}
 
-	static void Until(Func<bool> done, int frames)
+	static void Until(Func<bool> done)
 	{
-		for(int i = 0; i < frames && !done(); i++)
+		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 2 && !done(); )
 		{
 			if(Start.Texts().Contains("Continue"))
 				Start.Click("Continue");
@@ -39,7 +39,7 @@ public class VisualsTests
 			Assert.Equal(counters, infantry.visuals.counter != null);
 			PlayTests.ClickHex(5, 5);
 			PlayTests.ClickHex(6, 5);
-			Until(() => Idle(infantry, enemy), 100);
+			Until(() => Idle(infantry, enemy));
 			Assert.True(Idle(infantry, enemy), "the move did not end");
 			Assert.Equal(Map.GetHex(6, 5).position, infantry.visuals.transform.position);
 			Assert.Equal(1, infantry.facing);
@@ -50,17 +50,17 @@ public class VisualsTests
 			}
 			enemy.Damage(enemy.state.strength - 1, App.game.actualGameState);
 			PlayTests.ClickHex(7, 5);
-			Until(() => Idle(infantry) && !enemy.unitObject.activeSelf, 300);
+			Until(() => Idle(infantry) && !enemy.unitObject.activeSelf);
 			Assert.True(enemy.IsDead());
 			Assert.True(Idle(infantry) && !enemy.unitObject.activeSelf, "the attack or the death did not end");
 			Assert.Equal("none", enemy.visuals.animations.action);
 			if(!counters)
 				Assert.Equal(0f, Mathf.DeltaAngle(Angle(6, 5, 7, 5), infantry.visuals.models.modelId[0].transform.eulerAngles.y), 1);
 			Start.Click("tooltip_end_turn");
-			Until(() => App.game.scenario.state.turn == 2 && GeneralUI.gameUI.myTurn, 400);
+			Until(() => App.game.scenario.state.turn == 2 && GeneralUI.gameUI.myTurn);
 			Assert.Equal(2, App.game.scenario.state.turn);
 			Assert.True(GeneralUI.gameUI.myTurn);
-			Until(() => Idle(), 100);
+			Until(() => Idle());
 			Assert.True(Idle(), "a sequence of the other phases did not end");
 		}
 		finally

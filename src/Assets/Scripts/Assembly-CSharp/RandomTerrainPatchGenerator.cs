@@ -409,7 +409,7 @@ public class RandomTerrainPatchGenerator
 				int n = 0;
 
 
-				Hex[] ringHexes = new Hex[ring * 6];
+				Hex[] ringHexes = new Hex[Mathf.Max(1, ring * 6)];
 
 				do
 				{
