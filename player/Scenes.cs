@@ -32,6 +32,7 @@ public static class Scenes
 			Prefab(table, "Prefabs/Effects/Counter/" + arrow, new[] { typeof(MeshFilter), typeof(MeshRenderer), typeof(ArrowPointer) });
 		Prefab(table, "Prefabs/Markers/SupplyPoint", mesh, text, "output", "balance");
 		Prefab(table, "Prefabs/Scenario/UnitGameObject", new Type[0], new[] { typeof(UnitVisuals) }, "Visuals");
+		Prefab(table, "Prefabs/UI/CityPlateSimple", new[] { typeof(CityPlate), typeof(MeshFilter), typeof(MeshRenderer) }, text, "text");
 		foreach(string plate in new[] { "Prefabs/UI/ModelsPlate", "Prefabs/UI/CounterPlate" })
 			Prefab(table, plate, new[] { typeof(UnitPlate), typeof(MeshFilter), typeof(MeshRenderer) }, mesh, "nation", "strength", "supply", "experience");
 		foreach(string counter in new[] { "UnitCounter", "UnitCounterIcon" })
@@ -66,6 +67,7 @@ public static class Scenes
 		Engine.LoadPrefab("Prefabs/UI/CounterPlate").GetComponent<UnitPlate>().type = (int)UnitPlate.types.counter;
 		Renderer counter = Engine.LoadPrefab("Prefabs/Scenario/UnitCounter").GetComponent<Renderer>();
 		counter.sharedMaterials = new[] { counter.sharedMaterial, new Material(Shader.Find("Standard")) { name = "CounterBase" } };
+		Engine.LoadPrefab("Prefabs/UI/CityPlateSimple").GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[10] };
 		Engine.LoadScene("Launcher");
 	}
 
@@ -110,9 +112,26 @@ public static class Scenes
 		}
 		GameObject ui = scene.Find(g => g.name == "GameUI" || g.name == "EditorUI");
 		Wire(scene, ui);
-		foreach(PbemPanel pbem in scene.SelectMany(g => g.GetComponents<PbemPanel>()))
+		foreach(PbemPanel pbem in scene.SelectMany(g => g.GetComponents<PbemPanel>()).ToList())
+		{
 			pbem.gameIcons.AddRange(Enumerable.Range(0, 9).Select(i => new Texture2D(4, 4) { name = "gameIcon" + i }));
+			pbem.gameSetupPanel = SetupPanel(scene, App.gameTypes.PBEM);
+		}
+		foreach(TCPPanel tcp in scene.SelectMany(g => g.GetComponents<TCPPanel>()).ToList())
+			tcp.gameSetupPanel = SetupPanel(scene, App.gameTypes.TCP);
+		foreach(PrognosisManager prognosis in scene.SelectMany(g => g.GetComponentsInChildren<PrognosisManager>(true)))
+			prognosis.main.main = true;
 		Engine.ActivateScene(scene.Where(g => g != ui).ToList());
+	}
+
+	// The hotseat, PBEM and TCP panels each hold a game setup panel of their own mode
+	static GameSetupPanel SetupPanel(List<GameObject> scene, App.gameTypes mode)
+	{
+		GameSetupPanel panel = Make("GameSetupPanel" + mode, typeof(GameSetupPanel)).GetComponent<GameSetupPanel>();
+		panel.mode = mode;
+		scene.Add(panel.gameObject);
+		Wire(scene, null);
+		return panel;
 	}
 
 	// The scenario with its map, the cameras and the interface (shown once loaded) of the Game and Editor scenes
@@ -146,7 +165,7 @@ public static class Scenes
 		}
 		GameObject water = Make("Water4", typeof(PlanarReflection));
 		Child(water, "Tile", typeof(MeshFilter), typeof(MeshRenderer));
-		return new List<GameObject> { scenario, control, strategic, water, Make("Lights", typeof(Lights)), ui };
+		return new List<GameObject> { scenario, control, strategic, water, Make("Lights", typeof(Lights)), Make("ConsolePanel", typeof(ConsolePanel)), ui };
 	}
 
 	// The objects every scene with an interface holds
@@ -156,7 +175,7 @@ public static class Scenes
 		GeneralUI general = ui.GetComponent<GeneralUI>();
 		general.scrollBarDefaultObj = Make("ScrollBarDefault", typeof(ScrollBars));
 		general.scrollBarPaperObj = Make("ScrollBarPaper", typeof(ScrollBars));
-		return new List<GameObject> { ui, general.scrollBarDefaultObj, general.scrollBarPaperObj, Make("OptionsPanel", typeof(OptionsPanel)), Make("PopupDialog", typeof(PopupDialog)), Make("TutorialPopup", typeof(TutorialPopup)) };
+		return new List<GameObject> { ui, general.scrollBarDefaultObj, general.scrollBarPaperObj, Make("OptionsPanel", typeof(OptionsPanel)), Make("PopupDialog", typeof(PopupDialog)), Make("TutorialPopup", typeof(TutorialPopup)), Make("ConsolePanel", typeof(ConsolePanel)) };
 	}
 
 	// The campaign map: its camera, map and overlay, the controller with the marker prefabs and folders it holds, and the interface it shows
@@ -224,6 +243,7 @@ public static class Scenes
 	}
 
 	// A panel that no object holds is made as a root object, or under its holder inside the interface that wakes once loaded
+	// (a panel's own part, under it, is not shared with other panels)
 	static void Wire(List<GameObject> scene, GameObject ui)
 	{
 		List<Component> all = scene.SelectMany(g => g.GetComponentsInChildren<Component>(true)).ToList();
@@ -236,7 +256,7 @@ public static class Scenes
 				object value = Placeholder(f.FieldType, f.Name, f.GetValue(c));
 				if(value == null && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(Transform))
 				{
-					Component found = all.FirstOrDefault(x => f.FieldType.IsInstanceOfType(x));
+					Component found = all.FirstOrDefault(x => f.FieldType.IsInstanceOfType(x) && (ui == null || x.transform.parent == null || x.transform.parent == ui.transform || x.transform.parent == c.transform));
 					if(found == null && ui != null && c.transform.root == ui.transform)
 						all.Add(found = Child(c.gameObject, f.FieldType.Name, f.FieldType).GetComponent(f.FieldType));
 					else if(found == null)

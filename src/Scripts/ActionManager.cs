@@ -76,6 +76,13 @@ public static class ActionManager
                     else
                     {
                         Replay.Disable();
+                        GeneralUI.gameUI.UItemplate.OnReplayFinished();
+                        Alliance alliance = App.game.scenario.state.currentAlliance;
+                        if (alliance.control == AllianceControl.type.ai && AI.CheckRunAI(alliance))
+                        {
+                            AI.MakeTurn(alliance);
+                        }
+                        GeneralUI.gameUI.OnPhaseStart(alliance);
                     }
                 }
             }
@@ -185,6 +192,7 @@ public static class ActionManager
         skipKicked = false;
         Replay.Disable();
         play = true;
+        GeneralUI.gameUI.OnPhaseStart(App.game.scenario.state.currentAlliance);
     }
 
     public static void CommitAction(Action action, GameState gameState)

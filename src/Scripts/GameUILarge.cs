@@ -85,6 +85,7 @@ public class GameUILarge : GameUITemplate
         }
 
         productionPanel.Init();
+        replayControls.Init(posX + ((mainWidth - centerWidth) / 2), posY);
         replayControls.Hide();
         briefingPanel.Init(
             posX + ((mainWidth - centerWidth) / 2), posY);
@@ -429,7 +430,7 @@ public class GameUILarge : GameUITemplate
 
     public override void OnSupplyDisplay(bool enabled)
     {
-        GeneralUI.gameUI.topUI.SetModeDeployment(enabled);
+        GeneralUI.gameUI.topUI.SetModeSupply(enabled);
     }
 
     public override void OnObjectiveDisplay(Objective objective) { briefingPanel.Show(objective); }
