@@ -7,7 +7,7 @@ using Xunit;
 public class PlayTests
 {
 	// From the main menu through the singleplayer menu into the shipped scenario, past the loading screen and the briefing
-	static void ToScenario()
+	public static void ToScenario()
 	{
 		Start.ToMenu();
 		Start.Click("Singleplayer");

@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ActionsNamespace;
+using Xunit;
+
+public class ActionTests
+{
+	static int H(int x, int y)
+	{
+		return Map.GetHex(x, y).id;
+	}
+
+	// Each action class from its int list through ActionFactory and back to the same ints
+	[Fact]
+	public void EachActionRoundTripsThroughTheActionFactory()
+	{
+		PlayTests.ToScenario();
+		var lists = new List<int[]> {
+			new[] {0, 0, H(6, 5)}, new[] {1, 0, H(7, 5), 0}, new[] {1, 3, H(9, 6), 2}, new[] {2, 7, 6, 0}, new[] {3, 0, 1, 0},
+			new[] {4, 2, 9, -1}, new[] {5, 1, H(10, 7)}, new[] {6, 1, H(5, 7)}, new[] {7, 1, 1, -1, 0}, new[] {8, 0, H(4, 5)},
+			new[] {9, 0, 2}, new[] {10, 0, H(6, 5)}, new[] {11, 1, 0}, new[] {12, 0, H(6, 5)}, new[] {13, 0, H(6, 5)},
+			new[] {14, 1, H(10, 7)}, new[] {15, 1, H(5, 7)}, new[] {16, 0}, new[] {17, 0, H(6, 5)}, new[] {18, 0, H(6, 5)},
+			new[] {19, 2}, new[] {20, 0, H(6, 5)}, new[] {21, 0}, new[] {22, 0, H(6, 5)}, new[] {23, 3, H(11, 6)},
+			new[] {24, 8, H(7, 5)}, new[] {25, 8}, new[] {26, 0, H(6, 5)}, new[] {27, 4, H(10, 6)}, new[] {28, 0, H(6, 5)},
+			new[] {29, 0}, new[] {30, 3, 7}, new[] {31, 0, 1, -1}, new[] {32, 0}, new[] {34, 4, 3}, new[] {35, 0},
+			new[] {36, 0, 1}, new[] {40, 3}, new[] {41, 3, H(11, 6)}, new[] {42, 0, H(4, 5), 17}, new[] {100}, new[] {255, 7}, new[] {1, 0, 5}
+		};
+		var slips = new List<string>();
+		foreach (int[] ints in lists)
+		{
+			int position = 0;
+			try
+			{
+				ActionsNamespace.Action action = ActionFactory.CreateActionFromBuffer(ints.ToList(), ref position);
+				if (position != ints.Length || !action.ToIntList().SequenceEqual(ints) || (int)action.Type() != ints[0])
+					slips.Add(string.Join(",", ints) + " -> " + action.GetType().Name + " " + string.Join(",", action.ToIntList()) + " read " + position);
+			}
+			catch (Exception e)
+			{
+				slips.Add(string.Join(",", ints) + " -> " + e.GetType().Name + " " + e.Message);
+			}
+		}
+		Assert.Empty(slips);
+	}
+
+	static Unit U(int id)
+	{
+		return App.game.scenario.GetUnitById(id, App.game.actualGameState);
+	}
+
+	// The orders the shipped scenario's units can take, as the HUD gives them (Actions), each changing the game state
+	[Fact]
+	public void TheShippedUnitsOrdersPerformOnTheGameState()
+	{
+		PlayTests.ToScenario();
+		Faction usa = U(0).faction;
+		usa.AddResources(500, App.game.actualGameState);
+		int hurt = 0;
+		var orders = new List<KeyValuePair<System.Action, Func<bool>>> {
+			Order(() => Actions.MoveUnit(U(2), Map.GetHex(4, 6)), () => U(2).state.hex == Map.GetHex(4, 6) && U(2).state.mp < 5),
+			Order(() => Actions.SwapUnit(U(2), U(1)), () => U(2).state.hex == Map.GetHex(4, 7) && U(1).state.hex == Map.GetHex(4, 6)),
+			Order(() => Actions.MoveUnit(U(0), Map.GetHex(6, 5)), () => U(0).state.hex == Map.GetHex(6, 5)),
+			Order(() => Actions.AttackUnit(U(0), Map.GetHex(7, 5)), () => U(5).state.strength < 125 && U(0).state.ap == 0),
+			Order(() => { hurt = U(0).state.strength; Actions.RepairUnit(U(0), false); }, () => U(0).state.strength > hurt && usa.state.resources < 500),
+			Order(() => Actions.SonarPulse(U(3)), () => U(3).state.ap == 0),
+			Order(() => Actions.UndeployUnit(U(1)), () => !U(1).IsDeployed() && Map.GetHex(4, 6).state.units[0] == null),
+			Order(() => Actions.DeployUnit(U(1), Map.GetHex(3, 5)), () => U(1).state.hex == Map.GetHex(3, 5) && Map.GetHex(3, 5).state.units[0] == U(1)),
+			Order(() => Actions.DisbandUnit(U(4)), () => U(4).IsDead(App.game.actualGameState) && !Map.GetHex(3, 6).state.units.Contains(U(4)) && usa.state.resources > 500)
+		};
+		for (int i = 0; i < orders.Count; i++)
+		{
+			orders[i].Key();
+			Start.Frames(30);
+			Assert.True(orders[i].Value(), "order " + i + " " + string.Join(" ", App.game.scenario.state.units.Select(u => u.id + ":" + u.state.strength + "/" + u.state.ap + "/" + u.state.mp)) + " res " + usa.state.resources);
+		}
+	}
+
+	static KeyValuePair<System.Action, Func<bool>> Order(System.Action perform, Func<bool> done)
+	{
+		return new KeyValuePair<System.Action, Func<bool>>(perform, done);
+	}
+}
