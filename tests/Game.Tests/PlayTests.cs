@@ -32,7 +32,7 @@ public class PlayTests
 	}
 
 	// The mouse over a hex, through the main camera's projection, and a press
-	static void ClickHex(int x, int y)
+	public static void ClickHex(int x, int y)
 	{
 		Vector3 s = Camera.main.WorldToScreenPoint(Map.GetHex(x, y).coordinates);
 		Program.Run("mouse " + s.x + " " + s.y);
@@ -40,7 +40,7 @@ public class PlayTests
 		Start.Frames(2);
 	}
 
-	static void PressLabel(string prefix)
+	public static void PressLabel(string prefix)
 	{
 		Start.Frames(2);
 		Rect row = GUIRecorder.last.First(c => c.kind == "Label" && c.text.StartsWith(prefix)).rect;

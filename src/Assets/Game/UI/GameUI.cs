@@ -648,7 +648,11 @@ public class GameUI : MonoBehaviour
 
 	public void OnUnitUpgrade(Unit unit)
 	{
-		UpdateUnitVisualsOnHex(unit.state.hex);
+		if (unit.IsDeployed())
+		{
+			UpdateUnitVisualsOnHex(unit.state.hex);
+		}
+		UItemplate.UnitQueueRefresh(-1, unit.faction.alliance, false);
 		RefreshSelection();
 	}
 

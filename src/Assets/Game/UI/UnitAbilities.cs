@@ -35,7 +35,7 @@ public class UnitAbilities
 			if (AbilityBombard.CanUnitBombard(unit, gameState)) Add("bombard", AbilityBombard.DisplayTargets, 0, costs);
 			if (AbilityLanding.CanUnitLand(unit, gameState)) Add("landing", AbilityLanding.DisplayLandingHexes, 0, costs);
 			if (AbilityMineClearing.CanUnitClearMines(unit, gameState)) Add("demine", AbilityMineClearing.DisplayMineClearingHexes, 0, costs);
-			if (AbilityMineLaying.CanUnitLayMines(unit, gameState)) Add("mines", AbilityMineLaying.DisplayEscapeHexes, 0, costs);
+			if (unit.IsDeployed(gameState) && AbilityMineLaying.CanUnitLayMines(unit, gameState)) Add("mines", AbilityMineLaying.DisplayEscapeHexes, 0, costs);
 			if (AbilityHeal.CanUnitHeal(unit, gameState)) Add("heal", AbilityHeal.DisplayRepairTargets, 0, costs);
 			if (AbilityExplosives.CanUnitUseExplosives(unit, gameState)) Add("explosives", AbilityExplosives.DisplayEscapeHexes, 0, costs);
 			if (AbilityAmphibious.CanUnitEnterWater(unit, gameState)) Add("enter_water", AbilityAmphibious.DisplayWaterHexes, 0, costs);

@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class ProductionTests
+{
+	// Funds, land command points and a deploy point for the US beside its capture point, as the editor gives them
+	static Faction Funded()
+	{
+		PlayTests.ToScenario();
+		Faction usa = App.game.scenario.factions[1];
+		usa.AddResources(500, App.game.actualGameState);
+		usa.SetState(App.game.actualGameState).command[0] = 10;
+		GameDeployment.AddDeployPoint(Map.GetHex(4, 6), new List<Alliance> { usa.alliance }, null, new List<int> { -1 }, null, 10, 0);
+		return usa;
+	}
+
+	static void Press(System.Func<GUIRecorder.Control, bool> control)
+	{
+		Rect rect = GUIRecorder.last.Last(c => control(c)).rect;
+		Start.Click("@" + rect.center.x + "," + rect.center.y);
+		Start.Frames(2);
+	}
+
+	[Fact]
+	public void AUnitIsBoughtUpgradedDeployedAndRevivedFromTheHud()
+	{
+		Faction usa = Funded();
+		Start.Click("tooltip_production");
+		if (Start.Texts().Contains("Continue"))
+			Start.Click("Continue");
+		PlayTests.PressLabel("unit_1");
+		Press(c => c.text == "purchase");
+		Assert.Equal(460, usa.state.resources);
+		Unit bought = usa.state.units.Last();
+		Assert.Equal("us_infantry_41", bought.state.unitType.name);
+		Start.Click("Close");
+		Start.Click("tooltip_queue");
+		Start.Click("queue_undeployed");
+		Press(c => c.kind == "Button" && c.tooltip == "unit_1");
+		Assert.Same(bought, CursorActions.selectedUnit);
+		Assert.Equal("upgrade", GeneralUI.gameUI.abilities.names[0]);
+		Press(c => c.kind == "Button" && c.tooltip == "0");
+		PlayTests.PressLabel("unit_36");
+		Press(c => c.text == "upgrade");
+		Assert.Equal("us_rangers_41", bought.state.unitType.name);
+		Assert.Equal(440, usa.state.resources);
+		PlayTests.ClickHex(4, 6);
+		Start.Frames(20);
+		Assert.Same(Map.GetHex(4, 6), bought.state.hex);
+		bought.Damage(bought.state.strength, App.game.actualGameState);
+		Assert.True(bought.IsDead());
+		Start.Click("tooltip_production");
+		PlayTests.PressLabel("unit_36");
+		Press(c => c.text == "purchase");
+		Start.Click("Yes");
+		Assert.False(bought.IsDead());
+		Assert.Equal(100, bought.state.strength);
+		Assert.Equal(380, usa.state.resources);
+		Assert.Same(bought, usa.state.units.Last());
+	}
+
+	// What production rests on: the cost of a purchase and an upgrade, availability by date, faction and specialisation, the purchase itself
+	[Fact]
+	public void CostsAndAvailabilityFollowTheRules()
+	{
+		Faction usa = Funded(), germany = App.game.scenario.factions[2];
+		UnitType infantry = App.GetUnitTypeById(1), rangers = App.GetUnitTypeById(36), marines = App.GetUnitTypeById(37), tiger = App.GetUnitTypeById(7);
+		Assert.Equal(new[] { 60, 20, 48, 0 }, new[] { GameProduction.GetUnitTypeCost(rangers, usa), GameProduction.GetUnitTypeCost(rangers, usa, infantry, true),
+			GameProduction.GetUnitTypeCost(rangers, usa, infantry, false), GameProduction.GetUnitTypeCost(rangers, usa, rangers, false) });
+		Assert.True(GameProduction.IsUnitAvailable(usa, rangers, new Date(1, 1, 1941)));
+		Assert.False(GameProduction.IsUnitAvailable(usa, rangers, new Date(1, 12, 1940)));
+		Assert.False(GameProduction.IsUnitAvailable(germany, rangers, new Date(1, 1, 1941)));
+		Assert.False(GameProduction.IsUnitAvailable(germany, tiger, new Date(1, 1, 1945)));
+		Assert.False(GameProduction.IsUnitAvailable(usa, marines, new Date(1, 6, 1942)));
+		new Specialisation(usa, GameSpecialisations.GetSpecialisationTypeByName("landing_craft_infantry"));
+		Assert.True(GameProduction.IsUnitAvailable(usa, marines, new Date(1, 6, 1942)));
+		Assert.False(GameProduction.IsUnitAvailable(usa, marines, App.game.scenario.state.date));
+		Assert.False(GameProduction.CanAffordUnit(germany, infantry, null, App.game.actualGameState));
+		Actions.PurchaseUnit(usa, rangers, null, 0);
+		Unit bought = usa.state.units.Last();
+		Assert.Equal(new[] { 440, 60 }, new[] { usa.state.resources, GameProduction.GetDisbandRefund(bought, App.game.actualGameState) });
+		Assert.True(bought.IsFreshPurchase() && !bought.IsDeployed() && bought.core == 0);
+		Actions.UpgradeUnit(bought, rangers, null);
+		Assert.Equal(440, usa.state.resources);
+	}
+}
