@@ -26,6 +26,8 @@ public static class Scenes
 		Prefab(table, "Prefabs/Effects/Default/DamageText", text);
 		Prefab(table, "Prefabs/Effects/Default/ValueText", text);
 		Prefab(table, "Prefabs/Effects/Default/AudioEffect", new[] { typeof(AudioSource) });
+		foreach(string weather in GameWeather.effects)
+			Prefab(table, "Prefabs/Weather/" + weather, new[] { typeof(AudioSource) });
 		foreach(string effect in new[] { "ActionArrow", "Crater", "RotationEffectAir", "RotationEffectLand", "RotationEffectNaval" })
 			Prefab(table, "Prefabs/Effects/Default/" + effect, mesh);
 		Prefab(table, "Prefabs/Markers/SupplyPoint", mesh, text, "output", "balance");

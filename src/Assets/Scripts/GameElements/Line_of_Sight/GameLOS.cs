@@ -8,6 +8,11 @@ public class GameLOS
     {
         var gameState = App.game.actualGameState;
 
+        foreach (Alliance alliance in App.game.scenario.alliances)
+        {
+            ResetUnspottedHexes(alliance, gameState);
+        }
+
         // remove fow on deployment hexes
         RevealDeploymentHexes(gameState);
 

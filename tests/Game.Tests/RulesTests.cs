@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class RulesTests
+{
+	static GameState State
+	{
+		get { return App.game.actualGameState; }
+	}
+
+	static Unit U(int id)
+	{
+		return App.game.scenario.GetUnitById(id, State);
+	}
+
+	static void EndTurn()
+	{
+		int turn = App.game.scenario.state.turn;
+		Start.Click("tooltip_end_turn");
+		for (int i = 0; i < 400 && (App.game.scenario.state.turn == turn || App.game.scenario.state.currentAlliance != App.game.scenario.playerAlliance) && !App.game.scenario.IsGameOver(); i++)
+		{
+			if (Start.Texts().Contains("Continue"))
+				Start.Click("Continue");
+			Start.Frames(1);
+		}
+		Start.Frames(5);
+	}
+
+	// Income, entrenchment, efficiency, ground and air supply, zones of control, line of sight and weather on the shipped scenario's units
+	[Fact]
+	public void TheTurnRulesRunOnTheGameState()
+	{
+		PlayTests.ToScenario();
+		Faction usa = App.game.scenario.factions[1], germany = App.game.scenario.factions[2];
+		usa.AddIncome(50, State);
+		Assert.Equal(new[] { true, false }, new[] { GameLOS.IsUnitVisible(U(0), germany.alliance, State), GameLOS.IsUnitVisible(U(2), germany.alliance, State) });
+		Assert.True(Map.GetHex(5, 5).state.visibility[germany.alliance.id] > 0);
+		GameWeather.SetWeather(GameWeather.GetWeatherTypeByName("snow"), State, true);
+		Assert.Equal(new[] { 1, 0 }, new[] { U(5).state.unitType.GetLOS(State), Map.GetHex(5, 5).state.visibility[germany.alliance.id] });
+		PlayTests.ClickHex(5, 5);
+		PlayTests.ClickHex(6, 5);
+		Start.Frames(40);
+		Assert.Same(Map.GetHex(6, 5), U(0).state.hex);
+		Assert.True(GameLOS.IsUnitVisible(U(0), germany.alliance, State));
+		Assert.Equal(new[] { 3.0, 1.0 }, new[] { Pathfinding.MoveCost(U(0), U(0).state.unitType, Map.GetHex(6, 5), Map.GetHex(5, 5), false, true, State),
+			Pathfinding.MoveCost(U(0), U(0).state.unitType, Map.GetHex(4, 5), Map.GetHex(5, 5), false, true, State) });
+		GameTerritory.CaptureHexes(germany, new List<Hex> { Map.GetHex(4, 7) }, State);
+		int fuel = U(4).state.fuel;
+		EndTurn();
+		Assert.Equal(2, App.game.scenario.state.turn);
+		Assert.Equal(50, usa.state.resources);
+		Assert.Equal(new[] { 0, 3 }, new[] { Map.GetHex(6, 5).state.entrenchment, Map.GetHex(3, 5).state.entrenchment });
+		Assert.Equal(new[] { 0, 85 }, new[] { U(1).state.supply, U(1).state.efficiency });
+		Assert.Equal(new[] { 100, 100 }, new[] { U(2).state.supply, U(2).state.efficiency });
+		Assert.Equal(fuel - 1, U(4).state.fuel);
+	}
+
+	// The harbour taken, the trigger completes the objectives at the next phase, the victory check ends the game and the turn report shows
+	[Fact]
+	public void TakingTheHarbourWinsTheScenario()
+	{
+		PlayTests.ToScenario();
+		Actions.UndeployUnit(U(1));
+		Actions.DeployUnit(U(1), Map.GetHex(8, 5));
+		Assert.Same(App.game.scenario.factions[1], Map.GetHex(8, 5).state.faction);
+		Start.Click("tooltip_end_turn");
+		for (int i = 0; i < 400 && !App.game.scenario.IsGameOver(); i++)
+		{
+			if (Start.Texts().Contains("Continue"))
+				Start.Click("Continue");
+			Start.Frames(1);
+		}
+		Start.Frames(5);
+		Assert.Equal(new[] { GameVictoryConditions.victoryMinor, 1 }, new[] { App.game.scenario.outcome, App.game.scenario.state.turn });
+		Assert.True(App.game.scenario.alliances[2].objectives[0].completed);
+		Assert.Subset(new HashSet<string>(Start.Texts()), new HashSet<string> { "event_type_victory", "outcome_2_3_title", "turn_report", "Take the harbour at Kessel", "EXIT" });
+		while (Start.Texts().Contains("tutorial_setting"))
+			Start.Click("Continue");
+		Program.Run("click EXIT");
+		for (int i = 0; i < 50 && !UnityEngine.StandIn.ScriptedInput.lastClickMatched; i++)
+			Program.Run("click EXIT");
+		Start.Click("No");
+		for (int i = 0; i < 300 && UnityEngine.StandIn.Engine.sceneName != "Menu"; i++)
+			Start.Frames(1);
+		Assert.Equal("Menu", UnityEngine.StandIn.Engine.sceneName);
+	}
+}
