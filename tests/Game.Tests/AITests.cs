@@ -127,7 +127,7 @@ public class AITests
 		PlayTests.ToScenario();
 		Unit unit = Map.GetHex(8, 7).state.units[0];
 		AI.AIAlliance = unit.alliance;
-		CaptureHexTask task = new CaptureHexTask(Team(), Map.GetHex(9, 10), false, null, 0);
+		CaptureHexTask task = new CaptureHexTask(Team(), Map.GetHex(5, 9), false, null, 0);
 		SimulatedGameState start = new SimulatedGameState(App.game.actualGameState);
 		task.InitialisePhase(start);
 		System.Func<Hex, double> value = hex =>
@@ -136,7 +136,7 @@ public class AITests
 			new MoveUnitAction(unit, hex).Perform(state);
 			return task.EvaluateStateValue(state, start);
 		};
-		Assert.True(value(Map.GetHex(8, 8)) > value(Map.GetHex(8, 6)));
+		Assert.True(value(Map.GetHex(7, 8)) > value(Map.GetHex(9, 7)));
 		Assert.Same(Map.GetHex(8, 7), unit.state.hex);
 	}
 

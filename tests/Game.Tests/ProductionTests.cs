@@ -32,7 +32,7 @@ public class ProductionTests
 		if (Start.Texts().Contains("Continue"))
 			Start.Click("Continue");
 		PlayTests.PressLabel("unit_1");
-		Press(c => c.text == "purchase");
+		Press(c => c.text == "Purchase");
 		Assert.Equal(460, usa.state.resources);
 		Unit bought = usa.state.units.Last();
 		Assert.Equal("us_infantry_41", bought.state.unitType.name);
@@ -54,7 +54,7 @@ public class ProductionTests
 		Assert.True(bought.IsDead());
 		Start.Click("tooltip_production");
 		PlayTests.PressLabel("unit_36");
-		Press(c => c.text == "purchase");
+		Press(c => c.text == "Purchase");
 		Start.Click("Yes");
 		Assert.False(bought.IsDead());
 		Assert.Equal(100, bought.state.strength);
