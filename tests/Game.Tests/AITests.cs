@@ -24,10 +24,16 @@ public class AITests
 	}
 
 	// Ends the player's turn and runs frames until the AI's phase (on its thread) and the others are over and it is the player's turn again
-	static void EndTurn()
+	static void EndTurn(int seed = 0)
 	{
 		int turn = App.game.scenario.state.turn;
-		Start.Click("tooltip_end_turn");
+		if(seed == 0)
+			Start.Click("tooltip_end_turn");
+		else
+		{
+			ActionManager.AddAction(new RandomSeedAction(seed));
+			ActionManager.AddAction(new EndPhaseAction());
+		}
 		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 2 && (App.game.scenario.state.turn == turn || App.game.scenario.state.currentAlliance != App.game.scenario.playerAlliance); )
 		{
 			if(Start.Texts().Contains("Continue"))
@@ -50,7 +56,7 @@ public class AITests
 		List<string> before = Hexes(Team());
 		List<Unit> enemies = Team().GetEnemies(App.game.actualGameState);
 		int strength = enemies.Sum(u => u.state.strength);
-		EndTurn();
+		EndTurn(1944);
 		Assert.NotEqual(before, Hexes(Team()));
 		Assert.True(enemies.Sum(u => u.state.strength) < strength, "no attack");
 	}
