@@ -122,7 +122,8 @@ public static class AirGroundAttack
 		}
 	}
 
-	public static int CalculateDamage(GameState gameState, Unit shooter, Unit target, Hex hex)
+	// The damage of the shooter's first weapon that hits the target's category and defense type
+	public static float GetWeaponDamage(GameState gameState, Unit shooter, Unit target, Hex hex)
 	{
 		float damage = 0;
 		List<Weapon> weapons = shooter.State(gameState).unitType.stats.weapons;
@@ -145,12 +146,12 @@ public static class AirGroundAttack
 				}
 			}
 		}
+		return damage;
+	}
 
-		if (damage == 0)
-		{
-			return noReactionAtAll;
-		}
-
+	// The target's first defense that counters the shooter's category and attack type
+	public static float GetDefense(GameState gameState, Unit shooter, Unit target)
+	{
 		float defense = 0;
 		List<Defense> defenses = target.State(gameState).unitType.stats.defenses;
 		for (int i = 0; i < defenses.Count; i++)
@@ -172,6 +173,19 @@ public static class AirGroundAttack
 				}
 			}
 		}
+		return defense;
+	}
+
+	public static int CalculateDamage(GameState gameState, Unit shooter, Unit target, Hex hex)
+	{
+		float damage = GetWeaponDamage(gameState, shooter, target, hex);
+
+		if (damage == 0)
+		{
+			return noReactionAtAll;
+		}
+
+		float defense = GetDefense(gameState, shooter, target);
 
 		damage += 3f * shooter.State(gameState).experience / 10000f;
 		damage = damage * shooter.GetStrengthEfficiencyMod(gameState);

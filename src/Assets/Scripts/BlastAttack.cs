@@ -43,54 +43,14 @@ public static class BlastAttack
 
 	private static int CalculateDamage(GameState gameState, Unit shooter, Unit target, Hex hex)
 	{
-		float damage = 0;
-		List<Weapon> weapons = shooter.State(gameState).unitType.stats.weapons;
-		for (int i = 0; i < weapons.Count; i++)
-		{
-			if (weapons[i].weaponType.categories.Count == 0 || weapons[i].weaponType.categories[0].id == target.State(gameState).unitType.category.id)
-			{
-				List<CombatType> targets = weapons[i].weaponType.targets;
-				for (int j = 0; j < targets.Count; j++)
-				{
-					if (targets[j].id == -1 || targets[j].id == target.State(gameState).unitType.stats.defenseType.id)
-					{
-						damage = weapons[i].GetDamageOnHex(hex, gameState) + GameCommanders.GetCommanderBonus(shooter, hex, weapons[i].weaponType, gameState);
-						break;
-					}
-				}
-				if (damage > 0)
-				{
-					break;
-				}
-			}
-		}
+		float damage = AirGroundAttack.GetWeaponDamage(gameState, shooter, target, hex);
 
 		if (damage == 0)
 		{
 			return noReactionAtAll;
 		}
 
-		float defense = 0;
-		List<Defense> defenses = target.State(gameState).unitType.stats.defenses;
-		for (int i = 0; i < defenses.Count; i++)
-		{
-			if (defenses[i].defenseType.categories.Count == 0 || defenses[i].defenseType.categories[0].id == shooter.State(gameState).unitType.category.id)
-			{
-				List<CombatType> counters = defenses[i].defenseType.counters;
-				for (int j = 0; j < counters.Count; j++)
-				{
-					if (counters[j].id == -1 || counters[j].id == shooter.State(gameState).unitType.stats.attackType.id)
-					{
-						defense = GameCommanders.AddCommanderBonus(target, defenses[i], gameState);
-						break;
-					}
-				}
-				if (defense > 0)
-				{
-					break;
-				}
-			}
-		}
+		float defense = AirGroundAttack.GetDefense(gameState, shooter, target);
 
 		damage += 3f * shooter.State(gameState).experience / 10000f;
 		damage = damage * shooter.GetStrengthEfficiencyMod(gameState);

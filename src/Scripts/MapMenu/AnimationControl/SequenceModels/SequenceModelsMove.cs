@@ -4,6 +4,7 @@ public class SequenceModelsMove : AnimationSequence
 {
 	private List<Unit> movingUnits = new List<Unit>();
 	private int sequenceStep;
+	protected string animation = "move";
 
 	public override void Play()
 	{
@@ -15,14 +16,14 @@ public class SequenceModelsMove : AnimationSequence
 				if (!UnitSequenceMatch(unit))
 					continue;
 				movingUnits.Add(unit);
-				unit.visuals.animations.SetAnimation("move", path.GetRange(1, path.Count - 1));
+				unit.visuals.animations.SetAnimation(animation, path.GetRange(1, path.Count - 1));
 			}
 			sequenceStep = 1;
 		}
 		else if (sequenceStep == 1)
 		{
 			foreach (Unit unit in movingUnits)
-				if (UnitSequenceMatch(unit) && unit.visuals.animations.action == "move")
+				if (UnitSequenceMatch(unit) && unit.visuals.animations.action == animation)
 					return;
 			sequenceStep = 2;
 		}
