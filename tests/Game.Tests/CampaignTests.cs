@@ -8,7 +8,7 @@ using Xunit;
 public class CampaignTests
 {
 	[Fact]
-	public void ACampaignIsMadeEditedSavedLoadedPlayedAndItsCoreExported()
+	public void ACampaignIsMadeEditedSavedLoadedPlayedAndItsCoreExportedAndImported()
 	{
 		Start.ToMenu();
 		Engine.LoadScene("Menu");
@@ -42,6 +42,8 @@ public class CampaignTests
 		Start.Click("add_core_faction");
 		Start.Click("@900,530");
 		Start.Click("Close");
+		// the editor never draws its importables screen: the test sets them by its own call
+		App.game.campaign.definition.importableCores = new List<CampaignCoreImport> { new CampaignCoreImport("Panzergruppe", new[] { "Ardennes" }, App.game.campaign.GetCoreByName("Panzergruppe"), null) };
 		Start.Click("files");
 		Program.Run("type Ardennes");
 		Start.Click("Save");
@@ -57,6 +59,7 @@ public class CampaignTests
 		Assert.Equal("Bastogne", campaign.definition.startingBranch.scenarios[0].fileName);
 		Assert.Equal("germany", campaign.GetCoreByName("Panzergruppe").factions.Single().factionType.name);
 		Assert.Equal(campaign.playerAlliance, campaign.GetCoreByName("Panzergruppe").factions[0].alliance);
+		Assert.Equal(campaign.GetCoreByName("Panzergruppe"), campaign.definition.importableCores.Single(i => i.campaigns.Single() == "Ardennes").core);
 
 		Directory.CreateDirectory(Start.docs + "Campaigns/Ardennes/Scenarios/Bastogne");
 		File.WriteAllText(Start.docs + "Campaigns/Ardennes/Scenarios/Bastogne/text_english.txt", "scenario_name = Bastogne\nscenario_descr = Hold the crossroads.\n");
@@ -70,6 +73,8 @@ public class CampaignTests
 		Assert.Equal("Campaign", Engine.sceneName);
 		Assert.Contains("Hold the crossroads.", Start.Texts());
 
+		// a core's units come from its scenarios, none of which this campaign has: the test gives it one by its own call
+		App.game.CreateUnit(App.game.campaign.GetCoreByName("Panzergruppe").factions[0], App.GetUnitTypeByName("pzkw_iv_d"), null, 1, App.game.campaign.GetCoreByName("Panzergruppe").id, App.game.actualGameState, true);
 		// nothing in this version opens the cores panel for an export
 		GeneralUI.campaignUI.coresPanel.Show();
 		Start.Frames(1);
@@ -81,6 +86,20 @@ public class CampaignTests
 		Assert.Equal("Panzergruppe", exported.name);
 		Assert.Equal("Ardennes", exported.campaign);
 		Assert.Equal("germany", exported.factions.Single().factionType.name);
+
+		Engine.LoadScene("Menu");
+		Start.Frames(3);
+		Start.Click("Singleplayer");
+		Start.Frames(1);
+		Start.Click("Custom");
+		Start.Click("Launch");
+		Start.Frames(60);
+		Assert.Empty(App.game.campaign.units);
+		Start.Click("Yes");
+		Start.Click("load");
+		Start.Frames(3);
+		Assert.Equal("Campaign", Engine.sceneName);
+		Assert.Equal(new[] { "pzkw_iv_d" }, App.game.campaign.units.Where(u => u.core == App.game.campaign.GetCoreByName("Panzergruppe").id).Select(u => u.state.unitType.name));
 	}
 }
 

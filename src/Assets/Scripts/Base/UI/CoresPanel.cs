@@ -383,10 +383,11 @@ public class CoresPanel:MonoBehaviour
 	{
 		Hide();
 		string fileName = App.game.campaign.fileName;
+		bool official = App.game.campaign.official;
 		App.game = new Game();
 		App.game.difficulty = Settings.campaignDifficulty;
 		App.game.fileType = Game.types.campaign;
-		App.game.campaign = new Campaign(fileName,true);
+		App.game.campaign = new Campaign(fileName,official);
 		App.game.campaign.importedCore = importables[selectedSlot];
 		App.game.LoadAndPlay(false);
 	}
