@@ -22,7 +22,7 @@ public static class Scenes
 		Dictionary<string, Type[]> table = new Dictionary<string, Type[]>();
 		Type[] mesh = { typeof(MeshFilter), typeof(MeshRenderer) }, text = { typeof(TextMesh), typeof(MeshRenderer) };
 		Prefab(table, "Prefabs/UI/LoadingScreen", new[] { typeof(LoadingScreen) });
-		Prefab(table, "Prefabs/Effects/Models/Parachute", mesh);
+		Prefab(table, "Prefabs/Effects/Models/Parachute", new[] { typeof(Parachute), typeof(MeshFilter), typeof(MeshRenderer) });
 		Prefab(table, "Prefabs/Effects/Default/DamageText", text);
 		Prefab(table, "Prefabs/Effects/Default/ValueText", text);
 		Prefab(table, "Prefabs/Effects/Default/AudioEffect", new[] { typeof(AudioSource) });
@@ -45,10 +45,11 @@ public static class Scenes
 		for(int i = 1; i <= 10; i++)
 			Prefab(table, "Prefabs/Entrenchment_" + i, mesh);
 		Prefab(table, "Objects/trees_0", mesh);
+		Prefab(table, "Objects/pontoonbridge_0", mesh);
 		foreach(string weather in new[] { "rain", "snow" })
 			Prefab(table, "Prefabs/Weather/" + weather, new[] { typeof(AudioSource) });
 		foreach(string model in new[] { "soldier", "vehicle", "ship", "plane" })
-			Prefab(table, "Units/" + model, mesh);
+			Prefab(table, "Units/" + model, new[] { typeof(MeshFilter), typeof(MeshRenderer), typeof(Animation) });
 		foreach(string vp in new[] { "Prefabs/VP_None", "Prefabs/VP_Primary", "Prefabs/VP_Secondary" })
 			Prefab(table, vp, new[] { typeof(CapturePointMonoObject), typeof(Animation) }, mesh, "flag", "flagPole", "joint1", "joint10");
 		return table;

@@ -76,6 +76,49 @@ public class ActionTests
 		}
 	}
 
+	static Unit New(string type, Faction faction, int x, int y)
+	{
+		return App.game.CreateUnit(-1, faction, App.GetUnitTypeByName(type), null, Map.GetHex(x, y), 0, 0, -1, App.game.actualGameState, false);
+	}
+
+	// The orders only the added unit types (and a commander) can take: embark and disembark, airlift and air drop, bridges, mines, tunnel, torpedo, Ohka
+	[Fact]
+	public void TheSpecialOrdersPerformOnTheGameState()
+	{
+		PlayTests.ToScenario();
+		GameState gs = App.game.actualGameState;
+		Faction usa = U(0).faction, germany = U(5).faction;
+		usa.AddResources(500, gs);
+		germany.AddResources(500, gs);
+		Commander patton = GameCommanders.UnlockCommander(App.GetCommanderTypeById(1), usa, gs);
+		Unit infantry = New("us_infantry_41", usa, 9, 10), lst = New("lst_mk2", usa, 10, 9), para = New("us_paratroopers_42", usa, 2, 2);
+		Unit builder = New("german_bautruppe", germany, 1, 1), layer = New("pioneers", germany, 5, 1), sweeper = New("pioneers", usa, 4, 1);
+		Unit sub = New("sub_typeix", germany, 11, 6), betty = New("g4m2e_betty", germany, 6, 1);
+		int hurt = U(3).state.strength;
+		var orders = new List<KeyValuePair<System.Action, Func<bool>>> {
+			Order(() => Actions.AttachCommander(patton, U(1)), () => U(1).state.commander == patton && patton.state.unit == U(1)),
+			Order(() => Actions.DetachCommander(patton), () => U(1).state.commander == null && patton.state.unit == null && patton.state.time > 0),
+			Order(() => Actions.EmbarkUnit(infantry, Map.GetHex(10, 10)), () => infantry.state.hex == Map.GetHex(10, 10) && infantry.state.unitType == App.defaultTransportNaval && Map.GetHex(9, 10).state.units[0] == null),
+			Order(() => Actions.DisembarkUnit(infantry, Map.GetHex(9, 10)), () => infantry.state.hex == Map.GetHex(9, 10) && infantry.state.unitType.name == "us_infantry_41" && Map.GetHex(10, 10).state.units[0] == null),
+			Order(() => Actions.UnitAirLift(para), () => para.state.unitType.name == "c47_paradrop" && para.state.hex.state.units[1] == para),
+			Order(() => Actions.UnitAirDrop(para, Map.GetHex(2, 4)), () => para.state.unitType.name == "us_paratroopers_42" && para.state.hex.state.units[0] == para && Map.GetHexDistance(para.state.hex, Map.GetHex(2, 4)) <= 1),
+			Order(() => Actions.BuildBridge(builder, Map.GetHex(1, 1)), () => GameConstructions.GetConstructionOnHex(Map.GetHex(1, 1), "pontoonbridge", gs).state.strength > 0),
+			Order(() => Actions.DestroyBridge(builder, Map.GetHex(1, 2)), () => GameConstructions.GetConstructionOnHex(Map.GetHex(1, 1), "pontoonbridge", gs).state.strength == 0 && builder.state.hex == Map.GetHex(1, 2)),
+			Order(() => Actions.LayMines(layer, Map.GetHex(5, 2)), () => layer.state.hex == Map.GetHex(5, 2) && Map.GetHex(5, 1).state.units[0].state.unitType.name == "mines"),
+			Order(() => Actions.UnitClearMines(sweeper, Map.GetHex(5, 1)), () => sweeper.state.hex == Map.GetHex(5, 1) && Map.GetHex(5, 1).state.units[0] == sweeper),
+			Order(() => Actions.TunnelMove(sweeper, Map.GetHex(3, 0)), () => sweeper.state.hex == Map.GetHex(3, 0) && Map.GetHex(3, 0).state.faction == usa),
+			Order(() => Actions.TorpedoLaunch(sub, U(3)), () => sub.state.ap == 0 && U(3).state.strength < hurt),
+			Order(() => Actions.AttachOhka(betty), () => betty.state.unitType.name == "g4m2e_betty_ohka" && betty.state.cargo.Count == 1),
+			Order(() => Actions.DetachOhka(betty, Map.GetHex(6, 2)), () => betty.state.unitType.name == "g4m2e_betty" && Map.GetHex(6, 2).state.units[1].state.unitType.name == "ohka")
+		};
+		for (int i = 0; i < orders.Count; i++)
+		{
+			orders[i].Key();
+			Start.Frames(30);
+			Assert.True(orders[i].Value(), "order " + i + " " + string.Join(" ", App.game.scenario.state.units.Select(u => u.id + ":" + u.state.unitType.name + "@" + (u.state.hex == null ? "-" : u.state.hex.x + "," + u.state.hex.y) + "/" + u.state.strength + "/" + u.state.ap)));
+		}
+	}
+
 	static KeyValuePair<System.Action, Func<bool>> Order(System.Action perform, Func<bool> done)
 	{
 		return new KeyValuePair<System.Action, Func<bool>>(perform, done);
