@@ -86,4 +86,26 @@ public class RulesTests
 			Start.Frames(1);
 		Assert.Equal("Menu", UnityEngine.StandIn.Engine.sceneName);
 	}
+
+	// A destroyer off the coast feeds the land region beside it: a pocket on the shore keeps its supply and efficiency, and loses them without the ship
+	[Fact]
+	public void AShipOffTheCoastSuppliesTheLandBesideIt()
+	{
+		PlayTests.ToScenario();
+		Alliance usa = App.game.scenario.factions[1].alliance;
+		Actions.UndeployUnit(U(1));
+		Actions.DeployUnit(U(1), Map.GetHex(9, 7));
+		U(3).SetState(State).efficiency = 40;
+		GameSupply.PhaseSupplyEffects(usa, State);
+		GameEfficiency.UpdateEfficiency(usa, State);
+		Assert.Equal(new[] { 5, 2, 100, 100, 100 }, new[] { Map.GetHex(9, 7).state.region.output, Map.GetHex(9, 7).state.region.consumption, U(1).state.supply, U(1).state.efficiency, U(3).state.efficiency });
+		Assert.Same(Map.GetHex(9, 7), U(3).state.supplyDropoff);
+		U(3).SetState(State).strength = 20;
+		GameSupply.PhaseSupplyEffects(usa, State);
+		Assert.Equal(new[] { 1, 50 }, new[] { Map.GetHex(9, 7).state.region.output, U(1).state.supply });
+		Actions.UndeployUnit(U(3));
+		GameSupply.PhaseSupplyEffects(usa, State);
+		GameEfficiency.UpdateEfficiency(usa, State);
+		Assert.Equal(new[] { 0, 0, 85 }, new[] { Map.GetHex(9, 7).state.region.output, U(1).state.supply, U(1).state.efficiency });
+	}
 }
