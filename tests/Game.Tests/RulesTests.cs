@@ -108,4 +108,30 @@ public class RulesTests
 		GameEfficiency.UpdateEfficiency(usa, State);
 		Assert.Equal(new[] { 0, 0, 85 }, new[] { Map.GetHex(9, 7).state.region.output, U(1).state.supply, U(1).state.efficiency });
 	}
+
+	// An air strike beside the defender's flak draws its fire and leaves a fly-by over the free air hexes around the target; a ground attack
+	// that empties the hex leaves the attacker's advance, which the next order clears
+	[Fact]
+	public void AnAttackTriggersTheReactions()
+	{
+		PlayTests.ToScenario();
+		App.game.CreateUnit(App.game.scenario.factions[2], App.GetUnitTypeByName("20mm_flak_38"), Map.GetHex(7, 4), 0, 0, State, false);
+		Actions.MoveUnit(U(4), Map.GetHex(7, 5));
+		Start.Frames(40);
+		Actions.AttackUnit(U(4), Map.GetHex(7, 5));
+		Start.Frames(60);
+		Assert.True(U(4).state.strength < 100 && U(5).state.strength < 125, U(4).state.strength + " " + U(5).state.strength);
+		Assert.True(GameReactions.IsTypeFlyBy(State) && GameReactions.IsReactionUnit(U(4), State));
+		Assert.Equal(new[] { Map.GetHex(7, 6), Map.GetHex(8, 4), Map.GetHex(7, 4), Map.GetHex(6, 4), Map.GetHex(6, 5) }, GameReactions.GetReactionHexes(State));
+		U(5).SetState(State).strength = 1;
+		Actions.MoveUnit(U(0), Map.GetHex(6, 5));
+		Start.Frames(40);
+		Actions.AttackUnit(U(0), Map.GetHex(7, 5));
+		Start.Frames(60);
+		Assert.True(U(5).IsDead(State) && GameReactions.IsTypeAdvance(State) && GameReactions.IsReactionUnit(U(0), State));
+		Assert.Same(Map.GetHex(7, 5), GameReactions.GetReactionHex(State));
+		Actions.MoveUnit(U(2), Map.GetHex(4, 5));
+		Start.Frames(40);
+		Assert.Null(GameReactions.GetReactionHex(State));
+	}
 }
