@@ -22,6 +22,7 @@ public static class Scenes
 		Dictionary<string, Type[]> table = new Dictionary<string, Type[]>();
 		Type[] mesh = { typeof(MeshFilter), typeof(MeshRenderer) }, text = { typeof(TextMesh), typeof(MeshRenderer) };
 		Prefab(table, "Prefabs/UI/LoadingScreen", new[] { typeof(LoadingScreen) });
+		Prefab(table, "Prefabs/UI/PostGameStatsPanel", new[] { typeof(PostGameStatsPanel) });
 		Prefab(table, "Prefabs/Effects/Models/Parachute", mesh);
 		Prefab(table, "Prefabs/Effects/Default/DamageText", text);
 		Prefab(table, "Prefabs/Effects/Default/ValueText", text);
@@ -70,6 +71,7 @@ public static class Scenes
 		Renderer counter = Engine.LoadPrefab("Prefabs/Scenario/UnitCounter").GetComponent<Renderer>();
 		counter.sharedMaterials = new[] { counter.sharedMaterial, new Material(Shader.Find("Standard")) { name = "CounterBase" } };
 		Engine.LoadPrefab("Prefabs/UI/CityPlateSimple").GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[10] };
+		Wire(new List<GameObject> { Engine.LoadPrefab("Prefabs/UI/PostGameStatsPanel") }, null);
 		Engine.LoadScene("Launcher");
 	}
 

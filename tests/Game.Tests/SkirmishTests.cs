@@ -59,6 +59,24 @@ public class SkirmishTests
 		Start.Click("tooltip_end_turn");
 		WaitForTurn(2);
 		Assert.Same(player, scenario.state.currentAlliance);
+
+		// the victory check ends the skirmish; past its report the post-game statistics show the turns' numbers
+		scenario.giveWin = true;
+		GameVictoryConditions.CheckConditions(false);
+		Start.Frames(5);
+		Assert.Equal(GameVictoryConditions.victoryMajor, scenario.outcome);
+		Program.Run("click EXIT");
+		for(int i = 0; i < 50 && !ScriptedInput.lastClickMatched; i++)
+			Program.Run("click EXIT");
+		Start.Click("No");
+		Start.Click("stats_tab_resources");
+		int top = Mathf.CeilToInt(scenario.alliances.Max(a => a.stats.resources.Max()) / 10f) * 10;
+		Assert.Subset(new System.Collections.Generic.HashSet<string>(Start.Texts()), new System.Collections.Generic.HashSet<string> { "stats_tab_kills", "Player", "enemy", "1", (top - top / 10 + 1).ToString() });
+		Assert.Equal(new[] { scenario.state.turn + 1, scenario.state.units.Count(u => u.faction.alliance == player && !u.IsDead()) }, new[] { player.stats.unitsOwned.Count, player.stats.unitsOwned.Last() });
+		Start.Click("Close");
+		for(int i = 0; i < 300 && Engine.sceneName != "Menu"; i++)
+			Start.Frames(1);
+		Assert.Equal("Menu", Engine.sceneName);
 	}
 
 	static void WaitForTurn(int turn)
