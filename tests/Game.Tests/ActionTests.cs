@@ -62,11 +62,11 @@ public class ActionTests
 			Order(() => Actions.SwapUnit(U(2), U(1)), () => U(2).state.hex == Map.GetHex(4, 7) && U(1).state.hex == Map.GetHex(4, 6)),
 			Order(() => Actions.MoveUnit(U(0), Map.GetHex(6, 5)), () => U(0).state.hex == Map.GetHex(6, 5)),
 			Order(() => Actions.AttackUnit(U(0), Map.GetHex(7, 5)), () => U(5).state.strength < 125 && U(0).state.ap == 0),
-			Order(() => { hurt = U(0).state.strength; Actions.RepairUnit(U(0), false); }, () => U(0).state.strength > hurt && usa.state.resources < 500),
+			Order(() => { hurt = U(0).state.strength; Actions.RepairUnit(U(0), false); }, () => U(0).state.strength > hurt && usa.state.resources < 1000),
 			Order(() => Actions.SonarPulse(U(3)), () => U(3).state.ap == 0),
 			Order(() => Actions.UndeployUnit(U(1)), () => !U(1).IsDeployed() && Map.GetHex(4, 6).state.units[0] == null),
 			Order(() => Actions.DeployUnit(U(1), Map.GetHex(3, 5)), () => U(1).state.hex == Map.GetHex(3, 5) && Map.GetHex(3, 5).state.units[0] == U(1)),
-			Order(() => Actions.DisbandUnit(U(4)), () => U(4).IsDead(App.game.actualGameState) && !Map.GetHex(3, 6).state.units.Contains(U(4)) && usa.state.resources > 500)
+			Order(() => Actions.DisbandUnit(U(4)), () => U(4).IsDead(App.game.actualGameState) && !Map.GetHex(3, 6).state.units.Contains(U(4)) && usa.state.resources > 1000)
 		};
 		for (int i = 0; i < orders.Count; i++)
 		{

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -6,14 +5,12 @@ using Xunit;
 
 public class ProductionTests
 {
-	// Funds, land command points and a deploy point for the US beside its capture point, as the editor gives them
+	// The US with the shipped scenario's funds and land command points (its deploy points are beside its capture point)
 	static Faction Funded()
 	{
 		PlayTests.ToScenario();
 		Faction usa = App.game.scenario.factions[1];
-		usa.AddResources(500, App.game.actualGameState);
-		usa.SetState(App.game.actualGameState).command[0] = 10;
-		GameDeployment.AddDeployPoint(Map.GetHex(4, 6), new List<Alliance> { usa.alliance }, null, new List<int> { -1 }, null, 10, 0);
+		Assert.Equal(new[] { 500, 10 }, new[] { usa.state.resources, usa.state.command[0] });
 		return usa;
 	}
 

@@ -50,7 +50,7 @@ public class RulesTests
 		int fuel = U(4).state.fuel;
 		EndTurn();
 		Assert.Equal(2, App.game.scenario.state.turn);
-		Assert.Equal(50, usa.state.resources);
+		Assert.Equal(600, usa.state.resources);
 		Assert.Equal(new[] { 0, 3 }, new[] { Map.GetHex(6, 5).state.entrenchment, Map.GetHex(3, 5).state.entrenchment });
 		Assert.Equal(new[] { 0, 85 }, new[] { U(1).state.supply, U(1).state.efficiency });
 		Assert.Equal(new[] { 100, 100 }, new[] { U(2).state.supply, U(2).state.efficiency });
