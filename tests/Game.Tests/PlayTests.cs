@@ -79,6 +79,7 @@ public class PlayTests
 		Assert.Same(App.game.scenario.playerAlliance, App.game.scenario.state.currentAlliance);
 		Assert.True(GeneralUI.gameUI.myTurn);
 		Assert.Equal(1, infantry.state.ap);
+		Assert.True(System.IO.File.Exists(Start.docs + "SaveGames/Autosave (End Turn).sav"), "no end-of-turn autosave");
 	}
 
 	[Fact]
