@@ -9,6 +9,10 @@ public class GameRadarLOS
 	public static void Init()
 	{
 		GameState gameState = App.game.actualGameState;
+		foreach(Hex hex in App.game.scenario.hexes)
+			for(int i = 0; i < App.game.scenario.alliances.Count; i++)
+				hex.SetState(gameState).radar[i] = -1;
+	
 		foreach(Unit unit in App.game.scenario.State(gameState).units)
 		{
 			if(unit.IsDeployed(gameState))			

@@ -134,4 +134,22 @@ public class RulesTests
 		Start.Frames(40);
 		Assert.Null(GameReactions.GetReactionHex(State));
 	}
+
+	// The destroyer's radar picks up an enemy ship beyond its sight and within its range, which it may then target, but not one farther off;
+	// steaming away it finds the far one on the way, and the near one is lost at the next phase
+	[Fact]
+	public void TheDestroyersRadarDetectsShipsInItsRange()
+	{
+		PlayTests.ToScenario();
+		Alliance usa = App.game.scenario.factions[1].alliance;
+		Unit near = App.game.CreateUnit(App.game.scenario.factions[2], App.GetUnitTypeByName("dd_battle"), Map.GetHex(12, 2), 0, 0, State, false);
+		Unit far = App.game.CreateUnit(App.game.scenario.factions[2], App.GetUnitTypeByName("dd_battle"), Map.GetHex(12, 11), 0, 0, State, false);
+		Assert.Equal(new[] { false, true, false }, new[] { GameLOS.IsUnitVisible(near, usa, State), GameRadarLOS.IsUnitVisible(near, usa, State), GameRadarLOS.IsUnitVisible(far, usa, State) });
+		Assert.Equal(new[] { 1, 0 }, new[] { GameTargetting.GetUnitTargets(U(3), State, Map.GetHex(12, 3), false, false).Count, GameTargetting.GetUnitTargets(U(3), State, Map.GetHex(12, 10), false, false).Count });
+		Actions.MoveUnit(U(3), Map.GetHex(10, 8));
+		Start.Frames(40);
+		Assert.Equal(new[] { true, true }, new[] { GameRadarLOS.IsUnitVisible(near, usa, State), GameRadarLOS.IsUnitVisible(far, usa, State) });
+		GameRadarLOS.PhaseStart(usa, State);
+		Assert.Equal(new[] { false, true }, new[] { GameRadarLOS.IsUnitVisible(near, usa, State), GameRadarLOS.IsUnitVisible(far, usa, State) });
+	}
 }
