@@ -71,6 +71,8 @@ public static class Scenes
 		Engine.LoadPrefab("Prefabs/UI/CounterPlate").GetComponent<UnitPlate>().type = (int)UnitPlate.types.counter;
 		Renderer counter = Engine.LoadPrefab("Prefabs/Scenario/UnitCounter").GetComponent<Renderer>();
 		counter.sharedMaterials = new[] { counter.sharedMaterial, new Material(Shader.Find("Standard")) { name = "CounterBase" } };
+		foreach(string model in new[] { "soldier", "vehicle", "ship", "plane" })
+			Engine.LoadPrefab("Units/" + model).GetComponent<Renderer>().sharedMaterial.mainTexture = new Texture2D(4, 4) { name = model };
 		Engine.LoadPrefab("Prefabs/UI/CityPlateSimple").GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[10] };
 		Wire(new List<GameObject> { Engine.LoadPrefab("Prefabs/UI/PostGameStatsPanel") }, null);
 		Engine.LoadScene("Launcher");

@@ -119,6 +119,52 @@ public class ActionTests
 		}
 	}
 
+	// The land orders: truck and rail moves, derailing, up-armouring, an advance after an attack, spec ops, bombardment, healing, repairing wounds
+	[Fact]
+	public void TheLandOrdersPerformOnTheGameState()
+	{
+		PlayTests.ToScenario();
+		GameState gs = App.game.actualGameState;
+		Faction usa = U(0).faction, germany = U(5).faction;
+		usa.AddResources(500, gs);
+		// a railway through three towns, as the editor's terrain and rail tools lay it
+		for (int x = 1; x < 4; x++)
+		{
+			Hex a = Map.GetHex(x, 10), b = Map.GetHex(x + 1, 10);
+			int d = a.GetHexDirection(b);
+			a.railType = b.railType = 0;
+			a.rails[d] = b.rails[(d + 3) % 6] = true;
+			a.SetTerrainType(App.GetTerrainTypeByName("city"));
+			b.SetTerrainType(App.GetTerrainTypeByName("city"));
+		}
+		Unit lorried = App.game.CreateUnit(-1, germany, App.GetUnitTypeByName("wehrmacht_infantry_39"), App.GetUnitTypeByName("german_truck"), Map.GetHex(7, 10), 0, 0, -1, gs, false);
+		Unit railed = New("us_infantry_41", usa, 1, 10), halftrack = New("m3_halftrack", usa, 2, 8), sherman = New("m4_sherman", usa, 5, 2), truck = New("german_truck", germany, 6, 2);
+		Unit ops = New("oss_team", usa, 5, 9), guards = New("wehrmacht_infantry_39", germany, 6, 9), battleship = New("bb_kinggeorgev", usa, 10, 7);
+		Unit medic = New("willys_redcross", usa, 2, 9), hurt = New("us_infantry_41", usa, 3, 9), wounded = New("us_infantry_41", usa, 0, 9);
+		truck.Damage(90, gs);
+		hurt.Damage(40, gs);
+		wounded.Damage(40, 20, gs);
+		int resources = 0, strength = 0;
+		var orders = new List<KeyValuePair<System.Action, Func<bool>>> {
+			Order(() => Actions.TransportUnit(lorried, Map.GetHex(7, 7)), () => lorried.state.hex == Map.GetHex(7, 7) && lorried.state.unitType.name == "german_truck" && Map.GetHex(7, 10).state.units[0] == null),
+			Order(() => Actions.RailMoveUnit(railed, Map.GetHex(4, 10)), () => railed.state.hex == Map.GetHex(4, 10) && railed.state.unitType == App.defaultTransportRail && railed.state.steps == 0),
+			Order(() => Actions.SwitchUnitType(railed, railed.state.originalType, AbilitySwitch.types.revert), () => railed.state.unitType.name == "us_infantry_41" && Map.GetHex(4, 10).state.units[0] == railed),
+			Order(() => Actions.UnitUpArmour(halftrack), () => halftrack.state.unitType.name == "m3_halftrack_armoured" && halftrack.state.ap == 0),
+			Order(() => Actions.AttackUnit(sherman, Map.GetHex(6, 2)), () => truck.IsDead(gs) && GameReactions.IsTypeAdvance(gs)),
+			Order(() => Actions.AdvanceUnit(sherman, Map.GetHex(6, 2)), () => sherman.state.hex == Map.GetHex(6, 2) && Map.GetHex(6, 2).state.faction == usa && !GameReactions.IsTypeAdvance(gs)),
+			Order(() => { resources = usa.state.resources; Actions.SpecialOperations(ops, Map.GetHex(6, 9)); }, () => guards.state.strength < 125 && ops.state.strength == 100 && usa.state.resources == resources - AbilitySpecOps.GetSpecOpsCost()),
+			Order(() => { strength = U(6).state.strength; Actions.BombardHex(battleship, Map.GetHex(8, 7)); }, () => U(6).state.strength < strength && usa.state.resources == resources - AbilitySpecOps.GetSpecOpsCost() - AbilityBombard.bombardCost),
+			Order(() => Actions.HealUnit(medic, hurt), () => hurt.state.strength == 90 && medic.state.ap == 0 && hurt.state.ap == 0),
+			Order(() => Actions.RepairWounds(wounded), () => wounded.state.strength == 80 && wounded.state.wounds == 0 && wounded.state.ap == 0)
+		};
+		for (int i = 0; i < orders.Count; i++)
+		{
+			orders[i].Key();
+			Start.Frames(30);
+			Assert.True(orders[i].Value(), "order " + i + " " + string.Join(" ", App.game.scenario.state.units.Select(u => u.id + ":" + u.state.unitType.name + "@" + (u.state.hex == null ? "-" : u.state.hex.x + "," + u.state.hex.y) + "/" + u.state.strength + "/" + u.state.ap + "/" + u.state.wounds)) + " res " + usa.state.resources);
+		}
+	}
+
 	static KeyValuePair<System.Action, Func<bool>> Order(System.Action perform, Func<bool> done)
 	{
 		return new KeyValuePair<System.Action, Func<bool>>(perform, done);
