@@ -197,6 +197,11 @@ public static class ActionManager
 
     public static void CommitAction(Action action, GameState gameState)
     {
+        if (action is CombinedAction combined)
+        {
+            combined.SplitIntoActions(gameState).ForEach(part => CommitAction(part, gameState));
+            return;
+        }
         if (gameState.IsSimulated())
         {
             AddAction(action);

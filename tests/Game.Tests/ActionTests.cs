@@ -123,4 +123,41 @@ public class ActionTests
 	{
 		return new KeyValuePair<System.Action, Func<bool>>(perform, done);
 	}
+
+	// The naval and air orders: surfacing, entering and leaving the water, landing on a carrier, storing inside, AA fire, ASW, a long move, and the AI's combined orders
+	[Fact]
+	public void TheNavalAndAirOrdersPerformOnTheGameState()
+	{
+		PlayTests.ToScenario();
+		Faction usa = U(0).faction, germany = U(5).faction;
+		Unit sub = New("sub_typevii_submerged", germany, 12, 2), lvt = New("lvt_4", usa, 9, 9), essex = New("cv_essex", usa, 12, 8), hellcat = New("f6f_hellcat", usa, 11, 8);
+		Unit lsd = New("lsd_ashland", usa, 12, 10), lcm = New("lcm_3", usa, 11, 10), wingman = New("f6f_hellcat", usa, 8, 9);
+		int hit = U(8).state.strength, hurt = 0;
+		var orders = new List<KeyValuePair<System.Action, Func<bool>>> {
+			Order(() => Actions.SurfaceMoveUnit(sub, Map.GetHex(12, 4)), () => sub.state.unitType.name == "sub_typevii" && sub.state.hex == Map.GetHex(12, 4) && Map.GetHex(12, 2).state.units[0] == null),
+			Order(() => Actions.EnterWaterHex(lvt, Map.GetHex(10, 9)), () => lvt.state.unitType.name == "lvt_4_afloat" && lvt.state.hex == Map.GetHex(10, 9) && Map.GetHex(9, 9).state.units[0] == null),
+			Order(() => Actions.ExitWaterHex(lvt, Map.GetHex(9, 9)), () => lvt.state.unitType.name == "lvt_4" && Map.GetHex(9, 9).state.units[0] == lvt),
+			Order(() => Actions.CarrierLanding(hellcat, Map.GetHex(12, 8)), () => hellcat.state.carriedBy == essex && essex.state.cargo.Contains(hellcat) && Map.GetHex(11, 8).state.units[1] == null),
+			Order(() => Actions.StoreUnit(lcm, lsd), () => lcm.state.carriedBy == lsd && lsd.state.cargo.Contains(lcm) && Map.GetHex(11, 10).state.units[0] == null),
+			Order(() => Actions.FireAA(U(3), Map.GetHex(8, 5)), () => U(8).state.strength < hit && U(3).state.ap == 0),
+			Order(() => Actions.ASW(U(3), Map.GetHex(11, 6)), () => U(3).state.hex == Map.GetHex(11, 6) && Map.GetHex(10, 6).state.units[0] == null),
+			Order(() => { U(2).destination = Map.GetHex(3, 11); Actions.AutoMoveUnit(U(2)); }, () => Map.GetHexDistance(U(2).state.hex, Map.GetHex(3, 11)) < 6),
+			Order(() => { hurt = U(5).state.strength; AIOrder(new MoveAndAttack(U(0), Map.GetHex(6, 5), Map.GetHex(7, 5), 0)); }, () => U(0).state.hex == Map.GetHex(6, 5) && U(5).state.strength < hurt),
+			Order(() => { hurt = U(3).state.strength; AIOrder(new MoveAndTorpedo(sub, Map.GetHex(11, 5), U(3))); }, () => sub.state.hex == Map.GetHex(11, 5) && U(3).state.strength < hurt),
+			Order(() => AIOrder(new MoveAndLand(wingman, Map.GetHex(11, 9), Map.GetHex(12, 8))), () => wingman.state.carriedBy == essex && essex.state.cargo.Count == 2 && Map.GetHex(8, 9).state.units[1] == null)
+		};
+		for (int i = 0; i < orders.Count; i++)
+		{
+			orders[i].Key();
+			Start.Frames(30);
+			Assert.True(orders[i].Value(), "order " + i + " " + string.Join(" ", App.game.scenario.state.units.Select(u => u.id + ":" + u.state.unitType.name + "@" + (u.state.hex == null ? "-" : u.state.hex.x + "," + u.state.hex.y) + "/" + u.state.strength + "/" + u.state.ap)));
+		}
+	}
+
+	static void AIOrder(ActionsNamespace.Action action)
+	{
+		AI.AIAlliance = ((ISingleUnitAction)action).GetUnit(App.game.actualGameState).alliance;
+		action.Perform(new SimulatedGameState(App.game.actualGameState));
+		ActionManager.PerformOrCommitActionInMainThread(action, App.game.actualGameState);
+	}
 }
