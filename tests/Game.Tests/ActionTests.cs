@@ -119,7 +119,7 @@ public class ActionTests
 		}
 	}
 
-	// The land orders: truck and rail moves, derailing, up-armouring, an advance after an attack, spec ops, bombardment, healing, repairing wounds
+	// The land orders: truck and rail moves, derailing, up-armouring, an advance after an attack, spec ops, bombardment, healing, repairing wounds, a construction
 	[Fact]
 	public void TheLandOrdersPerformOnTheGameState()
 	{
@@ -140,7 +140,7 @@ public class ActionTests
 		Unit lorried = App.game.CreateUnit(-1, germany, App.GetUnitTypeByName("wehrmacht_infantry_39"), App.GetUnitTypeByName("german_truck"), Map.GetHex(7, 10), 0, 0, -1, gs, false);
 		Unit railed = New("us_infantry_41", usa, 1, 10), halftrack = New("m3_halftrack", usa, 2, 8), sherman = New("m4_sherman", usa, 5, 2), truck = New("german_truck", germany, 6, 2);
 		Unit ops = New("oss_team", usa, 5, 9), guards = New("wehrmacht_infantry_39", germany, 6, 9), battleship = New("bb_kinggeorgev", usa, 10, 7);
-		Unit medic = New("willys_redcross", usa, 2, 9), hurt = New("us_infantry_41", usa, 3, 9), wounded = New("us_infantry_41", usa, 0, 9);
+		Unit medic = New("willys_redcross", usa, 2, 9), hurt = New("us_infantry_41", usa, 3, 9), wounded = New("us_infantry_41", usa, 0, 9), pioneers = New("pioneers", usa, 1, 8);
 		truck.Damage(90, gs);
 		hurt.Damage(40, gs);
 		wounded.Damage(40, 20, gs);
@@ -155,7 +155,9 @@ public class ActionTests
 			Order(() => { resources = usa.state.resources; Actions.SpecialOperations(ops, Map.GetHex(6, 9)); }, () => guards.state.strength < 125 && ops.state.strength == 100 && usa.state.resources == resources - AbilitySpecOps.GetSpecOpsCost()),
 			Order(() => { strength = U(6).state.strength; Actions.BombardHex(battleship, Map.GetHex(8, 7)); }, () => U(6).state.strength < strength && usa.state.resources == resources - AbilitySpecOps.GetSpecOpsCost() - AbilityBombard.bombardCost),
 			Order(() => Actions.HealUnit(medic, hurt), () => hurt.state.strength == 90 && medic.state.ap == 0 && hurt.state.ap == 0),
-			Order(() => Actions.RepairWounds(wounded), () => wounded.state.strength == 80 && wounded.state.wounds == 0 && wounded.state.ap == 0)
+			Order(() => Actions.RepairWounds(wounded), () => wounded.state.strength == 80 && wounded.state.wounds == 0 && wounded.state.ap == 0),
+			Order(() => { resources = usa.state.resources; Actions.ConstructUnit(pioneers, Map.GetHex(0, 8), App.GetUnitTypeByName("mines")); }, () => pioneers.state.hex == Map.GetHex(0, 8) && usa.state.resources == resources - 20
+				&& Map.GetHex(1, 8).state.units[0].state.unitType == App.constructionSite && Map.GetHex(1, 8).state.units[0].state.originalType.name == "mines")
 		};
 		for (int i = 0; i < orders.Count; i++)
 		{
