@@ -68,12 +68,7 @@ public class ActionTests
 			Order(() => Actions.DeployUnit(U(1), Map.GetHex(3, 5)), () => U(1).state.hex == Map.GetHex(3, 5) && Map.GetHex(3, 5).state.units[0] == U(1)),
 			Order(() => Actions.DisbandUnit(U(4)), () => U(4).IsDead(App.game.actualGameState) && !Map.GetHex(3, 6).state.units.Contains(U(4)) && usa.state.resources > 1000)
 		};
-		for (int i = 0; i < orders.Count; i++)
-		{
-			orders[i].Key();
-			Start.Frames(30);
-			Assert.True(orders[i].Value(), "order " + i + " " + string.Join(" ", App.game.scenario.state.units.Select(u => u.id + ":" + u.state.strength + "/" + u.state.ap + "/" + u.state.mp)) + " res " + usa.state.resources);
-		}
+		Perform(orders);
 	}
 
 	static Unit New(string type, Faction faction, int x, int y)
@@ -111,12 +106,7 @@ public class ActionTests
 			Order(() => Actions.AttachOhka(betty), () => betty.state.unitType.name == "g4m2e_betty_ohka" && betty.state.cargo.Count == 1),
 			Order(() => Actions.DetachOhka(betty, Map.GetHex(6, 2)), () => betty.state.unitType.name == "g4m2e_betty" && Map.GetHex(6, 2).state.units[1].state.unitType.name == "ohka")
 		};
-		for (int i = 0; i < orders.Count; i++)
-		{
-			orders[i].Key();
-			Start.Frames(30);
-			Assert.True(orders[i].Value(), "order " + i + " " + string.Join(" ", App.game.scenario.state.units.Select(u => u.id + ":" + u.state.unitType.name + "@" + (u.state.hex == null ? "-" : u.state.hex.x + "," + u.state.hex.y) + "/" + u.state.strength + "/" + u.state.ap)));
-		}
+		Perform(orders);
 	}
 
 	// The land orders: truck and rail moves, derailing, up-armouring, an advance after an attack, spec ops, bombardment, healing, repairing wounds, a construction
@@ -159,11 +149,17 @@ public class ActionTests
 			Order(() => { resources = usa.state.resources; Actions.ConstructUnit(pioneers, Map.GetHex(0, 8), App.GetUnitTypeByName("mines")); }, () => pioneers.state.hex == Map.GetHex(0, 8) && usa.state.resources == resources - 20
 				&& Map.GetHex(1, 8).state.units[0].state.unitType == App.constructionSite && Map.GetHex(1, 8).state.units[0].state.originalType.name == "mines")
 		};
+		Perform(orders);
+	}
+
+	static void Perform(List<KeyValuePair<System.Action, Func<bool>>> orders)
+	{
 		for (int i = 0; i < orders.Count; i++)
 		{
 			orders[i].Key();
 			Start.Frames(30);
-			Assert.True(orders[i].Value(), "order " + i + " " + string.Join(" ", App.game.scenario.state.units.Select(u => u.id + ":" + u.state.unitType.name + "@" + (u.state.hex == null ? "-" : u.state.hex.x + "," + u.state.hex.y) + "/" + u.state.strength + "/" + u.state.ap + "/" + u.state.wounds)) + " res " + usa.state.resources);
+			Assert.True(orders[i].Value(), "order " + i + " " + string.Join(" ", App.game.scenario.state.units.Select(u => u.id + ":" + u.state.unitType.name + "@" + (u.state.hex == null ? "-" : u.state.hex.x + "," + u.state.hex.y)
+				+ "/" + u.state.strength + "/" + u.state.ap + "/" + u.state.mp + "/" + u.state.wounds)) + " res " + App.game.scenario.factions[1].state.resources);
 		}
 	}
 
@@ -194,12 +190,7 @@ public class ActionTests
 			Order(() => { hurt = U(3).state.strength; AIOrder(new MoveAndTorpedo(sub, Map.GetHex(11, 5), U(3))); }, () => sub.state.hex == Map.GetHex(11, 5) && U(3).state.strength < hurt),
 			Order(() => AIOrder(new MoveAndLand(wingman, Map.GetHex(11, 9), Map.GetHex(12, 8))), () => wingman.state.carriedBy == essex && essex.state.cargo.Count == 2 && Map.GetHex(8, 9).state.units[1] == null)
 		};
-		for (int i = 0; i < orders.Count; i++)
-		{
-			orders[i].Key();
-			Start.Frames(30);
-			Assert.True(orders[i].Value(), "order " + i + " " + string.Join(" ", App.game.scenario.state.units.Select(u => u.id + ":" + u.state.unitType.name + "@" + (u.state.hex == null ? "-" : u.state.hex.x + "," + u.state.hex.y) + "/" + u.state.strength + "/" + u.state.ap)));
-		}
+		Perform(orders);
 	}
 
 	static void AIOrder(ActionsNamespace.Action action)

@@ -63,12 +63,7 @@ public class CampaignTests
 
 		Directory.CreateDirectory(Start.docs + "Campaigns/Ardennes/Scenarios/Bastogne");
 		File.WriteAllText(Start.docs + "Campaigns/Ardennes/Scenarios/Bastogne/text_english.txt", "scenario_name = Bastogne\nscenario_descr = Hold the crossroads.\n");
-		Engine.LoadScene("Menu");
-		Start.Frames(3);
-		Start.Click("Singleplayer");
-		Start.Frames(1);
-		Start.Click("Custom");
-		Start.Click("Launch");
+		LaunchCustom();
 		Start.Frames(3);
 		Assert.Equal("Campaign", Engine.sceneName);
 		Assert.Contains("Hold the crossroads.", Start.Texts());
@@ -87,12 +82,7 @@ public class CampaignTests
 		Assert.Equal("Ardennes", exported.campaign);
 		Assert.Equal("germany", exported.factions.Single().factionType.name);
 
-		Engine.LoadScene("Menu");
-		Start.Frames(3);
-		Start.Click("Singleplayer");
-		Start.Frames(1);
-		Start.Click("Custom");
-		Start.Click("Launch");
+		LaunchCustom();
 		Start.Frames(60);
 		Assert.Empty(App.game.campaign.units);
 		Start.Click("Yes");
@@ -100,6 +90,17 @@ public class CampaignTests
 		Start.Frames(3);
 		Assert.Equal("Campaign", Engine.sceneName);
 		Assert.Equal(new[] { "pzkw_iv_d" }, App.game.campaign.units.Where(u => u.core == App.game.campaign.GetCoreByName("Panzergruppe").id).Select(u => u.state.unitType.name));
+	}
+
+	// the menu's singleplayer campaigns, the custom tab, the campaign launched
+	static void LaunchCustom()
+	{
+		Engine.LoadScene("Menu");
+		Start.Frames(3);
+		Start.Click("Singleplayer");
+		Start.Frames(1);
+		Start.Click("Custom");
+		Start.Click("Launch");
 	}
 }
 

@@ -47,6 +47,9 @@ public class SkirmishTests
 		Start.Click("purchase_deploy");
 		Start.Click("unit_0");
 		Hex deploy = GameDeployment.GetValidDeployPoints(player, true, App.game.actualGameState).Select(d => d.hex).First(h => h.state.units[0] == null);
+		// the deploy queue covers the screen's left side: the camera is moved over the hex, as the player scrolls
+		App.map.cameraControl.JumpTo(deploy);
+		Start.Frames(1);
 		Vector3 s = Camera.main.WorldToScreenPoint(deploy.coordinates);
 		Program.Run("mouse " + s.x + " " + s.y);
 		Program.Run("mouse " + s.x + " " + s.y + " 0");
