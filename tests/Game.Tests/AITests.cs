@@ -74,8 +74,7 @@ public class AITests
 		Start.Click("tooltip_options");
 		PlayTests.PressLabel("ai_save");
 		Start.Click("load");
-		for(int i = 0; i < 300 && !Start.Texts().Contains("Continue"); i++)
-			Start.Frames(1);
+		Start.Until(() => Start.Texts().Contains("Continue"));
 		Start.Click("Continue");
 		Start.Frames(5);
 		CaptureHexTask task = Assert.IsType<CaptureHexTask>(Team().GetTask(App.game.actualGameState));
@@ -113,8 +112,7 @@ public class AITests
 		Assert.IsType<StaticDefenceTask>(Team().GetTask(App.game.actualGameState));
 		Start.Click("Close");
 		Start.Click("tooltip_editor_play");
-		for(int i = 0; i < 300 && !Start.Texts().Contains("Continue"); i++)
-			Start.Frames(1);
+		Start.Until(() => Start.Texts().Contains("Continue"));
 		Start.Click("Continue");
 		Start.Frames(5);
 		if(Start.Texts().Contains("Continue"))

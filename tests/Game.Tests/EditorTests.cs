@@ -184,8 +184,7 @@ public class EditorTests
 		Assert.Same(Map.GetHex(8, 4), App.game.scenario.capturePoints[0].hex);
 
 		Start.Click("tooltip_editor_play");
-		for(int i = 0; i < 300 && !Start.Texts().Contains("Continue"); i++)
-			Start.Frames(1);
+		Start.Until(() => Start.Texts().Contains("Continue"));
 		Start.Click("Continue");
 		Start.Frames(5);
 		Assert.Equal("Game", Engine.sceneName);

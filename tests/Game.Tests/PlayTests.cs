@@ -18,8 +18,7 @@ public class PlayTests
 		Start.Click("Standalone Scenarios");
 		Start.Click("Coastal Clash");
 		Start.Click("Launch");
-		for(int i = 0; i < 300 && !Start.Texts().Contains("Continue"); i++)
-			Start.Frames(1);
+		Start.Until(() => Start.Texts().Contains("Continue"));
 		Start.Click("Continue");
 		Start.Frames(5);
 		if(Start.Texts().Contains("Continue"))
@@ -100,8 +99,7 @@ public class PlayTests
 		Start.Click("tooltip_options");
 		PressLabel("test_save");
 		Start.Click("load");
-		for(int i = 0; i < 300 && !Start.Texts().Contains("Continue"); i++)
-			Start.Frames(1);
+		Start.Until(() => Start.Texts().Contains("Continue"));
 		Start.Click("Continue");
 		Start.Frames(5);
 		Assert.NotSame(saved, App.game);

@@ -25,8 +25,7 @@ public class ReplayTests
 		Start.Click("replays");
 		PlayTests.PressLabel("test_replay");
 		Start.Click("load");
-		for(int i = 0; i < 300 && !Start.Texts().Contains("Continue"); i++)
-			Start.Frames(1);
+		Start.Until(() => Start.Texts().Contains("Continue"));
 		Start.Click("Continue");
 		Start.Frames(5);
 		Assert.Equal(Game.types.recording, App.game.fileType);

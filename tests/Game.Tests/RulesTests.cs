@@ -82,8 +82,7 @@ public class RulesTests
 		for (int i = 0; i < 50 && !UnityEngine.StandIn.ScriptedInput.lastClickMatched; i++)
 			Program.Run("click EXIT");
 		Start.Click("No");
-		for (int i = 0; i < 300 && UnityEngine.StandIn.Engine.sceneName != "Menu"; i++)
-			Start.Frames(1);
+		Start.Until(() => UnityEngine.StandIn.Engine.sceneName == "Menu");
 		Assert.Equal("Menu", UnityEngine.StandIn.Engine.sceneName);
 	}
 

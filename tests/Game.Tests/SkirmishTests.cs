@@ -18,8 +18,7 @@ public class SkirmishTests
 		Start.Frames(1);
 		Assert.Contains("Plains", Start.Texts());
 		Start.Click("Launch");
-		for(int i = 0; i < 300 && !Start.Texts().Contains("Continue"); i++)
-			Start.Frames(1);
+		Start.Until(() => Start.Texts().Contains("Continue"));
 		Start.Click("Continue");
 		for(int i = 0; i < 8; i++)
 		{
@@ -77,8 +76,7 @@ public class SkirmishTests
 		Assert.Subset(new System.Collections.Generic.HashSet<string>(Start.Texts()), new System.Collections.Generic.HashSet<string> { "stats_tab_kills", "Player", "enemy", "1", (top - top / 10 + 1).ToString() });
 		Assert.Equal(new[] { scenario.state.turn + 1, scenario.state.units.Count(u => u.faction.alliance == player && !u.IsDead()) }, new[] { player.stats.unitsOwned.Count, player.stats.unitsOwned.Last() });
 		Start.Click("Close");
-		for(int i = 0; i < 300 && Engine.sceneName != "Menu"; i++)
-			Start.Frames(1);
+		Start.Until(() => Engine.sceneName == "Menu");
 		Assert.Equal("Menu", Engine.sceneName);
 	}
 

@@ -44,6 +44,13 @@ public static class Start
 		Program.Run("frames " + n);
 	}
 
+	// frames until the state is reached: a load or the AI runs on its own thread, so the cap is a time, not a frame count
+	public static void Until(Func<bool> done)
+	{
+		for (var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalSeconds < 60 && !done(); )
+			Frames(1);
+	}
+
 	public static void Click(string target)
 	{
 		Program.Run("click " + target);
