@@ -79,6 +79,19 @@ public class PlayTests
 		Assert.True(GeneralUI.gameUI.myTurn);
 		Assert.Equal(1, infantry.state.ap);
 		Assert.True(System.IO.File.Exists(Start.docs + "SaveGames/Autosave (End Turn).sav"), "no end-of-turn autosave");
+
+		// the autosave loads from the main menu's load tab
+		Start.ToMenu();
+		Start.Click("Singleplayer");
+		Start.Click("loadgame");
+		PressLabel("Autosave (End Turn)");
+		Start.Click("load");
+		Start.Until(() => Start.Texts().Contains("Continue"));
+		Start.Click("Continue");
+		Start.Frames(5);
+		Assert.Equal("Game", Engine.sceneName);
+		Assert.Equal(1, App.game.scenario.state.turn);
+		Assert.Equal("usa", UnitAt(6, 5).faction.factionType.name);
 	}
 
 	[Fact]
