@@ -12,7 +12,7 @@ public class GameRadarLOS
 		foreach(Hex hex in App.game.scenario.hexes)
 			for(int i = 0; i < App.game.scenario.alliances.Count; i++)
 				hex.SetState(gameState).radar[i] = -1;
-	
+
 		foreach(Unit unit in App.game.scenario.State(gameState).units)
 		{
 			if(unit.IsDeployed(gameState))			
