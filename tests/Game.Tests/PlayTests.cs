@@ -18,11 +18,14 @@ public class PlayTests
 		Start.Click("Standalone Scenarios");
 		Start.Click("Coastal Clash");
 		Start.Click("Launch");
-		Start.Until(() => Start.Texts().Contains("Continue"));
-		Start.Click("Continue");
-		Start.Frames(5);
-		if(Start.Texts().Contains("Continue"))
-			Start.Click("Continue");
+		// past the loading screen and the briefing, whichever frame their buttons come and go in
+		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 1 && !(Engine.sceneName == "Game" && GeneralUI.gameUI != null && GeneralUI.gameUI.myTurn
+			&& GUIRecorder.last.Any(c => c.tooltip == "tooltip_end_turn") && !Start.Texts().Contains("Continue")); )
+		{
+			if(Start.Texts().Contains("Continue"))
+				Program.Run("click Continue");
+			Start.Frames(1);
+		}
 		Start.Frames(2);
 		Assert.Equal("Game", Engine.sceneName);
 	}

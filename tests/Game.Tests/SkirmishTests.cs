@@ -15,6 +15,8 @@ public class SkirmishTests
 			Start.Click("Continue");
 		// no tab of this version's singleplayer menu leads to the skirmish panel
 		GeneralUI.menuUI.singleplayerPanel.Show(SingleplayerPanel.modes.skirmish);
+		// one map, with the player's base off the screen edge the deploy queue covers: the seed is set as the console's #seed sets it
+		GeneralUI.menuUI.singleplayerPanel.skirmishPanel.SetSeed(-2040390426);
 		Start.Frames(1);
 		Assert.Contains("Plains", Start.Texts());
 		Start.Click("Launch");
@@ -47,6 +49,7 @@ public class SkirmishTests
 		Start.Click("unit_0");
 		Hex deploy = GameDeployment.GetValidDeployPoints(player, true, App.game.actualGameState).Select(d => d.hex).First(h => h.state.units[0] == null);
 		// the deploy queue covers the screen's left side: the camera is moved over the hex, as the player scrolls
+		Start.Until(() => !App.map.cameraControl.refocusing);
 		App.map.cameraControl.JumpTo(deploy);
 		Start.Frames(1);
 		Vector3 s = Camera.main.WorldToScreenPoint(deploy.coordinates);
