@@ -5,10 +5,10 @@ using Xunit;
 
 public class HotseatTests
 {
-	// Past the loading screen, the briefing and the replay of the other player's turn until this player's turn starts
+	// Past the loading screen, the briefing and the replay of the other player's turn until this player's turn starts, whichever frame their buttons come and go in
 	internal static void ToMyTurn()
 	{
-		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 2 && !(Engine.sceneName == "Game" && GeneralUI.gameUI != null && GeneralUI.gameUI.myTurn && GUIRecorder.last.Any(c => c.tooltip == "tooltip_end_turn")); )
+		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 2 && !(Engine.sceneName == "Game" && GeneralUI.gameUI != null && GeneralUI.gameUI.myTurn && GUIRecorder.last.Any(c => c.tooltip == "tooltip_end_turn") && !Start.Texts().Contains("Continue")); )
 		{
 			if(Start.Texts().Contains("Continue"))
 				Program.Run("click Continue");

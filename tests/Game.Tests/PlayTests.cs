@@ -18,14 +18,7 @@ public class PlayTests
 		Start.Click("Standalone Scenarios");
 		Start.Click("Coastal Clash");
 		Start.Click("Launch");
-		// past the loading screen and the briefing, whichever frame their buttons come and go in
-		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 1 && !(Engine.sceneName == "Game" && GeneralUI.gameUI != null && GeneralUI.gameUI.myTurn
-			&& GUIRecorder.last.Any(c => c.tooltip == "tooltip_end_turn") && !Start.Texts().Contains("Continue")); )
-		{
-			if(Start.Texts().Contains("Continue"))
-				Program.Run("click Continue");
-			Start.Frames(1);
-		}
+		HotseatTests.ToMyTurn();
 		Start.Frames(2);
 		Assert.Equal("Game", Engine.sceneName);
 	}
