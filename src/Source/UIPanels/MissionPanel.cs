@@ -71,7 +71,7 @@ public class MissionPanel
 		GUI.Label(new Rect(x, y, 300f, 30f), Localisation.GetLocalText(title), GeneralUI.instance.metalTextDefault);
 		if (GUI.Button(new Rect(x + 410, y, 30f, 30f), "+", GeneralUI.instance.panelButton))
 		{
-			objectives.Add(new Objective(objectives.Count, alliance, GeneralUI.emptyString, GeneralUI.emptyString, primary));
+			objectives.Add(new Objective(alliance, GeneralUI.emptyString, GeneralUI.emptyString, primary));
 			SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 		}
 		for (int i = 0; i < objectives.Count; i++)

@@ -11,7 +11,7 @@ public class FilesScenario
     BinaryReader reader = new BinaryReader(stream);
     stream.Position = position;
     GameState gameState = game.actualGameState;
-    if (scenario.skirmishMap == null) Localisation.LoadScenario(scenario.GetFullPath() + scenario.fileName + "/");
+    if (scenario.skirmishMap == null) Localisation.LoadScenario((game.fileName == scenario.fileName ? game.GetPath() : scenario.GetFullPath()) + scenario.fileName + "/");
 
     // Scenario
     if (Files.CompareVersions(game.version, "1.8.4") == "newer") reader.ReadString(); // file name, already in the header
