@@ -62,6 +62,39 @@ public class EditorTests
 		Start.Frames(30);
 	}
 
+	static void NewMap(string name)
+	{
+		Start.ToMenu();
+		Start.Click("Editor");
+		Program.Run("mouse 350 400");
+		Program.Run("mouse 350 400 0");
+		Start.Frames(20);
+		Start.Click("tooltip_editor_new");
+		Nth("TextField", "New Scenario");
+		Program.Run("type " + name);
+		Start.Click("confirm");
+		Start.Frames(30);
+		Start.Click("tooltip_editor_options");
+		Start.Click("editor_alliances");
+		Tip("tooltip_add");
+		Faction("United States");
+		Tip("tooltip_add");
+		Faction("Germany");
+		Program.Run("click @955,753");
+		Program.Run("click @1085,783");
+	}
+
+	static void Save(string name)
+	{
+		Start.Click("tooltip_editor_files");
+		Start.Frames(2);
+		Nth("TextField", "");
+		Program.Run("type " + name);
+		Start.Click("save");
+		Start.Click("Yes");
+		Start.Frames(3);
+	}
+
 	static string Snapshot()
 	{
 		Scenario s = App.game.scenario;
@@ -189,5 +222,87 @@ public class EditorTests
 		Start.Frames(5);
 		Assert.Equal("Game", Engine.sceneName);
 		Assert.Equal("us_infantry_41", Map.GetHex(2, 4).state.units[0].state.unitType.name);
+	}
+
+	// A new map's name, description, briefing and trigger popup stay its own through #crop, a save and test-play
+	[Fact]
+	public void ANewMapKeepsItsTextsThroughCropSaveAndTestPlay()
+	{
+		NewMap("Own Map");
+		Start.Click("settings");
+		Rect description = GUIRecorder.last.First(c => c.kind == "TextArea").rect;
+		ClickAt(new Rect(description.xMax - 40, description.y, 40, 40));
+		Program.Run("type Own words");
+		Start.Click("editor_mission");
+		Start.Click("alliance 2");
+		Nth("Button", "+");
+		ClickAt(GUIRecorder.last.First(c => c.kind == "TextArea").rect);
+		Program.Run("type Own briefing");
+		Start.Click("triggers");
+		Start.Click("tooltip_add_trigger");
+		Tip("tooltip_add", 0);
+		Start.Click("trigger_condition_0");
+		Tip("tooltip_add", 1);
+		Start.Click("trigger_effect_0");
+		Nth("TextField", "event_trigger_0_0_title");
+		Program.Run("type Own popup");
+		Start.Click("Close");
+		Console("#crop 10 8 0 -1");
+		Save("OwnMap");
+		string[] texts = File.ReadAllLines(Start.docs + "Scenarios/OwnMap/text_english.txt");
+		Assert.Contains("scenario_name = Own Map", texts);
+		Assert.Contains("scenario_descr = Own words", texts);
+		Assert.Contains("event_trigger_0_0_title = Own popup", texts);
+
+		Start.Click("tooltip_editor_play");
+		Start.Until(() => Start.Texts().Contains("Continue"));
+		Start.Click("Continue");
+		Start.Frames(10);
+		Assert.Contains("Own Map", Start.Texts());
+		Assert.Contains("Own briefing", Start.Texts());
+		Assert.Contains("Own popup", Start.Texts());
+	}
+
+	// Two alliances' objectives, each linked from a trigger condition, keep their links through a save and a load, and each trigger sets its own in play
+	[Fact]
+	public void ObjectivesOfTwoAlliancesKeepTheirTriggerLinks()
+	{
+		NewMap("Linked Map");
+		Start.Click("editor_mission");
+		foreach(string alliance in new[] { "alliance 2", "alliance 3" })
+		{
+			Start.Click(alliance);
+			Nth("Button", "+", 1);
+			Nth("TextField", "");
+			Program.Run("type Hold " + alliance);
+		}
+		Start.Click("triggers");
+		for(int i = 1; i <= 2; i++)
+		{
+			Start.Click("tooltip_add_trigger");
+			Tip("tooltip_add", 0);
+			Start.Click("trigger_condition_4");
+			Start.Click("=");
+			Edit("0", i.ToString());
+			for(int n = 0; n < i; n++)
+				Nth("Button", ">");
+		}
+		Start.Click("Close");
+		Save("LinkedMap");
+
+		Game made = App.game;
+		Start.Click("tooltip_editor_files");
+		Start.Frames(2);
+		ClickAt(GUIRecorder.last.First(c => c.kind == "Label" && c.text == "LinkedMap").rect);
+		Start.Click("load");
+		Start.Frames(30);
+		Assert.NotSame(made, App.game);
+		Assert.Equal(new[] { "Hold alliance 2", "Hold alliance 3" }, App.game.scenario.triggers.Select(t => t.conditions[0].objective.text));
+
+		Start.Click("tooltip_editor_play");
+		Start.Until(() => Start.Texts().Contains("Continue"));
+		Start.Click("Continue");
+		Start.Frames(5);
+		Assert.Equal(new[] { "1", "2" }, new[] { 2, 3 }.Select(a => App.game.scenario.GetAllianceById(a).objectives[0].requirement));
 	}
 }
