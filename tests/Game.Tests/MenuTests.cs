@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -40,5 +42,36 @@ public class MenuTests
 		Start.Click("language_tooltip_english");
 		Start.Frames(1);
 		Assert.Contains("Singleplayer", Start.Texts());
+	}
+
+	// Each control of the main menu and of the options' tabs shows a text, not a key (a tooltip is a key that has a text); the German flag switches them
+	[Fact]
+	public void TheMenuAndTheOptionsShowTextsNotKeysInEnglishAndInGerman()
+	{
+		Start.ToMenu();
+		foreach(string[] language in new[] { new[] { "language_tooltip_english", "Options", "Game", "Video", "Audio", "Files", "Replays", "Close" }, new[] { "language_tooltip_german", "Optionen", "Spiel", "Grafik", "Audio", "Dateien", "Aufzeichnungen", "Schließen" } })
+		{
+			Program.Run("click " + language[0]);
+			Start.Frames(1);
+			NoKeys();
+			Start.Click(language[1]);
+			foreach(string tab in language.Skip(2).Take(5))
+			{
+				Start.Click(tab);
+				Start.Frames(1);
+				NoKeys();
+			}
+			Start.Click(language[7]);
+		}
+		Start.Click("language_tooltip_english");
+		Start.Frames(1);
+		Assert.Contains("Singleplayer", Start.Texts());
+	}
+
+	static void NoKeys()
+	{
+		Regex key = new Regex("^[a-z0-9]+(_[a-z0-9]+)+$");
+		Assert.DoesNotContain(Start.Texts(), t => key.IsMatch(t));
+		Assert.DoesNotContain(GUIRecorder.last, c => key.IsMatch(c.tooltip ?? "") && !Localisation.mainDict.ContainsKey(c.tooltip));
 	}
 }
