@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine.StandIn;
 using Xunit;
@@ -44,34 +43,40 @@ public class MenuTests
 		Assert.Contains("Singleplayer", Start.Texts());
 	}
 
-	// Each control of the main menu and of the options' tabs shows a text, not a key (a tooltip is a key that has a text); the German flag switches them
+	// The main menu and the options' tabs show texts, not keys (a tooltip is a key that has a text; of the files' tabs, whose lists show the saved files' own names, their buttons); the German flag switches them
 	[Fact]
 	public void TheMenuAndTheOptionsShowTextsNotKeysInEnglishAndInGerman()
 	{
 		Start.ToMenu();
-		foreach(string[] language in new[] { new[] { "language_tooltip_english", "Options", "Game", "Video", "Audio", "Files", "Replays", "Close" }, new[] { "language_tooltip_german", "Optionen", "Spiel", "Grafik", "Audio", "Dateien", "Aufzeichnungen", "Schließen" } })
+		try
 		{
-			Program.Run("click " + language[0]);
-			Start.Frames(1);
-			NoKeys();
-			Start.Click(language[1]);
-			foreach(string tab in language.Skip(2).Take(5))
+			foreach(string[] language in new[] { new[] { "language_tooltip_english", "Options", "Game", "Video", "Audio", "Files", "Replays", "Close" }, new[] { "language_tooltip_german", "Optionen", "Spiel", "Grafik", "Audio", "Dateien", "Aufzeichnungen", "Schließen" } })
 			{
-				Start.Click(tab);
+				Program.Run("click " + language[0]);
 				Start.Frames(1);
-				NoKeys();
+				NoKeys(false);
+				Start.Click(language[1]);
+				for(int tab = 2; tab < 7; tab++)
+				{
+					Start.Click(language[tab]);
+					Start.Frames(1);
+					NoKeys(tab > 4);
+				}
+				Start.Click(language[7]);
 			}
-			Start.Click(language[7]);
 		}
-		Start.Click("language_tooltip_english");
-		Start.Frames(1);
+		finally
+		{
+			Program.Run("click language_tooltip_english");
+			Start.Frames(1);
+		}
 		Assert.Contains("Singleplayer", Start.Texts());
 	}
 
-	static void NoKeys()
+	static void NoKeys(bool buttonsOnly)
 	{
 		Regex key = new Regex("^[a-z0-9]+(_[a-z0-9]+)+$");
-		Assert.DoesNotContain(Start.Texts(), t => key.IsMatch(t));
+		Assert.DoesNotContain(GUIRecorder.last, c => key.IsMatch(c.text ?? "") && (!buttonsOnly || c.kind == "Button" || c.kind == "Toolbar"));
 		Assert.DoesNotContain(GUIRecorder.last, c => key.IsMatch(c.tooltip ?? "") && !Localisation.mainDict.ContainsKey(c.tooltip));
 	}
 }
