@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -40,5 +41,42 @@ public class MenuTests
 		Start.Click("language_tooltip_english");
 		Start.Frames(1);
 		Assert.Contains("Singleplayer", Start.Texts());
+	}
+
+	// The main menu and the options' tabs show texts, not keys (a tooltip is a key that has a text; of the files' tabs, whose lists show the saved files' own names, their buttons); the German flag switches them
+	[Fact]
+	public void TheMenuAndTheOptionsShowTextsNotKeysInEnglishAndInGerman()
+	{
+		Start.ToMenu();
+		try
+		{
+			foreach(string[] language in new[] { new[] { "language_tooltip_english", "Options", "Game", "Video", "Audio", "Files", "Replays", "Close" }, new[] { "language_tooltip_german", "Optionen", "Spiel", "Grafik", "Audio", "Dateien", "Aufzeichnungen", "Schließen" } })
+			{
+				Program.Run("click " + language[0]);
+				Start.Frames(1);
+				NoKeys(false);
+				Start.Click(language[1]);
+				for(int tab = 2; tab < 7; tab++)
+				{
+					Start.Click(language[tab]);
+					Start.Frames(1);
+					NoKeys(tab > 4);
+				}
+				Start.Click(language[7]);
+			}
+		}
+		finally
+		{
+			Program.Run("click language_tooltip_english");
+			Start.Frames(1);
+		}
+		Assert.Contains("Singleplayer", Start.Texts());
+	}
+
+	static void NoKeys(bool buttonsOnly)
+	{
+		Regex key = new Regex("^[a-z0-9]+(_[a-z0-9]+)+$");
+		Assert.DoesNotContain(GUIRecorder.last, c => key.IsMatch(c.text ?? "") && (!buttonsOnly || c.kind == "Button" || c.kind == "Toolbar"));
+		Assert.DoesNotContain(GUIRecorder.last, c => key.IsMatch(c.tooltip ?? "") && !Localisation.mainDict.ContainsKey(c.tooltip));
 	}
 }
