@@ -34,7 +34,7 @@ public class CampaignTests
 		Program.Run("key Return");
 		Start.Click("editor_branches");
 		Start.Click("tooltip_add_campaign_branch");
-		Start.Click("campaign_branch 4");
+		Start.Click(Scenes.Text("campaign_branch") + " 4");
 		Program.Run("type breakthrough");
 		Start.Click("editor_cores_and_units");
 		Start.Click("tooltip_add_core");

@@ -173,7 +173,7 @@ public class EditorTests
 		Tip("faction_usa");
 		Program.Run("click @250,690");
 		Nth("Button", "-");
-		Start.Click("[1] editor_ai_team 1");
+		Start.Click("[1] " + Scenes.Text("editor_ai_team") + " 1");
 		Tip("unit_0");
 		ClickHex(8, 4);
 		string edited = Snapshot();

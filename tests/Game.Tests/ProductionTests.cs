@@ -28,7 +28,7 @@ public class ProductionTests
 		Start.Click("tooltip_production");
 		if (Start.Texts().Contains("Continue"))
 			Start.Click("Continue");
-		PlayTests.PressLabel("unit_1");
+		PlayTests.PressLabel(Scenes.Text("unit_1"));
 		Press(c => c.text == "Purchase");
 		Assert.Equal(460, usa.state.resources);
 		Unit bought = usa.state.units.Last();
@@ -36,12 +36,12 @@ public class ProductionTests
 		Start.Click("Close");
 		Start.Click("tooltip_queue");
 		Start.Click("queue_undeployed");
-		Press(c => c.kind == "Button" && c.tooltip == "unit_1");
+		Press(c => c.kind == "Button" && c.tooltip == Scenes.Text("unit_1"));
 		Assert.Same(bought, CursorActions.selectedUnit);
 		Assert.Equal("upgrade", GeneralUI.gameUI.abilities.names[0]);
 		Press(c => c.kind == "Button" && c.tooltip == "0");
-		PlayTests.PressLabel("unit_36");
-		Press(c => c.text == "upgrade");
+		PlayTests.PressLabel(Scenes.Text("unit_36"));
+		Press(c => c.text == Scenes.Text("upgrade"));
 		Assert.Equal("us_rangers_41", bought.state.unitType.name);
 		Assert.Equal(440, usa.state.resources);
 		PlayTests.ClickHex(4, 6);
@@ -50,7 +50,7 @@ public class ProductionTests
 		bought.Damage(bought.state.strength, App.game.actualGameState);
 		Assert.True(bought.IsDead());
 		Start.Click("tooltip_production");
-		PlayTests.PressLabel("unit_36");
+		PlayTests.PressLabel(Scenes.Text("unit_36"));
 		Press(c => c.text == "Purchase");
 		Start.Click("Yes");
 		Assert.False(bought.IsDead());

@@ -75,8 +75,8 @@ public class RulesTests
 		Start.Frames(5);
 		Assert.Equal(new[] { GameVictoryConditions.victoryMinor, 1 }, new[] { App.game.scenario.outcome, App.game.scenario.state.turn });
 		Assert.True(App.game.scenario.alliances[2].objectives[0].completed);
-		Assert.Subset(new HashSet<string>(Start.Texts()), new HashSet<string> { "event_type_victory", "outcome_2_3_title", "Turn report", "Take the harbour at Kessel", "EXIT" });
-		while (Start.Texts().Contains("tutorial_setting"))
+		Assert.Subset(new HashSet<string>(Start.Texts()), new HashSet<string> { Scenes.Text("event_type_victory"), "outcome_2_3_title", "Turn report", "Take the harbour at Kessel", "EXIT" });
+		while (Start.Texts().Contains(Scenes.Text("tutorial_setting")))
 			Start.Click("Continue");
 		Program.Run("click EXIT");
 		for (int i = 0; i < 50 && !UnityEngine.StandIn.ScriptedInput.lastClickMatched; i++)

@@ -39,7 +39,7 @@ public class SkirmishTests
 		Assert.Contains(scenario.state.units, u => u.faction.alliance == ai);
 
 		Start.Click("tooltip_production");
-		if(Start.Texts().Contains("tutorial_setting"))
+		if(Start.Texts().Contains(Scenes.Text("tutorial_setting")))
 			Start.Click("Continue");
 		Start.Frames(2);
 		Rect box = GUIRecorder.last.First(c => c.image == "wehrmacht_infantry_39").rect;
@@ -76,7 +76,7 @@ public class SkirmishTests
 		Start.Click("No");
 		Start.Click("stats_tab_resources");
 		int top = Mathf.CeilToInt(scenario.alliances.Max(a => a.stats.resources.Max()) / 10f) * 10;
-		Assert.Subset(new System.Collections.Generic.HashSet<string>(Start.Texts()), new System.Collections.Generic.HashSet<string> { "stats_tab_kills", "Player", "enemy", "1", (top - top / 10 + 1).ToString() });
+		Assert.Subset(new System.Collections.Generic.HashSet<string>(Start.Texts()), new System.Collections.Generic.HashSet<string> { Scenes.Text("stats_tab_kills"), "Player", Scenes.Text("enemy"), "1", (top - top / 10 + 1).ToString() });
 		Assert.Equal(new[] { scenario.state.turn + 1, scenario.state.units.Count(u => u.faction.alliance == player && !u.IsDead()) }, new[] { player.stats.unitsOwned.Count, player.stats.unitsOwned.Last() });
 		Start.Click("Close");
 		Start.Until(() => Engine.sceneName == "Menu");
