@@ -344,6 +344,8 @@ public class ScenarioController:MonoBehaviour{
 		GameTerritory.Setup();
 		AI.neverRun = true;
 		Pathfinding.pathfindingArrays.InitialiseArrays();
+		GameLOS.Init();
+		GameRadarLOS.Init();
 		Replay.SkipKicked();
 		GeneralUI.gameUI.OnLoadingCompleted();
 		App.map.cityPlateManager.CheckCityPlates(true);
@@ -609,7 +611,7 @@ public class ScenarioController:MonoBehaviour{
 						return;
 					}
 				}
-				if (alliance.id != App.game.scenario.playerAlliance.id) {
+				if (alliance.id != App.game.scenario.playerAlliance.id && !App.game.scenario.IsGameOver()) {
 					// not my alliance: next player replay phase (until my player is reached)
 					ActionManager.AddAction (new RandomSeedAction ((int)DateTime.Now.Ticks));
 					ActionManager.AddAction (new EndPhaseAction ());
@@ -618,7 +620,7 @@ public class ScenarioController:MonoBehaviour{
 			}
 			else {
 				if (alliance.control == AllianceControl.type.ai) {
-					if (AI.CheckRunAI(alliance)) {
+					if (AI.CheckRunAI(alliance) && !App.game.scenario.IsGameOver()) {
 						if (skipAI || App.game.scenario.IsGameOver()) {
 							Debug.Log("Skipping AI");
 							ActionManager.AddAction (new RandomSeedAction ((int)DateTime.Now.Ticks));

@@ -120,6 +120,15 @@ public class GameUI : MonoBehaviour
 		App.scenarioController.StartPlay();
 	}
 
+	void Update()
+	{
+		if (UItemplate != null && UItemplate.visible && Input.mousePosition.y < mainHeight)
+		{
+			CursorActions.controlsActive = false;
+			App.map.cameraControl.controlsActive = false;
+		}
+	}
+
 	public void CallGUI()
 	{
 		topUI.callGUI();
@@ -523,6 +532,10 @@ public class GameUI : MonoBehaviour
 	{
 		UItemplate.UnitQueueRefresh(-1, unit.faction.alliance, false);
 		OnResourcesChange(unit.faction, 0);
+		if (selectPurchased && unit.faction.alliance.id == App.game.scenario.playerAlliance.id)
+		{
+			CursorActions.SetSelectedUnit(unit);
+		}
 	}
 
 	public void OnUnitSold(Alliance alliance)
@@ -544,6 +557,10 @@ public class GameUI : MonoBehaviour
 	{
 		UItemplate.UnitQueueRefresh(-1, unit.faction.alliance, false);
 		RefreshSelection();
+		if (selectPurchased && unit.faction.alliance.id == App.game.scenario.playerAlliance.id)
+		{
+			CursorActions.SetSelectedUnit(unit);
+		}
 	}
 
 	public void OnUnitEmbark(Unit unit, Hex from, Hex to)
@@ -785,7 +802,7 @@ public class GameUI : MonoBehaviour
 
 	public void OnPhaseStart(Alliance alliance)
 	{
-		myTurn = alliance.id == App.game.scenario.playerAlliance.id && alliance.control == AllianceControl.type.human && Replay.mode == Replay.modes.inactive;
+		myTurn = alliance.id == App.game.scenario.playerAlliance.id && alliance.control == AllianceControl.type.human && Replay.mode == Replay.modes.inactive && !App.game.scenario.IsGameOver();
 		CursorActions.DeselectUnit();
 		UItemplate.OnPhaseStart(alliance);
 		if (myTurn)

@@ -30,21 +30,24 @@ public class UnitAbilities
 		if (unit != null && GeneralUI.gameUI.myTurn && unit.faction.alliance.id == App.game.scenario.playerAlliance.id)
 		{
 			GameState gameState = App.game.actualGameState;
-			if (AbilityAAFire.CanUnitFireAA(unit, gameState)) Add("aa_fire", AbilityAAFire.DisplayTargets, 0, costs);
-			if (AbilityTorpedo.CanUnitFireTorpedo(unit, gameState)) Add("torpedo", AbilityTorpedo.DisplayTargets, 0, costs);
-			if (AbilityBombard.CanUnitBombard(unit, gameState)) Add("bombard", AbilityBombard.DisplayTargets, 0, costs);
-			if (AbilityLanding.CanUnitLand(unit, gameState)) Add("landing", AbilityLanding.DisplayLandingHexes, 0, costs);
-			if (AbilityMineClearing.CanUnitClearMines(unit, gameState)) Add("demine", AbilityMineClearing.DisplayMineClearingHexes, 0, costs);
-			if (unit.IsDeployed(gameState) && AbilityMineLaying.CanUnitLayMines(unit, gameState)) Add("mines", AbilityMineLaying.DisplayEscapeHexes, 0, costs);
-			if (AbilityHeal.CanUnitHeal(unit, gameState)) Add("heal", AbilityHeal.DisplayRepairTargets, 0, costs);
-			if (AbilityExplosives.CanUnitUseExplosives(unit, gameState)) Add("explosives", AbilityExplosives.DisplayEscapeHexes, 0, costs);
-			if (AbilityAmphibious.CanUnitEnterWater(unit, gameState)) Add("enter_water", AbilityAmphibious.DisplayWaterHexes, 0, costs);
-			if (AbilityAmphibious.CanUnitExitWater(unit, gameState)) Add("exit_water", AbilityAmphibious.DisplayExitWaterHexes, 0, costs);
-			if (AbilityStorage.CanUnitStoreInCarrier(unit, gameState)) Add("store", AbilityStorage.DisplayStorageTargets, 0, costs);
-			if (AbilityParatrooper.CanUnitAirdrop(unit, gameState)) Add("airdrop", AbilityParatrooper.DisplayDropHexes, 0, costs);
-			if (AbilitySpecOps.CanUnitUseSpecOps(unit, gameState)) Add("spec_ops", AbilitySpecOps.DisplayTargetHexes, 0, costs);
-			if (AbilitySonar.CanUnitSonar(unit, gameState)) Add("sonar", Actions.SonarPulse, 0, costs);
-			if (GameRepairWounds.CanUnitRepair(unit, gameState)) Add("repair_wounds", Actions.RepairWounds, 0, costs);
+			if (unit.IsDeployed(gameState))
+			{
+				if (AbilityAAFire.CanUnitFireAA(unit, gameState)) Add("aa_fire", AbilityAAFire.DisplayTargets, 0, costs);
+				if (AbilityTorpedo.CanUnitFireTorpedo(unit, gameState)) Add("torpedo", AbilityTorpedo.DisplayTargets, 0, costs);
+				if (AbilityBombard.CanUnitBombard(unit, gameState)) Add("bombard", AbilityBombard.DisplayTargets, 0, costs);
+				if (AbilityLanding.CanUnitLand(unit, gameState)) Add("landing", AbilityLanding.DisplayLandingHexes, 0, costs);
+				if (AbilityMineClearing.CanUnitClearMines(unit, gameState)) Add("demine", AbilityMineClearing.DisplayMineClearingHexes, 0, costs);
+				if (AbilityMineLaying.CanUnitLayMines(unit, gameState)) Add("mines", AbilityMineLaying.DisplayEscapeHexes, 0, costs);
+				if (AbilityHeal.CanUnitHeal(unit, gameState)) Add("heal", AbilityHeal.DisplayRepairTargets, 0, costs);
+				if (AbilityExplosives.CanUnitUseExplosives(unit, gameState)) Add("explosives", AbilityExplosives.DisplayEscapeHexes, 0, costs);
+				if (AbilityAmphibious.CanUnitEnterWater(unit, gameState)) Add("enter_water", AbilityAmphibious.DisplayWaterHexes, 0, costs);
+				if (AbilityAmphibious.CanUnitExitWater(unit, gameState)) Add("exit_water", AbilityAmphibious.DisplayExitWaterHexes, 0, costs);
+				if (AbilityStorage.CanUnitStoreInCarrier(unit, gameState)) Add("store", AbilityStorage.DisplayStorageTargets, 0, costs);
+				if (AbilityParatrooper.CanUnitAirdrop(unit, gameState)) Add("airdrop", AbilityParatrooper.DisplayDropHexes, 0, costs);
+				if (AbilitySpecOps.CanUnitUseSpecOps(unit, gameState)) Add("spec_ops", AbilitySpecOps.DisplayTargetHexes, 0, costs);
+				if (AbilitySonar.CanUnitSonar(unit, gameState)) Add("sonar", Actions.SonarPulse, 0, costs);
+				if (GameRepairWounds.CanUnitRepair(unit, gameState)) Add("repair_wounds", Actions.RepairWounds, 0, costs);
+			}
 			if (GameProduction.CanUnitUpgrade(unit, gameState)) Add("upgrade", GeneralUI.gameUI.UItemplate.ShowProductionPanel, 0, costs);
 			if (GameProduction.CanUnitDisband(unit, gameState)) Add("disband", Actions.DisbandUnit, GameProduction.GetDisbandRefund(unit, gameState), costs);
 		}

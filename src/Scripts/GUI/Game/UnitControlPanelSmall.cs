@@ -24,6 +24,8 @@ public class UnitControlPanelSmall : MonoBehaviour
 			{
 				SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 				abilities.Use(i);
+				GUI.tooltip = GeneralUI.emptyString;
+				return;
 			}
 		}
 	}
