@@ -100,7 +100,9 @@ public class PlayTests
 		List<string> units = App.game.scenario.state.units.Select(u => u.id + " " + u.state.unitType.name + " " + u.state.hex.id + " " + u.state.strength + " " + u.state.mp).ToList();
 		List<int> owners = Enumerable.Range(0, App.game.scenario.hexes.Length).Select(i => App.game.scenario.hexes[i].state.faction.id).ToList();
 		int turn = App.game.scenario.state.turn;
+		List<int> seen = App.game.scenario.state.units.Where(u => u.IsDeployed() && GameLOS.CanUnitBeSeen(u, App.game.scenario.playerAlliance, App.game.actualGameState)).Select(u => u.id).ToList();
 		Game saved = App.game;
+		List<int> visibility = Enumerable.Range(0, App.game.scenario.hexes.Length).SelectMany(i => App.game.scenario.hexes[i].state.visibility).ToList();
 		Start.Click("tooltip_options");
 		Program.Run("type test_save");
 		Start.Click("save");
@@ -116,5 +118,9 @@ public class PlayTests
 		Assert.Equal(owners, Enumerable.Range(0, App.game.scenario.hexes.Length).Select(i => App.game.scenario.hexes[i].state.faction.id).ToList());
 		Assert.Equal(turn, App.game.scenario.state.turn);
 		Assert.Equal("usa", UnitAt(6, 5).faction.factionType.name);
+		// the fog of war: each side sees what it saw before the save
+		Assert.Equal(visibility, Enumerable.Range(0, App.game.scenario.hexes.Length).SelectMany(i => App.game.scenario.hexes[i].state.visibility).ToList());
+		Assert.Equal(seen, App.game.scenario.state.units.Where(u => u.IsDeployed() && GameLOS.CanUnitBeSeen(u, App.game.scenario.playerAlliance, App.game.actualGameState)).Select(u => u.id).ToList());
+		Assert.Contains(seen, id => App.game.scenario.GetUnitById(id, App.game.actualGameState).faction.alliance != App.game.scenario.playerAlliance);
 	}
 }

@@ -72,7 +72,8 @@ public class RulesTests
 				Start.Click("Continue");
 			Start.Frames(1);
 		}
-		Start.Frames(5);
+		// the game holds: no further phase or turn, the outcome stays
+		Start.Frames(150);
 		Assert.Equal(new[] { GameVictoryConditions.victoryMinor, 1 }, new[] { App.game.scenario.outcome, App.game.scenario.state.turn });
 		Assert.True(App.game.scenario.alliances[2].objectives[0].completed);
 		Assert.Subset(new HashSet<string>(Start.Texts()), new HashSet<string> { "event_type_victory", "outcome_2_3_title", "Turn report", "Take the harbour at Kessel", "EXIT" });

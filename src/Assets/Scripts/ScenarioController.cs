@@ -344,8 +344,6 @@ public class ScenarioController:MonoBehaviour{
 		GameTerritory.Setup();
 		AI.neverRun = true;
 		Pathfinding.pathfindingArrays.InitialiseArrays();
-		GameLOS.Init();
-		GameRadarLOS.Init();
 		Replay.SkipKicked();
 		GeneralUI.gameUI.OnLoadingCompleted();
 		App.map.cityPlateManager.CheckCityPlates(true);

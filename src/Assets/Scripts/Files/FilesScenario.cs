@@ -4,7 +4,7 @@ using System.IO;
 
 public class FilesScenario
 {
-  public static void Read(Game game, Stream stream, long position)
+  public static void Read(Game game, Stream stream, long position, long length = 0)
   {
     Scenario scenario = game.scenario;
     if (scenario == null) return;
@@ -307,6 +307,19 @@ public class FilesScenario
       scenario.variablesScenario[name] = reader.ReadInt32();
     }
 
+    // Line of sight and radar of a saved game
+    if (stream.Position < position + length)
+    {
+      foreach (Hex hex in scenario.hexes)
+      {
+        for (int i = 0; i < scenario.alliances.Count; i++)
+        {
+          hex.SetState(gameState).visibility[i] = reader.ReadInt32();
+          hex.SetState(gameState).radar[i] = reader.ReadInt32();
+        }
+      }
+    }
+
     scenario.map.Create();
   }
 
@@ -566,6 +579,16 @@ public class FilesScenario
     {
       writer.Write(variable.Key);
       writer.Write(variable.Value);
+    }
+
+    // Line of sight and radar
+    foreach (Hex hex in scenario.hexes)
+    {
+      for (int i = 0; i < scenario.alliances.Count; i++)
+      {
+        writer.Write(hex.state.visibility[i]);
+        writer.Write(hex.state.radar[i]);
+      }
     }
 
     return result;

@@ -314,7 +314,7 @@ public class Files
 			FilesCampaign.Read (game, stream, position);
 			break;
 		case Files.sections.scenario:
-			FilesScenario.Read (game, stream, position);
+			FilesScenario.Read (game, stream, position, length);
 			break;
 		case Files.sections.units:
 			FilesUnits.Read (game, stream, position);
