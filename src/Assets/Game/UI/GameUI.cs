@@ -236,6 +236,28 @@ public class GameUI : MonoBehaviour
 		{
 			AddMarker(targetMarker, HexActionMarker.Types.attack, hex);
 		}
+		foreach (Hex hex in GameTransports.CanUseTransport(unit, gameState) ? GameMovement.GetTransportMoves(unit, true, gameState) : new List<Hex>())
+		{
+			if (!actionMarkers.ContainsKey(hex))
+			{
+				AddMarker(hexMarkerPrefab, HexActionMarker.Types.transport, hex);
+			}
+		}
+		foreach (Hex hex in GameSurfaceMovement.GetMoves(unit, true, gameState))
+		{
+			if (!actionMarkers.ContainsKey(hex))
+			{
+				AddMarker(hexMarkerPrefab, HexActionMarker.Types.surface, hex);
+			}
+		}
+		Reaction reaction = App.game.scenario.State(gameState).reaction;
+		if (reaction != null && reaction.unit == unit && (GameReactions.IsTypeAdvance(gameState) || GameReactions.IsTypeASW(gameState)))
+		{
+			foreach (Hex hex in reaction.hexes)
+			{
+				AddMarker(GameReactions.IsTypeASW(gameState) ? targetMarker : hexMarkerPrefab, GameReactions.IsTypeASW(gameState) ? HexActionMarker.Types.ASW : HexActionMarker.Types.advance, hex);
+			}
+		}
 		lastMovePathMP = unit.state.mp;
 	}
 
