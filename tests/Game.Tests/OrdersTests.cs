@@ -49,7 +49,7 @@ public class OrdersTests
 
 	static void Marker(Hex hex, HexActionMarker.Types type)
 	{
-		Assert.True(GeneralUI.gameUI.actionMarkers.ContainsKey(hex) && GeneralUI.gameUI.actionMarkers[hex].type == type, type + " marker on " + hex.x + "," + hex.y);
+		Assert.True(GeneralUI.gameUI.actionMarkers.ContainsKey(hex) && GeneralUI.gameUI.actionMarkers[hex].type == type, type + " marker on " + hex.x + "," + hex.y + ": " + string.Join(" ", GeneralUI.gameUI.actionMarkers.Select(m => m.Key.x + "," + m.Key.y + " " + m.Value.type)));
 		Click(hex);
 	}
 
@@ -117,5 +117,83 @@ public class OrdersTests
 		Select(sherman);
 		Ability("detach");
 		Assert.Null(sherman.state.commander);
+	}
+
+	// Engineers and air: a construction, a bridge built and blown, an airlift and an air drop, an Ohka attached
+	[Fact]
+	public void TheEngineerAndAirOrdersAreGivenFromTheHud()
+	{
+		PlayTests.ToScenario();
+		GameState gs = App.game.actualGameState;
+		Faction usa = App.game.scenario.factions[1];
+		usa.AddResources(500, gs);
+		Unit pioneers = New("pioneers", 1, 8);
+		Select(pioneers);
+		Ability("construct");
+		Hex escape = GeneralUI.gameUI.actionMarkers.First(m => m.Value.type == HexActionMarker.Types.construct).Key;
+		Marker(escape, HexActionMarker.Types.construct);
+		Assert.Same(escape, pioneers.state.hex);
+		Assert.Equal("mines", H(1, 8).state.units[0].state.originalType.name);
+
+		// a river through 1,1 and 1,2, as the editor's river tool lays it
+		Hex a = H(1, 1), b = H(1, 2);
+		int d = a.GetHexDirection(b);
+		a.riverType = b.riverType = 0;
+		a.rivers[d] = b.rivers[(d + 3) % 6] = true;
+		Unit builder = New("german_bautruppe", 1, 1);
+		Select(builder);
+		Ability("bridge");
+		Assert.True(GameConstructions.GetConstructionOnHex(a, "pontoonbridge", gs).state.strength > 0);
+		builder.SetState(gs).steps = 1;
+		Select(builder);
+		Ability("explosives");
+		Hex away = GeneralUI.gameUI.actionMarkers.First(m => m.Value.type == HexActionMarker.Types.explosives).Key;
+		Marker(away, HexActionMarker.Types.explosives);
+		Assert.Equal(0, GameConstructions.GetConstructionOnHex(a, "pontoonbridge", gs).state.strength);
+
+		H(2, 2).SetTerrainType(App.GetTerrainTypeByName("airfield"));
+		Unit para = New("us_paratroopers_42", 2, 2);
+		Select(para);
+		Ability("airlift");
+		Assert.Equal("c47_paradrop", para.state.unitType.name);
+		para.SetState(gs).steps = 1;
+		para.SetState(gs).ap = 1;
+		Select(para);
+		Ability("airdrop");
+		Marker(H(2, 3), HexActionMarker.Types.airdrop);
+		Assert.Equal("us_paratroopers_42", para.state.unitType.name);
+
+		Unit betty = New("g4m2e_betty", 6, 1);
+		Select(betty);
+		Ability("ohka_attach");
+		Assert.Equal("g4m2e_betty_ohka", betty.state.unitType.name);
+	}
+
+	// Naval: a submarine submerges and surfaces on a move, a destroyer's sonar finds a submarine and attacks it (ASW)
+	[Fact]
+	public void TheNavalOrdersAreGivenFromTheHud()
+	{
+		PlayTests.ToScenario();
+		GameState gs = App.game.actualGameState;
+		Unit sub = New("sub_typevii", 12, 2);
+		sub.SetState(gs).fuel = GameSupply.GetMaxFuel(sub, gs);
+		Select(sub);
+		Ability("submerge");
+		Assert.Equal("sub_typevii_submerged", sub.state.unitType.name);
+		sub.SetState(gs).steps = 1;
+		sub.SetState(gs).mp = sub.state.unitType.stats.mp;
+		Select(sub);
+		Hex surface = GeneralUI.gameUI.actionMarkers.First(m => m.Value.type == HexActionMarker.Types.surface).Key;
+		Marker(surface, HexActionMarker.Types.surface);
+		Assert.Equal("sub_typevii", sub.state.unitType.name);
+		Assert.Same(surface, sub.state.hex);
+
+		Unit destroyer = PlayTests.UnitAt(10, 6), uboat = App.game.CreateUnit(-1, PlayTests.UnitAt(7, 5).faction, App.GetUnitTypeByName("sub_typeix"), null, H(11, 6), 0, 0, -1, gs, false);
+		Select(destroyer);
+		Ability("sonar");
+		int strength = uboat.state.strength;
+		Select(destroyer);
+		Marker(H(11, 6), HexActionMarker.Types.ASW);
+		Assert.True(uboat.state.strength < strength || uboat.IsDead(gs));
 	}
 }

@@ -53,6 +53,7 @@ public class UnitAbilities
 					if (AbilityConstructUnit.CanUnitConstruct(unit, scheme, gameState)) Add("construct", u => AbilityConstructUnit.DisplayEscapeHexes(u, constructType), scheme.resources, costs);
 				}
 				if (AbilityBuildBridge.CanUnitBuildBridge(unit, gameState)) Add("bridge", u => Actions.BuildBridge(u, u.state.hex), AbilityBuildBridge.GetBridgeBuildingCost(), costs);
+				if (AbilityOhka.CanUnitAttachOhka(unit, gameState)) Add("ohka_attach", Actions.AttachOhka, AbilityOhka.GetOhkaCost(), costs);
 				if (AbilityOhka.CanUnitDetachOhka(unit, gameState)) Add("ohka", u => AbilityOhka.DisplayDetachHexes(u, App.game.actualGameState), 0, costs);
 				if (AbilitySubmarine.CanUnitSubmerge(unit, gameState)) Add("submerge", u => Actions.SwitchUnitType(u, AbilitySwitch.GetSwitchUnitType(u, AbilitySwitch.types.submerge, App.game.actualGameState), AbilitySwitch.types.submerge), 0, costs);
 				if (AbilitySubmarine.CanUnitSurface(unit, gameState) && AbilitySwitch.HasUnitTypeSwitchType(unit.state.unitType, AbilitySwitch.types.surface)) Add("surface", u => Actions.SwitchUnitType(u, AbilitySwitch.GetSwitchUnitType(u, AbilitySwitch.types.surface, App.game.actualGameState), AbilitySwitch.types.surface), 0, costs);
@@ -63,7 +64,6 @@ public class UnitAbilities
 				if (unit.state.commander != null) Add("detach", u => Actions.DetachCommander(u.state.commander), 0, costs);
 				if (!unit.predeployed && unit.state.steps > 0 && unit.state.hex.deployPoint != null) Add("undeploy", Actions.UndeployUnit, 0, costs);
 			}
-			if (AbilityOhka.CanUnitAttachOhka(unit, gameState)) Add("ohka_attach", Actions.AttachOhka, AbilityOhka.GetOhkaCost(), costs);
 			if (GameProduction.CanUnitUpgrade(unit, gameState)) Add("upgrade", GeneralUI.gameUI.UItemplate.ShowProductionPanel, 0, costs);
 			if (GameProduction.CanUnitDisband(unit, gameState)) Add("disband", Actions.DisbandUnit, GameProduction.GetDisbandRefund(unit, gameState), costs);
 		}

@@ -19,7 +19,8 @@ public class AbilityOhka
     public static bool CanUnitAttachOhka(Unit unit, GameState gameState)
     {
         if (!AbilitySwitch.HasUnitSwitchType(unit, AbilitySwitch.types.ohka, gameState)) return false;
-        if (unit.IsDeployed(gameState)) return false;
+        if (unit.State(gameState).cargo.Count == unit.State(gameState).unitType.cargoLimit) return false;
+        if (!unit.IsDeployed(gameState)) return false;
         return true;
     }
     public static sbyte CanUnitAttachOhkaPotential(Unit unit, GameState gameState)
