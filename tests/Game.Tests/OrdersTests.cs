@@ -119,7 +119,7 @@ public class OrdersTests
 		Assert.Null(sherman.state.commander);
 	}
 
-	// Engineers and air: a construction, a bridge built and blown, an airlift and an air drop, an Ohka attached
+	// Engineers and air: a construction, a bridge built and blown, an airlift and an air drop, an Ohka attached and launched
 	[Fact]
 	public void TheEngineerAndAirOrdersAreGivenFromTheHud()
 	{
@@ -167,6 +167,13 @@ public class OrdersTests
 		Select(betty);
 		Ability("ohka_attach");
 		Assert.Equal("g4m2e_betty_ohka", betty.state.unitType.name);
+		betty.SetState(gs).steps = 1;
+		Select(betty);
+		Ability("ohka");
+		Hex launch = GeneralUI.gameUI.actionMarkers.First(m => m.Value.type == HexActionMarker.Types.ohka).Key;
+		Marker(launch, HexActionMarker.Types.ohka);
+		Assert.Equal("g4m2e_betty", betty.state.unitType.name);
+		Assert.Equal("ohka", launch.state.units[1].state.unitType.name);
 	}
 
 	// Naval: a submarine submerges and surfaces on a move, a destroyer's sonar finds a submarine and attacks it (ASW)

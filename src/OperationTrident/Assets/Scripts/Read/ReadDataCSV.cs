@@ -268,6 +268,8 @@ public class ReadDataCSV
 								transport[unitType].Add(s.Trim().ToLower());
 							}
 						}
+					}else if(headers[i] == "spawn"){
+						spawns.Add(unitType, lineData[i].Trim().ToLower());
 					}else if(headers[i] == "switch"){
 						string[] split = lineData[i].Split(ReadDataCSV.splitter[0]);
 						foreach(string s in split){
