@@ -111,9 +111,13 @@ public class OrdersTests
 		Marker(H(6, 2), HexActionMarker.Types.advance);
 		Assert.Same(H(6, 2), sherman.state.hex);
 
+		// the commander's box on the HUD, then the unit
 		Commander patton = GameCommanders.UnlockCommander(App.GetCommanderTypeById(1), usa, gs);
-		Actions.AttachCommander(patton, sherman);
-		Start.Frames(30);
+		GeneralUI.gameUI.commanderBoxes.Show();
+		Start.Frames(2);
+		Start.Click("tooltip_attach_commander");
+		Marker(sherman.state.hex, HexActionMarker.Types.attach);
+		Assert.Same(patton, sherman.state.commander);
 		Select(sherman);
 		Ability("detach");
 		Assert.Null(sherman.state.commander);

@@ -65,6 +65,7 @@ public class GameUI : MonoBehaviour
 	public NewEquipmentPanel newEquipmentPanel;
 	public RenamePanel renamePanel;
 	public SerialPrompt serialPrompt;
+	public CommanderBoxes commanderBoxes;
 
 	public bool deployPhaseJustEnded;
 	public bool noMoreMoves;
@@ -733,11 +734,13 @@ public class GameUI : MonoBehaviour
 		selectedCommander = null;
 		ClearMarkers();
 		RefreshSelection();
+		commanderBoxes.Show();
 	}
 
 	public void OnCommanderDetach(Commander commander, Unit unit)
 	{
 		OnUnitStatsChange(unit);
+		commanderBoxes.Show();
 	}
 
 	public void OnUnitRevealed(Unit unit, Alliance alliance)
@@ -834,6 +837,11 @@ public class GameUI : MonoBehaviour
 				UItemplate.OnDeploymentPhase();
 			}
 			eventPanel.Show(true);
+			commanderBoxes.Show();
+		}
+		else
+		{
+			commanderBoxes.Hide();
 		}
 		UpdateFlags();
 	}
