@@ -53,7 +53,7 @@ public class OrdersTests
 		Click(hex);
 	}
 
-	// A click on the HUD acts on the HUD only: the selected unit stays selected and in place, its ability button runs its ability
+	// A click on the HUD acts on the HUD only: the selected unit stays in place, its ability button runs its ability; a queued unit shows its own
 	[Fact]
 	public void AClickOnTheHudDoesNotActOnTheMapUnderIt()
 	{
@@ -70,6 +70,18 @@ public class OrdersTests
 		Ability("disband");
 		Assert.True(unit.IsDead(App.game.actualGameState));
 		Assert.True(unit.faction.state.resources > resources);
+
+		// a Willys in the queue shows its disband (its upgrade asks for action points, which the Willys has none of)
+		Unit willys = New("willys_redcross", 4, 6);
+		Actions.UndeployUnit(willys);
+		Start.Frames(30);
+		Start.Click("tooltip_queue");
+		Start.Click("queue_undeployed");
+		Rect row = GUIRecorder.last.First(c => c.kind == "Button" && c.tooltip == "unit_11").rect;
+		Program.Run("click @" + row.center.x + "," + row.center.y);
+		Start.Frames(2);
+		Assert.Same(willys, GeneralUI.gameUI.selectedUnit);
+		Assert.Equal(new[] { "disband" }, GeneralUI.gameUI.abilities.names);
 	}
 
 	// Land: a lorried move, up-armour, repair, undeploy to the queue, an advance after an attack empties a hex, a commander attached and detached

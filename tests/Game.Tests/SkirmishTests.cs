@@ -46,7 +46,7 @@ public class SkirmishTests
 		Program.Run("mouse " + box.center.x + " " + (Screen.height - box.center.y) + " 0");
 		Start.Frames(2);
 		Start.Click("purchase_deploy");
-		Start.Click("unit_0");
+		Assert.Equal("wehrmacht_infantry_39", GeneralUI.gameUI.selectedUnit.state.unitType.name);
 		Hex deploy = GameDeployment.GetValidDeployPoints(player, true, App.game.actualGameState).Select(d => d.hex).First(h => h.state.units[0] == null);
 		// the deploy queue covers the screen's left side: the camera is moved over the hex, as the player scrolls
 		Start.Until(() => !App.map.cameraControl.refocusing);
