@@ -363,6 +363,7 @@ public class GameUI : MonoBehaviour
 			else
 			{
 				DisplayUnitActions(selectedUnit);
+				abilities.Update(selectedUnit);
 				UItemplate.OnSelectionChange(selectedUnit);
 			}
 		}

@@ -110,10 +110,6 @@ public class UnitQueue : MonoBehaviour
 			if (add)
 			{
 				units.Add(unit);
-				if (!icons.ContainsKey(unit.state.unitType.id))
-				{
-					icons.Add(unit.state.unitType.id, Memory.LoadUIUnit(unit.state.unitType));
-				}
 			}
 		}
 		scrollPos = Mathf.Min(scrollPos, Mathf.Max(0, units.Count - 1));
@@ -183,6 +179,10 @@ public class UnitQueue : MonoBehaviour
 				{
 					App.map.cameraControl.LookAt(unit.state.hex);
 				}
+			}
+			if (!icons.ContainsKey(unit.state.unitType.id))
+			{
+				icons.Add(unit.state.unitType.id, Memory.LoadUIUnit(unit.state.unitType));
 			}
 			GUI.DrawTexture(new Rect(rect.x + 4, rect.y + 4, iconWidth, rowHeight - 12), icons[unit.state.unitType.id], ScaleMode.ScaleToFit);
 			GUI.Label(new Rect(rect.x + iconWidth + 8, rect.y + 4, rect.width - iconWidth - 12, rowHeight / 2 - 4), name, textStyle);
