@@ -55,6 +55,8 @@ public class HotseatTests
 		Assert.Equal("germany", App.game.scenario.playerAlliance.factions[0].factionType.name);
 		Assert.Same(App.game.scenario.playerAlliance, App.game.scenario.state.currentAlliance);
 		Assert.Equal(1, App.game.scenario.state.turn);
+		// after the hand-over the German player sees the US units its own units see
+		Assert.Contains(App.game.scenario.state.units, u => u.IsDeployed() && u.faction.alliance != App.game.scenario.playerAlliance && GameLOS.CanUnitBeSeen(u, App.game.scenario.playerAlliance, App.game.actualGameState));
 		EndTurn();
 
 		Start.Click("cancel");
