@@ -60,12 +60,16 @@ public class OrdersTests
 		PlayTests.ToScenario();
 		Unit unit = PlayTests.UnitAt(5, 5);
 		Select(unit);
+		// the camera moved so that the map lies under the HUD's left side, with hexes the unit can move to
+		App.map.cameraControl.JumpTo(H(8, 7));
 		Rect purchase = GUIRecorder.last.First(c => c.tooltip == "tooltip_production").rect;
 		Program.Run("mouse " + purchase.center.x + " " + (Screen.height - purchase.center.y));
+		Assert.NotNull(CursorActions.hoveredHex);
 		Start.Click("tooltip_production");
 		Start.Click("tooltip_production");
 		Assert.Same(H(5, 5), unit.state.hex);
 		Select(unit);
+		App.map.cameraControl.JumpTo(H(8, 7));
 		int resources = unit.faction.state.resources;
 		Ability("disband");
 		Assert.True(unit.IsDead(App.game.actualGameState));
