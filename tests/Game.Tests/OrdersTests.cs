@@ -75,17 +75,22 @@ public class OrdersTests
 		Assert.True(unit.IsDead(App.game.actualGameState));
 		Assert.True(unit.faction.state.resources > resources);
 
-		// a Willys in the queue shows its disband (its upgrade asks for action points, which the Willys has none of)
-		Unit willys = New("willys_redcross", 4, 6);
-		Actions.UndeployUnit(willys);
-		Start.Frames(30);
+		// a Willys bought from the HUD shows its upgrade and disband in the queue
+		Start.Click("tooltip_production");
+		Start.Click("UNITCLASS_RECON");
+		PlayTests.PressLabel("unit_11");
+		Rect buy = GUIRecorder.last.Last(c => c.text == "Purchase").rect;
+		Start.Click("@" + buy.center.x + "," + buy.center.y);
+		Unit willys = App.game.scenario.factions[1].state.units.Last();
+		Assert.Equal("willys_redcross", willys.state.unitType.name);
+		Start.Click("Close");
 		Start.Click("tooltip_queue");
 		Start.Click("queue_undeployed");
 		Rect row = GUIRecorder.last.First(c => c.kind == "Button" && c.tooltip == "unit_11").rect;
 		Program.Run("click @" + row.center.x + "," + row.center.y);
 		Start.Frames(2);
 		Assert.Same(willys, GeneralUI.gameUI.selectedUnit);
-		Assert.Equal(new[] { "disband" }, GeneralUI.gameUI.abilities.names);
+		Assert.Equal(new[] { "upgrade", "disband" }, GeneralUI.gameUI.abilities.names);
 	}
 
 	// Land: a lorried move, up-armour, repair, undeploy to the queue, an advance after an attack empties a hex, a commander attached and detached
