@@ -609,7 +609,7 @@ public class ScenarioController:MonoBehaviour{
 						return;
 					}
 				}
-				if (alliance.id != App.game.scenario.playerAlliance.id) {
+				if (alliance.id != App.game.scenario.playerAlliance.id && !App.game.scenario.IsGameOver()) {
 					// not my alliance: next player replay phase (until my player is reached)
 					ActionManager.AddAction (new RandomSeedAction ((int)DateTime.Now.Ticks));
 					ActionManager.AddAction (new EndPhaseAction ());
@@ -618,7 +618,7 @@ public class ScenarioController:MonoBehaviour{
 			}
 			else {
 				if (alliance.control == AllianceControl.type.ai) {
-					if (AI.CheckRunAI(alliance)) {
+					if (AI.CheckRunAI(alliance) && !App.game.scenario.IsGameOver()) {
 						if (skipAI || App.game.scenario.IsGameOver()) {
 							Debug.Log("Skipping AI");
 							ActionManager.AddAction (new RandomSeedAction ((int)DateTime.Now.Ticks));

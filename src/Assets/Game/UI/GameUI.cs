@@ -65,6 +65,7 @@ public class GameUI : MonoBehaviour
 	public NewEquipmentPanel newEquipmentPanel;
 	public RenamePanel renamePanel;
 	public SerialPrompt serialPrompt;
+	public CommanderBoxes commanderBoxes;
 
 	public bool deployPhaseJustEnded;
 	public bool noMoreMoves;
@@ -118,6 +119,15 @@ public class GameUI : MonoBehaviour
 			mode = UItemplate is GameUILarge ? modes.turnreport : modes.briefing;
 		}
 		App.scenarioController.StartPlay();
+	}
+
+	void Update()
+	{
+		if (UItemplate != null && UItemplate.visible && Input.mousePosition.y < mainHeight)
+		{
+			CursorActions.controlsActive = false;
+			App.map.cameraControl.controlsActive = false;
+		}
 	}
 
 	public void CallGUI()
@@ -227,6 +237,28 @@ public class GameUI : MonoBehaviour
 		{
 			AddMarker(targetMarker, HexActionMarker.Types.attack, hex);
 		}
+		foreach (Hex hex in GameTransports.CanUseTransport(unit, gameState) ? GameMovement.GetTransportMoves(unit, true, gameState) : new List<Hex>())
+		{
+			if (!actionMarkers.ContainsKey(hex))
+			{
+				AddMarker(hexMarkerPrefab, HexActionMarker.Types.transport, hex);
+			}
+		}
+		foreach (Hex hex in GameSurfaceMovement.GetMoves(unit, true, gameState))
+		{
+			if (!actionMarkers.ContainsKey(hex))
+			{
+				AddMarker(hexMarkerPrefab, HexActionMarker.Types.surface, hex);
+			}
+		}
+		Reaction reaction = App.game.scenario.State(gameState).reaction;
+		if (reaction != null && reaction.unit == unit && (GameReactions.IsTypeAdvance(gameState) || GameReactions.IsTypeASW(gameState)))
+		{
+			foreach (Hex hex in reaction.hexes)
+			{
+				AddMarker(GameReactions.IsTypeASW(gameState) ? targetMarker : hexMarkerPrefab, GameReactions.IsTypeASW(gameState) ? HexActionMarker.Types.ASW : HexActionMarker.Types.advance, hex);
+			}
+		}
 		lastMovePathMP = unit.state.mp;
 	}
 
@@ -331,6 +363,7 @@ public class GameUI : MonoBehaviour
 			else
 			{
 				DisplayUnitActions(selectedUnit);
+				abilities.Update(selectedUnit);
 				UItemplate.OnSelectionChange(selectedUnit);
 			}
 		}
@@ -523,6 +556,10 @@ public class GameUI : MonoBehaviour
 	{
 		UItemplate.UnitQueueRefresh(-1, unit.faction.alliance, false);
 		OnResourcesChange(unit.faction, 0);
+		if (selectPurchased && unit.faction.alliance.id == App.game.scenario.playerAlliance.id)
+		{
+			CursorActions.SetSelectedUnit(unit);
+		}
 	}
 
 	public void OnUnitSold(Alliance alliance)
@@ -544,6 +581,10 @@ public class GameUI : MonoBehaviour
 	{
 		UItemplate.UnitQueueRefresh(-1, unit.faction.alliance, false);
 		RefreshSelection();
+		if (selectPurchased && unit.faction.alliance.id == App.game.scenario.playerAlliance.id)
+		{
+			CursorActions.SetSelectedUnit(unit);
+		}
 	}
 
 	public void OnUnitEmbark(Unit unit, Hex from, Hex to)
@@ -694,11 +735,13 @@ public class GameUI : MonoBehaviour
 		selectedCommander = null;
 		ClearMarkers();
 		RefreshSelection();
+		commanderBoxes.Show();
 	}
 
 	public void OnCommanderDetach(Commander commander, Unit unit)
 	{
 		OnUnitStatsChange(unit);
+		commanderBoxes.Show();
 	}
 
 	public void OnUnitRevealed(Unit unit, Alliance alliance)
@@ -785,7 +828,7 @@ public class GameUI : MonoBehaviour
 
 	public void OnPhaseStart(Alliance alliance)
 	{
-		myTurn = alliance.id == App.game.scenario.playerAlliance.id && alliance.control == AllianceControl.type.human && Replay.mode == Replay.modes.inactive;
+		myTurn = alliance.id == App.game.scenario.playerAlliance.id && alliance.control == AllianceControl.type.human && Replay.mode == Replay.modes.inactive && !App.game.scenario.IsGameOver();
 		CursorActions.DeselectUnit();
 		UItemplate.OnPhaseStart(alliance);
 		if (myTurn)
@@ -795,6 +838,11 @@ public class GameUI : MonoBehaviour
 				UItemplate.OnDeploymentPhase();
 			}
 			eventPanel.Show(true);
+			commanderBoxes.Show();
+		}
+		else
+		{
+			commanderBoxes.Hide();
 		}
 		UpdateFlags();
 	}
