@@ -77,8 +77,8 @@ public class OrdersTests
 
 		// a Willys bought from the HUD shows its upgrade and disband in the queue
 		Start.Click("tooltip_production");
-		Start.Click("UNITCLASS_RECON");
-		PlayTests.PressLabel("unit_11");
+		Start.Click(Scenes.Text("unitclass_recon").ToUpper());
+		PlayTests.PressLabel(Scenes.Text("unit_11"));
 		Rect buy = GUIRecorder.last.Last(c => c.text == "Purchase").rect;
 		Start.Click("@" + buy.center.x + "," + buy.center.y);
 		Unit willys = App.game.scenario.factions[1].state.units.Last();
@@ -86,7 +86,7 @@ public class OrdersTests
 		Start.Click("Close");
 		Start.Click("tooltip_queue");
 		Start.Click("queue_undeployed");
-		Rect row = GUIRecorder.last.First(c => c.kind == "Button" && c.tooltip == "unit_11").rect;
+		Rect row = GUIRecorder.last.First(c => c.kind == "Button" && c.tooltip == Scenes.Text("unit_11")).rect;
 		Program.Run("click @" + row.center.x + "," + row.center.y);
 		Start.Frames(2);
 		Assert.Same(willys, GeneralUI.gameUI.selectedUnit);
