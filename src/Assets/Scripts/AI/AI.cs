@@ -124,7 +124,7 @@ public static class AI
 
     public static void Init(Alliance alliance)
     {
-        if (!IsSkirmish()) return;
+        if (!IsSkirmish() || alliance.neutral || alliance.id == 0) return;
         for (int i = 0; i < alliance.factions.Count; i++)
         {
             Faction faction = alliance.factions[i];
