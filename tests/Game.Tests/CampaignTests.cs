@@ -134,7 +134,7 @@ public class ShippedCampaignTests
 	}
 
 	[Fact]
-	public void TheShippedCampaignsFirstScenarioIsWonASpecialisationBoughtAndTheCoreLedIntoTheSecond()
+	public void TheShippedCampaignsFirstScenarioIsWonByItsObjectiveASpecialisationBoughtAndTheCoreLedIntoTheSecond()
 	{
 		Start.ToMenu();
 		Start.Click("Singleplayer");
@@ -147,15 +147,36 @@ public class ShippedCampaignTests
 		List<string> core = Core(App.game.scenario.state.units);
 		Assert.Equal(new[] { "us_infantry_41", "m4_sherman" }, core);
 
-		// the test wins the scenario by its own call
-		App.game.scenario.giveWin = true;
+		// the infantry and the Sherman cross the unowned land (alliance 0), the Sherman to the bridge town on 14,4: the trigger completes the US objective,
+		// the victory check wins the scenario
+		Unit sherman = PlayTests.UnitAt(11, 5);
+		// the hexes lie under the HUD: the camera is scrolled down with the arrow key, as the player scrolls
+		for(int i = 0; i < 8; i++)
+			Program.Run("key DownArrow");
+		Unit infantry = PlayTests.UnitAt(10, 4);
+		PlayTests.ClickHex(10, 4);
+		Assert.Same(infantry, CursorActions.selectedUnit);
+		Assert.Equal(HexActionMarker.Types.move, GeneralUI.gameUI.actionMarkers[Map.GetHex(12, 4)].type);
+		PlayTests.ClickHex(12, 4);
+		Start.Frames(40);
+		Assert.Same(Map.GetHex(12, 4), infantry.state.hex);
+		PlayTests.ClickHex(11, 5);
+		PlayTests.ClickHex(14, 4);
+		Start.Frames(40);
+		Assert.Same(Map.GetHex(14, 4), sherman.state.hex);
+		Assert.Equal("usa", Map.GetHex(14, 4).state.faction.factionType.name);
 		Start.Click("tooltip_end_turn");
+		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 2 && !App.game.scenario.IsGameOver(); Start.Frames(1))
+			Through("Continue");
+		Assert.True(App.game.scenario.alliances[2].objectives[0].completed);
+		Assert.Equal(GameVictoryConditions.victoryMinor, App.game.scenario.outcome);
 		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 2 && Engine.sceneName == "Game"; Start.Frames(1))
 			Through("Continue", "Exit", "No");
 		Start.Frames(60);
 		Campaign campaign = App.game.campaign;
 		Assert.Equal("Campaign", Engine.sceneName);
 		Assert.Equal("BreakoutTown", campaign.branch.scenarios.Single().fileName);
+		Assert.Equal(new[] { "defeat", "defeat", "defeat", "victory", "victory" }, campaign.branch.scenarios.Single().result.Select(b => b.name));
 		Assert.Equal(core, Core(campaign.units));
 		Faction usa = campaign.GetFactionByType(App.GetFactionTypeByName("usa"));
 		Assert.Equal(2, usa.specialisationPoints);
