@@ -151,4 +151,22 @@ public class RulesTests
 		GameRadarLOS.PhaseStart(usa, State);
 		Assert.Equal(new[] { false, true }, new[] { GameRadarLOS.IsUnitVisible(near, usa, State), GameRadarLOS.IsUnitVisible(far, usa, State) });
 	}
+
+	// During a prognosis the stats panel shows each unit's own land defense (units.csv), in a slot no other stat writes over
+	[Fact]
+	public void ThePrognosisShowsEachUnitsOwnLandDefense()
+	{
+		PlayTests.ToScenario();
+		Unit infantry = PlayTests.UnitAt(5, 5), enemy = PlayTests.UnitAt(7, 5);
+		PlayTests.ClickHex(5, 5);
+		PlayTests.ClickHex(6, 5);
+		Start.Frames(40);
+		Vector3 s = Camera.main.WorldToScreenPoint(Map.GetHex(7, 5).coordinates);
+		Program.Run("mouse " + s.x + " " + s.y);
+		Start.Frames(3);
+		List<UnityEngine.StandIn.GUIRecorder.Control> drawn = UnityEngine.StandIn.GUIRecorder.last;
+		List<string> shown = drawn.Where(c => c.tooltip == "tooltip_stat_land_defense").Select(c => drawn.First(l => l.kind == "Label" && l.rect.x == c.rect.x && l.rect.y == c.rect.y + 32).text).ToList();
+		Assert.Equal(new[] { infantry, enemy }.Select(u => u.state.unitType.stats.defenses.Single(d => d.defenseType.name == "land_defense").val.ToString()), shown);
+		Assert.Equal(new[] { "4", "4" }, shown);
+	}
 }

@@ -37,6 +37,9 @@ public class SkirmishTests
 		Assert.Equal(ai, scenario.skirmishMap.bases[3].state.faction.alliance);
 		Assert.True(scenario.capturePoints.Count(c => c.victoryPoint == 1) >= 3);
 		Assert.Contains(scenario.state.units, u => u.faction.alliance == ai);
+		// forces are built only for the sides that play: none for the unowned land (alliance 0) or the neutral alliance (1)
+		Assert.DoesNotContain(scenario.state.units, u => u.faction.alliance.id < 2);
+		Assert.DoesNotContain(ErrorLogger.log, l => l.Contains("Could not get template") || l.Contains("None of the required unit classes were available! Type: land"));
 
 		Start.Click("tooltip_production");
 		if(Start.Texts().Contains("tutorial_setting"))
@@ -58,9 +61,21 @@ public class SkirmishTests
 		Start.Frames(5);
 		Assert.Equal(player, deploy.state.units[0].faction.alliance);
 
+		Unit infantry = deploy.state.units[0];
 		Start.Click("tooltip_end_deployment");
 		WaitForTurn(1);
 		Assert.False(scenario.state.deployPhase);
+		// the bought infantry moves onto the unowned land beside it (alliance 0): move markers there, and the move
+		Hex from = infantry.state.hex;
+		Start.Until(() => !App.map.cameraControl.refocusing);
+		App.map.cameraControl.JumpTo(from);
+		Start.Frames(1);
+		PlayTests.ClickHex(from.x, from.y);
+		Assert.Same(infantry, CursorActions.selectedUnit);
+		Hex open = from.GetNeighboursArray().First(h => h != null && h.state.faction.alliance.id == 0 && GeneralUI.gameUI.actionMarkers.ContainsKey(h) && GeneralUI.gameUI.actionMarkers[h].type == HexActionMarker.Types.move);
+		PlayTests.ClickHex(open.x, open.y);
+		Start.Frames(40);
+		Assert.Same(open, infantry.state.hex);
 		Start.Click("tooltip_end_turn");
 		WaitForTurn(2);
 		Assert.Same(player, scenario.state.currentAlliance);
