@@ -76,7 +76,7 @@ public class RulesTests
 		Start.Frames(150);
 		Assert.Equal(new[] { GameVictoryConditions.victoryMinor, 1 }, new[] { App.game.scenario.outcome, App.game.scenario.state.turn });
 		Assert.True(App.game.scenario.alliances[2].objectives[0].completed);
-		Assert.Subset(new HashSet<string>(Start.Texts()), new HashSet<string> { Scenes.Text("event_type_victory"), "outcome_2_3_title", "Turn report", "Take the harbour at Kessel", "EXIT" });
+		Assert.Subset(new HashSet<string>(Start.Texts()), new HashSet<string> { Scenes.Text("event_type_victory"), "Minor victory", "Turn report", "Take the harbour at Kessel", "EXIT" });
 		while (Start.Texts().Contains(Scenes.Text("tutorial_setting")))
 			Start.Click("Continue");
 		Program.Run("click EXIT");
