@@ -14,6 +14,20 @@ public static class Scenes
 {
 	public static string server = "http://127.0.0.1:8080/";
 
+	// The size of the placeholder art a panel lays itself out or centres on, as its controls' coordinates show it
+	static readonly Dictionary<string, int[]> sizes = new Dictionary<string, int[]>
+	{
+		{ "Launcher.modBox", new[] { 429, 500 } }, { "EventPanel.background", new[] { 429, 500 } }, { "ProductionPanelSmall.background", new[] { 790, 600 } },
+		{ "TurnReportPanel.background", new[] { 515, 656 } }, { "NewEquipmentPanel.background", new[] { 577, 455 } }, { "InfoPanel.background", new[] { 700, 500 } },
+		{ "HotseatPanel.background", new[] { 1012, 760 } }, { "CreditsPanel.background", new[] { 1012, 760 } }, { "PbemPanel.background", new[] { 1012, 760 } },
+		{ "EditorSettingsPanel.background", new[] { 1012, 760 } }, { "GameSetupPanel.background", new[] { 1012, 760 } }, { "SingleplayerPanel.background", new[] { 1012, 760 } },
+		{ "EditorFiles.background", new[] { 1012, 760 } }, { "CoresPanel.background", new[] { 1012, 760 } }, { "CampaignEditorSettingsPanel.background", new[] { 1012, 760 } },
+		{ "SpecialisationPanel.background", new[] { 1012, 799 } }, { "TerrainInfoPanel.background", new[] { 284, 452 } }, { "NewMapPanel.background", new[] { 284, 452 } },
+		{ "SkinSelection.background", new[] { 284, 452 } }, { "ColourPickerPanel.background", new[] { 284, 452 } }, { "HotseatLaunchPanel.backgroundImage", new[] { 284, 452 } },
+		{ "TCPInit.loginBackground", new[] { 284, 452 } }, { "TCPInit.registerBackground", new[] { 284, 452 } }, { "TCPInit.registerNewBackground", new[] { 284, 452 } },
+		{ "CampaignUI.background", new[] { 1024, 143 } }, { "CampaignEditorUI.background", new[] { 1024, 148 } }, { "EditorUI.editorBar", new[] { 1024, 164 } }, { "EditorUI.barBox", new[] { 148, 99 } },
+	};
+
 	// A prefab's children are the entries under its path
 	static readonly Dictionary<string, Type[]> prefabs = Prefabs();
 
@@ -260,7 +274,7 @@ public static class Scenes
 				Component c = all[i];
 				if(f.IsInitOnly || f.GetValue(c) != null && f.FieldType != typeof(GUIStyle))
 					continue;
-				object value = Placeholder(f.FieldType, f.Name, f.GetValue(c));
+				object value = Placeholder(f.FieldType, f.DeclaringType.Name + "." + f.Name, f.GetValue(c));
 				if(value == null && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(Transform))
 				{
 					Component found = all.FirstOrDefault(x => f.FieldType.IsInstanceOfType(x) && (ui == null || x.transform.parent == null || x.transform.parent == ui.transform || x.transform.parent == c.transform));
@@ -278,15 +292,19 @@ public static class Scenes
 			}
 	}
 
-	static object Placeholder(Type type, string name, object value)
+	static object Placeholder(Type type, string field, object value)
 	{
+		string name = field.Substring(field.IndexOf('.') + 1);
+		int[] size;
+		if(!sizes.TryGetValue(field, out size))
+			size = new[] { 4, 4 };
 		if(type == typeof(Texture2D) || type == typeof(Texture))
-			return new Texture2D(4, 4) { name = name };
+			return new Texture2D(size[0], size[1]) { name = name };
 		if(type == typeof(GUIStyle))
 		{
 			GUIStyle style = (GUIStyle)value;
 			if(style.normal.background == null)
-				style.normal.background = new Texture2D(4, 4) { name = name };
+				style.normal.background = new Texture2D(size[0], size[1]) { name = name };
 			return null;
 		}
 		if(type == typeof(GameObject))
