@@ -22,8 +22,10 @@ namespace UnityEngine
 			set { s_Skin = value; }
 		}
 
+		// before each OnGUI call: as in Unity, GUI.tooltip is that of the control under the mouse among those drawn (repainted) so far in the call
 		internal static void ResetState()
 		{
+			tooltip = "";
 			s_Groups.Clear();
 			s_Offset = Vector2.zero;
 			GUILayout.ResetState();
@@ -53,7 +55,7 @@ namespace UnityEngine
 			onScreen = new Rect(position.x + s_Offset.x, position.y + s_Offset.y, position.width, position.height);
 			string name = image != null ? image.name : null;
 			GUIRecorder.Record(kind, onScreen, text ?? "", tip ?? "", name);
-			if(!string.IsNullOrEmpty(tip) && onScreen.Contains(ScriptedInput.guiMouse))
+			if(!string.IsNullOrEmpty(tip) && onScreen.Contains(ScriptedInput.guiMouse) && (Event.current == null || Event.current.type == EventType.Repaint))
 				tooltip = tip;
 			return clickable && ScriptedInput.Answer(kind, onScreen, text, tip, name);
 		}
@@ -124,7 +126,15 @@ namespace UnityEngine
 
 		public static float HorizontalScrollbar(Rect position, float value, float size, float leftValue, float rightValue) { return Scrollbar("HorizontalScrollbar", position, Clamp(value, size, leftValue, rightValue)); }
 		public static float VerticalScrollbar(Rect position, float value, float size, float topValue, float bottomValue) { return Scrollbar("VerticalScrollbar", position, Clamp(value, size, topValue, bottomValue)); }
-		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return Scrollbar("HorizontalSlider", position, value); }
+
+		// As Unity's slider, a press inside it sets the value at that point
+		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
+		{
+			Rect onScreen;
+			if(Draw("HorizontalSlider", position, "", "", null, true, out onScreen))
+				value = Mathf.Lerp(leftValue, rightValue, (ScriptedInput.guiMouse.x - onScreen.x) / onScreen.width);
+			return value;
+		}
 
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode = ScaleMode.StretchToFill, bool alphaBlend = true, float imageAspect = 0f)
 		{

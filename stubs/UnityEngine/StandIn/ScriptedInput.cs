@@ -37,9 +37,13 @@ namespace UnityEngine.StandIn
 				s_Button = button;
 		}
 
+		// to the clicked point, or else the control's centre
 		static void MoveTo(Rect guiRect)
 		{
-			mousePosition = new Vector3(guiRect.center.x, Screen.height - guiRect.center.y, 0f);
+			Vector2 p;
+			if(!Point(out p) || !guiRect.Contains(p))
+				p = guiRect.center;
+			mousePosition = new Vector3(p.x, Screen.height - p.y, 0f);
 		}
 
 		static bool IsField(string kind)
@@ -49,7 +53,7 @@ namespace UnityEngine.StandIn
 
 		static bool Clickable(string kind)
 		{
-			return kind == "Button" || kind == "Toggle" || kind == "SelectionGrid" || kind == "Toolbar" || IsField(kind);
+			return kind == "Button" || kind == "Toggle" || kind == "SelectionGrid" || kind == "Toolbar" || kind == "HorizontalSlider" || IsField(kind);
 		}
 
 		static bool Matches(string s, int mode)
@@ -65,11 +69,19 @@ namespace UnityEngine.StandIn
 			return Matches(text, mode) || Matches(tooltip, mode) || Matches(image, mode);
 		}
 
-		static bool At(Rect rect)
+		static bool Point(out Vector2 point)
 		{
 			string[] p = clickTarget != null && clickTarget.StartsWith("@") ? clickTarget.Substring(1).Split(',') : null;
-			float x, y;
-			return p != null && p.Length == 2 && float.TryParse(p[0], out x) && float.TryParse(p[1], out y) && rect.Contains(new Vector2(x, y));
+			float x = 0f, y = 0f;
+			bool given = p != null && p.Length == 2 && float.TryParse(p[0], out x) && float.TryParse(p[1], out y);
+			point = new Vector2(x, y);
+			return given;
+		}
+
+		static bool At(Rect rect)
+		{
+			Vector2 p;
+			return Point(out p) && rect.Contains(p);
 		}
 
 		static GUIRecorder.Control Find(int mode)
@@ -221,12 +233,6 @@ namespace UnityEngine.StandIn
 		public static void EndFrame()
 		{
 			GUIRecorder.SwapFrame();
-			Vector2 m = guiMouse;
-			string tip = "";
-			foreach(GUIRecorder.Control c in GUIRecorder.last)
-				if(!string.IsNullOrEmpty(c.tooltip) && c.rect.Contains(m))
-					tip = c.tooltip;
-			GUI.tooltip = tip;
 			if(clickTarget != null)
 				lastClickMatched = s_Answered;
 			clickTarget = null;
