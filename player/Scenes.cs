@@ -59,7 +59,9 @@ public static class Scenes
 			Prefab(table, "Prefabs/" + path, mesh);
 		for(int i = 1; i <= 10; i++)
 			Prefab(table, "Prefabs/Entrenchment_" + i, mesh);
-		Prefab(table, "Objects/trees_0", mesh);
+		foreach(string decoration in new[] { "trees", "houses" })
+			for(int i = 0; i < 4; i++)
+				Prefab(table, "Objects/" + decoration + "_" + i, mesh);
 		Prefab(table, "Objects/pontoonbridge_0", mesh);
 		foreach(string weather in new[] { "rain", "snow" })
 			Prefab(table, "Prefabs/Weather/" + weather, new[] { typeof(AudioSource) });
@@ -110,7 +112,7 @@ public static class Scenes
 			scene.Add(Make("MusicPlayer", typeof(AudioSource), typeof(AudioSource), typeof(MusicPlayer)));
 			scene.Add(Make("SoundPlayer", typeof(AudioSource), typeof(AudioSource), typeof(SoundPlayer)));
 			scene[scene.Count - 1].GetComponent<SoundPlayer>().sfx = Enumerable.Range(0, 25).Select(i => (AudioClip)Resources.Load("Sound/sfx" + i, typeof(AudioClip))).ToArray();
-			scene.Add(Make("App", typeof(App), typeof(ErrorLogger)));
+			scene.Add(Make("App", typeof(ErrorLogger), typeof(App)));
 			scene.Add(Make("IntroVideo", typeof(VideoPlayer), typeof(IntroVideo)));
 			break;
 		case "Menu":
@@ -186,7 +188,7 @@ public static class Scenes
 		}
 		GameObject water = Make("Water4", typeof(PlanarReflection));
 		Child(water, "Tile", typeof(MeshFilter), typeof(MeshRenderer));
-		return new List<GameObject> { scenario, control, strategic, water, Make("Lights", typeof(Lights)), Make("ConsolePanel", typeof(ConsolePanel)), ui };
+		return new List<GameObject> { scenario, control, strategic, water, Make("Lights", typeof(Lights)), ui };
 	}
 
 	// The objects every scene with an interface holds
@@ -308,7 +310,7 @@ public static class Scenes
 			return null;
 		}
 		if(type == typeof(GameObject))
-			return Make(name);
+			return field.StartsWith("EditorTools.deploy") ? Make(name, typeof(MeshFilter), typeof(MeshRenderer)) : Make(name);
 		if(type == typeof(Material))
 			return new Material(Shader.Find("Standard")) { name = name };
 		if(type == typeof(AudioClip) || type == typeof(Font))
