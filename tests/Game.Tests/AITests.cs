@@ -101,12 +101,12 @@ public class AITests
 		Program.Run("mouse 300 400 0");
 		Start.Frames(10);
 		Start.Click("tooltip_editor_files");
-		Program.Run("click @600,500");
+		Program.Run("click @96,122");
 		Start.Click("load");
 		Start.Frames(20);
 		Start.Click("tooltip_editor_options");
 		Start.Click("editor_ai_setup");
-		Program.Run("click @800,527");
+		Program.Run("click @296,149");
 		Start.Click(Scenes.Text("ai_task_8"));
 		Start.Frames(2);
 		Assert.IsType<StaticDefenceTask>(Team().GetTask(App.game.actualGameState));

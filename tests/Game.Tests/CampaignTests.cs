@@ -18,13 +18,13 @@ public class CampaignTests
 		Program.Run("mouse 600 400 0");
 		Start.Frames(3);
 		Assert.Equal("CampaignEditor", Engine.sceneName);
-		Start.Click("@700,794");
+		Start.Click("@700,650");
 		Program.Run("type Bastogne");
 		Start.Click("layout");
 		Start.Click("settings");
 		Start.Click("tooltip_add");
-		Start.Click("@600,753");
-		Start.Click("@1000,753");
+		Start.Click("@96,375");
+		Start.Click("@496,375");
 		Start.Click("editor_variables");
 		Start.Click("tooltip_add_variable");
 		Program.Run("type points");
@@ -40,7 +40,7 @@ public class CampaignTests
 		Start.Click("tooltip_add_core");
 		Program.Run("type Panzergruppe");
 		Start.Click("add_core_faction");
-		Start.Click("@900,530");
+		Start.Click("@396,152");
 		Start.Click("Close");
 		// the editor never draws its importables screen: the test sets them by its own call
 		App.game.campaign.definition.importableCores = new List<CampaignCoreImport> { new CampaignCoreImport("Panzergruppe", new[] { "Ardennes" }, App.game.campaign.GetCoreByName("Panzergruppe"), null) };
@@ -190,7 +190,7 @@ public class CampaignContentTests
 		{
 			Start.Click("Singleplayer");
 			Start.Frames(1);
-			Start.Click("@669,586");
+			Start.Click("@165,208");
 			Assert.Contains(Localisation.GetLocalText("try_campaign"), Start.Texts());
 			Assert.DoesNotContain(Localisation.GetLocalText("launch"), Start.Texts());
 			Start.Click("activate_content");

@@ -40,7 +40,7 @@ public class EditorTests
 
 	static void Terrain(string name)
 	{
-		ClickAt(new Rect(GUIRecorder.last.First(c => c.kind == "Label" && c.text == name).rect.x, 830, 100, 60));
+		ClickAt(new Rect(GUIRecorder.last.First(c => c.kind == "Label" && c.text == name).rect.x, 670, 100, 60));
 	}
 
 	static void ClickHex(int x, int y)
@@ -92,15 +92,15 @@ public class EditorTests
 
 		Start.Click("tooltip_editor_options");
 		Start.Click("editor_alliances");
-		Tip("tooltip_add");
+		Start.Click("tooltip_add");
 		Faction("United States");
-		Tip("tooltip_add");
+		Start.Click("tooltip_add");
 		Faction("Germany");
-		Program.Run("click @955,753");
-		Program.Run("click @1085,783");
+		Program.Run("click @451,375");
+		Program.Run("click @581,405");
 		Start.Click("settings");
 		Start.Click("tooltip_add_specialisation");
-		Program.Run("click @1271,527");
+		Program.Run("click @767,149");
 		Start.Click("spec_field_medics_title");
 		Start.Click("confirm");
 		Start.Click("editor_ai_setup");
@@ -111,8 +111,12 @@ public class EditorTests
 		Tip("tooltip_add", 0);
 		Start.Click("trigger_condition_0");
 		Tip("tooltip_add", 1);
-		for(int i = 0; i < 5; i++)
-			Program.Run("click @1452,1040");
+		Program.Run("mouse 800 300");
+		for(int i = 0; i < 3; i++)
+		{
+			ScriptedInput.Axis("Mouse ScrollWheel", -0.1f);
+			Start.Frames(1);
+		}
 		Start.Click("trigger_effect_15");
 		Edit("name", "landed");
 		Start.Click("Close");
@@ -124,21 +128,24 @@ public class EditorTests
 		Start.Click("trees");
 		ClickHex(4, 4);
 		Start.Click("tooltip_editor_special");
+		int shown = 0;
 		foreach(int[] special in new[] { new[] { 1, 5, 5 }, new[] { 5, 8, 5 }, new[] { 6, 2, 2 }, new[] { 9, 10, 5 } })
 		{
-			Program.Run("click @" + (254 + 148 * special[0]) + ",878");
+			for(; special[0] - shown > 3; shown++)
+				ClickAt(GUIRecorder.last.First(c => c.kind == "Button" && c.rect.width == 4 && c.rect.x > 600).rect);
+			Program.Run("click @" + (254 + 148 * (special[0] - shown)) + ",718");
 			Start.Frames(2);
 			if(special[0] == 6)
-				Program.Run("click @350,796");
+				Program.Run("click @350,636");
 			ClickHex(special[1], special[2]);
 		}
 		Start.Click("tooltip_editor_units");
 		Tip("faction_neutral");
-		Program.Run("click @250,720");
+		Program.Run("click @250,560");
 		Tip("unit_1");
 		ClickHex(2, 5);
 		Tip("faction_usa");
-		Program.Run("click @250,690");
+		Program.Run("click @250,530");
 		Nth("Button", "-");
 		Start.Click("[1] editor_ai_team 1");
 		Tip("unit_0");
