@@ -62,6 +62,8 @@ public static class Scenes
 		foreach(string decoration in new[] { "trees", "houses" })
 			for(int i = 0; i < 4; i++)
 				Prefab(table, "Objects/" + decoration + "_" + i, mesh);
+		for(int sides = 0; sides < 64; sides++)
+			Prefab(table, "Objects/river_rocks_" + sides, mesh);
 		Prefab(table, "Objects/pontoonbridge_0", mesh);
 		foreach(string weather in new[] { "rain", "snow" })
 			Prefab(table, "Prefabs/Weather/" + weather, new[] { typeof(AudioSource) });

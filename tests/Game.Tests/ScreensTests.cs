@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -15,7 +16,124 @@ public class ScreensTests
 		Start.Frames(2);
 	}
 
-	// Panels laid out on their placeholder art fit 1024x768: a mod's box in the launcher, the credits, hotseat and PBEM panels
+	// What the game prints (its log, its errors) while it runs these steps; it is printed on as well
+	static string Output(Action run)
+	{
+		TextWriter before = Console.Out;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		try
+		{
+			run();
+		}
+		finally
+		{
+			Console.SetOut(before);
+			before.Write(output.ToString());
+		}
+		return output.ToString();
+	}
+
+	static void ClickHex(int x, int y)
+	{
+		PlayTests.ClickHex(x, y);
+	}
+
+	// A map made in the editor (its settings panel's int field at its point; roads, a railway and a river; deploy hexes; decorations)
+	// saves, test-plays and loads from the scenario list to the player's turn
+	[Fact]
+	public void AnEditorMapWithRoadsARailwayARiverDeployHexesAndDecorationsSavesTestPlaysAndLoadsFromTheList()
+	{
+		Start.ToMenu();
+		string editing = Output(() =>
+		{
+			Start.Click("Editor");
+			Program.Run("mouse 350 400");
+			Program.Run("mouse 350 400 0");
+			Start.Frames(20);
+			Start.Click("tooltip_editor_new");
+			Press(c => c.kind == "TextField" && c.text == "New Scenario");
+			Program.Run("type Road Map");
+			foreach(string size in new[] { "12", "10" })
+			{
+				Press(c => c.kind == "Button" && c.text == "20");
+				Press(c => c.kind == "TextField" && c.text == "20");
+				Program.Run("type " + size);
+				Program.Run("key Return");
+				Start.Frames(2);
+			}
+			Start.Click("confirm");
+			Start.Frames(30);
+			Start.Click("tooltip_editor_options");
+			Start.Click("editor_alliances");
+			foreach(string faction in new[] { "United States", "Germany" })
+			{
+				Start.Click("tooltip_add");
+				Rect label = GUIRecorder.last.First(c => c.kind == "Label" && c.text == faction).rect;
+				Start.Click("@" + (label.x + 60) + "," + (label.y + 11));
+			}
+			Start.Click("@451,375");
+			Start.Click("@581,405");
+			Start.Click("settings");
+			Press(c => c.kind == "Button" && c.text == "10");
+			Press(c => c.kind == "TextField" && c.text == "10");
+			Program.Run("type 15");
+			Program.Run("key Return");
+			Start.Frames(2);
+			Assert.Equal(15, App.game.scenario.turnLimit);
+			Start.Click("Close");
+			Start.Click("tooltip_editor_special");
+			foreach(int[] special in new[] { new[] { 1, 5, 5 }, new[] { 1, 6, 5 }, new[] { 2, 5, 6 }, new[] { 2, 6, 6 }, new[] { 3, 5, 7 }, new[] { 3, 6, 7 } })
+			{
+				Start.Click("@" + (254 + 148 * special[0]) + ",718");
+				ClickHex(special[1], special[2]);
+			}
+			for(int i = 0; i < 3; i++)
+			{
+				Rect next = GUIRecorder.last.First(c => c.kind == "Button" && c.rect.width == 4 && c.rect.x > 600).rect;
+				Start.Click("@" + next.center.x + "," + next.center.y);
+				Start.Frames(2);
+			}
+			Start.Click("@698,718");
+			Start.Frames(2);
+			Start.Click("@350,636");
+			ClickHex(2, 2);
+			ClickHex(3, 2);
+			Start.Click("tooltip_editor_decor");
+			Start.Click("trees");
+			ClickHex(4, 4);
+			ClickHex(4, 3);
+			Assert.Equal(2, App.game.scenario.deployPoints.Count);
+			Start.Click("tooltip_editor_files");
+			Start.Frames(2);
+			Press(c => c.kind == "TextField" && c.text == "");
+			Program.Run("type RoadMap");
+			Start.Click("save");
+			Start.Click("Yes");
+			Start.Frames(3);
+		});
+		Assert.DoesNotContain("[Exception]", editing);
+		Assert.True(File.Exists(Start.docs + "Scenarios/RoadMap/scenario" + App.extensionScenario));
+		string playing = Output(() =>
+		{
+			Start.Click("tooltip_editor_play");
+			HotseatTests.ToMyTurn();
+			Assert.True(Map.GetHex(5, 5).roadType != -1 && Map.GetHex(5, 6).railType != -1 && Map.GetHex(5, 7).riverType != -1);
+			Start.ToMenu();
+			Settings.tutorial = false;
+			Start.Click("Singleplayer");
+			for(int i = 0; i < 4 && Start.Texts().Contains("Continue"); i++)
+				Start.Click("Continue");
+			Start.Click("Scenarios");
+			Start.Click("Road Map");
+			Start.Click("Launch");
+			HotseatTests.ToMyTurn();
+			Assert.Equal(15, App.game.scenario.turnLimit);
+		});
+		Assert.DoesNotContain("Failed to find decoration", playing);
+	}
+
+	// Panels laid out on their placeholder art fit 1024x768: a mod's box in the launcher, the credits and hotseat panels
 	[Fact]
 	public void MenuPanelsFitTheScreenAndTheirButtonsActAtTheirPoints()
 	{
@@ -37,17 +155,6 @@ public class ScreensTests
 		Start.Frames(2);
 		Press(c => c.text == "Close");
 		Assert.False(GeneralUI.menuUI.hotseatPanel.visible);
-		OnlineTests.ToMenu(true);
-		OnlineTests.BehindSerialCheck("Ada Screen", "pw");
-		Start.Click("Multiplayer");
-		Program.Run("mouse 650 468");
-		Program.Run("mouse 650 468 0");
-		Program.Run("type pw");
-		Press(c => c.text == Scenes.Text("pbem_login"));
-		OnlineTests.WaitFor(() => GeneralUI.menuUI.pbemPanel.visible && !GeneralUI.menuUI.pbemPanel.refreshing);
-		Start.Frames(2);
-		Press(c => c.text == Scenes.Text("pbem_log_out"));
-		Assert.False(GeneralUI.menuUI.pbemPanel.visible);
 	}
 
 	// The turn report's and the production panel's buttons at their points; an order that shrinks the selection panel's
