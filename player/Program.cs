@@ -57,10 +57,14 @@ public static class Program
 		switch(words[0])
 		{
 		case "click":
+			ScriptedInput.Hover(rest);
+			Engine.RunFrame();
 			ScriptedInput.Click(rest);
 			Engine.RunFrame();
 			if(!ScriptedInput.lastClickMatched && Scenes.Text(rest) != rest)
 			{
+				ScriptedInput.Hover(Scenes.Text(rest));
+				Engine.RunFrame();
 				ScriptedInput.Click(Scenes.Text(rest));
 				Engine.RunFrame();
 			}

@@ -76,12 +76,12 @@ public class EditorTests
 		Start.Frames(30);
 		Start.Click("tooltip_editor_options");
 		Start.Click("editor_alliances");
-		Tip("tooltip_add");
+		Start.Click("tooltip_add");
 		Faction("United States");
-		Tip("tooltip_add");
+		Start.Click("tooltip_add");
 		Faction("Germany");
-		Program.Run("click @955,753");
-		Program.Run("click @1085,783");
+		Program.Run("click @451,375");
+		Program.Run("click @581,405");
 	}
 
 	static void Save(string name)

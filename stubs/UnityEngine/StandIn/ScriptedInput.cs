@@ -6,7 +6,7 @@ namespace UnityEngine.StandIn
 {
 	public static class ScriptedInput
 	{
-		static string s_Click, s_Type;
+		static string s_Click, s_Type, s_Hover;
 		static readonly List<KeyCode> s_Keys = new List<KeyCode>();
 		static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 		static Vector3? s_Mouse;
@@ -26,6 +26,8 @@ namespace UnityEngine.StandIn
 		internal static Vector2 guiMouse { get { return new Vector2(mousePosition.x, Screen.height - mousePosition.y); } }
 
 		public static void Click(string target) { s_Click = target; }
+		// the mouse onto a control (or point) without a press, as a pointer comes to rest before it clicks
+		public static void Hover(string target) { s_Hover = target; }
 		public static void Type(string text) { s_Type = text; }
 		public static void Key(KeyCode k) { s_Keys.Add(k); }
 		public static void Axis(string name, float value) { s_Axes[name] = value; }
@@ -121,6 +123,17 @@ namespace UnityEngine.StandIn
 			}
 			if(focus.HasValue && !GUIRecorder.last.Exists(c => IsField(c.kind) && c.rect == focus.Value))
 				focus = null;
+			if(s_Hover != null)
+			{
+				clickTarget = s_Hover.Trim();
+				GUIRecorder.Control h = Find(0) ?? Find(1);
+				Vector2 p;
+				if(h != null)
+					MoveTo(h.rect);
+				else if(Point(out p))
+					mousePosition = new Vector3(p.x, Screen.height - p.y, 0f);
+				s_Hover = null;
+			}
 			s_Pressed = pressed == 0 && s_Click == null;
 			clickTarget = s_Click == null ? null : s_Click.Trim();
 			s_Click = null;
