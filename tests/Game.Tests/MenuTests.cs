@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine.StandIn;
 using Xunit;
@@ -25,6 +26,8 @@ public class MenuTests
 		Start.Frames(2);
 		Assert.Contains("Panzer Mod", Start.Texts());
 		Assert.Contains("Original Game", Start.Texts());
+		// each box's CONTINUE on the screen (a click there starts the Init scene again, which one test run can't: the player's script clicks it)
+		Assert.Equal(2, GUIRecorder.last.Count(c => c.text == "CONTINUE" && c.rect.xMax <= UnityEngine.Screen.width && c.rect.yMax <= UnityEngine.Screen.height && c.rect.yMin >= 0));
 		Directory.Delete(Start.docs + "Mods", true);
 	}
 

@@ -133,20 +133,11 @@ public class ScreensTests
 		Assert.DoesNotContain("Failed to find decoration", playing);
 	}
 
-	// Panels laid out on their placeholder art fit 1024x768: a mod's box in the launcher, the credits and hotseat panels
+	// Panels laid out on their placeholder art fit 1024x768: the credits and hotseat panels (the launcher's mod boxes: MenuTests)
 	[Fact]
 	public void MenuPanelsFitTheScreenAndTheirButtonsActAtTheirPoints()
 	{
 		Start.ToMenu();
-		Directory.CreateDirectory(Start.docs + "Mods/Panzer");
-		File.WriteAllText(Start.docs + "Mods/Panzer/mod.txt", "name = Panzer Mod\ndescription = More tanks\n");
-		Engine.LoadScene("Launcher");
-		Start.Frames(2);
-		// (a click there starts the Init scene again, which one test run can't: the player's script clicks it)
-		Assert.Equal(2, GUIRecorder.last.Count(c => c.text == "CONTINUE" && c.rect.xMax <= Screen.width && c.rect.yMax <= Screen.height && c.rect.yMin >= 0));
-		Directory.Delete(Start.docs + "Mods", true);
-		Engine.LoadScene("Menu");
-		Start.Frames(5);
 		Start.Click("View credits");
 		Press(c => c.text == "Close");
 		Assert.False(GeneralUI.menuUI.creditsPanel.visible);
