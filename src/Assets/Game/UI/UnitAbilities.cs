@@ -57,13 +57,13 @@ public class UnitAbilities
 				if (AbilityOhka.CanUnitDetachOhka(unit, gameState)) Add("ohka", u => AbilityOhka.DisplayDetachHexes(u, App.game.actualGameState), 0, costs);
 				if (AbilitySubmarine.CanUnitSubmerge(unit, gameState)) Add("submerge", u => Actions.SwitchUnitType(u, AbilitySwitch.GetSwitchUnitType(u, AbilitySwitch.types.submerge, App.game.actualGameState), AbilitySwitch.types.submerge), 0, costs);
 				if (AbilitySubmarine.CanUnitSurface(unit, gameState) && AbilitySwitch.HasUnitTypeSwitchType(unit.state.unitType, AbilitySwitch.types.surface)) Add("surface", u => Actions.SwitchUnitType(u, AbilitySwitch.GetSwitchUnitType(u, AbilitySwitch.types.surface, App.game.actualGameState), AbilitySwitch.types.surface), 0, costs);
-				if (AbilityKamikaze.CanUnitKamikaze(unit, gameState)) Add("kamikaze", u => AbilityKamikaze.SwitchToKamikaze(u, App.game.actualGameState), 0, costs);
 				if (AbilityParatrooper.CanUnitAirLift(unit, unit.state.hex, gameState)) Add("airlift", Actions.UnitAirLift, AbilityParatrooper.GetAirLiftCost(), costs);
 				if (AbilitySwitch.HasUnitTypeSwitchType(unit.state.unitType, AbilitySwitch.types.uparmour) && unit.state.steps > 0) Add("uparmour", Actions.UnitUpArmour, 0, costs);
 				if (GameRepair.CanUnitRepair(unit, false, gameState)) Add("repair", u => Actions.RepairUnit(u, false), GameRepair.GetRepairCostAndPoints(unit, false, gameState)[0], costs);
 				if (unit.state.commander != null) Add("detach", u => Actions.DetachCommander(u.state.commander), 0, costs);
 				if (!unit.predeployed && unit.state.steps > 0 && unit.state.hex.deployPoint != null) Add("undeploy", Actions.UndeployUnit, 0, costs);
 			}
+			if (AbilityKamikaze.CanUnitKamikaze(unit, gameState)) Add("kamikaze", u => AbilityKamikaze.SwitchToKamikaze(u, App.game.actualGameState), 0, costs);
 			if (GameProduction.CanUnitUpgrade(unit, gameState)) Add("upgrade", GeneralUI.gameUI.UItemplate.ShowProductionPanel, 0, costs);
 			if (GameProduction.CanUnitDisband(unit, gameState)) Add("disband", Actions.DisbandUnit, GameProduction.GetDisbandRefund(unit, gameState), costs);
 		}
