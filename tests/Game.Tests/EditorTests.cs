@@ -62,7 +62,8 @@ public class EditorTests
 		Start.Frames(30);
 	}
 
-	static void NewMap(string name)
+	// a new map from the main menu (its size set by the given edits), with the United States and Germany in their alliances
+	static void NewMap(string name, System.Action size = null)
 	{
 		Start.ToMenu();
 		Start.Click("Editor");
@@ -72,6 +73,8 @@ public class EditorTests
 		Start.Click("tooltip_editor_new");
 		Nth("TextField", "New Scenario");
 		Program.Run("type " + name);
+		if(size != null)
+			size();
 		Start.Click("confirm");
 		Start.Frames(30);
 		Start.Click("tooltip_editor_options");
@@ -109,28 +112,8 @@ public class EditorTests
 	[Fact]
 	public void ANewMapIsEditedSavedLoadedBackCroppedAndTestPlayed()
 	{
-		Start.ToMenu();
-		Start.Click("Editor");
-		Program.Run("mouse 350 400");
-		Program.Run("mouse 350 400 0");
-		Start.Frames(20);
-		Start.Click("tooltip_editor_new");
-		Nth("TextField", "New Scenario");
-		Program.Run("type Test Map");
-		Edit("20", "12");
-		Edit("20", "10");
-		Start.Click("confirm");
-		Start.Frames(30);
+		NewMap("Test Map", () => { Edit("20", "12"); Edit("20", "10"); });
 		Assert.Equal(120, App.game.scenario.hexes.Length);
-
-		Start.Click("tooltip_editor_options");
-		Start.Click("editor_alliances");
-		Start.Click("tooltip_add");
-		Faction("United States");
-		Start.Click("tooltip_add");
-		Faction("Germany");
-		Program.Run("click @451,375");
-		Program.Run("click @581,405");
 		Start.Click("settings");
 		Start.Click("tooltip_add_specialisation");
 		Program.Run("click @767,149");

@@ -9,14 +9,20 @@ public class PlayTests
 	// From the main menu through the singleplayer menu into the shipped scenario, past the loading screen and the briefing
 	public static void ToScenario()
 	{
+		ToScenario("Standalone Scenarios", "Coastal Clash");
+	}
+
+	// ... or into the scenario the given entries of the scenarios tab lead to
+	public static void ToScenario(params string[] entries)
+	{
 		Start.ToMenu();
 		Settings.tutorial = false;
 		Start.Click("Singleplayer");
 		for(int i = 0; i < 4 && Start.Texts().Contains("Continue"); i++)
 			Start.Click("Continue");
 		Start.Click("Scenarios");
-		Start.Click("Standalone Scenarios");
-		Start.Click("Coastal Clash");
+		foreach(string entry in entries)
+			Start.Click(entry);
 		Start.Click("Launch");
 		HotseatTests.ToMyTurn();
 		Start.Frames(2);

@@ -119,15 +119,7 @@ public class ScreensTests
 			Start.Click("tooltip_editor_play");
 			HotseatTests.ToMyTurn();
 			Assert.True(Map.GetHex(5, 5).roadType != -1 && Map.GetHex(5, 6).railType != -1 && Map.GetHex(5, 7).riverType != -1);
-			Start.ToMenu();
-			Settings.tutorial = false;
-			Start.Click("Singleplayer");
-			for(int i = 0; i < 4 && Start.Texts().Contains("Continue"); i++)
-				Start.Click("Continue");
-			Start.Click("Scenarios");
-			Start.Click("Road Map");
-			Start.Click("Launch");
-			HotseatTests.ToMyTurn();
+			PlayTests.ToScenario("Road Map");
 			Assert.Equal(15, App.game.scenario.turnLimit);
 		});
 		Assert.DoesNotContain("Failed to find decoration", playing);

@@ -24,8 +24,6 @@ public class UnitControlPanelSmall : MonoBehaviour
 			{
 				SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 				abilities.Use(i);
-				GUI.tooltip = GeneralUI.emptyString;
-				return;
 			}
 		}
 	}
