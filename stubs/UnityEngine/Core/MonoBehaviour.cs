@@ -43,6 +43,7 @@ namespace UnityEngine
 		internal List<Coroutine> coroutines = new List<Coroutine>();
 		internal List<KeyValuePair<string, float[]>> invokes = new List<KeyValuePair<string, float[]>>();
 		internal bool awoken, started;
+		internal int guiDepth;
 
 		public bool useGUILayout = true;
 

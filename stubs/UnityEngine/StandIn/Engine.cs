@@ -296,7 +296,8 @@ namespace UnityEngine.StandIn
 
 		static void RunGUI()
 		{
-			List<MonoBehaviour> gui = ActiveBehaviours().Where(b => b.started && FindMethod(b.GetType(), "OnGUI") != null).ToList();
+			// as in Unity, the GUI.depth a behaviour last set orders it: the lowest takes input first and is drawn last, on top
+			List<MonoBehaviour> gui = ActiveBehaviours().Where(b => b.started && FindMethod(b.GetType(), "OnGUI") != null).OrderBy(b => b.guiDepth).ToList();
 			Event input = ScriptedInput.CurrentEvent();
 			if(input.type != EventType.Repaint)
 			{
@@ -304,19 +305,27 @@ namespace UnityEngine.StandIn
 					if(Live(b))
 					{
 						Event.current = input;
-						Call(b, "OnGUI");
+						CallGUI(b);
 					}
 				GUIRecorder.current.Clear();
 			}
 			Event repaint = new Event();
 			repaint.type = EventType.Repaint;
 			repaint.mousePosition = input.mousePosition;
+			gui.Reverse();
 			foreach(MonoBehaviour b in gui)
 				if(Live(b))
 				{
 					Event.current = repaint;
-					Call(b, "OnGUI");
+					CallGUI(b);
 				}
+		}
+
+		static void CallGUI(MonoBehaviour b)
+		{
+			GUI.depth = 0;
+			Call(b, "OnGUI");
+			b.guiDepth = GUI.depth;
 		}
 
 		static void DoLoadScene()
