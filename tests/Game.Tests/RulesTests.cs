@@ -19,7 +19,7 @@ public class RulesTests
 	{
 		int turn = App.game.scenario.state.turn;
 		Start.Click("tooltip_end_turn");
-		for (int i = 0; i < 400 && (App.game.scenario.state.turn == turn || App.game.scenario.state.currentAlliance != App.game.scenario.playerAlliance) && !App.game.scenario.IsGameOver(); i++)
+		for (int i = 0; i < 1500 && (App.game.scenario.state.turn == turn || App.game.scenario.state.currentAlliance != App.game.scenario.playerAlliance) && !App.game.scenario.IsGameOver(); i++)
 		{
 			if (Start.Texts().Contains("Continue"))
 				Start.Click("Continue");
