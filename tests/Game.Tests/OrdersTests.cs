@@ -201,6 +201,19 @@ public class OrdersTests
 		Assert.Equal("ohka", launch.state.units[1].state.unitType.name);
 	}
 
+	// Tunnel: pioneers beside one tunnel entrance come out beside the other
+	[Fact]
+	public void PioneersGoThroughATunnel()
+	{
+		PlayTests.ToScenario();
+		Unit pioneers = New("pioneers", 1, 8);
+		New("tunnel_entrance", 2, 8);
+		New("tunnel_entrance", 5, 2);
+		Select(pioneers);
+		Marker(H(5, 3), HexActionMarker.Types.tunnel);
+		Assert.Same(H(5, 3), pioneers.state.hex);
+	}
+
 	// Naval: a submarine submerges and surfaces on a move, a destroyer's sonar finds a submarine and attacks it (ASW)
 	[Fact]
 	public void TheNavalOrdersAreGivenFromTheHud()

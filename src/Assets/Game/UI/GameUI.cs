@@ -251,6 +251,33 @@ public class GameUI : MonoBehaviour
 				AddMarker(hexMarkerPrefab, HexActionMarker.Types.surface, hex);
 			}
 		}
+		if (unit.state.unitType.tunneling && unit.state.steps > 0)
+		{
+			List<Hex> exits = new List<Hex>();
+			bool entrance = false;
+			foreach (Unit tunnel in App.game.scenario.State(gameState).units)
+			{
+				if (!tunnel.IsDeployed() || !tunnel.state.unitType.tunnel || !tunnel.IsAlliedToAlliance(unit.faction.alliance))
+				{
+					continue;
+				}
+				if (Map.GetHexDistance(tunnel.state.hex, unit.state.hex) == 1)
+				{
+					entrance = true;
+				}
+				else
+				{
+					exits.AddRange(tunnel.state.hex.GetNeighboursArray());
+				}
+			}
+			foreach (Hex hex in entrance ? exits : new List<Hex>())
+			{
+				if (hex.state.units[unit.state.unitType.field] == null && unit.state.unitType.CanEnterHex(hex, gameState) && !actionMarkers.ContainsKey(hex))
+				{
+					AddMarker(hexMarkerPrefab, HexActionMarker.Types.tunnel, hex);
+				}
+			}
+		}
 		Reaction reaction = App.game.scenario.State(gameState).reaction;
 		if (reaction != null && reaction.unit == unit && (GameReactions.IsTypeAdvance(gameState) || GameReactions.IsTypeASW(gameState)))
 		{
