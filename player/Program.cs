@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 
 // The start: does the Unity player's part. It composes the scenes by name, runs the frame loop and
-// answers an input script (one command a line: click, type, key, mouse, frames, print, quit).
+// answers an input script (one command a line: click, type, key, mouse, drag, frames, print, quit).
 public static class Program
 {
 	public static int Main(string[] args)
@@ -83,6 +83,22 @@ public static class Program
 		case "mouse":
 			string[] p = rest.Split(' ');
 			ScriptedInput.Mouse(float.Parse(p[0]), float.Parse(p[1]), p.Length > 2 ? int.Parse(p[2]) : -1);
+			Engine.RunFrame();
+			break;
+		case "drag":
+			string[] d = rest.Split(' ');
+			Vector2 from = new Vector2(float.Parse(d[0]), float.Parse(d[1])), to = new Vector2(float.Parse(d[2]), float.Parse(d[3]));
+			ScriptedInput.Mouse(from.x, from.y);
+			Engine.RunFrame();
+			ScriptedInput.Hold(0);
+			Engine.RunFrame();
+			for(int n = 1; n <= 5; n++)
+			{
+				Vector2 m = Vector2.Lerp(from, to, n / 5f);
+				ScriptedInput.Mouse(m.x, m.y);
+				Engine.RunFrame();
+			}
+			ScriptedInput.Release();
 			Engine.RunFrame();
 			break;
 		case "frames":

@@ -134,7 +134,7 @@ public class ShippedCampaignTests
 	}
 
 	[Fact]
-	public void TheShippedCampaignsFirstScenarioIsWonByItsObjectiveASpecialisationBoughtAndTheCoreLedIntoTheSecond()
+	public void TheShippedCampaignsScenariosAreWonByTheirObjectivesASpecialisationBoughtAndTheCoreLedIntoTheSecond()
 	{
 		Start.ToMenu();
 		Start.Click("Singleplayer");
@@ -176,7 +176,7 @@ public class ShippedCampaignTests
 		Campaign campaign = App.game.campaign;
 		Assert.Equal("Campaign", Engine.sceneName);
 		Assert.Equal("BreakoutTown", campaign.branch.scenarios.Single().fileName);
-		Assert.Equal(new[] { "defeat", "defeat", "defeat", "victory", "victory" }, campaign.branch.scenarios.Single().result.Select(b => b.name));
+		Assert.Equal(new[] { "defeat", "defeat", "defeat", "won", "won" }, campaign.branch.scenarios.Single().result.Select(b => b.name));
 		Assert.Equal(core, Core(campaign.units));
 		Faction usa = campaign.GetFactionByType(App.GetFactionTypeByName("usa"));
 		Assert.Equal(2, usa.specialisationPoints);
@@ -193,6 +193,44 @@ public class ShippedCampaignTests
 		LaunchScenario("BreakoutTown");
 		Assert.Equal(core, Core(App.game.scenario.state.units).Take(2));
 		Assert.Contains(App.game.scenario.GetFactionByType(usa.factionType).specialisations, s => s.type.name == "field_medics");
+
+		// the core deploys from the queue on Market Town's deploy hexes; a turn later the infantry moves up (it spots the German infantry, which would halt
+		// the Sherman's move) and the Sherman takes the market town on 14,4: the trigger completes the US objective, the victory leads to the branch "won",
+		// which holds no scenario: the campaign is over and won
+		for(int i = 0; i < 8; i++)
+			Program.Run("key DownArrow");
+		Unit[] units = App.game.scenario.state.units.Where(u => u.core != -1).ToArray();
+		Start.Click("tooltip_queue");
+		Start.Click("queue_undeployed");
+		for(int i = 0; i < 2; i++)
+		{
+			Rect row = GUIRecorder.last.First(c => c.kind == "Button" && c.tooltip == Scenes.Text("unit_" + units[i].state.unitType.id)).rect;
+			Program.Run("click @" + row.center.x + "," + row.center.y);
+			PlayTests.ClickHex(10 + i, 4 + i);
+			Start.Frames(20);
+			Assert.Same(Map.GetHex(10 + i, 4 + i), units[i].state.hex);
+		}
+		Start.Click("tooltip_end_turn");
+		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 2 && (App.game.scenario.state.turn == 1 || App.game.scenario.state.currentAlliance != App.game.scenario.playerAlliance); Start.Frames(1))
+			Through("Continue");
+		PlayTests.ClickHex(10, 4);
+		PlayTests.ClickHex(12, 4);
+		Start.Frames(40);
+		PlayTests.ClickHex(11, 5);
+		PlayTests.ClickHex(14, 4);
+		Start.Frames(40);
+		Assert.Same(Map.GetHex(14, 4), units[1].state.hex);
+		Start.Click("tooltip_end_turn");
+		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 2 && !App.game.scenario.IsGameOver(); Start.Frames(1))
+			Through("Continue");
+		Assert.Equal(GameVictoryConditions.victoryMinor, App.game.scenario.outcome);
+		for(var t = System.Diagnostics.Stopwatch.StartNew(); t.Elapsed.TotalMinutes < 2 && Engine.sceneName == "Game"; Start.Frames(1))
+			Through("Continue", "Exit", "No");
+		Start.Frames(60);
+		Assert.Equal("won", App.game.campaign.branch.name);
+		Assert.Null(App.game.campaign.branch.scenarios);
+		Assert.Contains("You have won the campaign.", Start.Texts());
+		Assert.Contains(Localisation.GetLocalText("campaign_over"), Start.Texts());
 	}
 }
 

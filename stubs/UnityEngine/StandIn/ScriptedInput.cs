@@ -10,7 +10,7 @@ namespace UnityEngine.StandIn
 		static readonly List<KeyCode> s_Keys = new List<KeyCode>();
 		static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 		static Vector3? s_Mouse;
-		static int s_Button = -1, s_Release = -1, s_ClickMode;
+		static int s_Button = -1, s_Release = -1, s_Held = -1, s_ClickMode;
 		static bool s_Answered, s_Pressed;
 		static Event s_Event = new Event { type = EventType.Repaint };
 
@@ -38,6 +38,10 @@ namespace UnityEngine.StandIn
 			if(button >= 0 && button < 7)
 				s_Button = button;
 		}
+
+		// a press that stays down across frames until Release
+		public static void Hold(int button) { s_Button = s_Held = button; }
+		public static void Release() { s_Release = s_Held; s_Held = -1; }
 
 		// to the clicked point, or else the control's centre
 		static void MoveTo(Rect guiRect)
@@ -103,6 +107,8 @@ namespace UnityEngine.StandIn
 			s_Keys.Clear();
 			for(int b = 0; b < 7; b++)
 				buttons[b] = buttonsDown[b] = buttonsUp[b] = false;
+			if(s_Held >= 0)
+				buttons[s_Held] = true;
 			int released = s_Release;
 			if(released >= 0)
 				buttonsUp[released] = true;
@@ -119,7 +125,7 @@ namespace UnityEngine.StandIn
 			if(pressed >= 0)
 			{
 				buttons[pressed] = buttonsDown[pressed] = true;
-				s_Release = pressed;
+				s_Release = pressed == s_Held ? -1 : pressed;
 			}
 			if(focus.HasValue && !GUIRecorder.last.Exists(c => IsField(c.kind) && c.rect == focus.Value))
 				focus = null;
