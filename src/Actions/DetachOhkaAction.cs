@@ -39,6 +39,10 @@ namespace ActionsNamespace
 
 			unit.SwitchTo(unit.State(gameState).unitType.switchTypes[AbilitySwitch.types.ohka].unitType,
 				gameState);
+			if (unit.State(gameState).cargo.Count > 0)
+			{
+				unit.State(gameState).cargo[0].Remove(gameState);
+			}
 
 			var ohkaUnit = App.game.CreateUnit(unit.faction, App.GetUnitTypeByName("ohka"), hex, 0, 0, -1, gameState,
 				false);
