@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.IO;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -83,6 +84,8 @@ public static class Program
 		case "mouse":
 			string[] p = rest.Split(' ');
 			ScriptedInput.Mouse(float.Parse(p[0]), float.Parse(p[1]), p.Length > 2 ? int.Parse(p[2]) : -1);
+			foreach(string k in p.Skip(3))
+				ScriptedInput.Key((KeyCode)Enum.Parse(typeof(KeyCode), k, true));
 			Engine.RunFrame();
 			break;
 		case "drag":

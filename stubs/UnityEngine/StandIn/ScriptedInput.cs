@@ -166,7 +166,7 @@ namespace UnityEngine.StandIn
 				if(key == KeyCode.None || (k < KeyCode.RightShift || k > KeyCode.RightWindows))
 					key = k;
 			float wheel;
-			if(key != KeyCode.None)
+			if(key != KeyCode.None && !(pressed >= 0 && key >= KeyCode.RightShift && key <= KeyCode.RightWindows))
 			{
 				e.type = EventType.KeyDown;
 				e.keyCode = key;
