@@ -83,4 +83,63 @@ public class ProductionTests
 		Actions.UpgradeUnit(bought, rangers, null);
 		Assert.Equal(440, usa.state.resources);
 	}
+
+	// In a hotseat game of the shipped scenario the German player, given the kamikaze specialisation, funds, an air command point and an airfield at its flag,
+	// buys a Stuka, turns it kamikaze in the queue, deploys it and next turn dives on the US destroyer
+	[Fact]
+	public void AQueuedStukaTurnsKamikazeAndDiesAfterItsAttack()
+	{
+		Start.ToMenu();
+		Start.Click("Multiplayer");
+		Program.Run("mouse 350 468");
+		Program.Run("mouse 350 468 0");
+		Start.Click("new_hotseat");
+		Start.Click("Launch");
+		HotseatTests.ToMyTurn();
+		HotseatTests.EndTurn();
+		Start.Click("play");
+		HotseatTests.ToMyTurn();
+		GameState gs = App.game.actualGameState;
+		Faction germany = App.game.scenario.playerAlliance.factions[0];
+		Assert.Equal("germany", germany.factionType.name);
+		new Specialisation(germany, GameSpecialisations.GetSpecialisationTypeByName("kamikaze"));
+		germany.AddResources(140, gs);
+		germany.SetState(gs).command[2]++;
+		Map.GetHex(8, 5).SetTerrainType(App.GetTerrainTypeByName("airfield"));
+		Start.Click("tooltip_production");
+		if (Start.Texts().Contains("Continue"))
+			Start.Click("Continue");
+		Start.Click(Scenes.Text("unitclass_tactical_bomber").ToUpper());
+		PlayTests.PressLabel(Scenes.Text("unit_34"));
+		Press(c => c.text == "Purchase");
+		Unit stuka = germany.state.units.Last();
+		Assert.Equal(0, germany.state.resources);
+		Start.Click("Close");
+		Start.Click("tooltip_queue");
+		Start.Click("queue_undeployed");
+		Press(c => c.kind == "Button" && c.tooltip == Scenes.Text("unit_34"));
+		Assert.Equal("kamikaze", GeneralUI.gameUI.abilities.names[0]);
+		Press(c => c.kind == "Button" && c.tooltip == "0");
+		Assert.Equal("ju87b_stuka_kamikaze", stuka.state.unitType.name);
+		PlayTests.ClickHex(9, 6);
+		Start.Frames(20);
+		Assert.Same(Map.GetHex(9, 6), stuka.state.hex);
+
+		// the German turn 2 after the hand-overs: the Stuka flies over the destroyer and attacks it in its hex
+		HotseatTests.EndTurn();
+		Start.Click("play");
+		HotseatTests.ToMyTurn();
+		HotseatTests.EndTurn();
+		Start.Click("play");
+		HotseatTests.ToMyTurn();
+		Unit destroyer = Map.GetHex(10, 6).state.units[0];
+		stuka = App.game.scenario.GetUnitById(stuka.id, App.game.actualGameState);
+		PlayTests.ClickHex(9, 6);
+		PlayTests.ClickHex(10, 6);
+		Start.Frames(30);
+		PlayTests.ClickHex(10, 6);
+		Start.Frames(60);
+		Assert.True(destroyer.state.strength < 100);
+		Assert.True(stuka.IsDead() && stuka.state.strength > 0);
+	}
 }
