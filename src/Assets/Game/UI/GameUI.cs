@@ -270,9 +270,9 @@ public class GameUI : MonoBehaviour
 					exits.AddRange(tunnel.state.hex.GetNeighboursArray());
 				}
 			}
-			foreach (Hex hex in entrance ? exits : new List<Hex>())
+			foreach (Hex hex in exits)
 			{
-				if (hex.state.units[unit.state.unitType.field] == null && unit.state.unitType.CanEnterHex(hex, gameState) && !actionMarkers.ContainsKey(hex))
+				if (entrance && hex.state.units[unit.state.unitType.field] == null && unit.state.unitType.CanEnterHex(hex, gameState) && !actionMarkers.ContainsKey(hex))
 				{
 					AddMarker(hexMarkerPrefab, HexActionMarker.Types.tunnel, hex);
 				}
