@@ -85,7 +85,7 @@ public static class Program
 			string[] p = rest.Split(' ');
 			ScriptedInput.Mouse(float.Parse(p[0]), float.Parse(p[1]), p.Length > 2 ? int.Parse(p[2]) : -1);
 			foreach(string k in p.Skip(3))
-				ScriptedInput.Key((KeyCode)Enum.Parse(typeof(KeyCode), k, true));
+				ScriptedInput.HoldKey((KeyCode)Enum.Parse(typeof(KeyCode), k, true));
 			Engine.RunFrame();
 			break;
 		case "drag":

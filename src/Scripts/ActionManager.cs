@@ -297,7 +297,7 @@ public static class ActionManager
             return actions;
         }
 
-        List<Hex> hexes = GameMovement.GetUnitMoves(unit, true, false, gameState);
+        List<Hex> hexes = unit.State(gameState).steps > 0 ? GameMovement.GetUnitMoves(unit, true, false, gameState) : new List<Hex>();
         for (int i = 0; i < hexes.Count; i++)
         {
             if (hexes[i].id != unit.State(gameState).hex.id)

@@ -40,12 +40,11 @@ public class ContentServer
 		StringBuilder list = new StringBuilder();
 		foreach (string name in Items())
 		{
-			Dictionary<string, byte[]> files = Files(name);
 			DateTime date = Directory.GetFiles(Path.Combine(folder, name), "*", SearchOption.AllDirectories).Max(f => File.GetLastWriteTime(f));
 			list.AppendLine("[" + name + "]");
 			list.AppendLine(File.ReadAllText(Path.Combine(folder, name + ".txt")).Trim());
 			list.AppendLine("date = " + date.ToString("dd/MM/yyyy"));
-			list.AppendLine("crc = " + (Crc(files.Values.Where(b => b != null).SelectMany(b => b)) & 0x7fffffff));
+			list.AppendLine("crc = " + new DateTimeOffset(date).ToUnixTimeSeconds()); // a revision: grows with each change of the item
 			list.AppendLine();
 		}
 		return list.ToString();
@@ -75,17 +74,5 @@ public class ContentServer
 						s.Write(file.Value, 0, file.Value.Length);
 			}
 		return stream.ToArray();
-	}
-
-	static uint Crc(IEnumerable<byte> bytes)
-	{
-		uint crc = 0xffffffff;
-		foreach (byte b in bytes)
-		{
-			crc ^= b;
-			for (int k = 0; k < 8; k++)
-				crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xedb88320 : crc >> 1;
-		}
-		return ~crc;
 	}
 }

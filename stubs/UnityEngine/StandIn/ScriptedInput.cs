@@ -7,7 +7,7 @@ namespace UnityEngine.StandIn
 	public static class ScriptedInput
 	{
 		static string s_Click, s_Type, s_Hover;
-		static readonly List<KeyCode> s_Keys = new List<KeyCode>();
+		static readonly List<KeyCode> s_Keys = new List<KeyCode>(), s_HeldKeys = new List<KeyCode>();
 		static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 		static Vector3? s_Mouse;
 		static int s_Button = -1, s_Release = -1, s_Held = -1, s_ClickMode;
@@ -30,6 +30,8 @@ namespace UnityEngine.StandIn
 		public static void Hover(string target) { s_Hover = target; }
 		public static void Type(string text) { s_Type = text; }
 		public static void Key(KeyCode k) { s_Keys.Add(k); }
+		// a key held with a mouse press, down until the button's release
+		public static void HoldKey(KeyCode k) { s_Keys.Add(k); s_HeldKeys.Add(k); }
 		public static void Axis(string name, float value) { s_Axes[name] = value; }
 
 		public static void Mouse(float x, float y, int button = -1)
@@ -103,7 +105,9 @@ namespace UnityEngine.StandIn
 			keys.Clear();
 			keysDown.Clear();
 			keys.UnionWith(s_Keys);
+			keys.UnionWith(s_HeldKeys);
 			keysDown.UnionWith(s_Keys);
+			keysUp.ExceptWith(keys);
 			s_Keys.Clear();
 			for(int b = 0; b < 7; b++)
 				buttons[b] = buttonsDown[b] = buttonsUp[b] = false;
@@ -111,7 +115,10 @@ namespace UnityEngine.StandIn
 				buttons[s_Held] = true;
 			int released = s_Release;
 			if(released >= 0)
+			{
 				buttonsUp[released] = true;
+				s_HeldKeys.Clear();
+			}
 			s_Release = -1;
 			axes.Clear();
 			foreach(KeyValuePair<string, float> a in s_Axes)

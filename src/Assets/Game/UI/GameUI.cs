@@ -217,7 +217,7 @@ public class GameUI : MonoBehaviour
 		{
 			return;
 		}
-		foreach (Hex hex in GameMovement.GetUnitMoves(unit, true, false, gameState))
+		foreach (Hex hex in unit.state.steps > 0 ? GameMovement.GetUnitMoves(unit, true, false, gameState) : new List<Hex>())
 		{
 			AddMarker(hexMarkerPrefab, HexActionMarker.Types.move, hex);
 		}
@@ -322,7 +322,7 @@ public class GameUI : MonoBehaviour
 		{
 			return false;
 		}
-		return GameMovement.GetUnitMoves(unit, true, false, App.game.actualGameState).Count > 0 || GameTargetting.GetUnitTargets(unit, App.game.actualGameState).Count > 0;
+		return (unit.state.steps > 0 && GameMovement.GetUnitMoves(unit, true, false, App.game.actualGameState).Count > 0) || GameTargetting.GetUnitTargets(unit, App.game.actualGameState).Count > 0;
 	}
 
 	private List<Unit> GetActiveUnits()
@@ -472,7 +472,7 @@ public class GameUI : MonoBehaviour
 				prognosisManager.Show(selectedUnit, hex, 0);
 				return;
 			}
-			if (type == HexActionMarker.Types.bombard)
+			if (type == HexActionMarker.Types.bombard && hex.state.units[1] != null)
 			{
 				prognosisManager.Show(selectedUnit, hex, (int)GameAction.chargeTypes.bombard);
 				return;

@@ -37,8 +37,12 @@ public class DotNetZip
 		if (!File.Exists(fileAndPath)) {
 			return null;
 		}
-		using (ZipFile zip = ZipFile.Read(fileAndPath)) {
-			return Extract(zip, password);
+		try {
+			using (ZipFile zip = ZipFile.Read(fileAndPath)) {
+				return Extract(zip, password);
+			}
+		} catch (ZipException) {
+			return null; //a broken file gives no stream
 		}
 	}
 
@@ -53,11 +57,15 @@ public class DotNetZip
 		if (!File.Exists(fileAndPath)) {
 			return null;
 		}
-		using (ZipFile zip = ZipFile.Read(fileAndPath)) {
-			if (string.IsNullOrEmpty(zip.Comment)) {
-				return null;
+		try {
+			using (ZipFile zip = ZipFile.Read(fileAndPath)) {
+				if (string.IsNullOrEmpty(zip.Comment)) {
+					return null;
+				}
+				return zip.Comment;
 			}
-			return zip.Comment;
+		} catch (ZipException) {
+			return null; //a broken file has no comment, Load gives it no stream
 		}
 	}
 

@@ -26,7 +26,7 @@ public class AbilityAmphibious {
 				if (AbilityAmphibious.GetWaterHexes (unit, gameState).Count > 0) {
 					return true;
 				}
-			} else if (AbilitySwitch.HasUnitTypeSwitchType (unit.State (gameState).transportOrganic, AbilitySwitch.types.amphibious) && GetWaterHexes (unit, gameState).Count > 0) {
+			} else if (unit.State (gameState).transportOrganic != null && AbilitySwitch.HasUnitTypeSwitchType (unit.State (gameState).transportOrganic, AbilitySwitch.types.amphibious) && GetWaterHexes (unit, gameState).Count > 0) {
 				return true; // Naval Transport with Amphibious Organic
 			}
 		}
