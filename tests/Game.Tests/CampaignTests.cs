@@ -175,6 +175,7 @@ public class ShippedCampaignTests
 		Start.Frames(60);
 		Campaign campaign = App.game.campaign;
 		Assert.Equal("Campaign", Engine.sceneName);
+		Assert.Contains(GUIRecorder.last, c => c.tooltip == "Task Force");
 		Assert.Equal("BreakoutTown", campaign.branch.scenarios.Single().fileName);
 		Assert.Equal(new[] { "defeat", "defeat", "defeat", "won", "won" }, campaign.branch.scenarios.Single().result.Select(b => b.name));
 		Assert.Equal(core, Core(campaign.units));

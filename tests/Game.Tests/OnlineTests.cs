@@ -81,6 +81,21 @@ public class OnlineTests
 		Assert.Contains("Desert Skies", File.ReadAllText(Start.docs + "Mods/desert_skies/mod.txt"));
 		WaitFor(() => Start.Texts().Contains("Restart needed"));
 		Start.Click("OK");
+		// each change of the item on the server (its newest file) offers the update, which installs it
+		string item = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "ServerData/content/desert_skies/mod.txt");
+		System.DateTime written = File.GetLastWriteTime(item);
+		for (int change = 1; change <= 2; change++)
+		{
+			File.SetLastWriteTime(item, written.AddMinutes(change));
+			Start.Click("Close");
+			Start.Click("tooltip_download_content");
+			WaitFor(() => Start.Texts().Contains("Update"));
+			Start.Click("Update");
+			WaitFor(() => Start.Texts().Contains("Restart needed"));
+			Start.Click("OK");
+			Assert.DoesNotContain("Update", Start.Texts());
+		}
+		File.SetLastWriteTime(item, written);
 		Start.Click("Delete");
 		Assert.False(Directory.Exists(Start.docs + "Mods/desert_skies"));
 		Start.Click("Close");

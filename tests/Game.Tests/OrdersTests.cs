@@ -19,11 +19,11 @@ public class OrdersTests
 	}
 
 	// The hex brought to the middle of the screen and clicked
-	static void Click(Hex hex)
+	static void Click(Hex hex, string keys = "")
 	{
 		App.map.cameraControl.JumpTo(hex);
 		Start.Frames(2);
-		PlayTests.ClickHex(hex.x, hex.y);
+		PlayTests.ClickHex(hex.x, hex.y, keys);
 		Start.Frames(30);
 	}
 
@@ -201,6 +201,51 @@ public class OrdersTests
 		Assert.Equal("ohka", launch.state.units[1].state.unitType.name);
 	}
 
+	// Ctrl-click: on an adjacent own unit the two swap, on a far hex the unit takes the long move towards it
+	[Fact]
+	public void ACtrlClickSwapsTwoUnitsAndGivesALongMove()
+	{
+		PlayTests.ToScenario();
+		Unit infantry = PlayTests.UnitAt(5, 5), sherman = New("m4_sherman", 4, 5);
+		Select(infantry);
+		Click(H(4, 5), " LeftControl");
+		Assert.Same(H(4, 5), infantry.state.hex);
+		Assert.Same(H(5, 5), sherman.state.hex);
+		Unit other = PlayTests.UnitAt(4, 7);
+		Select(other);
+		Click(H(0, 11), " LeftControl");
+		Assert.Same(H(0, 11), other.destination);
+		Assert.True(Map.GetHexDistance(other.state.hex, H(0, 11)) < Map.GetHexDistance(H(4, 7), H(0, 11)));
+	}
+
+	// Infantry beside a landing ship embarks; at sea it stays and is selected with its orders, sails the next turn and lands the turn after
+	[Fact]
+	public void AnEmbarkedUnitStaysAtSeaAndSailsAndLandsNextTurn()
+	{
+		PlayTests.ToScenario();
+		int errors = ErrorLogger.log.Count;
+		Unit infantry = New("us_infantry_41", 9, 10);
+		New("lst_mk2", 10, 10);
+		Select(infantry);
+		Hex sea = GeneralUI.gameUI.actionMarkers.First(m => m.Value.type == HexActionMarker.Types.embark).Key;
+		Marker(sea, HexActionMarker.Types.embark);
+		Select(infantry);
+		Assert.DoesNotContain(GeneralUI.gameUI.actionMarkers.Values, m => m.type == HexActionMarker.Types.move);
+		Assert.Empty(ErrorLogger.log.Skip(errors));
+		RulesTests.EndTurn();
+		Start.Click("CONTINUE");
+		Assert.Same(sea, infantry.state.hex);
+		Select(infantry);
+		Hex on = GeneralUI.gameUI.actionMarkers.First(m => m.Value.type == HexActionMarker.Types.move && m.Key.GetTerrainType().water && m.Key.GetNeighboursArray().Any(n => !n.GetTerrainType().water && n.state.units[0] == null)).Key;
+		Marker(on, HexActionMarker.Types.move);
+		Assert.Same(on, infantry.state.hex);
+		RulesTests.EndTurn();
+		Select(infantry);
+		Hex land = GeneralUI.gameUI.actionMarkers.First(m => m.Value.type == HexActionMarker.Types.disembark).Key;
+		Marker(land, HexActionMarker.Types.disembark);
+		Assert.Equal("us_infantry_41", infantry.state.unitType.name);
+	}
+
 	// Tunnel: pioneers beside one tunnel entrance come out beside the other
 	[Fact]
 	public void PioneersGoThroughATunnel()
@@ -240,5 +285,15 @@ public class OrdersTests
 		Select(destroyer);
 		Marker(H(11, 6), HexActionMarker.Types.ASW);
 		Assert.True(uboat.state.strength < strength || uboat.IsDead(gs));
+
+		// the battleship's bombard marker on an empty hex hovered: no prognosis, it has no defender to show
+		Unit battleship = New("bb_kinggeorgev", 10, 7);
+		Select(battleship);
+		Ability("bombard");
+		Assert.Equal(HexActionMarker.Types.bombard, GeneralUI.gameUI.actionMarkers[H(9, 7)].type);
+		Vector3 s = Camera.main.WorldToScreenPoint(H(9, 7).coordinates);
+		Program.Run("mouse " + s.x + " " + s.y);
+		Start.Frames(3);
+		Assert.DoesNotContain(GUIRecorder.last, c => c.image == GeneralUI.gameUI.prognosisManager.prognosisIcon.name);
 	}
 }

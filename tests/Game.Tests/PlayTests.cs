@@ -30,11 +30,11 @@ public class PlayTests
 	}
 
 	// The mouse over a hex, through the main camera's projection, and a press
-	public static void ClickHex(int x, int y)
+	public static void ClickHex(int x, int y, string keys = "")
 	{
 		Vector3 s = Camera.main.WorldToScreenPoint(Map.GetHex(x, y).coordinates);
 		Program.Run("mouse " + s.x + " " + s.y);
-		Program.Run("mouse " + s.x + " " + s.y + " 0");
+		Program.Run("mouse " + s.x + " " + s.y + " 0" + keys);
 		Start.Frames(2);
 	}
 
@@ -63,6 +63,10 @@ public class PlayTests
 		Start.Frames(40);
 		Assert.Same(Map.GetHex(6, 5), infantry.state.hex);
 		Assert.Equal(infantry.faction, Map.GetHex(6, 5).state.faction);
+		// one move a turn: the moved unit gets no move markers, nor moves in the AI's list, and still attacks
+		Assert.Same(infantry, CursorActions.selectedUnit);
+		Assert.DoesNotContain(GeneralUI.gameUI.actionMarkers.Values, m => m.type == HexActionMarker.Types.move);
+		Assert.DoesNotContain(ActionManager.GetAllPossibleActions(infantry, App.game.actualGameState), a => a is ActionsNamespace.MoveUnitAction);
 		int before = enemy.state.strength;
 		ClickHex(7, 5);
 		Start.Frames(60);
@@ -82,12 +86,14 @@ public class PlayTests
 		Assert.Equal(1, infantry.state.ap);
 		Assert.True(System.IO.File.Exists(Start.docs + "SaveGames/Autosave (End Turn).sav"), "no end-of-turn autosave");
 
-		// the autosave loads from the main menu's load tab
+		// the autosave loads from the main menu's load tab, a broken save beside it
+		System.IO.File.WriteAllText(Start.docs + "SaveGames/broken.sav", "not a zip");
 		Start.ToMenu();
 		Start.Click("Singleplayer");
 		Start.Click("loadgame");
 		PressLabel("Autosave (End Turn)");
 		Start.Click("load");
+		System.IO.File.Delete(Start.docs + "SaveGames/broken.sav");
 		Start.Until(() => Start.Texts().Contains("Continue"));
 		Start.Click("Continue");
 		Start.Frames(5);

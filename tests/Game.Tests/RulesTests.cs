@@ -15,7 +15,7 @@ public class RulesTests
 		return App.game.scenario.GetUnitById(id, State);
 	}
 
-	static void EndTurn()
+	internal static void EndTurn()
 	{
 		int turn = App.game.scenario.state.turn;
 		Start.Click("tooltip_end_turn");
