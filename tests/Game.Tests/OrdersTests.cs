@@ -259,7 +259,7 @@ public class OrdersTests
 		Assert.Same(H(5, 3), pioneers.state.hex);
 	}
 
-	// Naval: a submarine submerges and surfaces on a move, a destroyer's sonar finds a submarine and attacks it (ASW)
+	// Naval: a submarine submerges and surfaces on a move, a destroyer's sonar finds a submarine and attacks it (ASW), a battleship bombards
 	[Fact]
 	public void TheNavalOrdersAreGivenFromTheHud()
 	{
@@ -286,14 +286,29 @@ public class OrdersTests
 		Marker(H(11, 6), HexActionMarker.Types.ASW);
 		Assert.True(uboat.state.strength < strength || uboat.IsDead(gs));
 
-		// the battleship's bombard marker on an empty hex hovered: no prognosis, it has no defender to show
-		Unit battleship = New("bb_kinggeorgev", 10, 7);
+		// the battleship's bombard: the hover over an enemy infantry shows the losses that the bombard then deals; an empty hex
+		// and one with only an allied aircraft show none, and the bombard on the empty hex is carried out
+		Unit battleship = New("bb_kinggeorgev", 10, 7), infantry = App.game.CreateUnit(-1, uboat.faction, PlayTests.UnitAt(7, 5).state.unitType, null, H(9, 7), 0, 0, -1, gs, false);
+		New("f6f_hellcat", 9, 8);
+		int errors = ErrorLogger.log.Count, resources = battleship.faction.state.resources, before = infantry.state.strength;
 		Select(battleship);
 		Ability("bombard");
-		Assert.Equal(HexActionMarker.Types.bombard, GeneralUI.gameUI.actionMarkers[H(9, 7)].type);
-		Vector3 s = Camera.main.WorldToScreenPoint(H(9, 7).coordinates);
-		Program.Run("mouse " + s.x + " " + s.y);
-		Start.Frames(3);
-		Assert.DoesNotContain(GUIRecorder.last, c => c.image == GeneralUI.gameUI.prognosisManager.prognosisIcon.name);
+		Prognosis prognosis = GeneralUI.gameUI.prognosisManager.main;
+		foreach (Hex hex in new[] { H(9, 6), H(9, 8), H(9, 7) })
+		{
+			Vector3 s = Camera.main.WorldToScreenPoint(hex.coordinates);
+			Program.Run("mouse " + s.x + " " + s.y);
+			Start.Frames(3);
+			Assert.Equal(hex == H(9, 7), prognosis.results[0] > 0);
+			Assert.Equal(0, prognosis.results[1]);
+		}
+		Marker(H(9, 7), HexActionMarker.Types.bombard);
+		Assert.Equal(before - prognosis.results[0], infantry.state.strength);
+		Select(New("bb_kinggeorgev", 10, 8));
+		Ability("bombard");
+		Marker(H(9, 9), HexActionMarker.Types.bombard);
+		Assert.Equal(resources - 2 * AbilityBombard.bombardCost, battleship.faction.state.resources);
+		Assert.Equal(0, GeneralUI.gameUI.selectedUnit.state.ap);
+		Assert.Empty(ErrorLogger.log.Skip(errors));
 	}
 }

@@ -48,7 +48,7 @@ public class NavalAttack
 
 		int damageRetaliation = -3;
 
-		results[0] = Combat.UnitResult(attacker, CalculateEfficiencyDamage(defender, attacker, false, gameState), defender, defender.State(gameState).hex, damage);
+		results[0] = Combat.UnitResult(attacker, CalculateEfficiencyDamage(defender, attacker, false, gameState), defender, defender != null ? defender.State(gameState).hex : hex, damage);
 
 		if (defender != null)
 		{

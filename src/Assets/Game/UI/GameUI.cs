@@ -472,9 +472,9 @@ public class GameUI : MonoBehaviour
 				prognosisManager.Show(selectedUnit, hex, 0);
 				return;
 			}
-			if (type == HexActionMarker.Types.bombard && hex.state.units[1] != null)
+			if (type == HexActionMarker.Types.bombard)
 			{
-				prognosisManager.Show(selectedUnit, hex, (int)GameAction.chargeTypes.bombard);
+				prognosisManager.Show(selectedUnit, hex, (int)Combat.type.bombard);
 				return;
 			}
 		}
