@@ -24,6 +24,7 @@ public class DownloadContent
 	{
 		Stream img = HTTP.Get (Online.GetDLCPath () + "previews/" + name + ".jpg");
 		if(App.online.errorMessage != GeneralUI.emptyString) { App.online.errorMessage = GeneralUI.emptyString; }
+		if(img == null) { return; }
 		if(App.mode == App.modes.menu) { GeneralUI.menuUI.dlcPanel.SetImage(img.StreamToBytes()); }
 		img.Close ();
 	}
@@ -43,8 +44,10 @@ public class DownloadContent
 	{
 		Dictionary<string, Stream> data = DotNetZip.UnzipFiles(stream);
 		string folder = GetFolder();
+		string root = Path.GetFullPath(folder);
 		foreach(KeyValuePair<string, Stream> pair in data)
 		{
+			if(!Path.GetFullPath(folder + pair.Key).StartsWith(root, StringComparison.Ordinal)) { pair.Value.Close(); continue; }
 			if(pair.Key.EndsWith("/"))
 			{
 				Directory.CreateDirectory(folder + pair.Key);
@@ -67,6 +70,7 @@ public class DownloadContent
 	{
 		installed = false;
 		Debug.Log("delete dir: " + GetFolder() + name);
+		if(!Path.GetFullPath(GetFolder() + name).StartsWith(Path.GetFullPath(GetFolder()), StringComparison.Ordinal)) { return; }
 		Directory.Delete(GetFolder() + name, true);
 	}
 	
