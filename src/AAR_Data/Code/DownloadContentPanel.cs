@@ -93,11 +93,11 @@ public class DownloadContentPanel : MonoBehaviour
 								}
 							}
 							
-							if(!foundDiscord) { newContent = true; break; }
+							if(!foundDiscord) { newContent = true; }
 						}
 						memStream.Close();				
 					}
-					else { newContent = true; }			
+					else { newContent = true; foreach(DownloadContent dlc in dlcs) { dlc.CheckInstall(); } }			
 
 					if(dlcs.Count > 0) { SetSelected(dlcs[0], false); }
 					
@@ -111,7 +111,12 @@ public class DownloadContentPanel : MonoBehaviour
 				if(this.calledByPlayer) { GeneralUI.menuUI.pbemPanel.connectingPanel.Hide(); }
 			}
 		}
-		catch (Exception e) { Debug.LogException(e); }
+		catch (Exception e)
+		{
+			Debug.LogException(e);
+			connecting = false;
+			if(this.calledByPlayer) { GeneralUI.menuUI.pbemPanel.connectingPanel.Hide(); }
+		}
 	}
 	
 	private void Update ()
@@ -160,7 +165,7 @@ public class DownloadContentPanel : MonoBehaviour
 				GUI.Label(new Rect(30, add + 8, 280, 20), dlc.title, GeneralUI.instance.paperTextBold);
 				GUI.Label(new Rect(30, add + 28, 280, 20), dlc.descr, GeneralUI.instance.paperText);
 
-				if(GeneralUI.mouseX > posX + 400 && GeneralUI.mouseX < posX + 400 + 310 && GeneralUI.mouseY > posY + 86 + add && GeneralUI.mouseY < posY + 106 + add + dlc.descrHeight)
+				if(GeneralUI.mouseX > posX + 400 && GeneralUI.mouseX < posX + 400 + 310 && GeneralUI.mouseY > posY + 86 + add - scrollPosition && GeneralUI.mouseY < posY + 106 + add + dlc.descrHeight - scrollPosition)
 				{
 					if(Event.current.type == EventType.MouseDown)
 					{
