@@ -8,7 +8,7 @@ public class ConsoleControllerManager : MonoBehaviour
     private GUIButton lastCurrentButton;
     private GUIButton currentButton;
     private bool actioned = false;
-    private List<GUIButton> currentUsedButtons;
+    private List<GUIButton> currentUsedButtons = new List<GUIButton>();
     private GUIButton currentButtonDebug;
 
 
