@@ -51,14 +51,14 @@ public class Combat
 
             List<Hex> hexes = Map.GetHexesInRange(location, attacker.State(gameState).unitType.stats.blast);
 
-            results = ResolveSingleCombat(attacker, defender, fromHex, location, ambush, specialAttack, 0, gameState);
+            results = ResolveSingleCombat(attacker, defender, fromHex, location, ambush, specialAttack, 0, gameState) ?? results;
 
             for (int i = 0; i < hexes.Count; i++)
             {
                 if (hexes[i].id != location.id)
                 {
                     List<List<int>> res = ResolveSingleCombat(attacker, null, fromHex, hexes[i], ambush, specialAttack, Map.GetHexDistance(location, hexes[i]), gameState);
-                    for (int j = 0; j < res.Count; j++)
+                    for (int j = 0; res != null && j < res.Count; j++)
                     {
                         results.Add(res[j]);
                     }
