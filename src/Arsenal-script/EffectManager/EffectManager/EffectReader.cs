@@ -1,6 +1,7 @@
 using System.IO;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class EffectReader
 {
@@ -24,7 +25,7 @@ public class EffectReader
                 else
                 {
                     string[] details = data.Split('=');
-                    if (effect != null && details[0].Trim() != string.Empty && details[0].Substring(0, 2) != "//")
+                    if (effect != null && details[0].Trim() != string.Empty && !details[0].StartsWith("//", StringComparison.Ordinal))
                     {
                         //there are some effects of all 3 types, so they each need to be handled
                         if (details[0].Trim() == "independent")
@@ -69,7 +70,7 @@ public class EffectReader
                         effect.effect.Add(effectAndValue[0].Trim());
                         if (effectAndValue.Length > 1) //if an attribute is specified apply
                         {
-                            effect.attribute[effect.attribute.Count - 1] = float.Parse(effectAndValue[1]);
+                            effect.attribute[effect.attribute.Count - 1] = float.Parse(effectAndValue[1], CultureInfo.InvariantCulture);
                         }
 
 
@@ -129,9 +130,9 @@ public class EffectReader
                 else //reads effects
                 {
                     string[] split = data.Split(' ');
-                    if (split[0].Trim() != string.Empty && split[0].Substring(0, 2) != "//")
+                    if (split[0].Trim() != string.Empty && !split[0].StartsWith("//", StringComparison.Ordinal))
                     {
-                        float t = float.Parse(split[0]);
+                        float t = float.Parse(split[0], CultureInfo.InvariantCulture);
 
 
                         //handle tags other then effects
