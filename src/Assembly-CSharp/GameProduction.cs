@@ -145,13 +145,13 @@ public class GameProduction
 					unitDate = unitDate - new Date(0, 6, 0);
 					break;
 				case "m15_42":
-					unitDate = unitDate - new Date(14, 6, 1942);
+					unitDate = new Date(14, 6, 1942);
 					break;
 				case "p26_40":
 					unitDate = new Date(2, 11, 1942);
 					break;
 				case "m16_43":
-					unitDate = unitDate - new Date(12, 2, 1943);
+					unitDate = new Date(12, 2, 1943);
 					break;
 				case "p43_bis":
 					unitDate = new Date(2, 4, 1943);
@@ -255,10 +255,10 @@ public class GameProduction
 			return true;
 
 		
-		if(unit.State(gameState).unitType.category.id == 1 && !unit.State(gameState).hex.GetTerrainTypeStats(gameState).port)
+		if(unit.State(gameState).unitType.category.id == 1 && unit.IsDeployed(gameState) && !unit.State(gameState).hex.GetTerrainTypeStats(gameState).port)
 			return false;
 		
-		if(unit.State(gameState).unitType.category.id == 2 && !unit.IsDeployed(gameState))
+		if(unit.State(gameState).unitType.category.id == 2 && unit.IsDeployed(gameState))
 			return false;
 
 
