@@ -17,7 +17,7 @@ public class GameRailMovement
 		if(unit.State(gameState).steps == 0 || !unit.State(gameState).hex.GetTerrainTypeStats(gameState).railStation || unit.State(gameState).hex.railType == -1)
 			return moves;
 
-		return GameMovement.GetUnitMoves(unit, App.defaultTransportRail, FoW, App.defaultTransportRail.stats.mp, true, App.game.actualGameState);
+		return GameMovement.GetUnitMoves(unit, App.defaultTransportRail, FoW, App.defaultTransportRail.stats.mp, true, gameState);
 	}
 	
 	public static bool CanDerail(Unit unit, GameState gameState)
