@@ -132,7 +132,8 @@ namespace AITasks
                     if (units[i].IsDeployed(gameState) && UnitIsAffectedBySupply(units[i], gameState))
                         for (var r = 0; r < mergedRegions.Count; r++)
                         {
-                            if (units[i].State(gameState).hex.State(gameState).region.id == mergedRegions[r].id)
+                            if (units[i].State(gameState).hex.State(gameState).region != null &&
+                                units[i].State(gameState).hex.State(gameState).region.id == mergedRegions[r].id)
                             {
                                 heuristic += GetTurnScoreImprovement(units[i].State(gameState).supply, 100);
                                 break;
@@ -150,6 +151,8 @@ namespace AITasks
             List<SupplyRegion> regions = null;
             var unit = move.GetUnit(gameState);
             var startRegion = unit.State(gameState).hex.State(gameState).region;
+            if (startRegion == null)
+                return null;
             var path = move.GetPath(gameState);
             for (var j = path.Count - 1; j >= 0; j--)
             {
