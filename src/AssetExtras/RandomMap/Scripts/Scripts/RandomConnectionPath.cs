@@ -136,14 +136,13 @@ using UnityEngine;
 				if (existingConnectionLength == -1 || shortestPath.Count <= existingConnectionLength*100/(100+minimumRouteEfficiency))
 				{
 					paths.Add(shortestPath);
+					ApplyConnection(shortestPath);
 				}
 				//else skip this path
 			}
 			
             
             Optimise();
-			
-			ApplyAll();
 		}
 		
 		void Optimise()
