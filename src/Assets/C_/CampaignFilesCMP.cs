@@ -393,9 +393,10 @@ public class CampaignFilesCMP
                             
                             if (lineArray[0].Trim() == "available")
                             {
-                                def.hiddenSpecTypes = new Dictionary<Faction, List<SpecialisationType>>();
+                                if (def.hiddenSpecTypes == null)
+                                    def.hiddenSpecTypes = new Dictionary<Faction, List<SpecialisationType>>();
                                 Faction faction = dummyCampaign.GetFactionByName(lineArray[1].Trim().Substring(0, lineArray[1].Trim().IndexOf(" ")));
-                                def.hiddenSpecTypes.Add(faction, new List<SpecialisationType>());
+                                def.hiddenSpecTypes[faction] = new List<SpecialisationType>();
                                 foreach (SpecialisationType specType in App.specialisationTypes)
                                 {
                                     if (specType.factionTypes.Contains(faction.factionType))
@@ -418,7 +419,8 @@ public class CampaignFilesCMP
                             
                             if (lineArray[0].Trim() == "hidden")
                             {
-                                def.hiddenSpecTypes = new Dictionary<Faction, List<SpecialisationType>>();
+                                if (def.hiddenSpecTypes == null)
+                                    def.hiddenSpecTypes = new Dictionary<Faction, List<SpecialisationType>>();
                                 string[] hiddenArray = lineArray[1].Split(","[0]);
                                 foreach (string hiddenString in hiddenArray)
                                 {
@@ -440,7 +442,8 @@ public class CampaignFilesCMP
                             
                             if (lineArray[0].Trim() == "acquired")
                             {
-                                def.acquiredSpecTypes = new Dictionary<Faction, List<SpecialisationType>>();
+                                if (def.acquiredSpecTypes == null)
+                                    def.acquiredSpecTypes = new Dictionary<Faction, List<SpecialisationType>>();
                                 string[] hiddenArray = lineArray[1].Split(","[0]);
                                 foreach (string hiddenString in hiddenArray)
                                 {
