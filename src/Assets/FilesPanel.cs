@@ -665,6 +665,10 @@ GUIButton loadButton;
 	}
 	void LoadWithCheck ()
 	{
+		if (selectedSlot == -1)
+		{
+			return;
+		}
 		if (games[selectedSlot].fileType == Game.types.recording && Files.CompareVersions (games [selectedSlot].version, App.skipVersion) != "newer")
 		{
 			string descr = (Localisation.GetLocalText ("incompatible_recording_text")).Replace ("%0", (games [selectedSlot].version));
