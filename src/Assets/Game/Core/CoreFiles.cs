@@ -108,6 +108,11 @@ public class CoreFiles
 
 					CommanderType type = App.GetCommanderTypeById(reader.ReadInt32());
 
+					if (newFaction)
+					{
+						continue;
+					}
+
 					Commander commander = new Commander(type, faction);
 
                     GameCommanders.AssignUniqueId(commander, game.campaign.commanders);
@@ -116,7 +121,12 @@ public class CoreFiles
 
 				if (Files.CompareVersions(loadedVersion, "0.0.3") == "newer")
 				{
-					faction.specialisationPoints = reader.ReadInt32();
+					int specialisationPoints = reader.ReadInt32();
+
+					if (!newFaction)
+					{
+						faction.specialisationPoints = specialisationPoints;
+					}
 				}
 
 				int specialisationCount = reader.ReadInt32();
@@ -127,7 +137,7 @@ public class CoreFiles
 
                     SpecialisationType type = GameSpecialisations.GetSpecialisationTypeById(reader.ReadInt32());
 
-					if (game.campaign.definition.IsSpecialisationTypeAvailable(type, faction))
+					if (!newFaction && game.campaign.definition.IsSpecialisationTypeAvailable(type, faction))
                     {
 						GameSpecialisations.Unlock(faction, type, true);
                     }
