@@ -128,7 +128,7 @@ public class ShippedCampaignTests
 		Through("Continue");
 		Start.Click("tooltip_launch_scenario");
 		Start.Frames(5);
-		Through("Continue");
+		Through("Continue", "Close");
 		Assert.Equal("Game", Engine.sceneName);
 		Assert.Equal(fileName, App.game.scenario.fileName);
 	}

@@ -185,8 +185,6 @@ public class NewEquipmentPanel : MonoBehaviour {
 
     private bool IsUnitUnlockedThisTurn(UnitType unitType, Faction faction)
     {
-        if (unitType.id != 122) return false;
-
         if (unitType.stats.date == null) return false;
         if (!GameProduction.IsUnitTypePurchasable(unitType)) return false;
 
