@@ -72,7 +72,7 @@ public class TC_CheckTurn : TriggerCondition
     {
         if (ints[2] == alliance.id)
         {
-            ints[2] = -1;
+            ints[2] = 0;
         }
     }
 
