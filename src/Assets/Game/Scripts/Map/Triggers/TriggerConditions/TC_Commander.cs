@@ -21,7 +21,7 @@ public class TC_Commander : TriggerCondition
         if (ints[0] != -1)
         {
             Unit unit = App.game.scenario.GetUnitById(ints[0], gameState);
-            if (unit.State(gameState).commander != null && unit.State(gameState).commander.type.id == ints[1])
+            if (unit != null && unit.State(gameState).commander != null && unit.State(gameState).commander.type.id == ints[1])
                 return true;
         }
         else
