@@ -87,17 +87,17 @@ public class TC_DamageDone : TriggerCondition
                     if (ints[8 + numberOfUnitClassSpecs + i * 2] == 0 && unit.State(gameState).unitType.id == ints[9 + numberOfUnitClassSpecs + i * 2])
                     {
                         filteredUnits.Add(unit);
-                        continue;
+                        break;
                     }
                     if (ints[8 + numberOfUnitClassSpecs + i * 2] == 1 && unit.State(gameState).unitType.uClass.id == ints[9 + numberOfUnitClassSpecs + i * 2])
                     {
                         filteredUnits.Add(unit);
-                        continue;
+                        break;
                     }
                     if (ints[8 + numberOfUnitClassSpecs + i * 2] == 2 && unit.State(gameState).unitType.category.id == ints[9 + numberOfUnitClassSpecs + i * 2])
                     {
                         filteredUnits.Add(unit);
-                        continue;
+                        break;
                     }
                 }
             }
