@@ -61,7 +61,14 @@ public class TC_HexOwnership : TriggerCondition
 
     public override void OnAllianceRemovedFixData(Alliance alliance)
     {
-        if (ints[2] == alliance.id)
+        if (ints.Count == 2)
+        {
+            if (ints[1] == alliance.id)
+            {
+                ints[1] = -1;
+            }
+        }
+        else if (ints[2] == alliance.id)
         {
             ints[2] = -1;
         }
