@@ -29,7 +29,7 @@ public class TC_HexSupply : TriggerCondition
                     supplyOutput = hex.GetProductionOutput(gameState);
                     if (ints[2] == 1)
                     {
-                        supplyOutput = supplyOutput * 100 / hex.production;
+                        supplyOutput = hex.production != 0 ? supplyOutput * 100 / hex.production : 0;
                     }
                 }
                 else
@@ -46,7 +46,7 @@ public class TC_HexSupply : TriggerCondition
                                 regionProduction += App.game.scenario.hexes[index].production;
                             }
                         }
-                        supplyOutput = supplyOutput * 100 / regionProduction;
+                        supplyOutput = regionProduction != 0 ? supplyOutput * 100 / regionProduction : 0;
                     }
                 }
                 if (ints[3] == 0 && supplyOutput == ints[1])
