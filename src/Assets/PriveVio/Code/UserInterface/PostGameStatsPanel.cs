@@ -157,6 +157,7 @@ public class PostGameStatsPanel : MonoBehaviour
 		{
 			curveTime++;
 			curveTurn = 1 + curveTime / curveXDistance;
+			if (curveTurn >= App.game.scenario.state.turn - 1) return;
 			foreach (Alliance alliance in App.game.scenario.alliances)
 			{
 				DrawDot(alliance, curvesPlains[alliance.id]);
@@ -230,8 +231,8 @@ public class PostGameStatsPanel : MonoBehaviour
 			int markerSpacing = maxValue / 10;
 			for (int i = 1; i <= maxValue; i += markerSpacing)
 			{
-				GUI.Label(new Rect(posX + 50, posY + 69 + curvesPlains[0].height - (curvesPlains[0].height / maxValue) * i, 20, 20), i.ToString(), numberRightStyle);
-				GUI.DrawTexture(new Rect(posX + 72, posY + 78 + curvesPlains[0].height - (curvesPlains[0].height / maxValue) * i, diagramWidth - diagramPadding * 2, 2), graphLineLight);
+				GUI.Label(new Rect(posX + 50, posY + 69 + curvesPlains[0].height - (curvesPlains[0].height / (float)maxValue) * i, 20, 20), i.ToString(), numberRightStyle);
+				GUI.DrawTexture(new Rect(posX + 72, posY + 78 + curvesPlains[0].height - (curvesPlains[0].height / (float)maxValue) * i, diagramWidth - diagramPadding * 2, 2), graphLineLight);
 			}
 
 			foreach (Alliance alliance in App.game.scenario.alliances)
@@ -295,9 +296,9 @@ public class PostGameStatsPanel : MonoBehaviour
 		Color[] colors = drawDot.GetPixels();
 
 		float x = diagramPadding + curveTime;
-		float y = diagramPadding + data[curveTurn][alliance.id] * curveYDistance;
+		float y = diagramPadding + data[curveTurn][alliance.id] * (texture.height - diagramPadding * 2) / (float)maxValue;
 
-		y += curveTime % curveXDistance * (data[curveTurn + 1][alliance.id] - data[curveTurn][alliance.id]) * curveYDistance / curveXDistance;
+		y += curveTime % curveXDistance * (data[curveTurn + 1][alliance.id] - data[curveTurn][alliance.id]) * (texture.height - diagramPadding * 2) / (float)maxValue / curveXDistance;
 
 		x -= drawDot.width / 2;
 		y -= drawDot.height / 2;
