@@ -73,15 +73,15 @@ namespace AITasks {
 		}
 
 		/// <summary>
-		/// Whether a hex is currently capturable by an alliance without penalty to its VP
+		/// Whether a hex is currently held by an alliance without its VP due to revert
 		/// </summary>
 		/// <param name="hex">hex to check</param>
 		/// <param name="gameState">current game state</param>
 		/// <param name="alliance">Alliance that might capture it</param>
 		/// <returns></returns>
 		public bool IsHexSecure(Hex hex, GameState gameState, Alliance alliance) {
-			if (hex.State(gameState).faction.alliance.IsAlliedToAlliance(alliance)) {
-				//already captured by this alliance
+			if (!hex.State(gameState).faction.alliance.IsAlliedToAlliance(alliance)) {
+				//not held by this alliance
 				return false;
 			}
 
