@@ -36,6 +36,7 @@ namespace AITasks {
 								if (neighbours[i] != null && !neighbours[i].GetTerrainType().IsUnfrozenWater(gameState) && neighbours[i].State(gameState).faction.alliance.IsAlliedToAlliance(unit.faction.alliance)) {
 									if (neighbours[i].State(gameState).region == null) {
 										UnityEngine.Debug.Log(neighbours[i].x+","+neighbours[i].y);
+										continue;
 									}
 
 									int currentSpareCapacity = neighbours[i].State(gameState).region.SpareCapacity();
@@ -87,6 +88,7 @@ namespace AITasks {
 							if (neighbours[n] != null && !neighbours[n].GetTerrainType().IsUnfrozenWater(state) && neighbours[n].State(state).faction.alliance.IsAlliedToAlliance(units[i].faction.alliance)) {
 								if (neighbours[n].State(state).region == null) {
 									UnityEngine.Debug.Log(neighbours[n].x + "," + neighbours[n].y);
+									continue;
 								}
 
 								if (neighbours[n].State(state).region.consumption > 0) {
