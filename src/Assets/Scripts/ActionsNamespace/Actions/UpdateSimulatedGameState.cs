@@ -9,10 +9,13 @@ namespace ActionsNamespace
         public UpdateSimulatedGameState(SimulatedGameState state, int delay)
             : base(ActionIds.action_update_simulated_state)
         {
+            this.delay = delay;
         }
 
         public UpdateSimulatedGameState(int stateId, int delay) : base(ActionIds.action_update_simulated_state)
         {
+            this.stateId = stateId;
+            this.delay = delay;
         }
 
         public override List<int> ToIntList()
