@@ -89,7 +89,7 @@ public class AbilityTorpedo
         List<Hex> hexesWithin = Map.GetHexesInRange(unitHex, unit.State(gameState).unitType.torpedoRange);
         for (int i = 0; i < hexesWithin.Count; i++)
         {
-            Unit target = GetValidTargetOnHex(unit, hexesWithin[i], gameState, ignoreVisibility);
+            Unit target = GetValidTargetOnHex(unit, hexesWithin[i], gameState, ignoreVisibility, unitHex);
             if (target != null)
                 results.Add(hexesWithin[i]);
         }
@@ -108,7 +108,7 @@ public class AbilityTorpedo
                 Hex targetHex = Map.GetHex(i, j);
                 if (targetHex != null && Map.GetHexDistance(unitHex, targetHex) <= tempRange)
                 {
-                    Unit target = GetValidTargetOnHex(unit, targetHex, gameState, ignoreVisibility);
+                    Unit target = GetValidTargetOnHex(unit, targetHex, gameState, ignoreVisibility, unitHex);
                     if (target != null)
                         possibleActions.Add(new TorpedoLaunchAction(unit, target));
                 }
@@ -396,10 +396,11 @@ public class AbilityTorpedo
 		
         for(int i = 0; i < targetingHexes.Count; i++)
 		{
-			if(!Map.GetHex(origin.x + targetingHexes[i].x, origin.y + targetingHexes[i].y).GetTerrainType().IsUnfrozenWater(gameState)) {
+			Hex pathHex = Map.GetHex(origin.x + targetingHexes[i].x, origin.y + targetingHexes[i].y);
+			if(pathHex == null || !pathHex.GetTerrainType().IsUnfrozenWater(gameState)) {
 				return false;
 			}
-			Unit temp = Map.GetHex(origin.x + targetingHexes[i].x, origin.y + targetingHexes[i].y).State(gameState).units[0];
+			Unit temp = pathHex.State(gameState).units[0];
 			if (temp != null && !temp.State(gameState).unitType.submerged && !temp.State(gameState).unitType.torpedoImmune) {
 				return false;
 			}
@@ -417,7 +418,7 @@ public class AbilityTorpedo
 		even[ 0,2] = new List<CoordPair>(3);	even[0,2].Add(new CoordPair( -1,0)); even[ 0,2].Add(new CoordPair( -2,-1)); even[ 0,2].Add(new CoordPair( -3,-1));
 		even[ 1,2] = new List<CoordPair>(4);	even[1,2].Add(new CoordPair( -1,0)); even[ 1,2].Add(new CoordPair( -2,-1)); even[ 1,2].Add(new CoordPair( -1,-1)); even[1,2].Add(new CoordPair( -2,-2));
 		even[ 2,1] = new List<CoordPair>(5);	even[2,1].Add(new CoordPair( -1,0)); even[ 2,1].Add(new CoordPair(  0,-1)); even[ 2,1].Add(new CoordPair( -1,-1)); even[2,1].Add(new CoordPair( -1,-2)); even[2,1].Add(new CoordPair( -2,-2));
-		even[ 3,1] = new List<CoordPair>(4);	even[3,1].Add(new CoordPair(  0,-1)); even[ 3,1].Add(new CoordPair( -1,-1)); even[ 3,1].Add(new CoordPair(  0,-2)); even[3,1].Add(new CoordPair( -1,-2)); even[3,1].Add(new CoordPair( -1,-3));
+		even[ 3,1] = new List<CoordPair>(4);	even[3,1].Add(new CoordPair(  0,-1)); even[ 3,1].Add(new CoordPair( -1,-1)); even[ 3,1].Add(new CoordPair(  0,-2)); even[3,1].Add(new CoordPair( -1,-2));
 		even[ 1,4] = new List<CoordPair>(2);	even[1,4].Add(new CoordPair( -1,0)); even[ 1,4].Add(new CoordPair( -2,0));
 		even[ 2,4] = new List<CoordPair>(2);	even[2,4].Add(new CoordPair( -1,0)); even[ 2,4].Add(new CoordPair( -1,1));
 		even[ 3,2] = new List<CoordPair>(2);	even[3,2].Add(new CoordPair(  0,-1)); even[ 3,2].Add(new CoordPair( -1,-1));
@@ -434,7 +435,7 @@ public class AbilityTorpedo
 		even[ 8,2] = new List<CoordPair>(3);	even[8,2].Add(new CoordPair(  1,0)); even[ 8,2].Add(new CoordPair(  2,-1)); even[ 8,2].Add(new CoordPair(  3,-1));
 		even[ 7,2] = new List<CoordPair>(4);	even[7,2].Add(new CoordPair(  1,0)); even[ 7,2].Add(new CoordPair(  2,-1)); even[ 7,2].Add(new CoordPair(  1,-1)); even[7,2].Add(new CoordPair(  2,-2));
 		even[ 6,1] = new List<CoordPair>(5);	even[6,1].Add(new CoordPair(  1,0)); even[ 6,1].Add(new CoordPair(  0,-1)); even[ 6,1].Add(new CoordPair(  1,-1)); even[6,1].Add(new CoordPair(  1,-2)); even[6,1].Add(new CoordPair(  2,-2));
-		even[ 5,1] = new List<CoordPair>(4);	even[5,1].Add(new CoordPair(  0,-1)); even[ 5,1].Add(new CoordPair(  1,-1)); even[ 5,1].Add(new CoordPair(  0,-2)); even[5,1].Add(new CoordPair(  1,-2)); even[5,1].Add(new CoordPair(  1,-3));
+		even[ 5,1] = new List<CoordPair>(4);	even[5,1].Add(new CoordPair(  0,-1)); even[ 5,1].Add(new CoordPair(  1,-1)); even[ 5,1].Add(new CoordPair(  0,-2)); even[5,1].Add(new CoordPair(  1,-2));
 		even[ 7,4] = new List<CoordPair>(2);	even[7,4].Add(new CoordPair(  1,0)); even[ 7,4].Add(new CoordPair(  2,0));
 		even[ 6,4] = new List<CoordPair>(2);	even[6,4].Add(new CoordPair(  1,0)); even[ 6,4].Add(new CoordPair(  1,1));
 		even[ 5,2] = new List<CoordPair>(2);	even[5,2].Add(new CoordPair(  0,-1)); even[ 5,2].Add(new CoordPair(  1,-1));
@@ -475,7 +476,7 @@ public class AbilityTorpedo
 		
 		odd[ 0,4] = new List<CoordPair>(5);		odd[ 0,4].Add(new CoordPair(-1,0)); odd[ 0,4].Add(new CoordPair( -1,-1)); odd[ 0,4].Add(new CoordPair( -2,0)); odd[0,4].Add(new CoordPair( -3,0)); odd[0,4].Add(new CoordPair( -3,-1));
 		odd[ 0,3] = new List<CoordPair>(4);		odd[ 0,3].Add(new CoordPair( -1,-1)); odd[ 0,3].Add(new CoordPair( -2,0)); odd[ 0,3].Add(new CoordPair( -2,-1)); odd[0,3].Add(new CoordPair( -3,-1));
-		odd[ 0,2] = new List<CoordPair>(4);		odd[ 0,2].Add(new CoordPair( -1,-1)); odd[ 0,2].Add(new CoordPair( -2,-1)); odd[ 0,2].Add(new CoordPair( -3,-2)); odd[0,2].Add(new CoordPair( -4,-2));
+		odd[ 0,2] = new List<CoordPair>(3);		odd[ 0,2].Add(new CoordPair( -1,-1)); odd[ 0,2].Add(new CoordPair( -2,-1)); odd[ 0,2].Add(new CoordPair( -3,-2));
 		odd[ 1,1] = new List<CoordPair>(4);		odd[ 1,1].Add(new CoordPair( -1,-1)); odd[ 1,1].Add(new CoordPair( -2,-1)); odd[ 1,1].Add(new CoordPair( -1,-2)); odd[1,1].Add(new CoordPair( -2,-2));
 		odd[ 2,1] = new List<CoordPair>(5);		odd[ 2,1].Add(new CoordPair( -1,-1)); odd[ 2,1].Add(new CoordPair(  0,-1)); odd[ 2,1].Add(new CoordPair( -1,-2)); odd[2,1].Add(new CoordPair( -2,-2)); odd[2,1].Add(new CoordPair( -1,-3));
 		odd[ 3,0] = new List<CoordPair>(4);		odd[ 3,0].Add(new CoordPair(  0,-1)); odd[ 3,0].Add(new CoordPair( -1,-2)); odd[ 3,0].Add(new CoordPair(  0,-2)); odd[3,0].Add(new CoordPair( -1,-3));
@@ -493,7 +494,7 @@ public class AbilityTorpedo
 		
 		odd[ 8,4] = new List<CoordPair>(5);		odd[ 8,4].Add(new CoordPair(  1,0)); odd[ 8,4].Add(new CoordPair(  1,-1)); odd[ 8,4].Add(new CoordPair(  2,0)); odd[8,4].Add(new CoordPair(  3,0)); odd[8,4].Add(new CoordPair(  3,-1));
 		odd[ 8,3] = new List<CoordPair>(4);		odd[ 8,3].Add(new CoordPair(  1,-1)); odd[ 8,3].Add(new CoordPair(  2,0)); odd[ 8,3].Add(new CoordPair(  2,-1)); odd[8,3].Add(new CoordPair(  3,-1));
-		odd[ 8,2] = new List<CoordPair>(4);		odd[ 8,2].Add(new CoordPair(  1,-1)); odd[ 8,2].Add(new CoordPair(  2,-1)); odd[ 8,2].Add(new CoordPair(  3,-2)); odd[8,2].Add(new CoordPair(  4,-2));
+		odd[ 8,2] = new List<CoordPair>(3);		odd[ 8,2].Add(new CoordPair(  1,-1)); odd[ 8,2].Add(new CoordPair(  2,-1)); odd[ 8,2].Add(new CoordPair(  3,-2));
 		odd[ 7,1] = new List<CoordPair>(4);		odd[ 7,1].Add(new CoordPair(  1,-1)); odd[ 7,1].Add(new CoordPair(  2,-1)); odd[ 7,1].Add(new CoordPair(  1,-2)); odd[7,1].Add(new CoordPair(  2,-2));
 		odd[ 6,1] = new List<CoordPair>(5);		odd[ 6,1].Add(new CoordPair(  1,-1)); odd[ 6,1].Add(new CoordPair(  0,-1)); odd[ 6,1].Add(new CoordPair(  1,-2)); odd[6,1].Add(new CoordPair(  2,-2)); odd[6,1].Add(new CoordPair(  1,-3));
 		odd[ 5,0] = new List<CoordPair>(4);		odd[ 5,0].Add(new CoordPair(  0,-1)); odd[ 5,0].Add(new CoordPair(  1,-2)); odd[ 5,0].Add(new CoordPair(  0,-2)); odd[5,0].Add(new CoordPair(  1,-3));
