@@ -68,6 +68,10 @@ namespace AITasks
                         base.PreparePossibleActions(actions, gameState, unit);
                     }
                 }
+                else
+                {
+                    base.PreparePossibleActions(actions, gameState, unit);
+                }
             }
             else
             {
