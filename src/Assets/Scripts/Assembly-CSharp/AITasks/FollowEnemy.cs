@@ -594,6 +594,11 @@ namespace AITasks
 
         public List<int> GetUnitClasses()
         {
+            if (this.types == null)
+            {
+                return new List<int>();
+            }
+
             var result = new List<int>(this.types.Count);
             foreach (var kvp in this.types)
             {
