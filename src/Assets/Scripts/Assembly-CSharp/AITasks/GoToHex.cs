@@ -501,7 +501,7 @@ namespace AITasks
 
         protected Hex GetMoveTarget(Unit unit, GameState gameState)
         {
-            if (this.disembarkHex != null && this.disembarkHex.id != this.targetHex.id &&
+            if (this.disembarkHex != null && (this.targetHex == null || this.disembarkHex.id != this.targetHex.id) &&
                 unit.State(gameState).unitType.transportNaval)
             {
                 return this.disembarkHex;
