@@ -518,6 +518,7 @@ public class CampaignPanel : MonoBehaviour
 					continue;
 				}
 				i--;
+				continue;
 			}
 			Campaign campaign = new Campaign(true);
 			UICampaignDefinition uicampaignDefinition = new UICampaignDefinition();
