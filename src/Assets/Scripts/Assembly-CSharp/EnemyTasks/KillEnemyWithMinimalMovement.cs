@@ -13,7 +13,7 @@ namespace EnemyTasks
 
         public override AITasks.SubTask GetLocalCopy()
         {
-            var newSubTask = new KillEnemyFromLimitedPositions(weight);
+            var newSubTask = new KillEnemyWithMinimalMovement(weight);
             newSubTask.SetTeam(team);
             newSubTask.CopyInitialisation(ValidAttackPositions, UnitsInRangeOfOrigin, NearbyEnemies, OriginIds);
             return newSubTask;
