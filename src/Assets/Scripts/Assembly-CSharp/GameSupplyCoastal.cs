@@ -91,7 +91,7 @@ public class GameSupplyCoastal
 
             for (int k = 0; k < neighbours.Length; k++)
             {
-                if (neighbours[k].State(gameState).faction.alliance.IsAlliedToAlliance(
+                if (neighbours[k] != null && neighbours[k].State(gameState).faction.alliance.IsAlliedToAlliance(
                     shipsWithMultipleCoastalSupplyRegions[i].faction.alliance) &&
                     neighbours[k].State(gameState).region != null)
                 {
@@ -140,7 +140,7 @@ public class GameSupplyCoastal
             
             for (int k = 0; k < neighbours.Length; k++)
             {
-                SupplyRegion region = neighbours[k].State(gameState).region;
+                SupplyRegion region = neighbours[k] == null ? null : neighbours[k].State(gameState).region;
 
                 if (region != null && neighbours[k].State(gameState).faction.alliance.IsAlliedToAlliance(
                     shipsWithMultipleCoastalSupplyRegions[i].faction.alliance)
@@ -192,7 +192,7 @@ public class GameSupplyCoastal
 
             for (int k = 0; k < neighbours.Length; k++)
             {
-                SupplyRegion region = neighbours[k].State(gameState).region;
+                SupplyRegion region = neighbours[k] == null ? null : neighbours[k].State(gameState).region;
 
                 if (region != null && neighbours[k].State(gameState).faction.alliance.IsAlliedToAlliance(
                     shipsWithMultipleCoastalSupplyRegions[i].faction.alliance))
