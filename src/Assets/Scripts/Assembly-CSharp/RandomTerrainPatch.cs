@@ -65,6 +65,7 @@ public class RandomTerrainPatch
 				
 				hexesUsed[h.id] = true;
 				hexes.Add(h);
+				terrain.Add(h, generator.terrainType);
 					
 				flip = !flip;
 				if(flip)
