@@ -368,11 +368,14 @@ public class RandomTerrainPatchGenerator
 	{
 		if(spreading == RandomMap.spreadTypes.random)
 		{
-			RandomTerrainPatch patch = new RandomTerrainPatch();
-			patch.center = validHexes[UnityEngine.Random.Range(0, validHexes.Count)];
-			if(patch.Init(this))
+			for(int i=0;i<numberOfPatches;i++)
 			{
-				patches.Add(patch);
+				RandomTerrainPatch patch = new RandomTerrainPatch();
+				patch.center = validHexes[UnityEngine.Random.Range(0, validHexes.Count)];
+				if(patch.Init(this))
+				{
+					patches.Add(patch);
+				}
 			}
 		}
 		else if(spreading == RandomMap.spreadTypes.circular)
@@ -392,7 +395,7 @@ public class RandomTerrainPatchGenerator
 			}
 
 			List<int> rings = new List<int>(maxRange-minRange);
-			for(int r=0;r<maxRange-minRange;r++)
+			for(int r=0;r<=maxRange-minRange;r++)
 			{
 				rings.Add(minRange + r);
 			}
@@ -592,7 +595,7 @@ public class RandomTerrainPatchGenerator
 				Decoration decoration = new Decoration();
 				decoration.type = terrainType.defaultDecoration;
 				decoration.variation = UnityEngine.Random.Range(0, terrainType.defaultDecoration.variations);
-				hex.decorations = new List<Decoration>();
+				hex.decorations = new List<Decoration>(){ decoration };
 			}
 		}
 
