@@ -32,7 +32,7 @@ public class TC_HexVisibility : TriggerCondition
 			List<Alliance> list = new List<Alliance>();
 			if (ints[1] != -1)
 			{
-				list = App.game.scenario.teams[ints[1]].alliances;
+				list = new List<Alliance>(App.game.scenario.teams[ints[1]].alliances);
 			}
 			if (ints[2] != -1)
 			{
@@ -46,13 +46,14 @@ public class TC_HexVisibility : TriggerCondition
 					{
 						foreach (Unit unit in faction.State(gameState).units)
 						{
-							if (Map.GetHexDistance(hexById, unit.State(gameState).hex) > unit.State(gameState).unitType.GetLOS(gameState))
+							if (Map.GetHexDistance(hexById, unit.State(gameState).hex) <= unit.State(gameState).unitType.GetLOS(gameState))
 							{
-								return false;
+								return true;
 							}
 						}
 					}
 				}
+				return false;
 			}
 			else if (!hexById.State(gameState).IsVisible(list[0]))
 			{
