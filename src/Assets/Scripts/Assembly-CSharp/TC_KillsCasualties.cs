@@ -29,7 +29,7 @@ public class TC_KillsCasualties : TriggerCondition
 			Faction factionById = App.game.scenario.GetFactionById(ints[3]);
 			CountKills(factionById, ref list);
 		}
-		if (ints[2] != -1)
+		else if (ints[2] != -1)
 		{
 			Alliance allianceById = App.game.scenario.GetAllianceById(ints[2]);
 			foreach (Faction faction3 in allianceById.factions)
