@@ -139,7 +139,7 @@ public class TC_LastKill : TriggerCondition
 		panel.scrollPosCS = GeneralUI.scrollBarDefault.Vertical(posX + 240, posY, 240, 330, 0f, panel.conditionContentHeight, panel.scrollPosCS, 330f, 5f);
 		GUI.BeginScrollView(new Rect(posX, posY, 240f, 330f), new Vector2(0f, panel.scrollPosCS), new Rect(0f, 0f, 240f, panel.conditionContentHeight), GUIStyle.none, GUIStyle.none);
 		panel.conditionContentHeight = panel.OwnerSelect(0, 0, this, 3, hasInvert: true, 5 + ints[4] * 2) + 30;
-		panel.conditionContentHeight = panel.OwnerSelect(0, 0, this, 3, hasInvert: true, 0) + 30;
+		panel.conditionContentHeight += panel.OwnerSelect(0, panel.conditionContentHeight, this, 3, hasInvert: true, 0) + 30;
 		panel.AITeamSelect(0, panel.conditionContentHeight, this, 3);
 		panel.conditionContentHeight += 90;
 		GUI.Label(new Rect(0f, panel.conditionContentHeight, 240f, 30f), Localisation.GetLocalText("editor_unit_definition"), GeneralUI.editorUI.settingsPanel.textStyle);
