@@ -21,7 +21,7 @@ public class TC_ObjectiveStatus : TriggerCondition
 		Alliance allianceById = App.game.scenario.GetAllianceById(ints[0]);
 		if (ints[1] == 0)
 		{
-			if (allianceById.objectives.Count > ints[2])
+			if (ints[2] >= 0 && allianceById.objectives.Count > ints[2])
 			{
 				if (ints[3] == 0 && (allianceById.objectives[ints[2]].completed || allianceById.objectives[ints[2]].failed))
 				{
@@ -37,7 +37,7 @@ public class TC_ObjectiveStatus : TriggerCondition
 				}
 			}
 		}
-		else if (allianceById.objectives2.Count > ints[2])
+		else if (ints[2] >= 0 && allianceById.objectives2.Count > ints[2])
 		{
 			if (ints[3] == 0 && (allianceById.objectives2[ints[2]].completed || allianceById.objectives2[ints[2]].failed))
 			{
