@@ -21,7 +21,7 @@ public class TopUI : MonoBehaviour
 
     private void Start()
     {
-        posX = (Screen.width + background.width) / 2;
+        posX = (Screen.width - background.width) / 2;
         posY = 0;
     }
 
