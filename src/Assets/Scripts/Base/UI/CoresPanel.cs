@@ -145,7 +145,7 @@ public class CoresPanel:MonoBehaviour
 				{
 					SelectFile(slotIndex);
 					
-					if(GeneralUI.doubleClick)
+					if(GeneralUI.doubleClick && coresImportable)
 					{
 						Load();
 					}
