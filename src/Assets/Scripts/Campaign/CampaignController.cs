@@ -405,7 +405,8 @@ public class CampaignController: MonoBehaviour
 
     public void SetTerritoryOverlays(CampaignBranch branch, CampaignBranch previousBranch)
     {
-        territoryOverlay.GetComponent<Renderer>().materials = new Material[campaign.alliances.Count];
+        Material[] materials = new Material[campaign.alliances.Count];
+        territoryOverlay.GetComponent<Renderer>().materials = materials;
         
         if (previousBranch != null)
         {
@@ -433,8 +434,8 @@ public class CampaignController: MonoBehaviour
         // branch visuals
         for (int a = 0; a < campaign.alliances.Count; a++)
         {
-            territoryOverlay.GetComponent<Renderer>().materials[a] = new Material(territoryShader);
-            Material mat = territoryOverlay.GetComponent<Renderer>().materials[a];
+            materials[a] = new Material(territoryShader);
+            Material mat = materials[a];
 
             mat.shader = Shader.Find("SELLEREN/CampaignOverlay");
 
@@ -476,6 +477,8 @@ public class CampaignController: MonoBehaviour
                 mat.SetFloat("_ShadowIntensity", 0f);
             }
         }
+
+        territoryOverlay.GetComponent<Renderer>().materials = materials;
     }
 
     public void DisbandUnit(Unit unit)
