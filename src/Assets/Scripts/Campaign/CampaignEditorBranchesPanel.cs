@@ -95,7 +95,7 @@ public class CampaignEditorBranchesPanel : MonoBehaviour
     {
         slotPos = (int)Mathf.Floor(scrollPos);
 
-        for (int i = 0; i < Mathf.Min(MAXBRANCHES, parent.definition.branches.Count); i++)
+        for (int i = 0; i < Mathf.Min(MAXBRANCHES, parent.definition.branches.Count - slotPos); i++)
         {
             // Main branches
 
@@ -112,12 +112,13 @@ public class CampaignEditorBranchesPanel : MonoBehaviour
 
             if (parent.definition.branches.Count > 1 && GUI.Button(new Rect(optionPosX + 75, optionPosY + 5, 20, 20), tooltipRemoveBranch, GeneralUI.instance.emptyStyle))
             {
+                parent.definition.branches.RemoveAt(slotPos + i);
+
                 if (selectedBranch == branch)
                 {
-                    selectedBranch = parent.definition.branches[0];
+                    SelectBranch(parent.definition.branches[0]);
                 }
 
-                parent.definition.branches.RemoveAt(slotPos + i);
                 --i;
             }
             else
