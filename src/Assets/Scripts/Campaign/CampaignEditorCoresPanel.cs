@@ -106,7 +106,7 @@ public class CampaignEditorCoresPanel : MonoBehaviour
 
         if (parent.definition.importableCores != null)
         {
-            for (int i = 0; i < parent.campaign.cores.Count; ++i)
+            for (int i = 0; i < parent.definition.importableCores.Count; ++i)
             {
                 CampaignCoreImport importable = parent.definition.importableCores[i];
                 int optionPosX = posX + 50;
