@@ -554,9 +554,9 @@ public class CampaignEditorUI : MonoBehaviour
 							branch.scenarios.Remove(scenario);
 						}
 					}
-					if (selectedScenario != scenario)
+					if (selectedScenario == scenario && definition.scenarios.Count > 0)
 					{
-						selectedScenario = null;
+						SetSelectedScenario(definition.scenarios[0]);
 					}
 				});
 			}
