@@ -23,9 +23,9 @@ public class Date {
 		if(m == 2) {
 			int februaryDays = y % 4 == 0 ? 29 : 28;
 			if(d > februaryDays) { d = februaryDays; }
-		} else if(m % 2 == 0) {
+		} else if((m <= 7) == (m % 2 == 0)) {
 			if(d > 30) { d = 30; }
-		} else if(m % 2 == 1) {
+		} else {
 			if(d > 31) { d = 31; }
 		}
 		
@@ -125,7 +125,7 @@ public class Date {
 			} else {
 				monthDays = 28;
 			}
-		} else if(month % 2 == 0) {
+		} else if((month <= 7) == (month % 2 == 0)) {
 			monthDays = 30;
 		}
 		if(dayFloat > monthDays) {
