@@ -194,7 +194,7 @@ public class Hex {
 		if (production > 0) {
 			minimumStrength = production * 10;	
 		}
-		SetState(gameState).strength = Mathf.Max(minimumStrength, State(gameState).strength + repair);
+		SetState(gameState).strength = Mathf.Min(minimumStrength, State(gameState).strength + repair);
 	}
 	
 	public int GetProductionOutput(GameState gameState) {
