@@ -22,6 +22,7 @@ public class MapOverviewGenerator
         bool changeCityPlateVisibility = true;
         bool showTemplate = false;
         bool showSelectMarker = false;
+        bool tableEnabled = App.map.tableObject != null && App.map.tableObject.GetComponent<Renderer>().enabled;
 
         if( App.mode == App.modes.editor )
         {
@@ -123,6 +124,7 @@ public class MapOverviewGenerator
         }
         else if( App.mode == App.modes.scenario )
         {
+            BackgroundTable.SetTextureEnabled( tableEnabled );
             Lights.UpdateLightQuality();
             App.map.map2D.FoW.Show();
         }
