@@ -235,10 +235,11 @@ public class EffectManager
                     int extraCount = int.Parse(animationName.Substring(animationName.IndexOf("[") + 1, animationName.Length - animationName.IndexOf("[") - 2));
                     animationName = animationName.Substring(0, animationName.IndexOf("["));
 
+                    extraCount = Random.Range(1, extraCount + 1);
                     if (extraCount < 10)
                         animationName += "0";
 
-                    animationName += Random.Range(1, extraCount + 1);
+                    animationName += extraCount;
                 }
 
                 PlayModelAnimation(parent, animationName, effect.attribute[j]);
@@ -267,6 +268,8 @@ public class EffectManager
                     else if (unit.state.unitType.category.id == 2)//air
                         effectObject = Object.Instantiate(effectVisuals["RotationEffectAir"], position, rotation) as GameObject;
                 }
+
+                if (effectObject == null) continue;
 
                 if (parent != null)
                 {
