@@ -317,7 +317,7 @@ public class Alliance
 			return 0;
 		if (id > scenario.startingAlliance.id)
 			return id - scenario.startingAlliance.id;
-		return scenario.alliances.Count - id;
+		return scenario.alliances.Count - scenario.startingAlliance.id + id;
 	}
 
 	public int GetMaxUnitStrength() {
