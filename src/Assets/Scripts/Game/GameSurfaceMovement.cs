@@ -51,6 +51,7 @@ public class GameSurfaceMovement {
 
                 } else if (currentCost-moveCost > costSoFar[hexNeighbours[i].id]) {
                     costSoFar[hexNeighbours[i].id] = (currentCost-moveCost);
+                    depthHexes.Add(hexNeighbours[i]);
                 }
             }
 
