@@ -21,7 +21,7 @@ public class GameTargetting {
 	}
 
 	public static bool CanUnitAttackTargetOnHex(Unit attacker, Unit target, Hex hex, GameState gameState, bool ignoreAp) {
-		if (attacker.State(gameState).unitType.stats.ap == 0 && !ignoreAp) return false;
+		if (attacker.State(gameState).ap == 0 && !ignoreAp) return false;
 		if (attacker.State(gameState).unitType.category.id == (int)App.categories.land) {
 			if (attacker.State(gameState).efficiency < MIN_EFFICIENCY_REQUIREMENT) {
 				return false;
@@ -69,7 +69,7 @@ public class GameTargetting {
 	}
 
 	public static List<Hex> GetUnitTargets(Unit unit, GameState gameState, Hex unitLocation, bool ignoreVisibility, bool findOneOnly,  bool ignoreAP) {
-		List<Hex> targetHexes = GetUnitTargetsNullable(unit, unit.State(gameState).unitType, gameState, unitLocation, ignoreVisibility, findOneOnly);
+		List<Hex> targetHexes = GetUnitTargetsNullable(unit, unit.State(gameState).unitType, gameState, unitLocation, ignoreVisibility, findOneOnly, ignoreAP);
 		if (targetHexes == null) {
 			targetHexes = new List<Hex>();
 		}
@@ -78,6 +78,10 @@ public class GameTargetting {
 	}
 
 	public static List<Hex> GetUnitTargetsNullable(Unit unit, UnitType unitType, GameState gameState, Hex unitLocation, bool ignoreVisibility, bool findOneOnly) {
+		return GetUnitTargetsNullable(unit, unitType, gameState, unitLocation, ignoreVisibility, findOneOnly, false);
+	}
+
+	private static List<Hex> GetUnitTargetsNullable(Unit unit, UnitType unitType, GameState gameState, Hex unitLocation, bool ignoreVisibility, bool findOneOnly, bool ignoreAP) {
 		IReadOnlyUnitState unitState = unit.State(gameState);
 
 		if (unitType.stats.weapons.Count == 0 || unitType.stats.ap == 0) return null;
@@ -90,7 +94,7 @@ public class GameTargetting {
 
 		if (unitType.torpedo && !unitLocation.GetTerrainType().IsUnfrozenWater(gameState)) return null;
 
-		if (unitState.ap == 0 || (unitState.hex.id != unitLocation.id && (unitType.uClass.staticFire || unitType.staticFire))) return null;
+		if ((unitState.ap == 0 && !ignoreAP) || (unitState.hex.id != unitLocation.id && (unitType.uClass.staticFire || unitType.staticFire))) return null;
 		
 		int range = unitType.stats.range;
 		bool nearby = false;
