@@ -43,11 +43,14 @@ public class TerrainStats
 		terrainStats.defensive_bonus = defensive_bonus;
 		terrainStats.disruption = disruption;
 		terrainStats.disembark = disembark;
+		terrainStats.cover = cover;
+		terrainStats.port = port;
 		terrainStats.airfield = airfield;
 		terrainStats.embarkable = embarkable;
 		terrainStats.railStation = railStation;
 		terrainStats.deployPoint = deployPoint;
 		terrainStats.inhospitable = inhospitable;
+		terrainStats.noEntrench = noEntrench;
 		terrainStats.LOS = new byte[3] { LOS[0], LOS[1], LOS[2] };
 		terrainStats.glow = glow;
 		return terrainStats;
