@@ -192,6 +192,11 @@ public class Unit
 					GeneralUI.gameUI.OnCommandPointsChange(faction, GetCommandCost(gameState));
 				}
 			}
+			for (int i = 0; i < State(gameState).cargo.Count; i++)
+			{
+				State(gameState).cargo[i].SetState(gameState).carriedBy = null;
+				State(gameState).cargo[i].Exit(gameState);
+			}
 			UnloadCargo(gameState);
 			State(gameState).hex.SetState(gameState).entrenchment = 0;
 			State(gameState).hex.SetState(gameState).units[State(gameState).unitType.field] = null;
