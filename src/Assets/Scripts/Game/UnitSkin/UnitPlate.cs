@@ -269,7 +269,7 @@ public class UnitPlate : MonoBehaviour {
 
 			if (unit.state.supply == 0) {
 				supplyIndex = 3;
-			}
+			} else
 			
 			if (unit.state.supply < 30) {
 				supplyIndex = 2;
