@@ -146,6 +146,10 @@ public class GameEmbark
 			return false;
 		}
 		List<Hex> unitDisembarks = GameEmbark.GetUnitDisembarks(unit, gameState);
+		if (unitDisembarks == null)
+		{
+			return false;
+		}
 		for (int i = 0; i < unitDisembarks.Count; i++)
 		{
 			if (unitDisembarks[i].id == hex.id)
