@@ -31,7 +31,7 @@ public class GameEntrenchment
 				}
 			}
 		}
-		if (GameEntrenchment.permanentEntrenchment)
+		if (!GameEntrenchment.permanentEntrenchment)
 		{
 			for (int k = 0; k < App.game.scenario.hexes.Length; k++)
 			{
