@@ -105,7 +105,10 @@ public class ReplayControlsSmall : MonoBehaviour {
         GeneralUI.gameUI.mode = GameUI.modes.replay;
 
         flagAlliance = App.game.scenario.state.currentAlliance;
-        loadingVideo[flagAlliance.id].Play();
+        if (loadingVideo[flagAlliance.id] != null)
+        {
+            loadingVideo[flagAlliance.id].Play();
+        }
     }
 
     public void Hide()
@@ -194,11 +197,11 @@ public class ReplayControlsSmall : MonoBehaviour {
             if (flagAlliance != App.game.scenario.state.currentAlliance)
             {
                 flagAlliance = App.game.scenario.state.currentAlliance;
-                if (flagPlaying)
+                if (loadingVideo[flagAlliance.id] != null && flagPlaying)
                 {
                     loadingVideo[flagAlliance.id].Play();
                 }
-                else
+                else if (loadingVideo[flagAlliance.id] != null)
                 {
                     loadingVideo[flagAlliance.id].Pause();
                 }
