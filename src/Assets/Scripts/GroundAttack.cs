@@ -288,7 +288,7 @@ public static class GroundAttack
 		int indexHex = (hex.GetHexDirection(fromHex) + 2) % 6;
 		for (int i = 0; i < 3; i++)
 		{
-			if (!hex.HasEscarpments(indexHex))
+			if (hex.links[indexHex] != null && !hex.HasEscarpments(indexHex))
 			{
 				Unit unit = hex.links[indexHex].State(gameState).units[0];
 				if (unit != null && unit.id != attacker.id && unit.faction.alliance.IsAlliedToAlliance(attacker.faction.alliance) && unit.State(gameState).unitType.category.id == 0
