@@ -22,7 +22,7 @@ public class FragmentedArray<T> {
 		arrays++;
 		internalArrays = new T[arrays][];
 		isDefault = new int[arrays][];
-		defaultCounter = 0;
+		defaultCounter = 1;
 		for (int i = 0; i < arrays; i++) {
 			if (i != arrays - 1) {
 				internalArrays[i] = new T[MAX_ARRAY_LENGTH];
