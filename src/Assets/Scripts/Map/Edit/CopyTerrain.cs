@@ -229,7 +229,7 @@ public class CopyTerrain
 				reader.ReadInt32();//modifiers
  				if (Files.CompareVersions(game.version, "5.0.8")=="newer")
  				{
-					h.SetState(App.game.actualGameState).previousFaction = game.scenario.GetFactionById(reader.ReadInt32());
+					h.SetState(App.game.actualGameState).previousFaction = App.game.scenario.GetFactionById(reader.ReadInt32());
 				}
 				else
 				{
