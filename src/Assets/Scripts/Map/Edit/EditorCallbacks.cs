@@ -5,8 +5,8 @@ public class EditorCallbacks
 	public void OnAITeamRemove(AITeam team)
 	{
 		EditorAIPanel panel = GeneralUI.editorUI.settingsPanel.aiPanel;
-		// if the selected team was the last team
-		if (panel.selectedTeam!=null && AI.teams[AI.teams.Count-1].id==panel.selectedTeam.id)
+		// if the selected team was the removed team
+		if (panel.selectedTeam!=null && team!=null && team.id==panel.selectedTeam.id)
 		{
 			panel.selectedTeam = null;
 		}
