@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 
 public class ModelImport
 {
@@ -275,7 +276,7 @@ public class ModelImport
                     parameters.Clear();
                     for (int i = 2; i < split.Length; ++i)
                     {
-                        parameters.Add(float.Parse(split[i]));
+                        parameters.Add(float.Parse(split[i], CultureInfo.InvariantCulture));
                     }
 
                     newModel = new GameObject(name);
@@ -296,56 +297,56 @@ public class ModelImport
                 }
                 else if (split[0].Trim() == "X")
                 {
-                    newModel.transform.position = new Vector3(-float.Parse(split[1]) * scale, newModel.transform.position.y, newModel.transform.position.z);
+                    newModel.transform.position = new Vector3(-float.Parse(split[1], CultureInfo.InvariantCulture) * scale, newModel.transform.position.y, newModel.transform.position.z);
                     continue;
                 }
                 else if (split[0].Trim() == "Z")
                 {
-                    newModel.transform.position = new Vector3(newModel.transform.position.x, float.Parse(split[1]) * scale, newModel.transform.position.z);
+                    newModel.transform.position = new Vector3(newModel.transform.position.x, float.Parse(split[1], CultureInfo.InvariantCulture) * scale, newModel.transform.position.z);
                     continue;
                 }
                 else if (split[0].Trim() == "Y")
                 {
-                    newModel.transform.position = new Vector3(newModel.transform.position.x, newModel.transform.position.y, -float.Parse(split[1]) * scale);
+                    newModel.transform.position = new Vector3(newModel.transform.position.x, newModel.transform.position.y, -float.Parse(split[1], CultureInfo.InvariantCulture) * scale);
                     continue;
                 }
                 else if (split[0].Trim() == "ROT")
                 {
-                    float x = float.Parse(split[2]);
-                    float y = float.Parse(split[4]);
-                    float z = float.Parse(split[3]);
-                    float w = float.Parse(split[5].Substring(0, split[5].Length - 1));
+                    float x = float.Parse(split[2], CultureInfo.InvariantCulture);
+                    float y = float.Parse(split[4], CultureInfo.InvariantCulture);
+                    float z = float.Parse(split[3], CultureInfo.InvariantCulture);
+                    float w = float.Parse(split[5].Substring(0, split[5].Length - 1), CultureInfo.InvariantCulture);
                     newModel.transform.rotation = new Quaternion(x, y, z, w);
                     continue;
                 }
                 else if (split[0].Trim() == "RX")
                 {
-                    angles[0] = float.Parse(split[1]);
+                    angles[0] = float.Parse(split[1], CultureInfo.InvariantCulture);
                     continue;
                 }
                 else if (split[0].Trim() == "RY")
                 {
-                    angles[2] = float.Parse(split[1]);
+                    angles[2] = float.Parse(split[1], CultureInfo.InvariantCulture);
                     continue;
                 }
                 else if (split[0].Trim() == "RZ")
                 {
-                    angles[1] = float.Parse(split[1]);
+                    angles[1] = float.Parse(split[1], CultureInfo.InvariantCulture);
                     continue;
                 }
                 else if (split[0].Trim() == "SX")
                 {
-                    scales[0] = float.Parse(split[1]);
+                    scales[0] = float.Parse(split[1], CultureInfo.InvariantCulture);
                     continue;
                 }
                 else if (split[0].Trim() == "SY")
                 {
-                    scales[2] = float.Parse(split[1]);
+                    scales[2] = float.Parse(split[1], CultureInfo.InvariantCulture);
                     continue;
                 }
                 else if (split[0].Trim() == "SZ")
                 {
-                    scales[1] = float.Parse(split[1]);
+                    scales[1] = float.Parse(split[1], CultureInfo.InvariantCulture);
                     continue;
                 }
                 if (geometry)
@@ -378,7 +379,7 @@ public class ModelImport
                     {
                         string[] splitVert = split[1].Trim().Substring(1, split[1].Trim().Length - 2).Split(',');
 
-                        vertexArray[index] = new Vector3(-float.Parse(splitVert[0]), float.Parse(splitVert[2]), -float.Parse(splitVert[1])) * scale;
+                        vertexArray[index] = new Vector3(-float.Parse(splitVert[0], CultureInfo.InvariantCulture), float.Parse(splitVert[2], CultureInfo.InvariantCulture), -float.Parse(splitVert[1], CultureInfo.InvariantCulture)) * scale;
                         index++;
                         continue;
                     }
@@ -397,7 +398,7 @@ public class ModelImport
                     {
                         string[] splitTVert = split[1].Trim().Substring(1, split[1].Trim().Length - 2).Split(',');
 
-                        uvArray[index] = new Vector2(float.Parse(splitTVert[0]), float.Parse(splitTVert[1]));
+                        uvArray[index] = new Vector2(float.Parse(splitTVert[0], CultureInfo.InvariantCulture), float.Parse(splitTVert[1], CultureInfo.InvariantCulture));
                         index++;
                         continue;
                     }
