@@ -417,7 +417,7 @@ public class ScenarioController:MonoBehaviour{
 			App.game.scenario.SetState(gameState).prevDate = App.game.scenario.State(gameState).date.Copy();
 			if (App.game.scenario.daysPerTurn > 0) {
 				App.game.scenario.SetState(gameState).date.AdvanceDays(App.game.scenario.daysPerTurn);
-			} else if ((App.game.scenario.State(gameState).turn - 1) % App.game.scenario.daysPerTurn == 0) {
+			} else if (App.game.scenario.daysPerTurn < 0 && (App.game.scenario.State(gameState).turn - 1) % App.game.scenario.daysPerTurn == 0) {
 				App.game.scenario.SetState(gameState).date.AdvanceDays(1);
 			}
 			GameResources.EndTurn(gameState);
