@@ -487,6 +487,12 @@ public class SkirmishAIBuilder
             return unitToEscort.State(gameState).hex;
         }
 
+        if (carriers.Count == 0)
+        {
+            unitToEscort = null;
+            return deployPoints[new System.Random().Next(0, deployPoints.Count)].hex;
+        }
+
         unitToEscort = carriers[(j % carriers.Count)];
         Hex carrierHex = unitToEscort.State(gameState).hex;
 
@@ -896,6 +902,12 @@ public class SkirmishAIBuilder
                     }
 
                     Hex deployHex = GetNearestAlliedDeploymentHex(hexes[n], team_units[m], team.alliance, true, gameState);
+                    if (deployHex == null)
+                    {
+                        Debug.Log("No free deployment hex found for this unit");
+                        continue;
+                    }
+
                     ActionManager.PerformOrCommitActionInMainThread(new ActionsNamespace.DeployUnitAction(team_units[m], deployHex), gameState);
                     hexes.RemoveAt(n);
                 }
@@ -963,8 +975,7 @@ public class SkirmishAIBuilder
 
     public Hex GetNearestAlliedDeploymentHex(Hex hex, Unit unitToDeploy, Alliance alliance, bool excludeOccupiedHexes, GameState gameState)
     {
-        Hex result;
-        if (!this.nearestAlliedDeploymentHexes.TryGetValue(hex.id, out result))
+        Hex result = null;
         {
             int shortest = Int32.MaxValue;
 
