@@ -121,6 +121,7 @@ public class SpecialisationPanel:MonoBehaviour
 	public void SelectFaction(Faction faction)
 	{
 		selectedFaction = faction;
+		selectedSpecBox = null;
 		specBoxes.Clear();
 		spec2box.Clear();
 		List<SpecialisationPanelBox> newBoxes = new List<SpecialisationPanelBox>();
