@@ -16,6 +16,7 @@ public class HexState : ObjectState, IWritableHexState, IReadOnlyHexState, IClon
 	protected Faction _faction;
 	protected Faction _previousFaction;
 	protected SupplyRegion _region;
+	protected bool _regionIsNull;
 	
 	protected IList<Construction> _constructions;
 
@@ -74,6 +75,8 @@ public class HexState : ObjectState, IWritableHexState, IReadOnlyHexState, IClon
 				_units = new List<Unit>(state.units);
 			else
 				_units = null;
+			if(state.supplyPathUnits != null)
+				_supplyPathUnits = new List<Unit>(state.supplyPathUnits);
 		}
 	}
 
@@ -242,13 +245,14 @@ public class HexState : ObjectState, IWritableHexState, IReadOnlyHexState, IClon
 	public int entrenchment { get; set; }
 	public SupplyRegion region {
 		get {
-			if (_region == null && parent != null) {
+			if (_region == null && parent != null && !_regionIsNull) {
 				_region = parent.region;
 				return _region;
 			}
 			return _region;
 		}
 		set {
+			_regionIsNull = (value == null);
 			if (_region != null || !(parent != null && value == parent.region)) {
 				_region = value;
 			}
