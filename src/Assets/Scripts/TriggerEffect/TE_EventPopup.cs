@@ -33,8 +33,8 @@ public class TE_EventPopup : TriggerEffect
 
         if (ints.Count > 0)
         {
-            if (((ints.Count == 1 && App.game.scenario.playerAlliance.control == AllianceControl.type.human) || (ints[1] == -1 && ints[2] == -1 && App.game.scenario.playerAlliance.control == AllianceControl.type.human)) ||
-                ((ints[1] != -1 && App.game.scenario.playerAlliance.team != null && App.game.scenario.playerAlliance.team.id == ints[1]) || (ints[2] != -1 && App.game.scenario.playerAlliance.id == ints[2])))
+            if ((ints.Count == 1 && App.game.scenario.playerAlliance.control == AllianceControl.type.human) || (ints.Count > 2 && ((ints[1] == -1 && ints[2] == -1 && App.game.scenario.playerAlliance.control == AllianceControl.type.human) ||
+                ((ints[1] != -1 && App.game.scenario.playerAlliance.team != null && App.game.scenario.playerAlliance.team.id == ints[1]) || (ints[2] != -1 && App.game.scenario.playerAlliance.id == ints[2])))))
             {
                 Hex hex = null;
                 if (ints[0] != -1)
