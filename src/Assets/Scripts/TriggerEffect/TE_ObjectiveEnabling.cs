@@ -40,7 +40,8 @@ public class TE_ObjectiveEnabling : TriggerEffect
         {
             ints[0] = 2;
             ints[1] = 0;
-            ints[2] = App.game.scenario.alliances[2].objectives[0].id;
+            Alliance fallback = App.game.scenario.GetAllianceById(2);
+            ints[2] = (fallback != null && fallback.objectives.Count > 0) ? fallback.objectives[0].id : -1;
         }
     }
 
