@@ -45,7 +45,13 @@ public class TE_UnitSkin : TriggerEffect
 		}
 		if (ints[0] == -1)
 		{
-			if (ints[3] != -1)
+			if (ints[1] != -1)
+			{
+				if (ints[3] != -1) targets.RemoveAll(u => u.faction.alliance.team == null || u.faction.alliance.team.id != ints[3]);
+				else if (ints[4] != -1) targets.RemoveAll(u => u.faction.alliance.id != ints[4]);
+				else if (ints[5] != -1) targets.RemoveAll(u => u.faction.id != ints[5]);
+			}
+			else if (ints[3] != -1)
 			{
 				Team teamById = TeamManager.GetTeamById(App.game, ints[3]);
 				foreach (Alliance alliance in teamById.alliances)
