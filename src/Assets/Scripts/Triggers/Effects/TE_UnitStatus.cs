@@ -57,7 +57,7 @@ public class TE_UnitStatus : TriggerEffect
 						for (int i = 0; i < 2; i++)
 						{
 							Unit hexUnit = hex.State(gameState).units[i];
-							if (hexUnit != null && (aiTeamId == -1 || hexUnit.State(gameState).team.id == aiTeamId))
+							if (hexUnit != null && (aiTeamId == -1 || (hexUnit.State(gameState).team != null && hexUnit.State(gameState).team.id == aiTeamId)))
 							{
 								targets.Add(hexUnit);
 								if (hexUnit.State(gameState).cargo.Count > 0)
@@ -79,7 +79,7 @@ public class TE_UnitStatus : TriggerEffect
 						for (int j = 0; j < App.game.scenario.State(gameState).units.Count; j++)
 						{
 							Unit scenarioUnit = App.game.scenario.State(gameState).units[j];
-							if (aiTeamId == -1 || scenarioUnit.State(gameState).team.id == aiTeamId)
+							if (aiTeamId == -1 || (scenarioUnit.State(gameState).team != null && scenarioUnit.State(gameState).team.id == aiTeamId))
 							{
 								targets.Add(scenarioUnit);
 							}
