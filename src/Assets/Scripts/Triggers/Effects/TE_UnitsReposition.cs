@@ -58,6 +58,10 @@ public class TE_UnitsReposition : TriggerEffect
 					GameTerritory.CaptureHexes(unit.faction, new List<Hex> { hexById }, actualGameState);
 				}
 			}
+			else
+			{
+				return;
+			}
 		}
 		else
 		{
