@@ -120,15 +120,15 @@ public class GameSetupPanel : MonoBehaviour
 				skirmishMap.randomMap = selectedMap.randomMap;
 				
 				game.scenario.state.date = new Date (1f, season * 3 + 1, year);
+
+				game.difficulty = Settings.scenarioDifficulty;
+				game.quickExperience = Settings.quickExperience;
+				game.combatRandomising = Settings.combatRandomising;
 			}
 			else if (game.scenario.allowFreeDeployment)
 			{
 				game.useFreeDeployment = Settings.useFreeDeployment;
 			}
-
-			game.difficulty = Settings.scenarioDifficulty;
-			game.quickExperience = Settings.quickExperience;
-			game.combatRandomising = Settings.combatRandomising;
 
 			Launch ();
 		}
@@ -685,6 +685,7 @@ public class GameSetupPanel : MonoBehaviour
 			tcpGame.skirmish = skirmishMode;
 			if (!skirmishMode)
 			{
+				tcpGame.playerMax = 0;
 				foreach (Alliance alliance in selectedMap.game.scenario.alliances)
 				{
 					if (alliance.control == AllianceControl.type.human)
@@ -1048,7 +1049,7 @@ public class GameSetupPanel : MonoBehaviour
 					selectedGame.scenario.players [i - 1].id = i - 1;
 					selectedGame.scenario.players [i - 1].name = Localisation.GetLocalText ("player") + " " + (i);
 				}
-				selectedGame.scenario.players.RemoveAt (selectedGame.scenario.players.Count - 2);
+				selectedGame.scenario.players.RemoveAt (selectedGame.scenario.players.Count - 1);
 			}
 			oldAlliance = null;
 		}
@@ -1252,8 +1253,8 @@ public class GameSetupPanel : MonoBehaviour
 		}
 		else
 		{
-			tcpGame = App.tcpip.joinedTcpGame;
-			skirmishMode = tcpGame.skirmish;
+			this.tcpGame = tcpGame = App.tcpip.joinedTcpGame;
+			SetSkirmishMode (tcpGame.skirmish);
 			tab2 = tabs.preview;
 			tab1 = tabs.players;
 
@@ -1863,11 +1864,16 @@ public class GameSetupPanel : MonoBehaviour
 			
 			selectedGame.combatRandomising = GUI.Toggle (new Rect (posX + 50, posY + 575, 200, 25), selectedGame.combatRandomising, Localisation.GetLocalText ("combat_randomising"), GeneralUI.instance.paperCheckBox);
 
+			difficulty = (byte)selectedGame.difficulty;
+			quickExperience = selectedGame.quickExperience;
+			combatRandomising = selectedGame.combatRandomising;
+
 			if (selectedGame.scenario.allowFreeDeployment)
 			{
 				Settings.useFreeDeployment = GUI.Toggle (new Rect (posX + 50, posY + 625, 200, 25), Settings.useFreeDeployment, new GUIContent (Localisation.GetLocalText ("free_deployment"), "tooltip_free_deployment"), GeneralUI.instance.paperCheckBox);
 
 				selectedGame.useFreeDeployment = Settings.useFreeDeployment;
+				useFreeDeployment = Settings.useFreeDeployment;
 			}
 
 			GUI.Label (new Rect (posX + 267, posY + 575, 100, 18), Localisation.GetLocalText ("pbem_password") + ":", GeneralUI.instance.paperText);
@@ -1997,6 +2003,10 @@ public class GameSetupPanel : MonoBehaviour
 				Settings.scenarioDifficulty = (byte)Mathf.Min (Settings.scenarioDifficulty + 1, 4);
 			}
 			GUI.color = Color.white;
+
+			difficulty = Settings.scenarioDifficulty;
+			quickExperience = Settings.quickExperience;
+			combatRandomising = Settings.combatRandomising;
 		}
 		else
 		{
