@@ -254,7 +254,7 @@ public class PbemInit : MonoBehaviour
 		mode = modes.connecting;
 		GeneralUI.menuUI.pbemPanel.connectingPanel.Show();
 
-		JsonData jd = HTTP.StreamToJson(HTTP.Get(App.online.pbem_path + "auth.php?serialNum=" + App.PBEMContent.serial + "&login=" + App.online.login + "&password=" + App.online.password, true));
+		JsonData jd = HTTP.StreamToJson(HTTP.Get(App.online.pbem_path + "auth.php?serialNum=" + App.PBEMContent.serial + "&login=" + System.Uri.EscapeDataString(App.online.login) + "&password=" + System.Uri.EscapeDataString(App.online.password), true));
 
 		if (jd == null)
 		{
@@ -295,7 +295,7 @@ public class PbemInit : MonoBehaviour
 		mode = modes.connecting;
 		GeneralUI.menuUI.pbemPanel.connectingPanel.Show();
 
-		JsonData jd = HTTP.StreamToJson(HTTP.Get(App.online.server_path + "register.php?serialNum=" + App.PBEMContent.serial + "&login=" + App.online.login + "&password=" + App.online.password + "&email=" + App.online.email, true));
+		JsonData jd = HTTP.StreamToJson(HTTP.Get(App.online.server_path + "register.php?serialNum=" + App.PBEMContent.serial + "&login=" + System.Uri.EscapeDataString(App.online.login) + "&password=" + System.Uri.EscapeDataString(App.online.password) + "&email=" + System.Uri.EscapeDataString(App.online.email), true));
 
 		if (jd == null)
 		{
