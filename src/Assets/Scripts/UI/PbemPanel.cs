@@ -186,7 +186,7 @@ public class PbemPanel : MonoBehaviour
                     }
                     else
                     {
-                        if(selectedPbemGame.players.Count == selectedPbemGame.playerMax)
+                        if(game.players.Count == game.playerMax)
                         {
                             GeneralUI.instance.tutorialPopup.Show("mp_matches", 0);
                         }
