@@ -322,7 +322,7 @@ public class ArrowPointer : EffectVisuals
 
         for (i = 1; i < (travelDistance * bezierDebuild) / step; i++)
         {
-            float bezierHead = bezierDebuild;
+            float bezierHead = (step * i) / travelDistance;
 
             if (step * i < arrowHeadLength)
             {
