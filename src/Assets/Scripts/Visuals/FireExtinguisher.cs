@@ -78,7 +78,7 @@ public class FireExtinguisher : MonoBehaviour
                     alive = true;
                 }
             }
-            if (!alive || alpha == 0)
+            if (!alive || alpha <= 0)
             {
                 Destroy(gameObject);
             }
