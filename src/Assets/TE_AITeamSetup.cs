@@ -433,6 +433,8 @@ public class TE_AITeamSetup : TriggerEffect {
                 Unit targetUnit = ((DefendHexTask)panel.triggerTask).GetTargetUnit();
                 if (targetUnit != null)
                     ints[19] = targetUnit.id;
+                else
+                    ints[19] = -1;
 
                 ints[3] = ((DefendHexTask)panel.triggerTask).GetDefensiveRange();
                 List<Hex> pos = ((DefendHexTask)panel.triggerTask).GetEditorDefensivePositions();
@@ -471,6 +473,8 @@ public class TE_AITeamSetup : TriggerEffect {
                 Unit targetUnit = ((DefendHexNavalTask)panel.triggerTask).GetTargetUnit();
                 if (targetUnit != null)
                     ints[19] = targetUnit.id;
+                else
+                    ints[19] = -1;
 
                 ints[3] = ((DefendHexNavalTask)panel.triggerTask).GetDefensiveRange();
                 List<Hex> pos = ((DefendHexNavalTask)panel.triggerTask).GetEditorDefensivePositions();
@@ -508,6 +512,8 @@ public class TE_AITeamSetup : TriggerEffect {
                 else
                     ints[3] = -1;
                 List<Hex> patrolPoints = ((AirPatrolTask)panel.triggerTask).GetPatrolPoints();
+                while (ints.Count < 8 + patrolPoints.Count + ((AirPatrolTask)panel.triggerTask).GetTargetUnitClasses().Count)
+                    ints.Add(-1);
                 ints[4] = patrolPoints.Count;
                 for (int i = 0; i < ints[4]; i++)
                 {
@@ -544,9 +550,13 @@ public class TE_AITeamSetup : TriggerEffect {
                 Hex target = ((AirDefendHexTask)panel.triggerTask).GetTarget();
                 if (target != null)
                     ints[4] = target.id;
+                else
+                    ints[4] = -1;
                 Unit targetUnit = ((AirDefendHexTask)panel.triggerTask).GetTargetUnit();
                 if (targetUnit != null)
                     ints[6] = targetUnit.id;
+                else
+                    ints[6] = -1;
                 ints[5] = ((AirDefendHexTask)panel.triggerTask).GetDefensiveRange();
             }
             else if (panel.triggerTask.type == AITasks.AITaskType.AirAttackNearest)
