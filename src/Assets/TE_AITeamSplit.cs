@@ -35,7 +35,7 @@ public class TE_AITeamSplit : TriggerEffect {
             {
                 if (allUnits[i].State(state).team == fromTeam || (fromTeam == null && allUnits[i].State(state).team != null))
                 {
-                    if (ints[3] == 0 && allUnits[i].GetVisualStrength(state) == ints[2])
+                    if (ints[2] == -1 || (ints[3] == 0 && allUnits[i].GetVisualStrength(state) == ints[2]))
                     {
                         units.Add(allUnits[i]);
                     }
