@@ -38,6 +38,7 @@ public class ScenarioPanel : MonoBehaviour
 	public string scenarioDescr = string.Empty;
 	private Vector2 scrollPosition;
 	private DirectoryInfo scenarioDirectories;
+	private DirectoryInfo[] scenarioDirectoryList = new DirectoryInfo[0];
 	
 	void Start()
 	{
@@ -158,7 +159,7 @@ public class ScenarioPanel : MonoBehaviour
 										File.Delete(selectedPath + "/scenario" + App.extensionScenario);
 										File.Delete(selectedPath + "/text_" + App.language + ".txt");
 										File.Delete(selectedPath + "/preview.png");
-										Directory.Delete(selectedPath);
+										Directory.Delete(selectedPath, true);
 										
 										selectedGame = null;
 										UpdateScenarios();
@@ -230,8 +231,8 @@ public class ScenarioPanel : MonoBehaviour
 				
 				int slot = -1;
 				string[] subpath = path.Split("/"[0]);
-				if (subpath[0].ToLower() == "campaigns" && folders.ContainsKey(subpath[1])){
-					slot = folders[subpath[1]];
+				if (subpath[0].ToLower() == "campaigns" && folders.ContainsKey(subpath[1].ToLower())){
+					slot = folders[subpath[1].ToLower()];
 				}else{ continue; }
 				
 				games[slot].Add(game);
@@ -331,12 +332,14 @@ public class ScenarioPanel : MonoBehaviour
 		string path = App.docsFolder + "Scenarios/";
 		if (scenarioDirectories == null){
 			scenarioDirectories = new DirectoryInfo(path);
+			scenarioDirectoryList = scenarioDirectories.Exists ? scenarioDirectories.GetDirectories() : new DirectoryInfo[0];
 			UpdateScenarios();
 		}else{
 			DirectoryInfo directory = new DirectoryInfo(path);
 			DirectoryInfo[] directories = directory.GetDirectories();
 			
-			if (directories.Length != scenarioDirectories.GetDirectories().Length){ // count changed
+			if (directories.Length != scenarioDirectoryList.Length){ // count changed
+				scenarioDirectoryList = directories;
 				UpdateScenarios();
 				return;
 			}
@@ -344,7 +347,7 @@ public class ScenarioPanel : MonoBehaviour
 			int found = 0;
 			foreach (DirectoryInfo foundDir in directories){
 				bool goNext = false;
-				foreach (DirectoryInfo recDir in scenarioDirectories.GetDirectories()){
+				foreach (DirectoryInfo recDir in scenarioDirectoryList){
 					if (recDir.Name == foundDir.Name){
 						goNext = true;
 						found++;
@@ -352,12 +355,14 @@ public class ScenarioPanel : MonoBehaviour
 					}
 				}
 				if (goNext == false){
+					scenarioDirectoryList = directories;
 					UpdateScenarios(); // new directory in scenarios
 					return;
 				}
 			}
 			
 			if (found != directories.Length){
+				scenarioDirectoryList = directories;
 				UpdateScenarios(); // wrong count
 				return;
 			}
