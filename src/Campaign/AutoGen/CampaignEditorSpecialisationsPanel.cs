@@ -171,7 +171,7 @@ public class CampaignEditorSpecialisationsPanel : MonoBehaviour
                     GUI.Button(new Rect(posX + 705, posY + 130 + i * 30, 250, 30), Localisation.GetLocalText("spec_" + specType.name + "_title"), GeneralUI.instance.panelButtonActive);
             }
 
-            if (GUI.Button(new Rect(posX + 705, posY + 620, 120, 30), Localisation.GetLocalText("confirm"), GeneralUI.instance.panelButton))
+            if (GUI.Button(new Rect(posX + 705, posY + 620, 120, 30), Localisation.GetLocalText("confirm"), GeneralUI.instance.panelButton) && selectedSpecType != null)
             {
                 if (parent.definition.acquiredSpecTypes == null)
                     parent.definition.acquiredSpecTypes = new Dictionary<Faction, List<SpecialisationType>>();
@@ -195,7 +195,8 @@ public class CampaignEditorSpecialisationsPanel : MonoBehaviour
             // display existing specialisations
             if (parent.definition.acquiredSpecTypes != null)
             {
-                scrollPosA = GeneralUI.scrollBarDefault.Vertical(posX + 953, posY + 130, 903, 480, 0f, parent.definition.acquiredSpecTypes.Count, scrollPosA, Mathf.Min(16, parent.definition.acquiredSpecTypes.Count));
+                int acquiredCount = parent.definition.acquiredSpecTypes.ContainsKey(selectedFaction) ? parent.definition.acquiredSpecTypes[selectedFaction].Count : 0;
+                scrollPosA = GeneralUI.scrollBarDefault.Vertical(posX + 953, posY + 130, 903, 480, 0f, acquiredCount, scrollPosA, Mathf.Min(16, acquiredCount));
 
                 SpecialisationType specTypeToRemove = null;
                 int cnt = 0;
@@ -203,7 +204,7 @@ public class CampaignEditorSpecialisationsPanel : MonoBehaviour
                 {
                     if (pair.Key == selectedFaction)
                     {
-                        for (int i = 0; i < pair.Value.Count && cnt < 16; i++, cnt++)
+                        for (int i = 0; i + (int)scrollPosA < pair.Value.Count && cnt < 16; i++, cnt++)
                         {
                             int num = i + (int)scrollPosA;
 
