@@ -605,7 +605,7 @@ public class Hotkey
     {
         return Input.GetKeyDown(key);
     }
-    else if ( holdB == KeyCode.None || Input.GetKey(holdB ) )
+    else if ( holdB != KeyCode.None && Input.GetKey(holdB ) )
     {
         return Input.GetKeyDown(key);
     }
