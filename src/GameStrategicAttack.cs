@@ -8,7 +8,7 @@ public class GameStrategicAttack
         {
             return false;
         }
-        List<Hex> validUnitTargets = GetUnitStrategicTargets(unit, new ActualGameState());
+        List<Hex> validUnitTargets = GetUnitStrategicTargets(unit, gameState);
         for (int i = 0; i < validUnitTargets.Count; i++)
         {
             if (validUnitTargets[i].id == hex.id)
