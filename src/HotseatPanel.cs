@@ -169,7 +169,7 @@ public class HotseatPanel : MonoBehaviour
 				SoundPlayer.Play(SoundPlayer.enums.buttonMain);
 				GeneralUI.popupDialog.Show("delete_savegame_title", "delete_savegame_descr", string.Empty, delegate() {
 				
-					File.Delete(App.docsFolder + "SaveGames/Hotseat/" + selectedGame.fileName);
+					File.Delete((App.mod != null ? App.mod.folder : App.docsFolder) + "SaveGames/Hotseat/" + selectedGame.fileName);
 					
 					games.RemoveAt(selectedSlot);
 					gamesList.RemoveAt(selectedSlot);
