@@ -512,7 +512,7 @@ public class EditorTools : MonoBehaviour
                             UpdateSelectedHex(true);
                         }
                     }
-                    else if (GeneralUI.editorUI.mode == EditorUI.editModes.objects)
+                    else if (GeneralUI.editorUI.mode == EditorUI.editModes.objects && GeneralUI.editorUI.selectedDecorationType != null)
                     {
                         GeneralUI.editorUI.unsavedChanges = true;
                         if (GeneralUI.editorUI.selectedDecorationType.terrainType != null && GeneralUI.editorUI.selectedDecorationType.terrainType.orientated)
@@ -810,20 +810,27 @@ public class EditorTools : MonoBehaviour
     void PutOrientedObjectOnHex(DecorationType type, Hex hex, int edge)
     {
         Hex otherHex = hex.links[edge];
+        if (otherHex == null) {
+            return;
+        }
         bool remove = false;
-        if (hex.decorations.Count > 0 && (hex.decorations[0].variation & (1 << edge)) != 0) {
+        if (hex.decorations.Count > 0 && hex.decorations[0].type == type && (hex.decorations[0].variation & (1 << edge)) != 0) {
             remove = true;
         }
 
         int hexVariation = 0;
-        if (hex.decorations.Count > 0 && hex.decorations[0].type == type) {
-            hexVariation = hex.decorations[0].variation;
+        if (hex.decorations.Count > 0) {
+            if (hex.decorations[0].type == type) {
+                hexVariation = hex.decorations[0].variation;
+            }
             hex.decorations.RemoveAt(0);
             GeneralUI.editorUI.generator2D.RemoveTerrainHex(hex, 1);
         }
         int otherHexVariation = 0;
-        if (otherHex.decorations.Count > 0 && otherHex.decorations[0].type == type) {
-            otherHexVariation = otherHex.decorations[0].variation;
+        if (otherHex.decorations.Count > 0) {
+            if (otherHex.decorations[0].type == type) {
+                otherHexVariation = otherHex.decorations[0].variation;
+            }
             otherHex.decorations.RemoveAt(0);
             GeneralUI.editorUI.generator2D.RemoveTerrainHex(otherHex, 1);
         }
