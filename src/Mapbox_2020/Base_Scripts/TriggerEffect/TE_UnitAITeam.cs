@@ -20,6 +20,7 @@ public class TE_UnitAITeam : TriggerEffect
     public override void Execute(Trigger parent)
     {
         // unit, ai team, source ai team, team, alliance, faction, hex, radius, unit filters
+        LegacyFix();
 
         GameState gameState = App.game.actualGameState;
 
@@ -168,6 +169,7 @@ public class TE_UnitAITeam : TriggerEffect
 
     public override void OnFactionRemoved(Faction faction)
     {
+        LegacyFix();
         if (this.ints[5] == faction.id)
         {
             this.ints[5] = -1;
