@@ -240,6 +240,7 @@ public class MusicPlayer : MonoBehaviour
                 {
                     intensityLevelsCount++;
                 }
+                intensityLevelsCount = Mathf.Min(intensityLevelsCount, volume.Length, fade.Length, instance.track.Length);
             }
         }
         if (i > 0)
