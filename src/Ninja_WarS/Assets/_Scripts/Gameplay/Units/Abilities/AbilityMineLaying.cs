@@ -60,7 +60,7 @@ public class AbilityMineLaying
 			Unit onHex = hexes[i].State(gameState).units[unit.State(gameState).unitType.field];
             if (onHex != null && GameLOS.CanUnitBeSeen(onHex, unit.faction.alliance, gameState)) continue;
             if (unit.State(gameState).unitType.chassis.GetHexMoveCostCurrent(hexes[i].GetTerrainType(), gameState) > unit.State(gameState).mp) continue;
-            if (!unit.State(gameState).unitType.CanEnterHex(hexes[i], unit.state.hex, gameState)) continue;
+            if (!unit.State(gameState).unitType.CanEnterHex(hexes[i], unit.State(gameState).hex, gameState)) continue;
             result.Add(hexes[i]);
         }
         return result;
