@@ -27,7 +27,7 @@ public class AbilityOhka
     {
         if (unit.State(gameState).cargo.Count == unit.State(gameState).unitType.cargoLimit) return -1;
         if (!AbilitySwitch.HasUnitSwitchType(unit, AbilitySwitch.types.ohka, gameState)) return -1;
-        if(unit.IsDeployed(gameState)) return 1;        
+        if(!unit.IsDeployed(gameState)) return 1;        
         if (GetOhkaCost() > unit.faction.State(gameState).resources) return 2;
         return 0;
     }
