@@ -5,7 +5,7 @@ public class AbilityStorage
 {
     public static bool CanUnitStoreInCarrier(Unit unit, GameState gameState)
     {
-        if (unit.State(gameState).ap > 0 && unit.State(gameState).mp > 0 && unit.IsDeployed(gameState) && unit.State(gameState).unitType.carrierTypes != null && unit.State(gameState).unitType.category.id != (int)App.categories.air)
+        if (unit.State(gameState).ap > 0 && unit.State(gameState).mp > 0 && unit.IsDeployed(gameState) && (unit.State(gameState).unitType.carrierClasses != null || unit.State(gameState).unitType.carrierTypes != null) && unit.State(gameState).unitType.category.id != (int)App.categories.air)
         {
             Hex[] neighbours = unit.State(gameState).hex.GetNeighboursArray();
             int searchField = unit.State(gameState).unitType.field;
