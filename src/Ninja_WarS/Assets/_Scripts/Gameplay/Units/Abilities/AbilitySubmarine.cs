@@ -19,7 +19,7 @@ public class AbilitySubmarine
     }
     public static bool CanUnitSurface(Unit unit, GameState gameState)
     {
-        if (unit.IsDeployed(gameState) && unit.State(gameState).unitType.submerged && unit.State(gameState).steps > 0 && unit.State(gameState).fuel == 0)
+        if (unit.IsDeployed(gameState) && unit.State(gameState).unitType.submerged && unit.State(gameState).steps > 0)
         {
             return true;
         }
