@@ -122,7 +122,7 @@ public class ReadData
 				if(headers[i] == "name"){
 					name = lineData[i];
 				}else if(headers[i] == "value"){
-					float[] values = Array.ConvertAll(Split(lineData[i]), float.Parse);
+					float[] values = Array.ConvertAll(Split(lineData[i]), s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture));
 
 					if(name == "upgradeDiscount"){
 						GameProduction.upgradeDiscount = values;
@@ -397,11 +397,11 @@ public class ReadData
 				}else if(headers[i] == "id"){
 					climate.id = int.Parse(lineData[i]);
 				}else if(headers[i] == "bloom"){
-					climate.bloom = Array.ConvertAll(Split(lineData[i]), float.Parse);
+					climate.bloom = Array.ConvertAll(Split(lineData[i]), s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture));
 				}else if(headers[i] == "river_factor"){
-					climate.river_factor = Array.ConvertAll(Split(lineData[i]), float.Parse);
+					climate.river_factor = Array.ConvertAll(Split(lineData[i]), s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture));
 				}else if(headers[i] == "road_factor"){
-					climate.roadFactor = Array.ConvertAll(Split(lineData[i]), float.Parse);
+					climate.roadFactor = Array.ConvertAll(Split(lineData[i]), s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture));
 				}else if(headers[i] == "traits"){
 					foreach(string s in Split(lineData[i])){
 						if(s == "standard"){
