@@ -1415,6 +1415,7 @@ public class ReadDataCSV
 								environment = terrainType.stats[climate.id];
 							}else{
 								terrainType = new TerrainType();
+								environment = new TerrainStats();
 							}
 						
                         }
