@@ -105,6 +105,7 @@ public class PlayerProfilePanel : MonoBehaviour
 					Settings.avatar = player.avatarId;
 					Settings.Save();
                     PBEMFunctions.SetCustomData(player.name, "avatar", player.avatarId.ToString());
+					avatarChanged = false;
 				}
                 Hide();
 			}
