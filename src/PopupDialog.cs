@@ -34,6 +34,7 @@ public class PopupDialog : MonoBehaviour
 	private int currentBufferIndex = -1;
 	
 	private bool scrollingStarted = false;
+	private int showCount = 0;
 	
 	void Start ()
 	{
@@ -98,6 +99,7 @@ public class PopupDialog : MonoBehaviour
 	public void Show (string setTitle, string setText, string setIcon, YesFunc setYesFunc, NoFunc setNoFunc, int setOptions, bool isLocalised)
 	{
 		visible = true;
+		showCount++;
 		gameObject.SetActive(visible);
 		if(isLocalised)
 		{
@@ -246,26 +248,30 @@ public class PopupDialog : MonoBehaviour
 	void OnOkButton()
 	{
 		SoundPlayer.Play(0);
+		int shownBefore = showCount;
 
 		if(yesFunc != null)
 		{
 			yesFunc();
 		}
 		
-		ShowNext();
+		if(shownBefore == showCount)
+			ShowNext();
 		RemoveButtonsFromController();
 	}
 	
 	void OnYesButton()
 	{
 		SoundPlayer.Play(0);
+		int shownBefore = showCount;
 
 		if(yesFunc != null)
 		{
 			yesFunc();
 		}
 		
-		ShowNext();
+		if(shownBefore == showCount)
+			ShowNext();
 		RemoveButtonsFromController();
 	}
 	
