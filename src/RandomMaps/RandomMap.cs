@@ -120,19 +120,19 @@ public class RandomMap {
 			//comments
 			if(inComment) {
 				if(newLine.Contains("*/")) {
-					loadingCommand = newLine.Substring(newLine.IndexOf("*/") + 2);
+					loadingCommand += newLine.Substring(newLine.IndexOf("*/") + 2);
 					inComment = false;
 				} else {
 					continue;
 				}
 			} else if(newLine.Contains("//")) {
-				loadingCommand = newLine.Substring(0, newLine.IndexOf("//"));
+				loadingCommand += newLine.Substring(0, newLine.IndexOf("//"));
 			} else if(newLine.Contains("/*")) {
 				if(newLine.Contains("*/")) {
-					loadingCommand = newLine.Substring(0, newLine.IndexOf("/*")) + newLine.Substring(newLine.IndexOf("*/") + 2);
+					loadingCommand += newLine.Substring(0, newLine.IndexOf("/*")) + newLine.Substring(newLine.IndexOf("*/") + 2);
 					inComment = false;
 				} else {
-					loadingCommand = newLine.Substring(0, newLine.IndexOf("/*"));
+					loadingCommand += newLine.Substring(0, newLine.IndexOf("/*"));
 					inComment = true;
 				}
 			} else {
