@@ -39,7 +39,12 @@ public class ReservedPlayerPanel : MonoBehaviour {
 			GUI.Label(new Rect(posX+236, posY+60, 444, 100), Localisation.GetLocalText("reserve_text"), textStyle);
 			GUI.DrawTexture(new Rect(posX+28, posY+34, 170, 170), icon, ScaleMode.ScaleAndCrop, false, 0f);
 			GUI.DrawTextureWithTexCoords(new Rect(posX+14, posY+19, 197, 202), atlas, new Rect(0, 0, 0.19238281f, 0.19726562f));
-			playerName = GUI.TextField(new Rect(posX+236,posY+127,444,24), playerName, editStyle);
+			string newName = GUI.TextField(new Rect(posX+236,posY+127,444,24), playerName, editStyle);
+			if (newName != playerName) {
+				playerFound = false;
+				icon = emptyAvatar;
+			}
+			playerName = newName;
 			GUI.DrawTexture(new Rect(posX+223,posY+172,232,44), buttonBg, ScaleMode.ScaleAndCrop, true, 0f);
 			if (playerName != string.Empty) {
 				if (playerFound) {
