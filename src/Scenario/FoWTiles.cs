@@ -69,7 +69,7 @@ public class FoWTiles : FoWDisplay {
 	private void SetFoWType(int index, bool radar) {
 		Vector2[] uvs = meshes[index].uv;
 		for (int i = 0; i < uvs.Length; i++) {
-			uvs[i] = new Vector2(uvs[i][0] + 1, uvs[i][1]);
+			uvs[i] = new Vector2(uvs[i][0] + (radar ? 1 : -1), uvs[i][1]);
 		}
 		meshes[index].uv = uvs;
 	}
