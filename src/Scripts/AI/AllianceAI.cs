@@ -34,6 +34,7 @@ public class AllianceAI
         }
         else
         {
+            thread = null;
             Run(gameState);
         }
     }
