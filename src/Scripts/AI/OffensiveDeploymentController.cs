@@ -134,7 +134,7 @@ public class OffensiveDeploymentController
 
         for (var i = 0; i < maxPrincipleObjectives; ++i)
         {
-            dict[r.Next(1, maxPrincipleObjectives)] = true;
+            dict[r.Next(0, maxPrincipleObjectives)] = true;
         }
 
         singleUnitTeamObjectives = new List<Hex>();
