@@ -226,17 +226,21 @@ public class AITeamFactory
             }
         }
 
+        if (type.category.IsCategory(App.categories.air))
+        {
+            int airSupplyResere = GameUI.GetAirSupplyReserve(type, gameStateForSupply, faction.alliance);
+            if (App.game.scenario.playerAlliance.offMapAirSupply != 1 && airSupplyResere < type.stats.supply[(int) GroundSupplyEngine.supplyType.air])
+            {
+                Debug.LogWarning("Trying to deploy " + type.name);
+                Debug.LogWarning("Can't deploy air units - not enough air supply");
+                return false;
+            }
+        }
+
         if (GameProduction.CanAffordUnit(faction, type, transport, gameState) && GameDeployment.CheckAndReduceCP(gameState, GameDeployment.GetSupplyRequirement(null, faction, type, transport, gameState), factionSupply))
         {
             if (type.category.IsCategory(App.categories.air))
             {
-                int airSupplyResere = GameUI.GetAirSupplyReserve(type, gameStateForSupply, faction.alliance);
-                if (App.game.scenario.playerAlliance.offMapAirSupply != 1 && airSupplyResere < type.stats.supply[(int) GroundSupplyEngine.supplyType.air])
-                {
-                    Debug.LogWarning("Trying to deploy " + type.name);
-                    Debug.LogWarning("Can't deploy air units - not enough air supply");
-                    return false;
-                }
 
                 if (type.carrierClasses != null && type.carrierClasses[0].id == 13)
                 {
