@@ -30,7 +30,7 @@ namespace AITasks
 			{
 				if (replacement == null)
 				{
-					replacement = cachedReplacement;
+					replacement = new List<Action>(cachedReplacement);
 				}
 				else
 				{
