@@ -212,7 +212,8 @@ public class GameSupplyGround
 
                             for (int i = 0; i < tunnels.Count; i++)
                             {
-                                if (tunnels[i].State(gameState).faction.alliance.IsAlliedToAlliance(regionStartHex.faction.alliance))
+                                if (prevHeadHex[tunnels[i].id] == null &&
+                                    tunnels[i].State(gameState).faction.alliance.IsAlliedToAlliance(regionStartHex.faction.alliance))
                                 {
                                     if (checkHexes.Count > checkHexCount)
                                     {
