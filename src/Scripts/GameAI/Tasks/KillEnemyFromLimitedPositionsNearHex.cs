@@ -24,7 +24,7 @@ namespace AITasks
 
         public override bool IsValidTargetFromLimitedPositions(IAttackAction attack, GameState gameState)
         {
-            return base.IsValidTargetForMove(attack.GetUnit(gameState).State(gameState).hex, attack.GetHex(gameState), attack.GetTargetUnit(gameState), gameState);
+            return this.IsValidTargetForMove(attack.GetUnit(gameState).State(gameState).hex, attack.GetHex(gameState), attack.GetTargetUnit(gameState), gameState);
         }
 
         public override bool IsValidTargetForMove(Hex unitHex, Hex targetHex, Unit targetUnit, GameState gameState)
