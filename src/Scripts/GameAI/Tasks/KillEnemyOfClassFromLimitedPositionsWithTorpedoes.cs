@@ -65,12 +65,8 @@ namespace AITasks
 
         public bool DoesTeamHaveTorpedoes(GameState gameState)
         {
-            if (!teamHasTorpedoes)
-            {
-                return false;
-            }
-
             IList<Unit> units = GetTeamUnits(gameState);
+            teamHasTorpedoes = false;
             for (int i = 0; i < units.Count; i++)
             {
                 if (AbilityTorpedo.CanUnitFireTorpedo(units[i], gameState))
