@@ -30,11 +30,7 @@ namespace AITasks
 
         public bool DoesTeamHaveTorpedoes(GameState gameState)
         {
-            if (!teamHasTorpedoes)
-            {
-                return false;
-            }
-
+            teamHasTorpedoes = false;
             IList<Unit> units = GetTeamUnits(gameState);
             for (int i = 0; i < units.Count; i++)
             {
