@@ -30,8 +30,10 @@ public class Undo {
 				units.Add(state.CloneAll());
 			}
 		}
-		for(int i = 0; i < App.game.scenario.hexes.Length; i++){
-			hexes.Add(App.game.scenario.hexes[i].state.CloneAll());
+		if(hexStates != null) {
+			foreach(HexState state in hexStates){
+				hexes.Add(state.CloneAll());
+			}
 		}
 	}
 	
