@@ -15,6 +15,7 @@ public class SequenceCountersTorpedo : AnimationSequence
 		{
 			case 0:
 				unit = App.game.scenario.GetUnitById(data[0][0], App.game.actualGameState);
+				target = App.game.scenario.GetUnitById(data[1][0], App.game.actualGameState);
 				unit.visuals.animations.SetAnimation
 				(
 					"torpedo",
