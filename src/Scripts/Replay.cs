@@ -164,7 +164,7 @@ public class Replay
 
     public static int GetCompletedPercentage()
     {
-        if (ActionManager.actionsInReplay != 0)
+        if (ActionManager.actionsInReplay != 0 && ActionManager.actionsInReplay != playbackStartingAction)
         {
             return ((ActionManager.actionsPlayedCount - playbackStartingAction) * 100 / (ActionManager.actionsInReplay - playbackStartingAction));
         }
