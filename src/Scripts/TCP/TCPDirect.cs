@@ -34,6 +34,7 @@ public class TCPDirect : TCPIP
 
 			IPEndPoint endPoint = new IPEndPoint(IPAddress.Any, hostPort);
 			connectionInfo.socket.Bind(endPoint);
+			connectionInfo.socket.Listen((int)SocketOptionName.MaxConnections);
 			connectionInfo.socket.BeginAccept(OnAcceptCompleted, null);
 			HostGame();
 			Debug.Log("socket opened");
@@ -130,7 +131,13 @@ public class TCPDirect : TCPIP
 		try
 		{
 			TCPBuffer receiveBuffer = (TCPBuffer)result.AsyncState;
-			receiveBuffer.socket.EndReceive(result);
+			int bytesRead = receiveBuffer.socket.EndReceive(result);
+			if (bytesRead <= 0)
+			{
+				connectionList.RemoveAll(c => c.socket == receiveBuffer.socket);
+				receiveBuffer.socket.Close();
+				return;
+			}
 			TCPData tcpData = new TCPData(receiveBuffer.bytes);
 			TCPData returnData = null;
 			bool sendToHost = true;
@@ -230,6 +237,19 @@ public class TCPDirect : TCPIP
 		catch (System.Exception exception)
 		{
 			Debug.Log("TCP OnSend Exception: " + exception.ToString() );
+			TCPBuffer failedBuffer = result.AsyncState as TCPBuffer;
+			if (failedBuffer != null && failedBuffer.socket != null && failedBuffer.socket.Connected)
+			{
+				try
+				{
+					TCPBuffer buffer = new TCPBuffer(failedBuffer.socket);
+					failedBuffer.socket.BeginReceive(buffer.bytes, 0, buffer.bytes.Length, SocketFlags.None, OnReceiveCompleted, buffer );
+				}
+				catch (System.Exception rearmException)
+				{
+					Debug.Log("TCP Receive Exception: " + rearmException.ToString() );
+				}
+			}
 		}
 	}
 
