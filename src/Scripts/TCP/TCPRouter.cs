@@ -35,6 +35,11 @@ public class TCPRouter : TCPIP
 		catch (Exception exception)
 		{
 			Debug.Log("TCP Lobby Exception: " + exception.ToString());
+			if (socketLobby != null)
+			{
+				socketLobby.Close();
+				socketLobby = null;
+			}
 		}
 	}
 
@@ -43,6 +48,10 @@ public class TCPRouter : TCPIP
 		if (socketLobby == null)
 		{
 			GetAllPlayers();
+		}
+		if (socketLobby == null)
+		{
+			return;
 		}
 		Socket socket = socketLobby;
 		new Thread(() => { Receive(socket); }) { IsBackground = true }.Start();
@@ -76,6 +85,11 @@ public class TCPRouter : TCPIP
 		joinedTcpGame = new TCPGame();
 		joinedTcpGame.hostingPlayer = App.online.player;
 		ConnectHost();
+		if (socketHost == null)
+		{
+			DisconnectHost();
+			return;
+		}
 		GeneralUI.menuUI.tcpPanel.gameSetupPanel.PrepareShow(true, joinedTcpGame);
 	}
 
@@ -87,6 +101,11 @@ public class TCPRouter : TCPIP
 		hostIP = tcpGame.ip;
 		hostPort = tcpGame.port;
 		ConnectHost();
+		if (socketHost == null)
+		{
+			DisconnectHost();
+			return;
+		}
 		GeneralUI.menuUI.tcpPanel.gameSetupPanel.SetTCPGame(joinedTcpGame);
 		GeneralUI.menuUI.tcpPanel.gameSetupPanel.Show(false, joinedTcpGame);
 	}
@@ -108,6 +127,11 @@ public class TCPRouter : TCPIP
 		catch (Exception exception)
 		{
 			Debug.Log("TCP Host Exception: " + exception.ToString());
+			if (socketHost != null)
+			{
+				socketHost.Close();
+				socketHost = null;
+			}
 		}
 	}
 
@@ -211,7 +235,7 @@ public class TCPRouter : TCPIP
 		}
 		else if (data.content == TCPData.contents.logout)
 		{
-			if (hosting && player != null)
+			if (hosting && player != null && gameSetupPanel != null)
 			{
 				SendParticipants(gameSetupPanel.RemovePlayer(player));
 			}
