@@ -40,9 +40,9 @@ public class CachedDistanceHelper {
 		var cacheKey = new CacheKey(hex, returnAtOrBelowThreshold, alliance);
 		CacheValue<int> cachedValue;
 		var cacheHash = cacheKey.GetHashCode();
-		if (!nearestEnemyCache.TryGetValue(cacheHash, out cachedValue)) {
+		if (!nearestEnemyCache.TryGetValue(cacheHash, out cachedValue) || !cacheKey.Equals(cachedValue.Key)) {
 			var nearestEnemy = DistanceHelper.GetNearestEnemy(gameState, hex, false, returnAtOrBelowThreshold, true, App.categories.land, alliance, out bestDist);
-			cachedValue = new CacheValue<int>(nearestEnemy, bestDist);
+			cachedValue = new CacheValue<int>(nearestEnemy, bestDist) { Key = cacheKey };
 			nearestEnemyCache[cacheHash] = cachedValue;
 		}
 		bestDist = cachedValue.Item;
@@ -58,10 +58,10 @@ public class CachedDistanceHelper {
 		var cacheKey = new CacheKey(hex, returnAtOrBelowThreshold, alliance, visibilityAlliance);
 		CacheValue<int> cachedValue;
 		var cacheHash = cacheKey.GetHashCode();
-		if (!nearestUnitCache.TryGetValue(cacheHash, out cachedValue))
+		if (!nearestUnitCache.TryGetValue(cacheHash, out cachedValue) || !cacheKey.Equals(cachedValue.Key))
 		{
 			var nearestUnit = DistanceHelper.GetNearestUnit(gameState, hex, false, returnAtOrBelowThreshold, true, App.categories.land, visibilityAlliance, alliance, out bestDist);
-			cachedValue = new CacheValue<int>(nearestUnit, bestDist);
+			cachedValue = new CacheValue<int>(nearestUnit, bestDist) { Key = cacheKey };
 			nearestUnitCache[cacheHash] = cachedValue;
 		}
 		bestDist = cachedValue.Item;
@@ -74,10 +74,10 @@ public class CachedDistanceHelper {
 		var cacheKey = new CacheKey(hex, 0, alliance);
 		CacheValue<Dictionary<Unit, int>> cachedValue;
 		var cacheHash = cacheKey.GetHashCode();
-		if (!allEnemiesCache.TryGetValue(cacheHash, out cachedValue))
+		if (!allEnemiesCache.TryGetValue(cacheHash, out cachedValue) || !cacheKey.Equals(cachedValue.Key))
 		{
 			var distanceToAllEnemies = DistanceHelper.GetDistanceToAllEnemies(gameState, hex, false, true, App.categories.land, alliance, out nearestUnit);
-			cachedValue = new CacheValue<Dictionary<Unit, int>>(nearestUnit, distanceToAllEnemies);
+			cachedValue = new CacheValue<Dictionary<Unit, int>>(nearestUnit, distanceToAllEnemies) { Key = cacheKey };
 			allEnemiesCache[cacheHash] = cachedValue;
 		}
 		nearestUnit = cachedValue.Unit;
@@ -87,7 +87,13 @@ public class CachedDistanceHelper {
 
 	class CacheKey {
 		readonly int hash;
+		readonly int hexId, threshold, allianceId;
+		readonly int? visibilityAllianceId;
 		public CacheKey(Hex hex, int returnAtOrBelowThreshold, Alliance alliance, Alliance visibilityAlliance = null) {
+			hexId = hex.id;
+			threshold = returnAtOrBelowThreshold;
+			allianceId = alliance.id;
+			visibilityAllianceId = visibilityAlliance != null ? visibilityAlliance.id : (int?)null;
 			hash = hex.id + 1000 * returnAtOrBelowThreshold + 100000 * alliance.id;
 			if (visibilityAlliance != null)
 				hash += 1000000 * visibilityAlliance.id;
@@ -96,12 +102,18 @@ public class CachedDistanceHelper {
 		public override int GetHashCode() {
 			return hash;
 		}
+
+		public override bool Equals(object obj) {
+			var other = obj as CacheKey;
+			return other != null && other.hexId == hexId && other.threshold == threshold && other.allianceId == allianceId && other.visibilityAllianceId == visibilityAllianceId;
+		}
 	}
 
 
 	class CacheValue<T> {
 		public readonly Unit Unit;
 		public readonly T Item;
+		public CacheKey Key;
 		public CacheValue(Unit unit, T item) {
 			Unit = unit;
 			Item = item;
