@@ -86,6 +86,9 @@ public class UnitState : ObjectState, IWritableUnitState, IReadOnlyUnitState {
         fuel = state.fuel;
         newPurchase = state.newPurchase;
         alliancePhaseKilledIn = state.alliancePhaseKilledIn;
+        prevHexMovePhase = state.prevHexMovePhase;
+        turnDied = state.turnDied;
+        transportMode = state.transportMode;
 
         if (cloneAll) {
             if (state.visible != null) {
