@@ -49,6 +49,14 @@ public class CampaignFilesSpecialisations
 						}
 					}
 				}
+				else
+				{
+					int num4 = binaryReader.ReadInt32();
+					for (int k = 0; k < num4; k++)
+					{
+						binaryReader.ReadInt32();
+					}
+				}
 			}
 		}
 		num2 = binaryReader.ReadInt32();
@@ -69,6 +77,14 @@ public class CampaignFilesSpecialisations
 						{
 							definition.acquiredSpecTypes[factionById3].Add(specialisationTypeById2);
 						}
+					}
+				}
+				else
+				{
+					int num5 = binaryReader.ReadInt32();
+					for (int m = 0; m < num5; m++)
+					{
+						binaryReader.ReadInt32();
 					}
 				}
 			}
