@@ -40,7 +40,7 @@ public class TE_Commander : TriggerEffect
 
 	public override void OnFactionRemoved(Faction faction)
 	{
-		if (ints[2] == faction.id)
+		if (ints.Count > 2 && ints[2] == faction.id)
 		{
 			ints[2] = App.game.scenario.GetFactionByType(App.noMansLand).id;
 		}
@@ -118,7 +118,7 @@ public class TE_Commander : TriggerEffect
 		}
 		if (ints.Count < 3)
 		{
-			ints.Add(App.GetCommanderTypeById(ints[0]).factionTypes[0].id);
+			ints.Add((App.game.scenario.GetFactionByType(App.GetCommanderTypeById(ints[0]).factionTypes[0]) ?? App.game.scenario.GetFactionByType(App.noMansLand)).id);
 		}
 		panel.UnitSelect(0, panel.effectContentHeight, this, 1);
 		if (ints[1] != -1)
