@@ -1029,7 +1029,7 @@ public class EditorSettingsPanel : MonoBehaviour
 					GUI.Button(new Rect(posX + 705, posY + 340 + j * 30, 250f, 30f), Localisation.GetLocalText("spec_" + specialisationType.name + "_title"), GeneralUI.instance.panelButtonActive);
 				}
 			}
-			if (GUI.Button(new Rect(posX + 705, posY + 620, 120f, 30f), Localisation.GetLocalText("confirm"), GeneralUI.instance.panelButton))
+			if (GUI.Button(new Rect(posX + 705, posY + 620, 120f, 30f), Localisation.GetLocalText("confirm"), GeneralUI.instance.panelButton) && specType != null)
 			{
 				Specialisation specialisation = new Specialisation(specFaction, specType);
 				specialisation.AssignId(App.game.scenario.factions);
