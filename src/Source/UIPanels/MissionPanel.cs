@@ -29,6 +29,7 @@ public class MissionPanel
 
 		selectedAlliance = GUI.Toolbar(new Rect(posX + 50, posY + 100, 900f, 30f), selectedAlliance, allianceNames, GeneralUI.instance.panelButton);
 		Alliance alliance = App.game.scenario.alliances[selectedAlliance];
+		selectedPage = Mathf.Min(selectedPage, Mathf.Max(0, alliance.briefing.Count - 1));
 
 		// briefing pages
 		GUI.Label(new Rect(posX + 50, posY + 140, 250f, 30f), Localisation.GetLocalText("editor_briefing"), textStyle);
