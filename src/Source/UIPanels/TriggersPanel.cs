@@ -263,12 +263,12 @@ public class TriggersPanel : MonoBehaviour
 		List<int> ints = effect.ints;
 		List<TriggerFolder> folders = App.game.scenario.folders;
 		int current = folders.IndexOf(GameTriggers.GetFolderById(ints[index]));
-		if (GUI.Button(new Rect(x, y, 30f, 30f), "<", GeneralUI.instance.panelButton))
+		if (folders.Count > 0 && GUI.Button(new Rect(x, y, 30f, 30f), "<", GeneralUI.instance.panelButton))
 		{
 			current = current <= 0 ? folders.Count - 1 : current - 1;
 			ints[index] = folders[current].id;
 		}
-		if (GUI.Button(new Rect(x + 180, y, 30f, 30f), ">", GeneralUI.instance.panelButton))
+		if (folders.Count > 0 && GUI.Button(new Rect(x + 180, y, 30f, 30f), ">", GeneralUI.instance.panelButton))
 		{
 			current = current >= folders.Count - 1 ? 0 : current + 1;
 			ints[index] = folders[current].id;
