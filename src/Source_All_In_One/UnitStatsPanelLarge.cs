@@ -127,6 +127,8 @@ public class UnitStatsPanelLarge : MonoBehaviour {
 				strings[1,i] = "-";
 				fonts[0,i] = blackFont;
 				fonts[1,i] = blackFont;
+				stats[0,i] = 0;
+				stats[1,i] = 0;
 			}
 		
 			// Init all ids to the order their displayed
@@ -337,6 +339,10 @@ public class UnitStatsPanelLarge : MonoBehaviour {
 					strings[1,i] = "-";
 					fonts[0,i] = blackFont;
 					fonts[1,i] = blackFont;
+				}
+			
+				for(int i = 0; i < displayedStats.Length; i++) {
+					displayedStats[i] = unitTypes[1].uClass.stats[i];
 				}
 			
 				// First assign our commander enchancements to the unit type
