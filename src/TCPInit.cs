@@ -347,6 +347,7 @@ public class TCPInit : MonoBehaviour
 
 		StreamReader sr = null;
 
+		modes previousMode = mode;
 		mode = modes.connecting;
 
 		if(App.PBEMContent.serial == GeneralUI.emptyString || App.PBEMContent.serial == null)
@@ -374,12 +375,14 @@ public class TCPInit : MonoBehaviour
 			sr.Close();
 		}
 
-		Stream authStream = HTTP.Get(App.online.server_path + "auth.php?serial_num=" + App.PBEMContent.serial + "&login=" + App.online.login + "&password=" + App.online.password, false);
+		Stream authStream = HTTP.Get(App.online.server_path + "auth.php?serial_num=" + App.PBEMContent.serial + "&login=" + Uri.EscapeDataString(App.online.login) + "&password=" + Uri.EscapeDataString(App.online.password), false);
 		sr = authStream == null ? null : new StreamReader(authStream);
 
 		if(sr == null)
 		{
 			Debug.Log("Failed to authorize on TCP server");
+			mode = previousMode;
+			Online.SetError("pbem_error_connection");
 			return;
 		}
 
@@ -392,11 +395,11 @@ public class TCPInit : MonoBehaviour
 		{
 			if(SteamManager.Initialized)
 			{
-				HTTP.Get(App.online.pbem_path + "auth_steam.php?serialNum=" + App.PBEMContent.serial + "&login=" + App.online.login + "&password=" + App.online.password, false);
+				HTTP.Get(App.online.pbem_path + "auth_steam.php?serialNum=" + App.PBEMContent.serial + "&login=" + Uri.EscapeDataString(App.online.login) + "&password=" + Uri.EscapeDataString(App.online.password), false);
 			}
 			else
 			{
-				HTTP.Get(App.online.pbem_path + "auth.php?serialNum=" + App.PBEMContent.serial + "&login=" + App.online.login + "&password=" + App.online.password, false);
+				HTTP.Get(App.online.pbem_path + "auth.php?serialNum=" + App.PBEMContent.serial + "&login=" + Uri.EscapeDataString(App.online.login) + "&password=" + Uri.EscapeDataString(App.online.password), false);
 			}
 		}
 
@@ -427,6 +430,8 @@ public class TCPInit : MonoBehaviour
 		else
 		{
 			Debug.Log("Failed to authorize on PBEM server");
+			mode = previousMode;
+			Online.SetError("pbem_error_" + errorCode2);
 		}
 		
 	}
@@ -435,7 +440,7 @@ public class TCPInit : MonoBehaviour
 		tcpPanel.connectingPanel.Show();
 		
 		mode = modes.connecting;
-		JsonData jd = HTTP.StreamToJson(HTTP.Get(App.online.server_path + "register.php?serialNum=" + App.PBEMContent.serial + "&login=" + App.online.login + "&password=" + App.online.password + "&email=" + App.online.email, true));
+		JsonData jd = HTTP.StreamToJson(HTTP.Get(App.online.server_path + "register.php?serialNum=" + App.PBEMContent.serial + "&login=" + Uri.EscapeDataString(App.online.login) + "&password=" + Uri.EscapeDataString(App.online.password) + "&email=" + Uri.EscapeDataString(App.online.email), true));
 
 		if(jd != null)
 		{
@@ -456,6 +461,10 @@ public class TCPInit : MonoBehaviour
 				mode = modes.registerNew;
 				Online.SetError("pbem_error_" + getErrorCode);
 			}
+		}
+		else
+		{
+			mode = modes.registerNew;
 		}
 	}
 
@@ -485,6 +494,10 @@ public class TCPInit : MonoBehaviour
 				mode = modes.registerNew;
 				Online.SetError("pbem_error_" + getErrorCode);
 			}
+		}
+		else
+		{
+			mode = modes.registerNew;
 		}
 	}
 
