@@ -215,10 +215,10 @@ public class Tooltip : MonoBehaviour
 		
 		instance.enabled = true;
 		visible = true;
-		icons = iconIds;
 
-		if(tip != content || forceUpdate)
+		if(tip != content || forceUpdate || iconIds != icons)
 		{
+			icons = iconIds;
 			forceUpdate = false;
 			
 			horizontalOffset = offset;
