@@ -81,7 +81,7 @@ public class TurnReportPanel : MonoBehaviour
         if (App.game.scenario.outcome != -1) //final turn report
         {
             finalReport = true;
-            posX = posX + (background.width/2 - 20);
+            posX = (Screen.width - background.width) / 2 + (background.width/2 - 20);
         }
         visible = true;
         gameObject.SetActive(visible);
@@ -371,6 +371,8 @@ public class TurnReportPanel : MonoBehaviour
                         });
 
                     SoundPlayer.Play(SoundPlayer.enums.buttonMain);
+                    if (Event.current.type == EventType.KeyDown)
+                        Event.current.Use();
                 }
 
                 if (GUI.Button(new Rect(posX + 265, posY + 594, 228, 40), Localisation.GetLocalText("exit"), GeneralUI.instance.mainButton) || (Event.current.type == EventType.KeyDown && (Event.current.keyCode == KeyCode.Return || Input.GetKeyDown(KeyCode.KeypadEnter))))
