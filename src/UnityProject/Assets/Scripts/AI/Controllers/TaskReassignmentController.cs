@@ -103,6 +103,8 @@ public class TaskReassignmentController
 				else
 				{
 					list.AddRange(state.BackupTeamsThatCouldBeAssignedToDefensiveDuties);
+					state.TeamsDefendingSecuredObjectives = null;
+					state.TeamsThatCouldBeAssignedToDefensiveDuties = null;
 				}
 				Debug.Log(string.Format("Objectives still threatened ({0}). Allocating backup teams ({1})", state.ObjectivesUnderThreat.Count, list.Count));
 				AllocateDefensiveTeamsIteration(gameState, list);
@@ -150,7 +152,8 @@ public class TaskReassignmentController
 			else
 			{
 				int distance;
-				targetCentre = DistanceHelper.GetNearestEnemy(gameState, teamDeploymentHex, true, 5, true, App.categories.naval, aiteam.alliance, out distance).State(gameState).hex;
+				Unit nearestEnemy = DistanceHelper.GetNearestEnemy(gameState, teamDeploymentHex, true, 5, true, App.categories.naval, aiteam.alliance, out distance);
+				targetCentre = (nearestEnemy != null) ? nearestEnemy.State(gameState).hex : teamCentre;
 			}
             GoDefensiveNaval(aiteam, gameState, teamDeploymentHex, targetCentre);
 		}
@@ -169,6 +172,10 @@ public class TaskReassignmentController
 			Hex teamCentre = AITasks.GoToHex.GetTeamCentre(aiteam, gameState);
 			List<Hex> objectives = SkirmishAIBuilder.GetObjectives(aiteam.alliance, gameState, false);
 			Hex capturePointToCaptureNext = DistanceHelper.GetNearestHex(teamCentre, objectives, 5);
+			if (capturePointToCaptureNext == null)
+			{
+				continue;
+			}
 			GoOffensiveNaval(aiteam, gameState, capturePointToCaptureNext);
 		}
 	}
@@ -283,6 +290,10 @@ public class TaskReassignmentController
         Hex teamPosition = AITasks.GoToHex.GetTeamCentre(team, gameState);
 		int distance;
 		Unit teamUnit = DistanceHelper.GetNearestEnemy(gameState, teamPosition, true, 10, true, App.categories.naval, team.alliance, out distance);
+		if (teamUnit == null)
+		{
+			return;
+		}
 		Hex destination = teamUnit.State(gameState).hex;
         OutnumberedStatus outnumberedStatus = this.AreWeOutnumbered(units, gameState, destination);
 		if (outnumberedStatus == OutnumberedStatus.WeOutnumberThem)
@@ -308,6 +319,10 @@ public class TaskReassignmentController
             Hex teamPosition = AITasks.GoToHex.GetTeamCentre(team, gameState);
             int distance;
             Unit teamUnit = DistanceHelper.GetNearestEnemy(gameState, teamPosition, true, 10, true, App.categories.naval, team.alliance, out distance);
+            if (teamUnit == null)
+            {
+                return;
+            }
             destination = teamUnit.State(gameState).hex;
         }
 		var units = team.State(gameState).units;
@@ -448,6 +463,7 @@ public class TaskReassignmentController
 				AITeam aiteam = list2[0];
 				if (AllocateTeamToDefendObjective(gameState, aiteam, objective, objectivesThatCanBeReachedPerTeam, teamsThatCanReachObjectives))
 				{
+					teamsToAllocate.Remove(aiteam);
 					break;
 				}
 				list2.RemoveAt(0);
@@ -709,7 +725,7 @@ public class TaskReassignmentController
 			Hex hex3 = state.ObjectivesUnderThreat[k];
 			for (int l = 0; l < state.ObjectivesUnderThreat.Count; l++)
 			{
-				if (k == l)
+				if (k == l || (list != null && list.Contains(hex3)))
 				{
 					continue;
 				}
@@ -757,7 +773,7 @@ public class TaskReassignmentController
 				SetDefendedObjective(gameState, teams[i], aiteamState, hex);
 				for (int j = 0; j < App.game.scenario.capturePoints.Count; j++)
 				{
-					if (Map.GetHexDistance(hex, App.game.scenario.capturePoints[j].hex) <= 3)
+					if (Map.GetHexDistance(hex, App.game.scenario.capturePoints[j].hex) <= 3 && App.game.scenario.capturePoints[j].hex.id != hex.id)
 					{
 						SetDefendedObjective(gameState, teams[i], aiteamState, App.game.scenario.capturePoints[j].hex);
 					}
