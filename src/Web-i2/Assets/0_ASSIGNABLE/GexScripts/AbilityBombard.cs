@@ -33,7 +33,7 @@ public class AbilityBombard {
 			return -1;
 		}
 
-		if (unit.State (gameState).steps == 0 && unit.State (gameState).unitType.staticFire) {
+		if (unit.State (gameState).steps == 0 && !unit.State (gameState).unitType.staticFire) {
 			return 1;
 		}
 
