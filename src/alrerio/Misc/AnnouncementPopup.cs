@@ -168,7 +168,7 @@ public class AnnouncementPopup: MonoBehaviour
 			{
 				Next();
 			}
-			if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter))
+			if (Event.current.type == EventType.Repaint && (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)))
 			{
 				Next();
 			}
