@@ -110,7 +110,7 @@ public class ChatBox
 					senders.Add(sender);
 				}
 
-				totalLineCount += (int)linesToRender;
+				totalLineCount += Mathf.CeilToInt(linesToRender);
 			}
 			else
 			{
