@@ -12,7 +12,7 @@ public class Prognosis : MonoBehaviour
 	private bool update;
 	private bool visible;
 	private Vector3 screenCoords;
-	static Hex hoveredHex;
+	private Hex hoveredHex;
 	public bool main = false;
 	private PrognosisManager prognosisManager;
 
