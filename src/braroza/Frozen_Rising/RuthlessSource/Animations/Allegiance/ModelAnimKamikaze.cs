@@ -56,10 +56,11 @@ public class ModelAnimKamikaze : ModelAnimRunner
         else
             damageDone = unit.visuals.animations.data[2];
 
-        App.map.effectManager.StartEffectSequencePlayer(unit.unitTypeOnDeath.weaponEffect, models.controlPoints, new System.Collections.Generic.List<int> { this.unit.id, unit.State(App.game.actualGameState).hex.id, targetUnit.id, targetHex.id, damageDone });
+        App.map.effectManager.StartEffectSequencePlayer(unit.unitTypeOnDeath.weaponEffect, models.controlPoints, new System.Collections.Generic.List<int> { this.unit.id, unit.State(App.game.actualGameState).hex.id, unit.visuals.animations.data[1], targetHex.id, damageDone });
 
         unit.visuals.HidePlates();
-        targetUnit.visuals.ShowPlates();
+        if (targetUnit != null)
+            targetUnit.visuals.ShowPlates();
 
         //make city plate, if any, empty
         if (App.map.cityPlateManager.HasCityPlateAndEmpty(currentHex))
