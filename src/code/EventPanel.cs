@@ -306,7 +306,7 @@ public class EventPanel : MonoBehaviour
         events.Add (new EventMessage (type, title, text, picture, location));
         if (App.mode == App.modes.scenario && visible == false)
         {
-            if (forceDisplay || App.game.scenario == null || (App.game.scenario.State(App.game.actualGameState).currentAlliance.id == App.game.scenario.playerAlliance.id && App.scenarioController.phaseProcessing == false && App.scenarioController.ready))
+            if (App.game.scenario != null && (forceDisplay || (App.game.scenario.State(App.game.actualGameState).currentAlliance.id == App.game.scenario.playerAlliance.id && App.scenarioController.phaseProcessing == false && App.scenarioController.ready)))
             {
                 Show(false);
             }
@@ -390,7 +390,7 @@ public class EventPanel : MonoBehaviour
                     }
                 }
 
-                if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter))
+                if (Event.current.type == EventType.Repaint && (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)))
                 {
                     ExitGame(false);
                 }
@@ -402,7 +402,7 @@ public class EventPanel : MonoBehaviour
 				{
                     OnContinueNormalButton();
                 }
-                if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter))
+                if (Event.current.type == EventType.Repaint && (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)))
                 {
                     Show();
                 }
