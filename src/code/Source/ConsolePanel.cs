@@ -142,6 +142,7 @@ public class ConsolePanel:MonoBehaviour
                     else
                     {
                         App.map.cameraControl.followUnit = -1;
+                        return true;
                     }
                 }
                 
