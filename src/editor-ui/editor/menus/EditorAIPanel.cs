@@ -85,6 +85,7 @@ public class EditorAIPanel {
 		GUI.Label (new Rect (posX + 50, posY + 100, 30, 30), Localisation.GetLocalText ("editor_team_id"), GeneralUI.editorUI.settingsPanel.textStyle);
 		GUI.Label (new Rect (posX + 80, posY + 100, 30, 30), Localisation.GetLocalText ("editor_team_task"), GeneralUI.editorUI.settingsPanel.textStyle);
 		// List AI teams
+		this.scrollPos = Mathf.Clamp (scrollPos, 0, Mathf.Max (0, AI.teams.Count - maxAiTeamsList));
 		for (int i = 0; i < Mathf.Min(maxAiTeamsList,AI.teams.Count); i ++) {
 			int index = (int)scrollPos + i;
 			// Team index
