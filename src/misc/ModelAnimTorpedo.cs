@@ -51,7 +51,7 @@ public class ModelAnimTorpedo : ModelAnimRunner
 			torpedoEffect = EffectManager.GetEffectSequenceByName("airtorpedo");
 
 		effectDuration = torpedoEffect.duration;
-		this.effectPlayers.Add(App.map.effectManager.StartEffectSequencePlayer(torpedoEffect, models.controlPoints, 0, new List<int>{unit.id, unit.State(App.game.actualGameState).hex.id, targetUnit.id, targetHex.id, damageDone}));
+		this.effectPlayers.Add(App.map.effectManager.StartEffectSequencePlayer(torpedoEffect, models.controlPoints, 0, new List<int>{unit.id, unit.State(App.game.actualGameState).hex.id, targetUnit != null ? targetUnit.id : unit.visuals.animations.data[1], targetHex.id, damageDone}));
 		tick = 0f;
 
 		actionStep = 2;
