@@ -157,7 +157,8 @@ public class UnitCounter : UnitVisualStyle
 				counterObj.transform.GetComponent<Renderer>().sharedMaterial = unit.alliance.counterMaterial;
 				counterObj.transform.GetComponent<Renderer>().sharedMaterials[0] = unit.alliance.counterMaterial;
 				counterObj.transform.GetComponent<Renderer>().sharedMaterials[1] = App.map.counterBaseMaterial;
-				iconObj.transform.GetComponent<Renderer>().sharedMaterial = App.map.NATOatlas;
+				if(Settings.NATOcounters)
+					iconObj.transform.GetComponent<Renderer>().sharedMaterial = App.map.NATOatlas;
 			}
 		}
 		
@@ -171,7 +172,8 @@ public class UnitCounter : UnitVisualStyle
 			counterObj.transform.GetComponent<Renderer>().sharedMaterial = unit.alliance.counterMaterial;
 			counterObj.transform.GetComponent<Renderer>().sharedMaterials[0] = unit.alliance.counterMaterial;
 			counterObj.transform.GetComponent<Renderer>().sharedMaterials[1] = App.map.counterBaseMaterial;
-			iconObj.transform.GetComponent<Renderer>().sharedMaterial = App.map.NATOatlas;
+			if(Settings.NATOcounters)
+				iconObj.transform.GetComponent<Renderer>().sharedMaterial = App.map.NATOatlas;
 		}else{
 			fadeOut = true;
 			counterObj.transform.GetComponent<Renderer>().material.color = unit.faction.alliance.color * new Color(1, 1, 1, alpha);
