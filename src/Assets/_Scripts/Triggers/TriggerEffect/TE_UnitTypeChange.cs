@@ -29,6 +29,7 @@ public class TE_UnitTypeChange : TriggerEffect
 
 	public override void Execute(Trigger parent)
 	{
+		this.LegacyFix();
 		GameState gs = App.game.actualGameState;
 		UnitType ut = null;
 
@@ -141,17 +142,17 @@ public class TE_UnitTypeChange : TriggerEffect
 						if (ints[9 + i * 2] == 0 && unit.State(gs).unitType.id == ints[10 + i * 2])
 						{ 
 							tempUnits.Add(unit);
-							continue;
+							break;
 						}
 						if (ints[9 + i * 2] == 1 && unit.State(gs).unitType.uClass.id == ints[10 + i * 2])
 						{
 							tempUnits.Add(unit);
-							continue;
+							break;
 						}
 						if (ints[9 + i * 2] == 2 && unit.State(gs).unitType.category.id == ints[10 + i * 2])
 						{
 							tempUnits.Add(unit);
-							continue;
+							break;
 						}
 					}
 				}
