@@ -20,7 +20,7 @@ public class AbilityMineClearing {
 				foreach (Hex hex in neighbours) {
 					Unit target = hex.State (gameState).units [0];
 					if (target != null && target.State(gameState).unitType.uClass.mines && target.faction.alliance.IsHostileToAlliance(unit.faction.alliance)) {
-						if (target.State (gameState).unitType.category.id == unit.State (gameState).unitType.category.id && unit.State(gameState).unitType.CanEnterHex(hex, unit.state.hex, gameState)) {
+						if (target.State (gameState).unitType.category.id == unit.State (gameState).unitType.category.id && unit.State(gameState).unitType.CanEnterHex(hex, unit.State(gameState).hex, gameState)) {
 							return true;
 						}
 					}
@@ -38,7 +38,7 @@ public class AbilityMineClearing {
 		foreach (Hex hex in neighbours) {
 			Unit target = hex.State(gameState).units[0];
 			if (target != null && target.State(gameState).unitType.uClass.mines && target.faction.alliance.IsHostileToAlliance(unit.faction.alliance)) {
-				if (target.State (gameState).unitType.category.id == unit.State (gameState).unitType.category.id && unit.State(gameState).unitType.CanEnterHex(hex, unit.state.hex, gameState)) {
+				if (target.State (gameState).unitType.category.id == unit.State (gameState).unitType.category.id && unit.State(gameState).unitType.CanEnterHex(hex, unit.State(gameState).hex, gameState)) {
 					units.Add (hex);
 				}
 			}
