@@ -136,6 +136,8 @@ public class UnitStatsPanelSmall : MonoBehaviour
 				strings[1,i] = "-";
 				fonts[0,i] = blackFont;
 				fonts[1,i] = blackFont;
+				stats[0,i] = 0;
+				stats[1,i] = 0;
 			}
 			
 			for(int f=0; f<2; f++)
@@ -302,6 +304,9 @@ public class UnitStatsPanelSmall : MonoBehaviour
 					fonts[0,i] = blackFont;
 					fonts[1,i] = blackFont;
 				}
+
+				for(int i=0; i<displayedStats.Length; i++)
+					displayedStats[i] = unitTypes[1].uClass.stats[i];
 
 				int bonus = 0;
 				for(int i=0; i<unitTypes[1].stats.weapons.Count; i++)
