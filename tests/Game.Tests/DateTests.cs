@@ -18,5 +18,13 @@ public class DateTests
 		Date date = new Date(27, 2, 1944);
 		date.AdvanceDays(3);
 		Assert.Equal("1/3/1944", date.ToString());
+		// August, October and December have 31 days, November 30
+		date = new Date(31, 8, 1944);
+		Assert.Equal("31/8/1944", date.ToString());
+		date.AdvanceDays(1);
+		Assert.Equal("1/9/1944", date.ToString());
+		date = new Date(30, 11, 1944);
+		date.AdvanceDays(1);
+		Assert.Equal("1/12/1944", date.ToString());
 	}
 }

@@ -42,9 +42,12 @@ public class HotseatTests
 		Start.Click("new_hotseat");
 		Assert.Contains("Coastal Clash", Start.Texts());
 		Assert.Contains("Player 2", Start.Texts());
+		// the difficulty picked in the scenario's settings is the game's
+		Start.Click("V");
 		Start.Click("Launch");
 		ToMyTurn();
 		Assert.Equal(App.gameTypes.hotseat, App.game.gameType);
+		Assert.Equal(4, App.game.difficulty);
 		Assert.Equal("usa", App.game.scenario.playerAlliance.factions[0].factionType.name);
 		EndTurn();
 

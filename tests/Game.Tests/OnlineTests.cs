@@ -212,7 +212,7 @@ public class OnlineTests
 	}
 
 	// Multiplayer → Direct behind the serial check (the test's own call), the account registered at the games exchange, then the login
-	public static void TcpLogIn(string login, string password)
+	public static void TcpLogIn(string login, string password, string wrongPassword = null)
 	{
 		TCPInit init = GeneralUI.menuUI.tcpPanel.initHandler;
 		App.PBEMContent.serial = "TEST-SERIAL";
@@ -223,6 +223,15 @@ public class OnlineTests
 		Start.Click("Multiplayer");
 		Program.Run("mouse 900 468");
 		Program.Run("mouse 900 468 0");
+		if(wrongPassword != null)
+		{
+			// a wrong password: the server's refusal shows and the login screen is back
+			Program.Run("type " + wrongPassword);
+			Start.Click("pbem_login");
+			WaitFor(() => Start.Texts().Contains("The login name or the password is wrong."));
+			Start.Click("OK");
+			Assert.False(GeneralUI.menuUI.tcpPanel.visible);
+		}
 		Program.Run("type " + password);
 		Start.Click("pbem_login");
 		WaitFor(() => GeneralUI.menuUI.tcpPanel.visible);
@@ -242,7 +251,7 @@ public class OnlineTests
 		System.AppDomain domain;
 		SecondPlayer second = SecondPlayer.Create(out domain);
 		second.ToMenu(Server());
-		TcpLogIn("Lena Fuchs", "pw");
+		TcpLogIn("Lena Fuchs", "pw", "wrong");
 		second.TcpLogIn("Paul Kranz", "pw");
 		WaitFor(() => App.tcpip.players.Count == 2);
 		Start.Frames(1);
