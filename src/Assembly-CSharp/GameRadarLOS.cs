@@ -178,12 +178,12 @@ public class GameRadarLOS
 
 			for(int i = 0; i <= 1; i++)
 			{
-				Unit detector = hex.State(gameState).units[i];
-				if(detector != null && !detector.faction.alliance.IsAlliedToAlliance(alliance) && !detector.State(gameState).detected[alliance.id] && CanUnitBeSeenOnHex(detector, hex, alliance, gameState))
+				Unit detectedUnit = hex.State(gameState).units[i];
+				if(detectedUnit != null && !detectedUnit.faction.alliance.IsAlliedToAlliance(alliance) && !detectedUnit.State(gameState).detected[alliance.id] && CanUnitBeSeenOnHex(detectedUnit, hex, alliance, gameState))
 				{
-					detector.State(gameState).detected[alliance.id] = true;
+					detectedUnit.State(gameState).detected[alliance.id] = true;
 					if(!gameState.IsSimulated())
-						GeneralUI.gameUI.OnUnitDetected(detector, alliance);
+						GeneralUI.gameUI.OnUnitDetected(detectedUnit, alliance);
 				}
 			}
 		}	

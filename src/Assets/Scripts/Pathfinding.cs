@@ -589,8 +589,8 @@ public class Pathfinding {
         for (int i = 0; i < potentialPath.Count; i++) {
 
             if (potentialPath[i].State (gameState).IsVisible (unit.alliance)) {
-                Unit blockantId = potentialPath[i].State (gameState).units[unit.State (gameState).unitType.field];
-                if (blockantId == null) {
+                Unit blockingUnit = potentialPath[i].State (gameState).units[unit.State (gameState).unitType.field];
+                if (blockingUnit == null) {
                     futhestDistance = i;
                 }
             } else {

@@ -26,15 +26,15 @@ public class SkirmishMap
     public SkirmishMap(RandomMap randomMap)
     {
         game = new Game();
-        SOMECRAP(randomMap, game);
+        Initialise(randomMap, game);
     }
 
     public SkirmishMap(RandomMap randomMap, Game game)
     {
-        SOMECRAP(randomMap, game);
+        Initialise(randomMap, game);
     }
 
-    void SOMECRAP(RandomMap randomMap, Game game)
+    void Initialise(RandomMap randomMap, Game game)
     {
         this.game = game;
         game.gameType = App.gameTypes.SP;

@@ -404,7 +404,7 @@ public class Settings
 					if (Files.CompareVersions(version, "1.5.3") == "newer"
 					    && Files.CompareVersions(version, "1.7.1") == "older")//the string value was added to this section but removed in 1.7.1
 					{
-						string exhaustedEl = r.ReadString();
+						r.ReadString();
 					}
 					if (Files.CompareVersions(version, "1.5.9") == "newer")
 					{

@@ -32,19 +32,19 @@ public class AbilityMineClearing {
 	}
 	
 	public static List<Hex> GetMineClearingHexes(Unit unit, GameState gameState) {
-		List<Hex> units = new List<Hex>();
+		List<Hex> hexes = new List<Hex>();
 		List<Hex> neighbours = unit.State (gameState).hex.GetNeighbours ();
 
 		foreach (Hex hex in neighbours) {
 			Unit target = hex.State(gameState).units[0];
 			if (target != null && target.State(gameState).unitType.uClass.mines && target.faction.alliance.IsHostileToAlliance(unit.faction.alliance)) {
 				if (target.State (gameState).unitType.category.id == unit.State (gameState).unitType.category.id && unit.State(gameState).unitType.CanEnterHex(hex, unit.State(gameState).hex, gameState)) {
-					units.Add (hex);
+					hexes.Add (hex);
 				}
 			}
 		}
 		
-		return units;
+		return hexes;
 	}
 
 	public static Hex GetOneMineClearingHex(Unit unit, GameState gameState) {

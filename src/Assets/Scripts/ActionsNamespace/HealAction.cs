@@ -73,12 +73,12 @@ namespace ActionsNamespace {
         }
 
         public override bool EquivalentTo(Action otherAction) {
-            if (!(otherAction is HealAction otherStrongAction)) {
+            if (!(otherAction is HealAction otherHealAction)) {
                 return false;
             }
 
-            return base.EquivalentTo(otherAction) && unitId == otherStrongAction.unitId &&
-                   targetId == otherStrongAction.targetId && eliteInt == otherStrongAction.eliteInt;
+            return base.EquivalentTo(otherAction) && unitId == otherHealAction.unitId &&
+                   targetId == otherHealAction.targetId && eliteInt == otherHealAction.eliteInt;
         }
 
         public override int GetHashCode() {

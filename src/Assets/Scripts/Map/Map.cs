@@ -281,7 +281,7 @@ public class Map
 
         modes = new MapModes();
 
-        MapGenerator mapGente = new MapGenerator(this);
+        MapGenerator mapGenerator = new MapGenerator(this);
     }
 
     public void Complete()

@@ -79,12 +79,12 @@ public class DownloadContentPanel : MonoBehaviour
 						{
 							dlc.CheckInstall();
 							
-							bool foundDiscord = false;
+							bool foundSavedEntry = false;
 							foreach(DownloadContent nc in dates) 
 							{
 								if(nc.name == dlc.name)
 								{
-									foundDiscord = true;
+									foundSavedEntry = true;
 									if(dlc.date > nc.date)
 									{
 										newContent = true;
@@ -93,7 +93,7 @@ public class DownloadContentPanel : MonoBehaviour
 								}
 							}
 							
-							if(!foundDiscord) { newContent = true; }
+							if(!foundSavedEntry) { newContent = true; }
 						}
 						memStream.Close();				
 					}

@@ -1412,8 +1412,8 @@ public class EditorTools : MonoBehaviour
 
     public void SpreadEvenly(int count, int spacing)
     {
-        int malp = (int)Mathf.Sqrt(count) - 1;
-        malp = Mathf.Max(malp, spacing);
+        int exclusionRadius = (int)Mathf.Sqrt(count) - 1;
+        exclusionRadius = Mathf.Max(exclusionRadius, spacing);
 
         TerrainType open = App.GetTerrainTypeByName("open");
 
@@ -1434,7 +1434,7 @@ public class EditorTools : MonoBehaviour
         {
             int newIndex = UnityEngine.Random.Range(0, check.Count);
             selected.Add(check[newIndex]);
-            List<Hex> area = Map.GetHexesInRange(check[newIndex], malp);
+            List<Hex> area = Map.GetHexesInRange(check[newIndex], exclusionRadius);
             for (int j = 0; j < area.Count; j++)
             {
                 int index = check.IndexOf(area[j]);
@@ -1443,13 +1443,13 @@ public class EditorTools : MonoBehaviour
                     check.RemoveAt(index);
                 }
             }
-            while (check.Count == 0 && malp > 1 && malp > spacing)
+            while (check.Count == 0 && exclusionRadius > 1 && exclusionRadius > spacing)
             {
-                malp--;
+                exclusionRadius--;
                 check = new List<Hex>(noWaterHexes);
                 foreach (Hex selectedHex in selected)
                 {
-                    area = Map.GetHexesInRange(selectedHex, malp);
+                    area = Map.GetHexesInRange(selectedHex, exclusionRadius);
                     for (int j = 0; j < area.Count; j++)
                     {
                         int index = check.IndexOf(area[j]);
@@ -1474,8 +1474,8 @@ public class EditorTools : MonoBehaviour
 
     public void SpreadEvenly2(int count, int spacing, int edgePadding)
     {
-        int malp = (int)Mathf.Sqrt(count) - 1;
-        malp = Mathf.Max(malp, spacing);
+        int exclusionRadius = (int)Mathf.Sqrt(count) - 1;
+        exclusionRadius = Mathf.Max(exclusionRadius, spacing);
 
         TerrainType open = App.GetTerrainTypeByName("open");
 

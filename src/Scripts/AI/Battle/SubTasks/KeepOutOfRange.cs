@@ -21,7 +21,7 @@ namespace AITasks
 
 		public override double EvaluateStateValue(GameState state, GameState startingState)
 		{
-			SimulatedGameState simerino = new SimulatedGameState(state);
+			SimulatedGameState simulatedState = new SimulatedGameState(state);
 			System.Collections.Generic.IList<Unit> units = team.State(startingState).units;
 			double ret = 0d;
 			for (int i = 0; i < units.Count; ++i)
@@ -36,7 +36,7 @@ namespace AITasks
 							int num = Map.GetHexDistance(units[i].State(state).hex, nearbyEnemies[j].State(state).hex) - nearbyEnemies[j].State(state).unitType.stats.range;
 							if (num <= 0)
 							{
-								List<List<int>> list = Combat.CalculateDamage(nearbyEnemies[j], units[i], units[i].State(state).hex, false, 0, 0, true, simerino);
+								List<List<int>> list = Combat.CalculateDamage(nearbyEnemies[j], units[i], units[i].State(state).hex, false, 0, 0, true, simulatedState);
 								if (list[0][2] > -1)
 								{
 									int num2 = list[0][4];
