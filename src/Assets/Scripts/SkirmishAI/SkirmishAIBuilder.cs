@@ -12,7 +12,6 @@ public class SkirmishAIBuilder
     List<AITeam> carrierTeams;
     List<DeployPoint> deployPoints;
     Dictionary<int, DeployPoint> deployPointsByHexId;
-    private readonly Dictionary<int, Hex> nearestAlliedDeploymentHexes = new Dictionary<int, Hex>();
     private readonly Dictionary<int, Hex> nearestEnemyDeploymentHexes = new Dictionary<int, Hex>();
     private List<Unit> specialNavalUnitsRequiringEscort;
     private List<Unit> navalTransports;
@@ -976,27 +975,23 @@ public class SkirmishAIBuilder
     public Hex GetNearestAlliedDeploymentHex(Hex hex, Unit unitToDeploy, Alliance alliance, bool excludeOccupiedHexes, GameState gameState)
     {
         Hex result = null;
-        {
-            int shortest = Int32.MaxValue;
+        int shortest = Int32.MaxValue;
 
-            List<Hex> allyHexes = GameDeployment.GetValidDeploymentHexes(unitToDeploy, true, gameState);
-            if (allyHexes.Count > 0)
+        List<Hex> allyHexes = GameDeployment.GetValidDeploymentHexes(unitToDeploy, true, gameState);
+        if (allyHexes.Count > 0)
+        {
+            for (int j = 0; j < allyHexes.Count; j++)
             {
-                for (int j = 0; j < allyHexes.Count; j++)
+                if (!excludeOccupiedHexes || allyHexes[j].State(gameState).units[unitToDeploy.State(gameState).unitType.field] == null)
                 {
-                    if (!excludeOccupiedHexes || allyHexes[j].State(gameState).units[unitToDeploy.State(gameState).unitType.field] == null)
+                    int currentDistance = Map.GetHexDistance(allyHexes[j], hex);
+                    if (currentDistance < shortest)
                     {
-                        int currentDistance = Map.GetHexDistance(allyHexes[j], hex);
-                        if (currentDistance < shortest)
-                        {
-                            result = allyHexes[j];
-                            shortest = currentDistance;
-                        }
+                        result = allyHexes[j];
+                        shortest = currentDistance;
                     }
                 }
             }
-
-            this.nearestAlliedDeploymentHexes[hex.id] = result;
         }
 
         return result;
