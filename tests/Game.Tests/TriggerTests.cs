@@ -35,7 +35,8 @@ public class TriggerTests
 		Assert.False(GameTriggers.GetTriggerById(1).active);
 	}
 
-	// Conditions read the turn (=, <, >, ≠) and the hex owner's alliance; a trigger waits for its event and its frequency runs out; effects change the variables and place units
+	// Conditions read the turn (=, <, >, ≠), the hex owner's alliance, a hex seen by no one, the units near a hex of a removed owner (then any) and a commander
+	// of the chosen alliance only; a trigger waits for its event and its frequency runs out; effects change the variables and place units
 	[Fact]
 	public void ConditionsAndEffectsFollowTheirRules()
 	{
@@ -51,6 +52,17 @@ public class TriggerTests
 		Assert.True(new TC_HexOwnership(new List<int> { hex, 2 }).IsValid(trigger, state, false));
 		Assert.False(new TC_HexOwnership(new List<int> { hex, 3 }).IsValid(trigger, state, false));
 		Assert.True(new TC_HexOwnership(new List<int> { hex, -1, 3, -1, 0 }).IsValid(trigger, state, false));
+		Assert.False(new TC_HexVisibility(new List<int> { hex, -1, -1, -1, -1 }).IsValid(trigger, state, false));
+		TC_UnitsNearHex germansNear = new TC_UnitsNearHex(new List<int> { -9999, -1, 3, -1, 0, 0, hex, 0, -1, -1, 0 });
+		TC_UnitsNearHex germanFactionNear = new TC_UnitsNearHex(new List<int> { -9999, -1, -1, App.game.scenario.factions[2].id, 0, 0, hex, 0, -1, -1, 0 });
+		Assert.True(germansNear.IsValid(trigger, state, false) && germanFactionNear.IsValid(trigger, state, false));
+		germansNear.OnAllianceRemoved(App.game.scenario.GetAllianceById(3));
+		germanFactionNear.OnFactionRemoved(App.game.scenario.factions[2]);
+		Assert.False(germansNear.IsValid(trigger, state, false) || germanFactionNear.IsValid(trigger, state, false));
+		CommanderType commander = App.commanderTypes.First(c => !c.noEditor);
+		GameCommanders.UnlockCommander(commander, App.game.scenario.factions[2], state);
+		Assert.False(new TC_Commander(new List<int> { -1, commander.id, 3, 6 }).IsValid(trigger, state, false));
+		Assert.True(new TC_Commander(new List<int> { -1, commander.id, 2, 6 }).IsValid(trigger, state, false));
 		trigger.AddCondition(new TC_HexOwnership(new List<int> { hex, 2 }));
 		Assert.False(trigger.ConditionsMet(Trigger.events.turn, state, false));
 		Assert.True(trigger.ConditionsMet(Trigger.events.move, state, false));

@@ -253,17 +253,19 @@ public class TC_UnitsNearHex : TriggerCondition
 
     public override void OnAllianceRemovedFixData(Alliance alliance)
     {
-        if (ints[1] == alliance.id)
+        LegacyFix();
+        if (ints[2] == alliance.id)
         {
-            ints[1] = 2;
+            ints[2] = -1;
         }
     }
 
     public override void OnFactionRemoved(Faction faction)
     {
-        if (ints[2] == faction.id)
+        LegacyFix();
+        if (ints[3] == faction.id)
         {
-            ints[2] = -1;
+            ints[3] = -1;
         }
     }
     public override void OnAITeamRemoved(AITeam team)

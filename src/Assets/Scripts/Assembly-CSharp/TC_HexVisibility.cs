@@ -55,7 +55,7 @@ public class TC_HexVisibility : TriggerCondition
 				}
 				return false;
 			}
-			else if (!hexById.State(gameState).IsVisible(list[0]))
+			else if (list.Count == 0 || !hexById.State(gameState).IsVisible(list[0]))
 			{
 				return false;
 			}

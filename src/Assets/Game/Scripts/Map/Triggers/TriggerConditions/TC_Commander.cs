@@ -30,7 +30,7 @@ public class TC_Commander : TriggerCondition
             Alliance alliance = App.game.scenario.GetAllianceById(ints[2]);
             foreach (Commander commander in App.game.scenario.State(gameState).commanders)
             {
-                if (commander.type.id == ints[1])
+                if (commander.type.id == ints[1] && (ints[2] == 0 || commander.faction.alliance == alliance))
                 {
                     commanderFound = true;
                     if (ints[3] == 0 && commander.State(gameState).time == 0)
