@@ -47,6 +47,19 @@ public class AITests
 		Assert.True(GeneralUI.gameUI.myTurn);
 	}
 
+	// A naval team sent to defend a hex at sea gets positions on the water
+	[Fact]
+	public void ANavalTeamDefendsAHexAtSeaFromTheWater()
+	{
+		PlayTests.ToScenario();
+		GameState state = App.game.actualGameState;
+		AITeam navy = new AITeam(9);
+		navy.AddUnit(App.game.CreateUnit(App.game.scenario.factions[2], App.GetUnitTypeByName("dd_battle"), Map.GetHex(12, 2), 0, 0, state, false), state);
+		List<Hex> positions = new TaskReassignmentController(navy.alliance).GetDefensivePositions(navy, state, Map.GetHex(12, 5), 7, Map.GetHex(7, 5));
+		Assert.NotEmpty(positions);
+		Assert.All(positions, hex => Assert.True(hex.GetTerrainType().IsUnfrozenWater(state)));
+	}
+
 	[Fact]
 	public void TheAIPhaseMovesAndAttacksByItsTeamsTaskAndHandsBack()
 	{

@@ -998,7 +998,7 @@ public class TaskReassignmentController
 			int num3 = 0;
 			while (num3 < list.Count)
 			{
-				if (!HexIsValidDefensivePosition(list[num3], gameState))
+				if (team.category == App.categories.naval ? !list[num3].GetTerrainType().IsUnfrozenWater(gameState) : !HexIsValidDefensivePosition(list[num3], gameState))
 				{
 					list.RemoveAt(num3);
 				}
