@@ -517,7 +517,7 @@ public class UnitStateRoughComparer {
         } else if (stateX.status == 4) {
             return (
                 stateX.unitType == stateY.unitType &&
-                stateX.prevHex.id == stateY.prevHex.id &&
+                stateX.prevHex == stateY.prevHex &&
                 stateX.mp == stateY.mp &&
                 stateX.ap == stateY.ap &&
                 stateX.strength == stateY.strength &&
@@ -540,7 +540,7 @@ public class UnitStateRoughComparer {
             if (state.prevHex == null) {
                 UnityEngine.Debug.Log(unit.State(x).unitType.name);
             }
-            hashCode = state.prevHex.id;
+            hashCode = state.prevHex != null ? state.prevHex.id : -1;
         } else {
             return unit.id.GetHashCode();
         }
