@@ -1529,13 +1529,13 @@ public class EditorTools : MonoBehaviour
             return;
         }
 
-        selected = FindBlobs(check[0], new List<Hex>(selected), new List<Hex>(check), spacing);
+        selected = FindBlobs(check[0], new List<Hex>(selected), new List<Hex>(check), spacing, count);
         foreach (Hex hex in selected) {
             PutTerrain(hex, App.GetTerrainTypeByName("forest"));
         }
     }
 
-    public List<Hex> FindBlobs(Hex current, List<Hex> selected, List<Hex> available, int spacing)
+    public List<Hex> FindBlobs(Hex current, List<Hex> selected, List<Hex> available, int spacing, int count)
     {
         selected.Add(current);
         List<Hex> biggestBlob = new List<Hex>(selected);
@@ -1553,9 +1553,9 @@ public class EditorTools : MonoBehaviour
             while (i < available.Count && available[i].id < current.id) {
                 i++;
             }
-            for (; i < available.Count; i++)
+            for (; i < available.Count && biggestBlob.Count < count; i++)
             {
-                List<Hex> blob = FindBlobs(available[i], new List<Hex>(selected), new List<Hex>(available), spacing);
+                List<Hex> blob = FindBlobs(available[i], new List<Hex>(selected), new List<Hex>(available), spacing, count);
                 if (blob.Count > biggestBlob.Count) {
                     biggestBlob = blob;
                 }
