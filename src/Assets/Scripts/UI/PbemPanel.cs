@@ -201,7 +201,8 @@ public class PbemPanel : MonoBehaviour
             challengeReadyId = -1;
         }
 
-        if(updateAvatars)
+        lock (games)
+        if(updateAvatars && selectedPbemGame != null && !refreshing)
         {
             updateAvatars = false;
 
@@ -257,6 +258,7 @@ public class PbemPanel : MonoBehaviour
 			SoundPlayer.Play(SoundPlayer.enums.tab);
         }
 
+        lock (games)
         if (selectedPbemGame != null && !refreshing)
         {
             int key = selectedSlot - (int)scrollPos;
@@ -389,7 +391,8 @@ public class PbemPanel : MonoBehaviour
 
         scrollPos = GeneralUI.scrollBarDefault.Vertical(posX + 953, posY + 107, 912, 354, 0, games.Count, scrollPos, Mathf.Min(maxFiles, games.Count));
 
-        for (int fileCount = 0; fileCount < Mathf.Min(games.Count, maxFiles); fileCount++)
+        lock (games)
+        for (int fileCount = 0; !refreshing && fileCount < Mathf.Min(games.Count, maxFiles); fileCount++)
         {
             int m = fileCount + (int)scrollPos;
 
@@ -701,9 +704,12 @@ public class PbemPanel : MonoBehaviour
     {
         tab = newTab;
 
-        if (refreshing) return;
+        lock (games)
+        {
+            if (refreshing) return;
 
-        refreshing = true;
+            refreshing = true;
+        }
 
         int lastChallengeId = -1;
         DateTime lastChallengeDate = new DateTime(0);
