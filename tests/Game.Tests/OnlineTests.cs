@@ -285,6 +285,19 @@ public class OnlineTests
 		PlayTests.ClickHex(6, 5);
 		Both(second, () => second.UnitsAt(6, 5).Contains(infantry));
 		Assert.Contains(infantry, Map.GetHex(6, 5).state.units.Where(u => u != null).Select(u => u.id));
+		// a message to one's allies is not among the other side's messages, one to all is
+		Program.Run("key C");
+		Start.Click("Allies");
+		Program.Run("type hold the line");
+		Program.Run("key Return");
+		Start.Click("All");
+		Program.Run("type good luck");
+		Program.Run("key Return");
+		second.Run("click Continue");
+		second.Run("key C");
+		second.Run("click Messages");
+		Both(second, () => second.Shows("1 Lena Fuchs: good luck"));
+		Assert.False(second.Shows("1 Lena Fuchs: hold the line"));
 		second.Leave();
 		System.AppDomain.Unload(domain);
 		WaitFor(() => App.tcpip.players.Count == 1);

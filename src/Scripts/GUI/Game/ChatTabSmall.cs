@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class ChatTabSmall : MonoBehaviour
@@ -42,7 +43,7 @@ public class ChatTabSmall : MonoBehaviour
 			((GameUILarge)template).selectionPanel.Hide();
 		}
 		GeneralUI.gameUI.mode = page == 0 ? GameUI.modes.addchat : GameUI.modes.viewchat;
-		scrollPos = Mathf.Max(0, GeneralUI.gameUI.chat.messages.Count - 5);
+		scrollPos = Mathf.Max(0, Messages().Count - 5);
 		visible = true;
 		enabled = true;
 	}
@@ -75,6 +76,12 @@ public class ChatTabSmall : MonoBehaviour
 		{
 			Show();
 		}
+	}
+
+	// the messages this player may read: in a TCP game, those sent to all, to them or to their team
+	List<ChatMessage> Messages()
+	{
+		return GeneralUI.gameUI.chat.messages.FindAll(m => App.game.gameType != App.gameTypes.TCP || m.IsMessageValidForPlayer(App.online.player));
 	}
 
 	private void Send()
@@ -121,13 +128,14 @@ public class ChatTabSmall : MonoBehaviour
 		else
 		{
 			int rows = (GeneralUI.gameUI.centerHeight - 40 * s / 100) / (lineHeight * s / 100);
-			if (GeneralUI.gameUI.chat.messages.Count > rows)
+			List<ChatMessage> messages = Messages();
+			if (messages.Count > rows)
 			{
-				scrollPos = GeneralUI.scrollBarPaper.Vertical(posX + width - 20, posY + 32 * s / 100, 16, rows * lineHeight * s / 100, 0f, GeneralUI.gameUI.chat.messages.Count, scrollPos, rows);
+				scrollPos = GeneralUI.scrollBarPaper.Vertical(posX + width - 20, posY + 32 * s / 100, 16, rows * lineHeight * s / 100, 0f, messages.Count, scrollPos, rows);
 			}
-			for (int i = 0; i < Mathf.Min(rows, GeneralUI.gameUI.chat.messages.Count - (int)scrollPos); i++)
+			for (int i = 0; i < Mathf.Min(rows, messages.Count - (int)scrollPos); i++)
 			{
-				ChatMessage message = GeneralUI.gameUI.chat.messages[i + (int)scrollPos];
+				ChatMessage message = messages[i + (int)scrollPos];
 				GUI.Label(new Rect(posX + 10 * s / 100, posY + (32 + i * lineHeight) * s / 100, width - 40, lineHeight * s / 100), message.turn + " " + message.sender.name + ": " + message.text, textStyle);
 			}
 		}
