@@ -234,7 +234,7 @@ public class TE_AITeamSetup : TriggerEffect {
         if (taskId == 10)
         {
             List<Hex> defensivePoints = new List<Hex>();
-            Hex target = Map.GetHexById(ints[4]);
+            Hex target = ints[4] != -1 ? Map.GetHexById(ints[4]) : null;
             Unit targetUnit = App.game.scenario.GetUnitById(ints[6], state);
             if (targetUnit != null)
             {
@@ -383,7 +383,7 @@ public class TE_AITeamSetup : TriggerEffect {
                 }
 
             }
-            panel.triggerTask = GeneralUI.editorUI.settingsPanel.aiPanel.tasks.AITaskSettings(panel.triggerTask, posX, posY + 90, 250);
+            panel.triggerTask = GeneralUI.editorUI.settingsPanel.aiPanel.tasks.AITaskSettings(panel.triggerTask, posX, posY + 90, 250, this);
             if (panel.triggerTask.type == AITasks.AITaskType.Idle)
             {
                 for (int i = 0; i < 10; i++)
@@ -490,6 +490,8 @@ public class TE_AITeamSetup : TriggerEffect {
             {
                 ints[2] = ((AttackNearestNavalTask)panel.triggerTask).GetFollowRange();
                 List<int> classes = ((AttackNearestNavalTask)panel.triggerTask).GetTargetUnitClasses();
+                while (ints.Count < 5 + classes.Count)
+                    ints.Add(-1);
                 ints[3] = classes.Count;
                 for (int i = 0; i < classes.Count; i++)
                 {
@@ -571,6 +573,8 @@ public class TE_AITeamSetup : TriggerEffect {
                     ints[3] = -1;
                 ints[4] = ((AirAttackNearestTask)panel.triggerTask).GetFollowRange();
                 List<int> classes = ((AirAttackNearestTask)panel.triggerTask).GetTargetUnitClasses();
+                while (ints.Count < 7 + classes.Count)
+                    ints.Add(-1);
                 ints[5] = classes.Count;
                 for (int i = 0; i < classes.Count; i++)
                 {

@@ -135,6 +135,21 @@ public class EditorTests
 		}
 		Start.Click("trigger_effect_15");
 		Edit("name", "landed");
+		// Passive ticked on an AI team's capture task in an effect makes it a move
+		Tip("tooltip_add", 1);
+		Start.Click("trigger_effect_6");
+		ClickAt(GUIRecorder.last.Where(c => c.text == ">" && c.rect.x == 916).ElementAt(1).rect);
+		Start.Click("editor_passive");
+		Start.Frames(2);
+		Assert.Equal((int)AITasks.AITaskType.MoveToHex, App.game.scenario.triggers[0].effects[1].ints[1]);
+		// an attack on 18 target classes keeps its aggression after them
+		for(int i = 0; i < 6; i++)
+			ClickAt(GUIRecorder.last.Where(c => c.text == "<" && c.rect.x == 706).ElementAt(1).rect);
+		foreach(Rect box in GUIRecorder.last.Where(c => c.kind == "Toggle" && c.rect.x == 706).Select(c => c.rect).Take(18).ToList())
+			ClickAt(box);
+		Assert.Equal(new[] { 7, 18, 50 }, new[] { 1, 3, 22 }.Select(i => App.game.scenario.triggers[0].effects[1].ints[i]));
+		Tip("tooltip_remove", 3);
+		Assert.Single(App.game.scenario.triggers[0].effects);
 		Start.Click("Close");
 
 		Start.Click("tooltip_editor_terrain");
@@ -192,6 +207,13 @@ public class EditorTests
 		Start.Frames(30);
 		Assert.NotSame(made, App.game);
 		Assert.Equal(edited, Snapshot());
+		// turning a unit with R is a change to save
+		Assert.False(GeneralUI.editorUI.unsavedChanges);
+		Vector3 infantry = Camera.main.WorldToScreenPoint(Map.GetHex(8, 4).coordinates);
+		Program.Run("mouse " + infantry.x + " " + infantry.y);
+		Start.Frames(2);
+		Program.Run("key R");
+		Assert.True(GeneralUI.editorUI.unsavedChanges);
 
 		Start.Click("tooltip_editor_terrain");
 		Terrain("Open");
