@@ -35,7 +35,7 @@ public class TriggerTests
 		Assert.False(GameTriggers.GetTriggerById(1).active);
 	}
 
-	// Conditions read the turn (=, <, >, ≠), the hex owner's alliance, a hex seen by no one, the units near a hex of a removed owner (then any) and a commander
+	// Conditions read the turn (=, <, >, ≠), the hex owner's alliance, a hex seen by no one or not chosen, the units near a hex of a removed owner (then any) and a commander
 	// of the chosen alliance only; a trigger waits for its event and its frequency runs out; effects change the variables and place units
 	[Fact]
 	public void ConditionsAndEffectsFollowTheirRules()
@@ -52,7 +52,7 @@ public class TriggerTests
 		Assert.True(new TC_HexOwnership(new List<int> { hex, 2 }).IsValid(trigger, state, false));
 		Assert.False(new TC_HexOwnership(new List<int> { hex, 3 }).IsValid(trigger, state, false));
 		Assert.True(new TC_HexOwnership(new List<int> { hex, -1, 3, -1, 0 }).IsValid(trigger, state, false));
-		Assert.False(new TC_HexVisibility(new List<int> { hex, -1, -1, -1, -1 }).IsValid(trigger, state, false));
+		Assert.False(new TC_HexVisibility(new List<int> { hex, -1, -1, -1, -1 }).IsValid(trigger, state, false) || new TC_HexVisibility(new List<int> { -1, -1, 2, -1, -1 }).IsValid(trigger, state, false));
 		TC_UnitsNearHex germansNear = new TC_UnitsNearHex(new List<int> { -9999, -1, 3, -1, 0, 0, hex, 0, -1, -1, 0 });
 		TC_UnitsNearHex germanFactionNear = new TC_UnitsNearHex(new List<int> { -9999, -1, -1, App.game.scenario.factions[2].id, 0, 0, hex, 0, -1, -1, 0 });
 		Assert.True(germansNear.IsValid(trigger, state, false) && germanFactionNear.IsValid(trigger, state, false));

@@ -18,6 +18,8 @@ public class TC_HexVisibility : TriggerCondition
 
 	public override bool IsValid(Trigger parent, GameState gameState, bool preCheck)
 	{
+		if (ints[0] == -1)
+			return false;
 		Hex hexById = Map.GetHexById(ints[0]);
 		if (ints[4] != -1)
 		{
