@@ -47,15 +47,20 @@ public class AITests
 		Assert.True(GeneralUI.gameUI.myTurn);
 	}
 
-	// A naval team sent to defend a hex at sea gets positions on the water
+	// A naval team with a ship kept in reserve is weighed by its ships at sea, and sent to defend a hex at sea it gets positions on the water
 	[Fact]
-	public void ANavalTeamDefendsAHexAtSeaFromTheWater()
+	public void ANavalTeamWithAShipInReserveIsReassignedAndDefendsAHexAtSeaFromTheWater()
 	{
 		PlayTests.ToScenario();
 		GameState state = App.game.actualGameState;
 		AITeam navy = new AITeam(9);
 		navy.AddUnit(App.game.CreateUnit(App.game.scenario.factions[2], App.GetUnitTypeByName("dd_battle"), Map.GetHex(12, 2), 0, 0, state, false), state);
-		List<Hex> positions = new TaskReassignmentController(navy.alliance).GetDefensivePositions(navy, state, Map.GetHex(12, 5), 7, Map.GetHex(7, 5));
+		navy.AddUnit(App.game.CreateUnit(App.game.scenario.factions[2], App.GetUnitTypeByName("dd_battle"), null, 1, 0, state, false), state);
+		navy.SetTask(new CaptureHexNavalTask(navy, Map.GetHex(10, 8)), state);
+		TaskReassignmentController controller = new TaskReassignmentController(navy.alliance);
+		controller.InitialiseTurn(state, new List<AITeam> { navy });
+		controller.ReassignTasks(state, new List<AITeam> { navy });
+		List<Hex> positions = controller.GetDefensivePositions(navy, state, Map.GetHex(12, 5), 7, Map.GetHex(7, 5));
 		Assert.NotEmpty(positions);
 		Assert.All(positions, hex => Assert.True(hex.GetTerrainType().IsUnfrozenWater(state)));
 	}
@@ -78,6 +83,9 @@ public class AITests
 	public void ATaskSetByATriggerIsSavedLoadedAndFollowed()
 	{
 		PlayTests.ToScenario();
+		Unit covered = Map.GetHex(5, 5).state.units[0];
+		AirDefendHexTask cover = Assert.IsType<AirDefendHexTask>(new TE_AITeamSetup(2, new List<int> { 0, 10, -1, -1, -1, 2, covered.id }).GetAITaskFromData(Team()));
+		Assert.Same(covered, cover.GetTargetUnit());
 		new TE_AITeamSetup(1, new List<int> { 0, 2, Map.GetHex(9, 10).id, -1, 0 }).Execute(null);
 		List<string> before = Hexes(Team());
 		Start.Click("tooltip_options");

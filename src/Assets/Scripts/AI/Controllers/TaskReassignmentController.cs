@@ -347,6 +347,8 @@ public class TaskReassignmentController
 		Unit firstUnit = null;
         int smallestHexDistance = int.MaxValue;
 		for (int i = 0; i < teamUnits.Count; ++i) {
+			if (!teamUnits[i].IsDeployed(gameState))
+				continue;
 			int distance = Map.GetHexDistance(teamUnits[i].State(gameState).hex, objective);
 			if (distance < smallestHexDistance) {
 				{
