@@ -87,6 +87,7 @@ public class EditorTools : MonoBehaviour
                     Unit unit = hoveredHex.State(App.game.actualGameState).units[i];
                     if (unit != null && !(unit.state.unitType.fixedFacing))
                     {
+                        GeneralUI.editorUI.unsavedChanges = true;
                         if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))
                         {
                             // rotate by small amount
@@ -260,7 +261,9 @@ public class EditorTools : MonoBehaviour
                                         selectedUnit.visuals.gameObject.transform.position = hoveredHex.coordinates;
                                         selectMarker.transform.position = selectedUnit.State(App.game.actualGameState).hex.coordinates;
 
-                                        GameEntrenchment.SetEntrenchment(hoveredHex, entrenchment, App.game.actualGameState);
+                                        if (selectedUnit.state.unitType.category.id == 0) {
+                                            GameEntrenchment.SetEntrenchment(hoveredHex, entrenchment, App.game.actualGameState);
+                                        }
 
                                         if (!selectedUnit.state.unitType.category.IsCategory(App.categories.air) && !selectedUnit.state.unitType.noCapture)
                                         {
