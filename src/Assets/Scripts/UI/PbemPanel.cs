@@ -276,7 +276,8 @@ public class PbemPanel : MonoBehaviour
 						GeneralUI.instance.mainButton))
                     {
 						SoundPlayer.Play(SoundPlayer.enums.buttonMain);
-						new Thread(() => { PBEMFunctions.CancelChallenge(selectedPbemGame.challengeId); }).Start();
+						int challengeId = selectedPbemGame.challengeId;
+						new Thread(() => { PBEMFunctions.CancelChallenge(challengeId); }).Start();
                     }
                 }
                 else
@@ -296,7 +297,8 @@ public class PbemPanel : MonoBehaviour
 							new GUIContent(Localisation.GetLocalText("pbem_leave_challenge"), "tooltip_leave_challenge"),
 							GeneralUI.instance.mainButton))
                         {
-                            new Thread(() => { PBEMFunctions.LeaveChallenge(selectedPbemGame.challengeId); }).Start();
+                            int challengeId = selectedPbemGame.challengeId;
+                            new Thread(() => { PBEMFunctions.LeaveChallenge(challengeId); }).Start();
 							SoundPlayer.Play(SoundPlayer.enums.buttonMain);
                         }
                     }
@@ -702,14 +704,14 @@ public class PbemPanel : MonoBehaviour
 
     public void Refresh(tabs newTab)
     {
-        tab = newTab;
-
         lock (games)
         {
             if (refreshing) return;
 
             refreshing = true;
         }
+
+        tab = newTab;
 
         int lastChallengeId = -1;
         DateTime lastChallengeDate = new DateTime(0);
@@ -836,18 +838,19 @@ public class PbemPanel : MonoBehaviour
             }
         }
 
+        PbemGame kickedGame = selectedPbemGame;
         if (allSameTeam)
         {
             GeneralUI.popupDialog.Show("kick_player_title", "kick_player_text", string.Empty, () =>
             {
-                new Thread(() => { PBEMFunctions.KickPlayer(selectedPbemGame); }).Start();
+                new Thread(() => { PBEMFunctions.KickPlayer(kickedGame); }).Start();
             });
         }
         else
         {
             GeneralUI.popupDialog.Show("claim_game_title", "claim_game_text", string.Empty, () =>
             {
-                new Thread(() => { PBEMFunctions.KickPlayer(selectedPbemGame); }).Start();
+                new Thread(() => { PBEMFunctions.KickPlayer(kickedGame); }).Start();
             });
         }
     }
