@@ -78,7 +78,7 @@ public class ChatTabSmall : MonoBehaviour
 		}
 	}
 
-	// the messages this player may read: in a TCP game, those sent to all, to them or to their team
+	// the messages this player may read: in a TCP game, their own and those sent to all, to them or to their team
 	List<ChatMessage> Messages()
 	{
 		return GeneralUI.gameUI.chat.messages.FindAll(m => App.game.gameType != App.gameTypes.TCP || m.IsMessageValidForPlayer(App.online.player));
